@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using Builder.Csg;
+using UnityEngine;
+
+internal sealed class CsgPolygon
+{
+	public List<Vertex> vertices;
+	public Builder.Csg.Plane polygonPlane;
+	public Material material;
+	
+	/// <summary>
+	/// Needs at least three vertices. The plane comes from the first three, which must not be
+	/// collinear for the plane to be valid.
+	/// </summary>
+	public CsgPolygon (List<Vertex> vertices, Material material) {
+		this.vertices = vertices;
+		this.polygonPlane = new Builder.Csg.Plane(vertices[0].iod, vertices[1].iod, vertices[2].iod);
+		this.material = material;
+	}
+	
+	public void Flip ()
+	{
+		// Reversing the winding together with flipping the plane keeps the vertex order consistent
+		// with the facing.
+		this.vertices.Reverse();
+		for (int i = 0; i < this.vertices.Count; i++) {
+			this.vertices[i].cqv();
+		}
+		this.polygonPlane.Flip();
+	}
+
+	public override string ToString()
+	{
+		return "Polygon plane: " + polygonPlane.normal.ToString();
+	}
+}

@@ -1,0 +1,69 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+
+public class ImageLoader : MonoBehaviour
+{
+	public RawImage rawImage;
+
+	private IEnumerator LoadImage(string path)
+	{
+		// The using block disposes the request only after the yield resumes, which happens once
+		// the send completes.
+		using (UnityWebRequest request = UnityWebRequestTexture.GetTexture(path))
+		{
+			yield return request.SendWebRequest();
+		}
+	}
+
+	/// <summary>
+	/// The five Load methods differ only in the idr string. ids is zero in each.
+	/// </summary>
+	public void LoadFromSourceA()
+	{
+		SourceRequest sourceRequest = new SourceRequest();
+		sourceRequest.idr = BarKeys.StringTable.b();
+		sourceRequest.ids = 0;
+		new SourceResolver().eta(sourceRequest, OnSourceResolved);
+	}
+
+	private void OnSourceResolved(string path)
+	{
+		// Each resolved path starts its own coroutine, so repeated picks can load at the same
+		// time.
+		StartCoroutine(LoadImage(path));
+	}
+
+	public void LoadFromSourceB()
+	{
+		SourceRequest sourceRequest = new SourceRequest();
+		sourceRequest.idr = BarKeys.StringTable.c();
+		sourceRequest.ids = 0;
+		new SourceResolver().eta(sourceRequest, OnSourceResolved);
+	}
+
+	public void LoadFromSourceC()
+	{
+		SourceRequest sourceRequest = new SourceRequest();
+		sourceRequest.idr = BarKeys.StringTable.d();
+		sourceRequest.ids = 0;
+		new SourceResolver().eta(sourceRequest, OnSourceResolved);
+	}
+
+	public void LoadFromSourceD()
+	{
+		SourceRequest sourceRequest = new SourceRequest();
+		sourceRequest.idr = BarKeys.StringTable.e();
+		sourceRequest.ids = 0;
+		new SourceResolver().eta(sourceRequest, OnSourceResolved);
+	}
+
+	public void LoadFromSourceE()
+	{
+		SourceRequest sourceRequest = new SourceRequest();
+		sourceRequest.idr = BarKeys.StringTable.f();
+		sourceRequest.ids = 0;
+		new SourceResolver().eta(sourceRequest, OnSourceResolved);
+	}
+}
