@@ -42,12 +42,12 @@ public class TouchCameraController : MonoBehaviour
             var touch = Input.GetTouch(0);
             Vector2 pos = touch.position;
             //算出移动的方向
-            var transVector = ((Vector2)lastPositions[0] - pos) * GetComponent<Camera>().orthographicSize //乘相机距离改为绝对距离
+            var panVector = ((Vector2)lastPositions[0] - pos) * GetComponent<Camera>().orthographicSize //乘相机距离改为绝对距离
                                 / GetComponent<Camera>().pixelHeight * moveSpeed;
             //记录这次触屏信息
             lastPositions[0] = pos;
             //移动相机
-            transform.position = transform.position + transform.TransformDirection(transVector);
+            transform.position = transform.position + transform.TransformDirection(panVector);
             return;
         }
 

@@ -132,7 +132,7 @@ public class VoronoiVisualizer : MonoBehaviour
         }
 
         // 2. Подготавливаем карту и массивы
-        ReallocateIfDifferentSize(ref voronoiMap, voronoiTextureSize.x * voronoiTextureSize.y);
+        ReallocateIfDifferentSize(ref this.voronoiMap, voronoiTextureSize.x * voronoiTextureSize.y);
 
         // Uninitialized memory is enough because every element is written just below. Both TempJob
         // arrays are disposed after the job completes.

@@ -1,0 +1,47 @@
+// Stand-in for the Unity engine: UnityEngine.Events (UnityAction and UnityEvent). Listeners run in
+// the order they were added; an exception in one is logged and the rest still run, as the engine does.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        readonly List<Delegate> listeners = new List<Delegate>();
+        internal void Add(Delegate d) { if (d != null) listeners.Add(d); }
+        internal void Fire(Action<Delegate> call)
+        {
+            foreach (Delegate d in listeners.ToArray())
+            {
+                try { call(d); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) => Add(call);
+        public void Invoke() => Fire(d => ((UnityAction)d)());
+    }
+
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) => Add(call);
+        public void Invoke(T0 arg0) => Fire(d => ((UnityAction<T0>)d)(arg0));
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1, T2> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1, T2> call) => Add(call);
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2) => Fire(d => ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2));
+    }
+}
