@@ -191,7 +191,7 @@ public static class Player
         {
             // A member of one of the object's components, or the component of that type.
             Component owner = go.GetComponents<Component>().FirstOrDefault(c => c.GetType().GetField(name, Members) != null || c.GetType().GetProperty(name, Members) != null);
-            if (owner != null && owner != target) return Member(owner, name, out member);
+            if (owner != null && !ReferenceEquals(owner, target)) return Member(owner, name, out member);
             Component c = go.GetComponent(FindType(name));
             if (c != null) return c;
         }
