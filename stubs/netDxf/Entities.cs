@@ -150,6 +150,8 @@ namespace netDxf.Entities
         public string Value { get; set; }
         public Vector3 Position { get; set; }
         public double Height { get; set; }
+        // Degrees, counter-clockwise.
+        public double Rotation { get; set; }
 
         public Text(string text, Vector2 position, double height) : this(text, new Vector3(position.X, position.Y, 0), height)
         {

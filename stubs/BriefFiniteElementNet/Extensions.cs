@@ -1,0 +1,13 @@
+// Stand-in for BriefFiniteElementNet: its extension methods that src/ calls (on meshes and arrays,
+// RebarCageBuilder.2/.3/.5).
+namespace BriefFiniteElementNet
+{
+    public static class Extensions
+    {
+        // A reference test: an engine object counts as null here only when no object is referenced.
+        public static bool IsNull(this object obj)
+        {
+            return ReferenceEquals(obj, null);
+        }
+    }
+}
