@@ -19,9 +19,6 @@ namespace BriefFiniteElementNet.Elements
             Nodes[1] = end;
         }
 
-        public Node StartNode => Nodes[0];
-        public Node EndNode => Nodes[1];
-
         // The internal force at an isoparametric point along the bar (-1 at the start, 1 at the end).
         public Force GetExactInternalForceAt(double xi)
         {

@@ -24,16 +24,16 @@ namespace BriefFiniteElementNet
         }
     }
 
-    // Nodes in the order they were added, found by index or by label.
+    // Nodes in the order they were added, found by index or by label; a label that no node
+    // carries throws.
     public class NodeCollection : List<Node>
     {
-        public Node this[string label] => this.First(n => n.Label == label);
+        public Node this[string label] => this.FirstOrDefault(n => n.Label == label) ?? throw new KeyNotFoundException(label);
     }
 
-    // Elements in the order they were added, found by index or by label.
+    // Elements in the order they were added, found by index.
     public class ElementCollection : List<Element>
     {
-        public Element this[string label] => this.First(e => e.Label == label);
     }
 
     public struct Point
@@ -115,12 +115,10 @@ namespace BriefFiniteElementNet
     public class NodalLoad
     {
         public Force Force { get; set; }
-        public LoadCase Case { get; set; }
 
         public NodalLoad(Force force)
         {
             Force = force;
-            Case = LoadCase.DefaultLoadCase;
         }
     }
 

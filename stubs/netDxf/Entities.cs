@@ -40,7 +40,6 @@ namespace netDxf
         public byte B { get; }
         public bool UseTrueColor { get; }
 
-        public static AciColor ByLayer => new AciColor(256);
         public static AciColor Blue => new AciColor(5);
         public static AciColor DarkGray => new AciColor(8);
 
@@ -87,7 +86,6 @@ namespace netDxf.Entities
     public abstract class EntityObject
     {
         public Layer Layer { get; set; } = new Layer("0");
-        public AciColor Color { get; set; } = AciColor.ByLayer;
     }
 
     public class Line : EntityObject
