@@ -6,6 +6,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine.ProBuilder
 {
+    // Brings the filter and renderer its mesh is shown with, as the package's component does
+    // (PlaneHoleEditor sets the renderer's material right after adding it).
+    [RequireComponent(typeof(MeshFilter), typeof(MeshRenderer))]
     public class ProBuilderMesh : MonoBehaviour
     {
     }
