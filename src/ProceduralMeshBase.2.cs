@@ -177,6 +177,15 @@ public abstract partial class ProceduralMeshBase : MonoBehaviour
     }
 
     /// <summary>
+    /// Triangle from apex to the edge start..end, cut into steps both along the edge and toward it:
+    /// AddGrid with one count for both.
+    /// </summary>
+    protected void AddTriangleGrid(Vector3 start, Vector3 apex, Vector3 end, Vector3 normal, int steps, bool withUv, Vector2 uvOffset, Vector2 uvScale)
+    {
+        AddGrid(start, apex, end, normal, steps, steps, withUv, uvOffset, uvScale);
+    }
+
+    /// <summary>
     /// Surface through a rectangular grid of points, where grid[c][r] is column c and row r. Every
     /// column must have the same length as grid[0], because indices and the row UV step both use
     /// it. At least two columns and two rows are needed for the divisions to be finite.

@@ -747,4 +747,40 @@ public abstract partial class ProceduralMeshBase : MonoBehaviour {
 		}
 		AddRadialFan(rim, rimUvs, center, normal, rings, uvOffset, uvScale, 2482f);
 	}
+	/// <summary>
+	/// Disc, or with useAngles a pie slice from startAngle to endAngle in degrees, as a fan of rings
+	/// around center: AddSweptRibbon's layout with its numbers in place.
+	/// </summary>
+	protected void AddDisc(Vector3 center, Vector3 axisX, Vector3 axisY, float radius, int segments, int rings, bool useAngles, float startAngle, float endAngle, bool withUvs, bool scaleUvs, Vector2 uvOffset, Vector2 uvScale, bool flip) {
+		if (radius < 0.0001f) {
+			return;
+		}
+		Vector3 normal = Vector3.Cross (axisX, axisY).normalized;
+		Vector2[] sinCos = new Vector2[segments + 1];
+		Vector3[] rim = new Vector3[segments + 1];
+		if (!useAngles) {
+			startAngle = 0f;
+			endAngle = 360f;
+		}
+		float startRad = startAngle * Mathf.Deg2Rad;
+		float stepAngle = (endAngle - startAngle) * Mathf.Deg2Rad / segments;
+		for (int index = 0; index <= segments; index++) {
+			float angle = startRad + stepAngle * index;
+			sinCos [index].x = Mathf.Sin (angle);
+			sinCos [index].y = Mathf.Cos (angle);
+			rim [index] = center + (axisX * sinCos [index].y + axisY * sinCos [index].x) * radius;
+		}
+		Vector2[] rimUvs = withUvs ? sinCos : null;
+		if (scaleUvs) {
+			uvScale *= radius * 2f;
+		}
+		if (flip) {
+			normal = -normal;
+			rim = Enumerable.ToArray(Enumerable.Reverse(rim));
+			if (rimUvs != null) {
+				rimUvs = Enumerable.ToArray(Enumerable.Reverse(rimUvs));
+			}
+		}
+		AddRadialFan(rim, rimUvs, center, normal, rings, uvOffset, uvScale, 0f);
+	}
 }

@@ -480,6 +480,66 @@ public abstract partial class ProceduralMeshBase:MonoBehaviour
     }
     
     /// <summary>
+    /// Each column runs from Inner[i] to Outer[i] in heightSeg steps, all with one normal. UVs follow
+    /// AddCurveStrip: 0.5 + uv * 0.5, scaled, from InnerUv[i] to OuterUv[i]; null UVs write none.
+    /// </summary>
+    protected void AddLoftStrip(Vector3[] Inner, Vector3[] Outer, Vector2[] InnerUv, Vector2[] OuterUv, Vector3 center,
+        Vector3 outer, int heightSeg, Vector2 offset, Vector2 uvScale, float outerR = 0f)
+    {
+        var index = Vertices.Count;
+
+        if (InnerUv != null)
+        {
+            var uvOffset = new Vector2(0.5f, outerR + 0.5f);
+            for (var i = 0; i < Inner.Length; i++)
+            {
+                var step = (Outer[i] - Inner[i]) / heightSeg;
+                var uvBottom = InnerUv[i] * 0.5f;
+                uvBottom.x *= uvScale.x;
+                uvBottom.y *= uvScale.y;
+                var uvStep = (OuterUv[i] - InnerUv[i]) * 0.5f;
+                uvStep.x *= uvScale.x / heightSeg;
+                uvStep.y *= uvScale.y / heightSeg;
+                for (var j = 0; j <= heightSeg; j++)
+                {
+                    Vertices.Add(Inner[i] + step * j);
+                    Normals.Add(outer);
+                    Uvs.Add(uvOffset + offset + uvBottom + uvStep * j);
+                }
+            }
+        }
+        else
+            for (var i = 0; i < Inner.Length; i++)
+            {
+                var step = (Outer[i] - Inner[i]) / heightSeg;
+                for (var j = 0; j <= heightSeg; j++)
+                {
+                    Vertices.Add(Inner[i] + step * j);
+                    Normals.Add(outer);
+                }
+            }
+
+        for (var i = 0; i < Inner.Length - 1; i++)
+        for (var j = 0; j < heightSeg; j++)
+        {
+            var t = new[]
+            {
+                index + (heightSeg + 1) * i + j,
+                index + (heightSeg + 1) * i + (j + 1),
+                index + (heightSeg + 1) * (i + 1) + (j + 1),
+                index + (heightSeg + 1) * (i + 1) + (j + 0)
+            };
+
+            Triangles.Add(t[0]);
+            Triangles.Add(t[1]);
+            Triangles.Add(t[2]);
+            Triangles.Add(t[2]);
+            Triangles.Add(t[3]);
+            Triangles.Add(t[0]);
+        }
+    }
+
+    /// <summary>
     /// Object.Destroy is deferred until the end of the frame.
     /// </summary>
     private void DestroyMesh2()
@@ -585,6 +645,14 @@ public abstract partial class ProceduralMeshBase:MonoBehaviour
         // Forwards with the full 0..1 UV range.
         AddCircularBand(center, axis, side, direction, radius, width, height, segments, heightSegments, partial, startAngle,
             endAngle, withUv, scaleUv, Vector2.zero, Vector2.one, invert, smooth);
+    }
+
+    protected void AddRingArcUv(Vector3 center, Vector3 up, Vector3 side, float innerRadius, float outerRadius, int segments,
+        int heightSegments, bool partial, float startAngle, float endAngle, bool withUv, bool scaleUv, Vector2 uvStart,
+        Vector2 uvEnd, bool invert, bool straightCut = false)
+    {
+        AddArcSurface(center, up, side, innerRadius, outerRadius, segments, heightSegments, partial, startAngle, endAngle,
+            withUv, scaleUv, uvStart, uvEnd, invert, straightCut);
     }
 
     protected void AddArcSurface(Vector3 center, Vector3 up, Vector3 side, float innerRadius, float outerRadius, int segments,

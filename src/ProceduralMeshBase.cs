@@ -17,6 +17,11 @@ public abstract partial class ProceduralMeshBase : MonoBehaviour
     private MeshFilter meshFilter;
     protected Mesh generatedMesh;
 
+    protected List<Vector3> Vertices = new List<Vector3>();
+    protected List<Vector3> Normals = new List<Vector3>();
+    protected List<Vector2> Uvs = new List<Vector2>();
+    protected List<int> Triangles = new List<int>();
+
     public Vector3 pivotOffset = Vector3.zero;
     public Vector3 rotation = Vector3.zero;
     protected Quaternion orientation;
@@ -844,6 +849,102 @@ public abstract partial class ProceduralMeshBase : MonoBehaviour
 		{
             uvScale.x *= widthAngle * radius;
 			uvScale.y *= -3905f * radius;
+        }
+
+        if (reverseWinding) 
+		{
+			// Only the order of the columns is reversed; each column keeps its profile order.
+			gridPoints = gridPoints.Reverse ().ToArray ();
+		}
+
+		AddSurfaceGrid (gridPoints, center, generateUVs, uvOffset, uvScale, reverseWinding, invertNormals, scaleA, scaleB);
+	}
+
+	/// <summary>
+	/// The sphere surface for Sphere: AddLatheRange's layout with its numbers in place. Slices are
+	/// in degrees; the profile runs in radians from 0 at -normal to π at +normal, and with
+	/// limitHeight only heightStart..heightEnd of it is built.
+	/// </summary>
+	protected void AddRevolvedSurface (Vector3 center, Vector3 directionA, Vector3 directionB, float radius, int segmentsAround, int segmentsHeight, bool sliced, float sliceStart, float sliceEnd, bool limitHeight, float heightStart, float heightEnd, bool generateUVs, bool scaleUVs, Vector2 uvOffset, Vector2 uvScale, bool reverseWinding, bool invertNormals)
+	{
+		if (radius < 0.0001f)
+			return;
+
+		Vector3 normal = Vector3.Cross (directionA, directionB).normalized;
+		float step = Mathf.PI / segmentsHeight;
+
+        List<Vector2> pointsOnCircle = new List<Vector2>();
+        Vector3[][] gridPoints = new Vector3[segmentsAround + 1][];
+		
+        float scaleA = 0f;
+		float scaleB = 1f;
+
+        if (limitHeight)
+		{
+			// start is the first whole step past heightStart and end the last one before
+			// heightEnd. The exact ends are added separately, so no point is duplicated. Example:
+			// step 0.5, heightStart 0.7 and heightEnd 2.2 give start 2 and end 4, with points at
+			// 0.7, 1.0, 1.5, 2.0 and 2.2.
+			int start = Mathf.FloorToInt(heightStart / step) + 1;
+			int end = Mathf.CeilToInt(heightEnd / step) - 1;
+
+			// These are the fractional positions of the cut ends within their bands; in the
+			// example both are 0.4.
+			scaleA = heightStart / step - (start-1);
+			scaleB = heightEnd / step - end;
+
+			pointsOnCircle.Add(new Vector2(Mathf.Sin(heightStart), -Mathf.Cos(heightStart)));
+			for (int i = start; i <= end; i++) 
+			{
+				pointsOnCircle.Add(new Vector2(Mathf.Sin(step * i), -Mathf.Cos(step * i)));
+			}
+			pointsOnCircle.Add(new Vector2(Mathf.Sin(heightEnd), -Mathf.Cos(heightEnd)));
+
+			uvScale.y *= step * (end-start+2) / Mathf.PI;
+			uvOffset.y += step * (start-1) / Mathf.PI;
+		} 
+		else 
+		{
+			heightStart = 0f;
+			heightEnd = Mathf.PI;
+
+			for (int i = 0; i <= segmentsHeight; i++) 
+			{
+				pointsOnCircle.Add(new Vector2(Mathf.Sin(step * i), -Mathf.Cos(step * i)));
+			}
+		}
+
+        if (!sliced)
+        {
+            sliceStart = 0f;
+            sliceEnd = 360f;
+        }
+            
+        float widthAngleMin = sliceStart * Mathf.Deg2Rad;
+		float widthAngle = (sliceEnd - sliceStart) * Mathf.Deg2Rad;
+		float angleStep = widthAngle / segmentsAround;
+
+        for (int i = 0; i <= segmentsAround; i++) 
+		{
+			float circleAngle = widthAngleMin + angleStep * i;
+			
+            Vector3 circlePointA = (directionB * Mathf.Sin(circleAngle) + directionA * Mathf.Cos(circleAngle)) * radius;
+			Vector3 circlePointB = normal * radius;
+
+			gridPoints[i] = new Vector3[pointsOnCircle.Count];
+
+			for (int j = 0; j < pointsOnCircle.Count; j++) 
+			{
+				// Profile angle 0 lies at -normal × radius and π at +normal × radius. x scales the
+				// point out toward the slice direction.
+				gridPoints[i][j] = center + circlePointA * pointsOnCircle[j].x + circlePointB * pointsOnCircle[j].y;
+			}
+		}
+
+		if (scaleUVs) 
+		{
+            uvScale.x *= widthAngle * radius;
+			uvScale.y *= Mathf.PI * radius;
         }
 
         if (reverseWinding) 
