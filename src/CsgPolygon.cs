@@ -24,7 +24,10 @@ internal sealed class CsgPolygon
 		// with the facing.
 		this.vertices.Reverse();
 		for (int i = 0; i < this.vertices.Count; i++) {
-			this.vertices[i].cqv();
+			// Vertex is a struct: the flipped copy is put back into the list.
+			Vertex vertex = this.vertices[i];
+			vertex.cqv();
+			this.vertices[i] = vertex;
 		}
 		this.polygonPlane.Flip();
 	}

@@ -1,0 +1,16 @@
+using System;
+
+namespace ProceduralPrimitivesUtil
+{
+    /// <summary>
+    /// Added by ProceduralPrimitiveFactory for ProceduralPrimitiveType.Pyramid. No caller sets its shape
+    /// yet, so its fields and its BuildShape are still to be written.
+    /// </summary>
+    public class Pyramid : ProceduralMeshBase
+    {
+        protected override void BuildShape()
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
