@@ -1,6 +1,5 @@
 using ExcelDataReader;
 using System.IO;
-using System.Windows;
 using UnityEngine;
 
 public class DebugPlaneRenderer : MonoBehaviour

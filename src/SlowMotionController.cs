@@ -83,6 +83,17 @@ public class SlowMotionController : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Starts the delay and the ramp again from normal speed, as after Awake.
+    /// </summary>
+    public void RestartSlowMotion()
+    {
+        elapsedTime = 0f;
+        slowdownStarted = false;
+        Time.timeScale = 1f;
+        Time.fixedDeltaTime = initialFixedDeltaTime;
+    }
+
     void OnGUI()
     {
         // Display the FPS counter if enabled.

@@ -1,7 +1,3 @@
-using netDxf;
-using netDxf.Entities;
-using netDxf.Header;
-using netDxf.Tables;
 using System;
 using System.Collections.Generic;
 using TMPro;
