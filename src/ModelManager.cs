@@ -110,7 +110,6 @@ public class ModelManager : MonoBehaviour
     /// </summary>
     public void WriteSerializedFileNamed(string folder, string fileName, List<List<string>> parts)
     {
-        Directory.CreateDirectory(folder);
         using (FileStream fileStream = new FileStream(Path.Combine(folder, fileName), FileMode.Create))
         {
             new BinaryFormatter().Serialize(fileStream, parts);
