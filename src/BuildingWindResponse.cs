@@ -196,6 +196,11 @@ public class BuildingWindResponse : MonoBehaviour
         }
     }
 
+    public void CalculateWindDisplacementNew()
+    {
+        CalculateFlatWindResponse();
+    }
+
     public void CalculateFlatWindResponse()
     {
         // The vertical component is dropped before the zero check, so a purely vertical wind is

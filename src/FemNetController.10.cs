@@ -466,6 +466,16 @@ public partial class FemNetController : MonoBehaviour
         }
     }
 
+    private Task RunSimulationAsync()
+    {
+        ParallelTaskStateMachine stateMachine = default(ParallelTaskStateMachine);
+        stateMachine.builder = AsyncTaskMethodBuilder.Create();
+        stateMachine.Owner = this;
+        stateMachine.state = -1;
+        stateMachine.builder.Start(ref stateMachine);
+        return stateMachine.builder.Task;
+    }
+
     [StructLayout(LayoutKind.Auto)]
     private struct ParallelTaskStateMachine : IAsyncStateMachine
     {

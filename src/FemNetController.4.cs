@@ -437,22 +437,6 @@ public partial class FemNetController : MonoBehaviour
     }
 
     /// <summary>
-    /// Only int[] can be bound. Any other type name in the stream throws SerializationException, so
-    /// Deserialize never builds another type.
-    /// </summary>
-    sealed class IntArrayBinder : SerializationBinder
-    {
-        public override Type BindToType(string assemblyName, string typeName)
-        {
-            if (typeName == typeof(int[]).FullName)
-            {
-                return typeof(int[]);
-            }
-            throw new SerializationException(typeName);
-        }
-    }
-
-    /// <summary>
     /// Fields are split on the control character U+0006 and read from index 3 on in x,z pairs. x is
     /// divided by 3602 and z by -9434, which flips the sign of z. Every point gets the same fixed
     /// y.

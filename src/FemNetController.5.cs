@@ -23,7 +23,7 @@ public partial class FemNetController : MonoBehaviour
         foreach (GameObject obj in FindObjectsByType<GameObject>(FindObjectsInactive.Exclude, FindObjectsSortMode.InstanceID))
         {
             // Length > 11 keeps Substring(0, 12) from throwing on short names.
-            if (obj.name.Length < 40 && obj.name.Length > 11 && obj.name.Substring(0, 12) == "NNSY_Svai_pile")
+            if (obj.name.Length < 40 && obj.name.Length > 11 && obj.name.Substring(0, 12) == BarKeys.StringTable.pz())
             {
                 pylonObjects.Add(obj);
                 List<Vector3> _points = new List<Vector3>();
@@ -86,6 +86,11 @@ public partial class FemNetController : MonoBehaviour
                 PointLayers.Add(_points);
             }
         }
+    }
+
+    void Collumns()
+    {
+        GetPilonsWithResult();
     }
 
     #region TimeForce
@@ -663,6 +668,16 @@ public partial class FemNetController : MonoBehaviour
         }
     }
 
+    void averagePostproback(float pointDiametr, double[][] build, string nameEncrypt, float totalHeight)
+    {
+        CalculateAndPlotFEMwithColorsAndScale(pointDiametr, build, nameEncrypt, totalHeight);
+    }
+
+    void IzgotovleniedDiagramNagruzok(float pointDiametr, double[][] build, string nameEncrypt, float totalHeight)
+    {
+        CalculateAndPlotFEMwithColorsAndScale(pointDiametr, build, nameEncrypt, totalHeight);
+    }
+
     #region saveFEM
 
     /// <summary>
@@ -725,6 +740,26 @@ public partial class FemNetController : MonoBehaviour
         return new ChildNameParser(0) { Owner = this, Target = visPlane };
     }
 
+    private IEnumerator ShowPanelRoutine(GameObject visPlane)
+    {
+        return new ChildNameParser(0) { Owner = this, Target = visPlane };
+    }
+
+    private IEnumerator smotret1(GameObject visPlane)
+    {
+        return new ChildNameParser(0) { Owner = this, Target = visPlane };
+    }
+
+    private IEnumerator bcq(GameObject visPlane)
+    {
+        return new ChildNameParser(0) { Owner = this, Target = visPlane };
+    }
+
+    private IEnumerator NapravlenieDiagram(GameObject visPlane)
+    {
+        return new ChildNameParser(0) { Owner = this, Target = visPlane };
+    }
+
     #endregion
 
     #region NeroNetwork
@@ -741,6 +776,11 @@ public partial class FemNetController : MonoBehaviour
                 out bias2My,
                 out bias3My,
                 out bias4My);
+    }
+
+    void LoadMyNetworkWeights()
+    {
+        LoadNeroNetforFEM();
     }
 
     /// <summary>
@@ -809,5 +849,10 @@ public partial class FemNetController : MonoBehaviour
                 }
             }
         }
+    }
+
+    void FillSlabPoints(GameObject target, float step)
+    {
+        CollectPointsInsideMesh(target, step);
     }
 }
