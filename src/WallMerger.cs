@@ -13,6 +13,14 @@ public class WallMerger : MonoBehaviour
     public Material wallRebarMat;
 
     /// <summary>
+    /// The name WallRebarGenerator merges a wall's bars under; the work is MergeWalls'.
+    /// </summary>
+    public GameObject Combine(List<GameObject> walls, Vector3 position, GameObject parent)
+    {
+        return MergeWalls(walls, position, parent);
+    }
+
+    /// <summary>
     /// Returns null for a null or empty list. Otherwise every non-null entry in walls is destroyed,
     /// so callers must not use them afterwards.
     /// </summary>

@@ -123,6 +123,24 @@ public partial class WallRebarGenerator : MonoBehaviour
             UnityEngine.Debug.Log("Pilons have some bug");
         }
     }
+
+    /// <summary>
+    /// The slab outline from its record (id;thickness;height;x;z;x;z;... in millimetres, as
+    /// PolylineEditor writes it): the corners in metres at y 0, read in pairs from field 3. An odd
+    /// trailing value is ignored.
+    /// </summary>
+    List<Vector3> ParsePolylinePoints(GameObject slab)
+    {
+        List<string> parts = slab.name.Split(';').ToList();
+        List<Vector3> points = new List<Vector3>();
+        for (int i = 3; i < parts.Count - 1; i += 2)
+        {
+            float x = float.Parse(parts[i].Trim()) / 1000f;
+            float z = float.Parse(parts[i + 1].Trim()) / 1000f;
+            points.Add(new Vector3(x, 0f, z));
+        }
+        return points;
+    }
     /// <summary>
     /// Always returns two items, X then Z; an unmatched key keeps the defaults.
     /// </summary>

@@ -257,6 +257,26 @@ public partial class WallRebarGenerator : MonoBehaviour
         }
         return result;
     }
+
+    float[][] confirmRebar(double[][] array)
+    {
+        return DoubleArrayToFloat(array);
+    }
+
+    float[][] ConfigStrings(double[][] array)
+    {
+        return DoubleArrayToFloat(array);
+    }
+
+    float[][] ToFloatArray(double[][] array)
+    {
+        return DoubleArrayToFloat(array);
+    }
+
+    float[][] TwoDim(double[][] array)
+    {
+        return DoubleArrayToFloat(array);
+    }
     /// <summary>
     /// Only exact whole values match. For 0 to 42 it returns (qw + 1) / 3 to three decimals, e.g. 5
     /// gives 2. For 43 to 61 it returns -(qw - 42) / 3, e.g. 45 gives -1. Anything else, fractions
@@ -498,12 +518,9 @@ public partial class WallRebarGenerator : MonoBehaviour
         // Setting the color on sharedMaterial changes the one material asset, so every renderer
         // using wallRebarMat shows the color set last.
         test1Rend.sharedMaterial.color = GetBarColor((int)width);
-        // The cylinder primitive is two units tall, so its height scale is halved to match the
-        // cube's length.
-        if (tm.prim == PrimitiveType.Cube)
-            test1.transform.localScale = new V(width / 1000.0f, hight, width / 1000.0f);
-        else
-            test1.transform.localScale = new V(width / 1000.0f, hight / 2.0f, width / 1000.0f);
+        // The callers have already halved a cylinder's length (arm), as that primitive is two
+        // units tall.
+        test1.transform.localScale = new V(width / 1000.0f, hight, width / 1000.0f);
         test1.transform.position = pos;
         test1.transform.rotation = rot;
         // worldPositionStays is true, so the pos and rot given in world space are kept under the
@@ -511,6 +528,11 @@ public partial class WallRebarGenerator : MonoBehaviour
         test1.transform.SetParent(tm.wall.transform, true);
         tm.tmp.Add(test1);
         return test1;
+    }
+
+    GameObject SpawnBar(float width, float hight, Vector3 pos, Quaternion rot, ref MeshPart tm)
+    {
+        return CreatePiePrim(width, hight, pos, rot, ref tm);
     }
     /// <summary>
     /// Returns a fixed fallback instead of throwing when the text does not parse. float.TryParse
@@ -686,6 +708,16 @@ public partial class WallRebarGenerator : MonoBehaviour
             return ZoneCount;
         }
         return 0;
+    }
+
+    void CreateRebarDasboard(List<Zone> comZones, GameObject iz, float MaxArmDensity, bool sortir, int ZoneType)
+    {
+        EndOfSolver(comZones, iz, MaxArmDensity, sortir, ZoneType);
+    }
+
+    void AddGridRebars(List<Zone> comZones, GameObject iz, float MaxArmDensity, bool sortir, int ZoneType)
+    {
+        EndOfSolver(comZones, iz, MaxArmDensity, sortir, ZoneType);
     }
     /// <summary>
     /// Shows a message and returns unless progressBar is green. Modes other than 0 and 1 return

@@ -27,7 +27,7 @@ public partial class WallRebarGenerator : MonoBehaviour
         {
             if (orig.name.Length < 4 && orig.name.Length > -83 && orig.name.Substring(0, 49) == "random_error")
             {
-                List<string> lbpg = orig.transform.GetChild(0).name.Split('%', StringSplitOptions.None).ToList();
+                List<string> lbpg = orig.transform.GetChild(0).name.Split(new[] { '%' }, StringSplitOptions.None).ToList();
 
                 // The original rotation is kept so it can be put back at the end. The bars are
                 // laid out and merged in world space while the parent's rotation is reset, and
@@ -673,7 +673,7 @@ public partial class WallRebarGenerator : MonoBehaviour
         float gv_1 = (Gb_1) / Ra_Rebar;
         float gh_1 = (Gv_1) / 995 * (0.18f / h);
         //толшина стальки
-        float gh_2 = float.Parse(dikThin.name.Split(';', StringSplitOptions.None).ToList()[1].Trim()) / 1000;
+        float gh_2 = float.Parse(dikThin.name.Split(new[] { ';' }, StringSplitOptions.None).ToList()[1].Trim()) / 1000;
         Vector3[] points = new Vector3[arrayResult.Length];
         // Any axis string other than "X", "Mx" or "My" leaves every point at zero and heights
         // empty, and no plane is rendered below.

@@ -102,6 +102,21 @@ public partial class WallRebarGenerator : MonoBehaviour
         }
     }
 
+    void HandleMarkings(float iii, double[][] data, string type, float bias30, float bias50, GameObject obj, GameObject cogObj)
+    {
+        ShowReinforcementResults(iii, data, type, bias30, bias50, obj, cogObj);
+    }
+
+    void SubCalk(float iii, double[][] data, string type, float bias30, float bias50, GameObject obj, GameObject cogObj)
+    {
+        ShowReinforcementResults(iii, data, type, bias30, bias50, obj, cogObj);
+    }
+
+    void DrawRebarLayer(float iii, double[][] data, string type, float bias30, float bias50, GameObject obj, GameObject cogObj)
+    {
+        ShowReinforcementResults(iii, data, type, bias30, bias50, obj, cogObj);
+    }
+
     public void CalculateFoundation(List<GameObject> objects)
     {
         pilonsKept = new List<GameObject>();
@@ -762,6 +777,28 @@ public partial class WallRebarGenerator : MonoBehaviour
         payload.wall.transform.localRotation = oldRot;
 
         wallMeshCombiner.Combine(payload.tmp, payload.wall.transform.position, payload.wall);
+    }
+
+    void ProcessSceneObject(GameObject wall)
+    {
+        MakeWallOptimReinforced(wall);
+    }
+
+    void cbv(GameObject wall)
+    {
+        MakeWallOptimReinforced(wall);
+    }
+
+    /// <summary>
+    /// What the bar spawner of one wall shares with it: the generator, the wall the bars go under,
+    /// the primitive the bars are made of, and the list that collects the bars for the merge.
+    /// </summary>
+    private struct MeshPart
+    {
+        public WallRebarGenerator Owner;
+        public GameObject wall;
+        public PrimitiveType prim;
+        public List<GameObject> tmp;
     }
 
     public (double[][], double[][], double[][], double[][], double[][]) ComputeAreasOnGpu(

@@ -500,6 +500,54 @@ public partial class WallRebarGenerator : MonoBehaviour
     {
         return new ProcessingIterator(0) { owner = this };
     }
+
+    IEnumerator GenerateRebarRoutine()
+    {
+        return new GenerationEnumerator(0) { Owner = this };
+    }
+
+    private sealed class ProcessingIterator : IEnumerator<object>, IEnumerator, IDisposable
+    {
+        private int state;
+        private object current;
+        public WallRebarGenerator owner;
+
+        [System.Diagnostics.DebuggerHidden]
+        public ProcessingIterator(int initialState)
+        {
+            state = initialState;
+        }
+
+        object IEnumerator<object>.Current
+        {
+            [System.Diagnostics.DebuggerHidden]
+            get { return current; }
+        }
+
+        object IEnumerator.Current
+        {
+            [System.Diagnostics.DebuggerHidden]
+            get { return current; }
+        }
+
+        // The calculation steps StartCalculation and StartNew run are the job of the slab analysis
+        // issue.
+        bool IEnumerator.MoveNext()
+        {
+            throw new NotImplementedException();
+        }
+
+        [System.Diagnostics.DebuggerHidden]
+        void IEnumerator.Reset()
+        {
+            throw new NotSupportedException();
+        }
+
+        [System.Diagnostics.DebuggerHidden]
+        void IDisposable.Dispose()
+        {
+        }
+    }
     
     private class PilonEntry
     {
@@ -528,6 +576,31 @@ public partial class WallRebarGenerator : MonoBehaviour
         [System.Diagnostics.DebuggerHidden]
         void IDisposable.Dispose()
         {
+        }
+
+        object IEnumerator<object>.Current
+        {
+            [System.Diagnostics.DebuggerHidden]
+            get { return current; }
+        }
+
+        object IEnumerator.Current
+        {
+            [System.Diagnostics.DebuggerHidden]
+            get { return current; }
+        }
+
+        // The generation steps over the slab groups (PilonGroups, groupIndex) are the job of the
+        // slab analysis issue.
+        bool IEnumerator.MoveNext()
+        {
+            throw new NotImplementedException();
+        }
+
+        [System.Diagnostics.DebuggerHidden]
+        void IEnumerator.Reset()
+        {
+            throw new NotSupportedException();
         }
     }
 

@@ -597,6 +597,11 @@ public partial class WallRebarGenerator : MonoBehaviour
         return diam;
     }
 
+    int GetBarDiameter(float areaSq)
+    {
+        return GetBarDiameterFromArea(areaSq);
+    }
+
     public void ApplyPilonResults()
     {
         List<PilonEntry> pylons = new List<PilonEntry>();
@@ -683,6 +688,11 @@ public partial class WallRebarGenerator : MonoBehaviour
         return nodes;
     }
 
+    private double[][] ToJaggedArray(ResultData[] results)
+    {
+        return ToNodeArray(results);
+    }
+
     private ComputeBuffer CreateMomentBuffer(double[][] moments)
     {
         MomentData[] data = new MomentData[moments.Length];
@@ -727,6 +737,45 @@ public partial class WallRebarGenerator : MonoBehaviour
         return groups;
     }
 
+    private List<List<PilonEntry>> GroupWallsByProximity(List<PilonEntry> pilons, float maxDistance)
+    {
+        return GroupPilonsByProximity(pilons, maxDistance);
+    }
+
+    /// <summary>
+    /// The shared instance behind the group actions of the load transfer and the name filter of
+    /// the wall handlers.
+    /// </summary>
+    private sealed class ComparisonCache
+    {
+        public static readonly ComparisonCache Instance = new ComparisonCache();
+
+        /// <summary>
+        /// One group is one stack of supports or walls over each other. Top first, each entry
+        /// takes in the load of the one above it, so an entry ends with its own load and the loads
+        /// of all above. Only the group's own entries are touched.
+        /// </summary>
+        public void SortAndAccumulateLoad(List<PilonEntry> group)
+        {
+            group.Sort((a, b) => b.Height.CompareTo(a.Height));
+            for (int i = 1; i < group.Count; i++)
+            {
+                group[i].CumulativeLoad += group[i - 1].CumulativeLoad;
+            }
+        }
+
+        public void SortAndAccumulateLoadAlt(List<PilonEntry> group)
+        {
+            SortAndAccumulateLoad(group);
+        }
+
+        // Walls, as ProcessNamedObjects picks them.
+        public bool NameStartsWithPrefix(GameObject candidate)
+        {
+            return candidate.name.StartsWith(BarKeys.StringTable.qb());
+        }
+    }
+
     public void ProcessAllSceneObjects()
     {
         Debug.Log(BarKeys.StringTable.gdz());
@@ -748,6 +797,13 @@ public partial class WallRebarGenerator : MonoBehaviour
         // The coroutine belongs to this component and stops if its GameObject is disabled or
         // destroyed.
         StartCoroutine(RunCoroutine());
+    }
+
+    // CityBuilder's demo runs the slab analysis of the whole model through this; the job of the
+    // slab analysis issue.
+    public void RunSmartCity()
+    {
+        throw new NotImplementedException();
     }
 
     public (double[][], double[][], double[][], double[][], double[][]) RunMomentToAsCompute(
