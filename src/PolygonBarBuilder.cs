@@ -244,6 +244,18 @@ public class PolygonBarBuilder : MonoBehaviour
         return resultGos;
     }
 
+    // BuildClippedBarsHalf under the names WallRebarGenerator calls it by.
+
+    public List<GameObject> CreteFrameCageOfRebar(List<GameObject> originalBars, GameObject archPath)
+    {
+        return BuildClippedBarsHalf(originalBars, archPath);
+    }
+
+    public List<GameObject> Spawn(List<GameObject> originalBars, GameObject archPath)
+    {
+        return BuildClippedBarsHalf(originalBars, archPath);
+    }
+
     // Ray-cast in XZ to see if point is inside polygon
     private bool IsPointInPolygonXZ(Vector2 p, List<Vector2> poly, string debugName)
     {

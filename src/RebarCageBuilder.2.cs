@@ -127,6 +127,18 @@ public partial class RebarCageBuilder : MonoBehaviour
         MeshMerge.transform.SetParent(parent.transform);
     }
 
+    /// <summary>
+    /// Removes the rebar mesh that an earlier run merged under target (CombineElementMeshes puts it
+    /// on layer 18), so a new run does not add a second one.
+    /// </summary>
+    void ClearMeshTarget(GameObject target)
+    {
+        foreach (Transform child in target.transform)
+        {
+            if (child.gameObject.layer == 18) { Destroy(child.gameObject); }
+        }
+    }
+
     public void SaveDataSet()
     {
         // Export happens only when the toggle is on. The solver is cleared either way.
@@ -643,5 +655,90 @@ public partial class RebarCageBuilder : MonoBehaviour
     public IEnumerator RunSolverLoop()
     {
         return new PylonRunBuilder(0) { Owner = this };
+    }
+
+    /// <summary>
+    /// Started by RunSolverLoop from PreProcessor, before FemModelRunner reads the ColumnGroupName
+    /// and PylonGroupName groups.
+    /// </summary>
+    private sealed class PylonRunBuilder : IEnumerator<object>, IEnumerator, IDisposable
+    {
+        private int state;
+        private object currentValue;
+        public RebarCageBuilder Owner;
+
+        public PylonRunBuilder(int state)
+        {
+            this.state = state;
+        }
+
+        void IDisposable.Dispose()
+        {
+        }
+
+        bool IEnumerator.MoveNext()
+        {
+            throw new NotImplementedException();
+        }
+
+        object IEnumerator<object>.Current
+        {
+            get { return currentValue; }
+        }
+
+        void IEnumerator.Reset()
+        {
+            throw new NotSupportedException();
+        }
+
+        object IEnumerator.Current
+        {
+            get { return currentValue; }
+        }
+    }
+
+    /// <summary>
+    /// Whole-building summary started by RunSolver and CombineToBuilding through
+    /// CreateSolverRoutine.
+    /// </summary>
+    private sealed class RebarMeshCombiner : IEnumerator<object>, IEnumerator, IDisposable
+    {
+        private int state;
+        private object currentValue;
+        public RebarCageBuilder Owner;
+        public List<GameObject> Meshes;
+        public Vector3 Position;
+        public string ObjectName;
+        public string[] Labels;
+        public float Height;
+
+        public RebarMeshCombiner(int state)
+        {
+            this.state = state;
+        }
+
+        void IDisposable.Dispose()
+        {
+        }
+
+        bool IEnumerator.MoveNext()
+        {
+            throw new NotImplementedException();
+        }
+
+        object IEnumerator<object>.Current
+        {
+            get { return currentValue; }
+        }
+
+        void IEnumerator.Reset()
+        {
+            throw new NotSupportedException();
+        }
+
+        object IEnumerator.Current
+        {
+            get { return currentValue; }
+        }
     }
 }

@@ -367,6 +367,18 @@ public partial class RebarCageBuilder : MonoBehaviour
         UpdateScaleLabels(sigmaMax, sigmaMin);
     }
 
+    // ShowSelectedDiagram and ShowSelectedDiagram2 scale the shown diagram through these names.
+
+    void HighlightDiagram(GameObject diagram)
+    {
+        ApplyDiagramScale(diagram);
+    }
+
+    void bsy(GameObject diagram)
+    {
+        ApplyDiagramScale(diagram);
+    }
+
     /// <summary>
     /// Builds a one-triangle mesh from three FE nodes, swapping Y and Z so the model's Z becomes
     /// Unity's up axis.
@@ -396,6 +408,19 @@ public partial class RebarCageBuilder : MonoBehaviour
         ((MeshFilter)(localTriangle.AddComponent(typeof(MeshFilter)))).mesh = triMesh;
         localTriangle.layer = 12;
         return localTriangle;
+    }
+
+    // The first half of a result list is drawn with winding 0-1-2 through these names, the second
+    // half with CreateTriangleObject.
+
+    public GameObject bsu(Node[] nodes)
+    {
+        return CreateFlatTriangleObject(nodes);
+    }
+
+    public GameObject CreateElementObject(Node[] nodes)
+    {
+        return CreateFlatTriangleObject(nodes);
     }
 
     /// <summary>
@@ -764,6 +789,12 @@ public partial class RebarCageBuilder : MonoBehaviour
         }
     }
 
+    public void BuildValueField(List<float> sigma, List<TriangleElement> triangleElements, float multyplierX, GameObject localParent,
+        string name, float max5InMPa)
+    {
+        BuildStressColumns(sigma, triangleElements, multyplierX, localParent, name, max5InMPa);
+    }
+
     public IEnumerator CreateFloorMeshRoutine()
     {
         // Returns a hand-written iterator that reaches this component through Owner.
@@ -796,6 +827,14 @@ public partial class RebarCageBuilder : MonoBehaviour
     private IEnumerator CreateNullWaitRoutine()
     {
         return new NullWaitIterator(0) { Owner = this };
+    }
+
+    /// <summary>
+    /// Same pattern as CreateNullWaitRoutine: StartCoroutine drives the returned object.
+    /// </summary>
+    public IEnumerator RunReportSequence()
+    {
+        return new FemModelRunner(0) { Owner = this };
     }
 
     /// <summary>
@@ -1000,5 +1039,45 @@ public partial class RebarCageBuilder : MonoBehaviour
         gameObject.AddComponent<RebarGenerator2>().BuildRebarCage(startPointX, startPointY, startPointZ, pfSizeX, pfSizeY, pfSizeZ, dist1,
             dist2, dist3, diametr, shag, quantXiz, diam2, shag2, quantZiz, diam3, shag3, quantXverh, diam4, shag4, quantZverh, ArmOptim, RebarLayerToggle1,
             RebarLayerToggle2, RebarLayerToggle3, RebarLayerToggle4, RebarMat, parentObj);
+    }
+
+    /// <summary>
+    /// Started by CreateFloorMeshRoutine from PreProcessor, before FemModelRunner reads the
+    /// SlabTriangleName objects.
+    /// </summary>
+    private sealed class FloorMeshGenerator : IEnumerator<object>, IEnumerator, IDisposable
+    {
+        private int state;
+        private object currentValue;
+        public RebarCageBuilder Owner;
+
+        public FloorMeshGenerator(int state)
+        {
+            this.state = state;
+        }
+
+        void IDisposable.Dispose()
+        {
+        }
+
+        bool IEnumerator.MoveNext()
+        {
+            throw new NotImplementedException();
+        }
+
+        object IEnumerator<object>.Current
+        {
+            get { return currentValue; }
+        }
+
+        void IEnumerator.Reset()
+        {
+            throw new NotSupportedException();
+        }
+
+        object IEnumerator.Current
+        {
+            get { return currentValue; }
+        }
     }
 }

@@ -256,6 +256,11 @@ public partial class RebarCageBuilder : MonoBehaviour
         return polygon;
     }
 
+    public List<Vector2> ReadSectionPoints()
+    {
+        return GetPolygon();
+    }
+
     // Метод покаскадного текстурирования каркаса 
 
     public void buildCS(GameObject grid, GameObject geoobj, float yIzolin)
@@ -456,6 +461,18 @@ public partial class RebarCageBuilder : MonoBehaviour
         }
     }
 
+    // Lines along X (grouped by z) and along Z (grouped by x) of the value field become bars.
+
+    public void BuildRebarAlongX(GameObject grid, GameObject geoobj, float yIzolin)
+    {
+        buildCS(grid, geoobj, yIzolin);
+    }
+
+    public void BuildRebarAlongY(GameObject grid, GameObject geoobj, float yIzolin)
+    {
+        buildCS2(grid, geoobj, yIzolin);
+    }
+
     // Очиста "решателя"
 
     public void ClearSolver()
@@ -507,6 +524,16 @@ public partial class RebarCageBuilder : MonoBehaviour
     public bool IsPointInPolygon(List<Vector2> polygon, Vector2 point)
     {
         return RayCrossesOddTimes(polygon, point, new Vector2(10f, 0f));
+    }
+
+    public bool InPoly(List<Vector2> polygon, Vector2 point)
+    {
+        return IsPointInPolygon(polygon, point);
+    }
+
+    public bool IsInTriangle(List<Vector2> polygon, Vector2 point)
+    {
+        return IsPointInPolygon(polygon, point);
     }
 
     // Луч от точки до крайней правой вершины со смещением пересекает контур нечетное число раз

@@ -393,7 +393,7 @@ public partial class RebarCageBuilder : MonoBehaviour
     /// vertex, each edge it crosses is counted, and an odd count means inside. The list needs at
     /// least one vertex.
     /// </summary>
-    public bool IsPointInPolygon(List<Vector2> pm_p, Vector2 pm_pos)
+    public bool IsPointInPolygon2(List<Vector2> pm_p, Vector2 pm_pos)
     {
         Vector2 cut1 = pm_p[0];
         for (int i = 1; i < pm_p.Count; i++)

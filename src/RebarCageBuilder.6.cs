@@ -551,7 +551,7 @@ public partial class RebarCageBuilder : MonoBehaviour
         return GG;
     }
 
-    public void ShowSelectedDiagram()
+    public void ShowSelectedDiagram2()
     {
         // The order must match the Diagramma options after its first entry.
         GameObject[] diagrams = { displasment, MomentXDiagram, MomentYDiagram, AxLowerView, Ayniz, Axverh, Ayverh, LoadPylon1stFloor };
@@ -624,7 +624,7 @@ public partial class RebarCageBuilder : MonoBehaviour
     /// Any type name in the stream other than int[] raises SerializationException carrying that
     /// name.
     /// </summary>
-    private sealed class IntArrayBinder : SerializationBinder
+    private sealed class IntArrayBinder2 : SerializationBinder
     {
         public override Type BindToType(string assemblyName, string typeName)
         {

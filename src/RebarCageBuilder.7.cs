@@ -1,4 +1,3 @@
-using LorveZa.Telratec.ExcelData.Constructor;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -297,6 +296,46 @@ public partial class RebarCageBuilder : MonoBehaviour
     public IEnumerator CreateSnapCoroutine()
     {
         return new PylonLineBuilder(0) { Owner = this };
+    }
+
+    /// <summary>
+    /// Started by CreateSnapCoroutine from PreProcessor, before NullWaitIterator snaps the
+    /// ConstBase groups.
+    /// </summary>
+    private sealed class PylonLineBuilder : IEnumerator<object>, IEnumerator, IDisposable
+    {
+        private int state;
+        private object currentValue;
+        public RebarCageBuilder Owner;
+
+        public PylonLineBuilder(int state)
+        {
+            this.state = state;
+        }
+
+        void IDisposable.Dispose()
+        {
+        }
+
+        bool IEnumerator.MoveNext()
+        {
+            throw new NotImplementedException();
+        }
+
+        object IEnumerator<object>.Current
+        {
+            get { return currentValue; }
+        }
+
+        void IEnumerator.Reset()
+        {
+            throw new NotSupportedException();
+        }
+
+        object IEnumerator.Current
+        {
+            get { return currentValue; }
+        }
     }
 
     public void CombineToBuilding()
@@ -740,6 +779,21 @@ public partial class RebarCageBuilder : MonoBehaviour
                 default:
                     return false;
             }
+        }
+
+        object IEnumerator<object>.Current
+        {
+            get { return currentValue; }
+        }
+
+        void IEnumerator.Reset()
+        {
+            throw new NotSupportedException();
+        }
+
+        object IEnumerator.Current
+        {
+            get { return currentValue; }
         }
     }
 }

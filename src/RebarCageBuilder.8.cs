@@ -14,6 +14,77 @@ public partial class RebarCageBuilder : MonoBehaviour
 {
 	private sealed partial class FemModelRunner : IEnumerator<object>, System.Collections.IEnumerator, System.IDisposable
 	{
+		private int state;
+		private object currentValue;
+		public RebarCageBuilder Owner;
+		// Slab box centre height and thickness.
+		private float meshSize;
+		private float elementSize;
+		// Floor count, total load and weighted load factor.
+		private float minX;
+		private float maxX;
+		private float minZ;
+		// Rebar strength and safety factor.
+		private float centerX;
+		private float centerZ;
+		// Cover and crack-check bar diameter, in metres.
+		private float sizeX;
+		private float sizeZ;
+		// Thickness less twice the cover, and the stability factor.
+		private float top;
+		private float bottom;
+		private float maxStress;
+		private Model model;
+		private List<UnityEngine.Vector3> nodePositions;
+		private List<int> elementIndices;
+		private List<float> nodeLoads;
+		private List<float> nodeDisplacementsX;
+		private List<float> nodeDisplacementsY;
+		private List<float> nodeDisplacementsZ;
+		private List<float> stressValues;
+		private List<float> vonMisesStresses;
+		private List<float> strainsX;
+		private List<float> strainsY;
+		private List<float> strainsZ;
+		private List<float> colorValues;
+		private List<float> scaleValues;
+		private List<TriangleElement> triangleElements;
+		private int sampleCount;
+		private List<List<float>> contourLevels;
+		private GameObject fieldObject;
+		private GameObject legendObject;
+		private GameObject axisObject;
+		private GameObject labelObject;
+
+		/// <summary>
+		/// state is the step to start from; 0 runs from the beginning.
+		/// </summary>
+		[System.Diagnostics.DebuggerHidden]
+		public FemModelRunner(int state)
+		{
+			this.state = state;
+		}
+
+		[System.Diagnostics.DebuggerHidden]
+		void IDisposable.Dispose()
+		{
+		}
+
+		object IEnumerator<object>.Current
+		{
+			get { return currentValue; }
+		}
+
+		void IEnumerator.Reset()
+		{
+			throw new NotSupportedException();
+		}
+
+		object IEnumerator.Current
+		{
+			get { return currentValue; }
+		}
+
 		bool System.Collections.IEnumerator.MoveNext()
 		{
 			// Each case is one step of the coroutine. state is set to -1 while a step runs, so an

@@ -6,6 +6,7 @@ using TMPro;
 using System;
 using UnityEngine.Rendering;
 using Debug = UnityEngine.Debug;
+using BarKeys;
 
 public partial class RebarCageBuilder : MonoBehaviour
 {

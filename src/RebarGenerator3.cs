@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using BriefFiniteElementNet.Elements;
 using BriefFiniteElementNet;
 using TMPro;
-using netDxf;
 
 public class RebarGenerator3 : MonoBehaviour
 {
@@ -342,5 +341,34 @@ public class RebarGenerator3 : MonoBehaviour
         );
 
         return foundationRebarObjs;
+    }
+
+    /// <summary>
+    /// BuildRebarCageAlt under the names WallRebarGenerator calls it by.
+    /// </summary>
+    public List<GameObject> CreateMeshOfFloatingRebarCage(
+        float d11, float s11,
+        float d12, float s12,
+        float d21, float s21,
+        float d22, float s22,
+        GameObject foundationObj,
+        float offset = 0.015f,
+        Color? color = null,
+        Material material = null)
+    {
+        return BuildRebarCageAlt(d11, s11, d12, s12, d21, s21, d22, s22, foundationObj, offset, color, material);
+    }
+
+    public List<GameObject> Spawn(
+        float d11, float s11,
+        float d12, float s12,
+        float d21, float s21,
+        float d22, float s22,
+        GameObject foundationObj,
+        float offset = 0.015f,
+        Color? color = null,
+        Material material = null)
+    {
+        return BuildRebarCageAlt(d11, s11, d12, s12, d21, s21, d22, s22, foundationObj, offset, color, material);
     }
 }

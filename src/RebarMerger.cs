@@ -305,6 +305,18 @@ public class RebarMerger : MonoBehaviour
         return merged;
     }
 
+    // MergeRebarMeshes under the names WallRebarGenerator calls it by.
+
+    public GameObject PutOnParentObject(List<GameObject> mgs, Vector3 glpos, GameObject panl)
+    {
+        return MergeRebarMeshes(mgs, glpos, panl);
+    }
+
+    public GameObject McStart(List<GameObject> mgs, Vector3 glpos, GameObject panl)
+    {
+        return MergeRebarMeshes(mgs, glpos, panl);
+    }
+
     /// <summary>
     /// Same steps as MergeRebarMeshes, with its own string table entries for the name prefixes,
     /// kernels and shader properties.
