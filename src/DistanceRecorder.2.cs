@@ -506,6 +506,15 @@ public partial class DistanceRecorder : MonoBehaviour
         return height;
     }
 
+    /// <summary>
+    /// The label of modes 1 and 2 in ExportCsv: the marker's height, as the other exports read
+    /// their mode 1 and 2 labels from it.
+    /// </summary>
+    private float GetWind(Transform t)
+    {
+        return GetScaleY2(t);
+    }
+
     public void ClearResults(List<int> u)
     {
     }

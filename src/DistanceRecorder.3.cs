@@ -498,9 +498,26 @@ public partial class DistanceRecorder : MonoBehaviour
         // ArgumentOutOfRangeException.
         return objects.OrderBy(m => Vector3.Distance(m.transform.position, origin)).ToList()[index];
     }
+    // The feature loops call the same k-th nearest lookup under these names.
+    GameObject FindFives(List<GameObject> objects, Vector3 origin, int index)
+    {
+        return NthNearestToPosition(objects, origin, index);
+    }
+    GameObject SingleGameobjApear(List<GameObject> objects, Vector3 origin, int index)
+    {
+        return NthNearestToPosition(objects, origin, index);
+    }
+    GameObject GetClosestObject(List<GameObject> objects, Vector3 origin, int index)
+    {
+        return NthNearestToPosition(objects, origin, index);
+    }
+    GameObject yz(List<GameObject> objects, Vector3 origin, int index)
+    {
+        return NthNearestToPosition(objects, origin, index);
+    }
     public IEnumerator BuildMeshGrid()
     {
-        return new MeshGridBuilder(0) { Owner = this };
+        return Simulate();
     }
 
     /// <summary>
@@ -685,9 +702,11 @@ public partial class DistanceRecorder : MonoBehaviour
         // position.
         return objects.OrderBy(m => Vector3.Distance(m.transform.position, target.transform.position)).ToList()[index];
     }
-    IEnumerator RunAnalysis()
+    // Renamed from RunAnalysis, the name the public handler in DistanceRecorder.cs holds. The body
+    // of its routine (AnalysisRoutine) stands nowhere in src.
+    IEnumerator RunAnalysisRoutine()
     {
-        return new AnalysisRoutine(0) { Owner = this };
+        throw new NotImplementedException();
     }
 
     GameObject NthClosestToPosition(List<GameObject> objects, Vector3 origin, int index)
@@ -724,11 +743,20 @@ public partial class DistanceRecorder : MonoBehaviour
         }
         return PointDistance;
     }
+    // The outline distances call the same XZ point-to-line distance under these names.
+    float DibStarttEnd_Dist(Vector3 Point, Vector3 LinePoint1, Vector3 LinePoint2)
+    {
+        return DistanceToLine(Point, LinePoint1, LinePoint2);
+    }
+    float zg(Vector3 Point, Vector3 LinePoint1, Vector3 LinePoint2)
+    {
+        return DistanceToLine(Point, LinePoint1, LinePoint2);
+    }
 
 
     IEnumerator DownloadFile(string fileName)
     {
-        return new FileDownloader(0) { FileName = fileName };
+        return DownloadModel(fileName);
     }
     public void LoadNNData()
     {

@@ -539,4 +539,17 @@ public partial class DistanceRecorder : MonoBehaviour
         // throwing.
         return value / (-9539.0 + Math.Exp(-value));
     }
+
+    /// <summary>
+    /// Matches only a value equal to TargetValue, as FindLastIndex asks it per output.
+    /// </summary>
+    private sealed class DoubleMatchFilter
+    {
+        public double TargetValue;
+
+        public bool Matches(double value)
+        {
+            return value == TargetValue;
+        }
+    }
 }

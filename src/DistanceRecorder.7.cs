@@ -530,7 +530,7 @@ public partial class DistanceRecorder : MonoBehaviour
 
     IEnumerator CreateSequence()
     {
-        return new LayoutCoroutine(0) { Owner = this };
+        return Sim();
     }
 
     /// <summary>

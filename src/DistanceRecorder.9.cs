@@ -197,6 +197,14 @@ public partial class DistanceRecorder : MonoBehaviour
         }
         yield return new WaitForSeconds(0f);
     }
+    /// <summary>
+    /// The callers pass the results list first; CoSim takes it last.
+    /// </summary>
+    IEnumerator BuildRoutine(List<int> results, int start, int end)
+    {
+        return CoSim(start, end, results);
+    }
+
     IEnumerator Sim()
     {
         // The one-second waits let the coroutines started here run over later frames before the
@@ -219,6 +227,17 @@ public partial class DistanceRecorder : MonoBehaviour
         // Removes the grid parent created in Simulate, and its child elements with it.
         Destroy(GameObject.Find(BarKeys.StringTable.qh()));
 
+    }
+
+    // Sim starts the grid build first and the node pass a second later, once the grid is in place.
+    IEnumerator GetSquareParam()
+    {
+        return Simulate();
+    }
+
+    IEnumerator GetSquarePos()
+    {
+        return CubeFive();
     }
 
     IEnumerator Simulate()
@@ -430,5 +449,18 @@ public partial class DistanceRecorder : MonoBehaviour
         idxresult.Add(cccccccccc);
 
         yield return new WaitForSeconds(0f);
+    }
+
+    /// <summary>
+    /// Matches only a value equal to TargetValue, as FindLastIndex asks it per output.
+    /// </summary>
+    private sealed class DoubleEqualsFilter
+    {
+        public double TargetValue;
+
+        public bool Matches(double value)
+        {
+            return value == TargetValue;
+        }
     }
 }

@@ -104,35 +104,6 @@ public partial class DistanceRecorder : MonoBehaviour
 
 
     /// <summary>
-    /// The eight features and the results list become the routine's state. Nothing here starts it;
-    /// the caller passes the returned object to StartCoroutine.
-    /// </summary>
-    private IEnumerator CreateCalculationRoutine(List<int> results, 
-         double feature0, 
-         double feature1, 
-         double feature2, 
-         double feature3, 
-         double feature4, 
-         double feature5, 
-         double feature6,
-         double feature7)
-    {
-        return new NetworkInference(0)
-        {
-            Owner = this,
-            Results = results,
-            Feature0 = feature0,
-            Feature1 = feature1,
-            Feature2 = feature2,
-            Feature3 = feature3,
-            Feature4 = feature4,
-            Feature5 = feature5,
-            Feature6 = feature6,
-            Feature7 = feature7
-        };
-    }
-
-    /// <summary>
     /// This sorts the whole list on every call. OrderBy is stable, so equal distances keep list
     /// order. An empty list, or an index past the end, throws ArgumentOutOfRangeException; the
     /// slots in ExportPylonData rely on that to fall back to zeros.
@@ -144,7 +115,7 @@ public partial class DistanceRecorder : MonoBehaviour
     
     public IEnumerator CreateProcessRoutine()
     {
-        return new BuildLinesRoutine(0) { Owner = this };
+        return SpawnPylonsCable(null, 0, 0);
     }
 
     public void RunAnalysis()
@@ -201,7 +172,7 @@ public partial class DistanceRecorder : MonoBehaviour
 
     public IEnumerator CreateScanRoutine()
     {
-        return new BuildPylonsRoutine(0) { Owner = this };
+        return SpawnPylons(null, 0, 0);
     }
 
     /// <summary>

@@ -280,6 +280,21 @@ public partial class NeuralClassifier : MonoBehaviour
 
 		yield return new WaitForSeconds (0.1f);
 	}
+	/// <summary>
+	/// Every Start, Restart and Resume handler of iterations and tracking runs the loop below.
+	/// </summary>
+	private IEnumerator CreateRoutine ()
+	{
+		return IterationRoutine ();
+	}
+	/// <summary>
+	/// Takes the 48 line lengths in the order calculateNN2 passes them and returns the class index
+	/// (0 stop, 1-4 a move) and its confidence as a whole percent. No weights for it stand in src.
+	/// </summary>
+	List<int> Classify (params double[] lengths)
+	{
+		throw new NotImplementedException ();
+	}
 	IEnumerator IterationRoutine ()
 	{
 		// Both values are read once at the start, so edits to IterNum or TimeIter do not affect a

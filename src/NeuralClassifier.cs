@@ -221,7 +221,7 @@ public partial class NeuralClassifier : MonoBehaviour
     /// </summary>
     private IEnumerator CreateStepRoutine(string kind, string percent)
     {
-        return new MessageRoutine(0) { Owner = this, Kind = kind, Percent = percent };
+        return MessageRoutine(kind, null, percent);
     }
 
     public FemModel FemModel;
@@ -307,7 +307,7 @@ public partial class NeuralClassifier : MonoBehaviour
 
     private IEnumerator RunAgentMove()
     {
-        return new AgentMoveRoutine(0) { Owner = this };
+        return AgentMoveRoutine();
     }
     void FindAgentObject()
     {
