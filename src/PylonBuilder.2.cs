@@ -268,6 +268,15 @@ public partial class PylonBuilder : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The solver's Rb. Its body stands as GetSupplierConcreteStrength, the same class-to-Rb table
+	/// that WallRebarGenerator's GetConcreteStrength holds.
+	/// </summary>
+	private float GetConcreteStrength()
+	{
+		return GetSupplierConcreteStrength();
+	}
+
+	/// <summary>
 	/// Uses the same order as arrayObgect: X copies first, then Z copies of those, then Y copies of
 	/// all of them. It ends by destroying createdObjects.
 	/// </summary>
@@ -528,6 +537,15 @@ public partial class PylonBuilder : MonoBehaviour
 			a = 1760f;
 		}
 		return a;
+	}
+
+	/// <summary>
+	/// The creep factor of the BetonKlass class, which the solver takes as Fibcr. Its table stands
+	/// only as GetConcreteClassFactor, whose numbers are scrambled, so it is not joined yet.
+	/// </summary>
+	private float bom()
+	{
+		throw new System.NotImplementedException();
 	}
 
 	public void StartOptimizeRoutine()

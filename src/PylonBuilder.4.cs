@@ -192,6 +192,34 @@ public partial class PylonBuilder : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The section solver: fills a JobSolvePilon from the panel, runs FindOptimalDesign with these
+    /// bounds, shows the result and writes width, length, bar count and bar diameter back to the
+    /// fields. It throws when no draw passes, and the callers catch that and paint NoOptimalMat.
+    /// Its body stands only as RunPilonCalculation and CalculatePylonLoads, whose numbers are
+    /// scrambled, so it is not joined yet.
+    /// </summary>
+    void boo(int iterations, float minProcArm, float minNmax, float maxNmax, float minWidth, float maxWidth, float minHeight, float maxHeight, int designMode)
+    {
+        throw new NotImplementedException();
+    }
+
+    /// <summary>
+    /// The section solver under the name the coroutines in PylonBuilder.5.cs call it by.
+    /// </summary>
+    void bon(int iterations, float minProcArm, float minNmax, float maxNmax, float minWidth, float maxWidth, float minHeight, float maxHeight, int designMode)
+    {
+        boo(iterations, minProcArm, minNmax, maxNmax, minWidth, maxWidth, minHeight, maxHeight, designMode);
+    }
+
+    /// <summary>
+    /// The section solver under the name ModifiAllPilon calls it by.
+    /// </summary>
+    void ProcArmAndReinBrsOpt(int iterations, float minProcArm, float minNmax, float maxNmax, float minWidth, float maxWidth, float minHeight, float maxHeight, int designMode)
+    {
+        boo(iterations, minProcArm, minNmax, maxNmax, minWidth, maxWidth, minHeight, maxHeight, designMode);
+    }
+
 
     /// <summary>
     /// Builds temporary primitives for the concrete body and bars, merges them into one mesh under

@@ -223,4 +223,76 @@ public partial class PylonBuilder : MonoBehaviour
         yield return new WaitForSeconds(0f);
     }
 
+    /// <summary>
+    /// The coroutine form of ModifiAllPilon. Its body stands as SelectedToggle, which also reads
+    /// BetonOptimOnOff, as CityBuilder sets it before StartPlainOptimization.
+    /// </summary>
+    IEnumerator ModifiAllPilon_V2_ver2NoBeton()
+    {
+        return SelectedToggle();
+    }
+
+    /// <summary>
+    /// The force solver without concrete optimisation (StartCalculation): every pylon keeps its
+    /// own section. Its body stands as SelectedToggle0.
+    /// </summary>
+    IEnumerator boq()
+    {
+        return SelectedToggle0();
+    }
+
+    /// <summary>
+    /// The single solver that StartSolve and RunSolverCheck start when BetonOptimOnOff is off. No
+    /// body for it stands in the pieces.
+    /// </summary>
+    IEnumerator WaitNextFrameSolvePilon()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    /// <summary>
+    /// The iterator of OptimizeConcreteRoutine, the run with concrete optimisation. No body for it
+    /// stands in the pieces, so its first step throws.
+    /// </summary>
+    private sealed class OptimizeIterator : IEnumerator<object>, IEnumerator, System.IDisposable
+    {
+        private int state;
+        private object current;
+        public PylonBuilder Owner;
+
+        public OptimizeIterator(int state)
+        {
+            this.state = state;
+        }
+
+        void System.IDisposable.Dispose()
+        {
+        }
+
+        bool IEnumerator.MoveNext()
+        {
+            if (state != 0)
+            {
+                return false;
+            }
+            state = -1;
+            throw new System.NotImplementedException();
+        }
+
+        object IEnumerator<object>.Current
+        {
+            get { return current; }
+        }
+
+        void IEnumerator.Reset()
+        {
+            throw new System.NotSupportedException();
+        }
+
+        object IEnumerator.Current
+        {
+            get { return current; }
+        }
+    }
+
 }

@@ -72,7 +72,6 @@ public partial class PylonBuilder : MonoBehaviour
 
     public SelectionManager Selection;
     public ModelManager Builder;
-    private List<GameObject> createdObjects;
 
     GameObject CreateTorus(float size, Vector3 position)
     {
@@ -618,6 +617,17 @@ public partial class PylonBuilder : MonoBehaviour
             Destroy(obj);
         }
         return mainObject;
+    }
+
+    /// <summary>
+    /// Builds the pylon at the point from the panel inputs as BuildPylon lays it out: the concrete
+    /// block, the bars and the stirrup rings merged into one mesh under a pz() root with the record
+    /// child, namePylon set to the root's name. BuildPylon, BuildPylon2 and BuildPylon3 have
+    /// scrambled numbers, so it is not joined yet.
+    /// </summary>
+    GameObject boe(Vector3 point)
+    {
+        throw new NotImplementedException();
     }
 
     /// <summary>
