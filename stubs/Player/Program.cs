@@ -114,7 +114,7 @@ public static class Player
                 if (typeof(Object).IsAssignableFrom(ft)) f.SetValue(c, Placeholder(ft, f.Name));
                 else if (value != null) continue;
                 else if (ft == typeof(string)) f.SetValue(c, "");
-                else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                else if (ft.IsArray && ft.GetArrayRank() == 1) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
                 else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
                 else if (ft.IsClass && ft.IsSerializable && ft.GetConstructor(Type.EmptyTypes) != null) f.SetValue(c, Activator.CreateInstance(ft));
             }
@@ -130,8 +130,9 @@ public static class Player
         }
         if (typeof(Component).IsAssignableFrom(type))
         {
+            // The scene's one object of a project type, also while it is being set up (inactive).
             Object existing = typeof(MonoBehaviour).IsAssignableFrom(type) && type.Assembly != typeof(Object).Assembly
-                ? Object.FindObjectsOfType(type).FirstOrDefault() : null;
+                ? Object.FindObjectsOfType<Component>(true).FirstOrDefault(type.IsInstanceOfType) : null;
             if (existing) return existing;
             GameObject go = GameObject.Find(name);
             if (go != null && go.GetComponent(type) != null) return go.GetComponent(type);
