@@ -322,7 +322,7 @@ public static class Player
             "pos " + Show(go.transform.position), "scale " + Show(go.transform.localScale) };
         var comps = go.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name).ToList();
         if (comps.Count > 0) parts.Add("[" + string.Join(", ", comps) + "]");
-        Mesh mesh = go.GetComponent<MeshFilter>()?.sharedMesh;
+        Mesh mesh = go.GetComponents<MeshFilter>().FirstOrDefault()?.sharedMesh; // GetComponents: a placeholder adds none
         if (mesh != null) parts.Add("mesh " + mesh.vertexCount + " vertices " + mesh.triangles.Length / 3 + " triangles");
         Console.WriteLine(string.Join("  ", parts));
         foreach (Transform child in go.transform) Print(child.gameObject, depth + 1);
