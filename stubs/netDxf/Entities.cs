@@ -1,5 +1,6 @@
 // Stand-in for netDxf: the vectors, colours, layers and entities that src/ draws with. Each holds
 // the values it is given.
+using System;
 using System.Collections.Generic;
 using netDxf.Tables;
 
@@ -52,17 +53,58 @@ namespace netDxf
             Index = index;
         }
 
+        // A true colour also takes the nearest colour index, for files that keep only the index.
         public AciColor(byte r, byte g, byte b)
         {
             R = r;
             G = g;
             B = b;
             UseTrueColor = true;
+            int best = int.MaxValue;
+            for (short i = 1; i < 256; i++)
+            {
+                int[] c = IndexRgb(i);
+                int d = (c[0] - r) * (c[0] - r) + (c[1] - g) * (c[1] - g) + (c[2] - b) * (c[2] - b);
+                if (d < best)
+                {
+                    best = d;
+                    Index = i;
+                }
+            }
         }
 
         // Channels from 0 to 1.
         public AciColor(float r, float g, float b) : this((byte)(r * 255), (byte)(g * 255), (byte)(b * 255))
         {
+        }
+
+        // The RGB of a colour index of the standard AutoCAD palette: 1 to 9 named colours; 10 to 249
+        // 24 hues 15 degrees apart, each in five shades (full, 65, 50, 30 and 15 percent), the odd
+        // index of each pair half saturated; 250 to 255 greys.
+        static int[] IndexRgb(short index)
+        {
+            int[][] named = { new[] { 255, 0, 0 }, new[] { 255, 255, 0 }, new[] { 0, 255, 0 }, new[] { 0, 255, 255 }, new[] { 0, 0, 255 }, new[] { 255, 0, 255 }, new[] { 255, 255, 255 }, new[] { 128, 128, 128 }, new[] { 192, 192, 192 } };
+            if (index < 10)
+            {
+                return named[index - 1];
+            }
+            if (index >= 250)
+            {
+                int grey = new[] { 51, 91, 132, 173, 214, 255 }[index - 250];
+                return new[] { grey, grey, grey };
+            }
+            double hue = (index - 10) / 10 * 15.0;
+            double value = new[] { 1.0, 0.65, 0.5, 0.3, 0.15 }[(index % 10) / 2];
+            double low = index % 2 == 0 ? 0 : 0.5;
+            var rgb = new int[3];
+            for (int k = 0; k < 3; k++)
+            {
+                // Distance of the hue from the channel's own (red 0, green 120, blue 240 degrees).
+                double d = Math.Abs(((hue - k * 120) % 360 + 540) % 360 - 180);
+                double level = d <= 60 ? 1 : d >= 120 ? low : 1 - (d - 60) / 60 * (1 - low);
+                rgb[k] = (int)Math.Round(255 * value * level);
+            }
+            return rgb;
         }
     }
 }
