@@ -442,6 +442,12 @@ public class DxfExporter : MonoBehaviour
         DxfDocument doc = new DxfDocument();
 
         List<GameObject> comp = new List<GameObject>();
+        // The layer of each collected object: columns, walls (with their child) and slabs each
+        // have their own.
+        List<Layer> compLayers = new List<Layer>();
+        Layer layernew = new Layer(BarKeys.StringTable.drh());
+        Layer layernew2 = new Layer(BarKeys.StringTable.dri());
+        Layer layernew3 = new Layer(BarKeys.StringTable.drj());
         
         List<float> hh = new List<float>();
         List<float> hh2 = new List<float>();
@@ -517,6 +523,7 @@ public class DxfExporter : MonoBehaviour
                     // throws here.
                     Transform cr1 = go.gameObject.transform.GetChild(0);
                     comp.Add(cr1.gameObject);
+                    compLayers.Add(layernew);
                 }
                 if (go.name.Length < 40)
                 if (go.name.Length > 11)
@@ -533,6 +540,7 @@ public class DxfExporter : MonoBehaviour
                         {
                             Transform cr2 = go.gameObject.transform.GetChild(1);
                             comp.Add(cr2.gameObject);
+                            compLayers.Add(layernew2);
                         }
                     }
                     catch
@@ -543,6 +551,7 @@ public class DxfExporter : MonoBehaviour
                     // The wall object itself is added whenever it matches, independent of the
                     // walls toggle.
                     comp.Add(go);
+                    compLayers.Add(layernew2);
                 }
 
                 if (go.name.Length < 40)
@@ -553,6 +562,7 @@ public class DxfExporter : MonoBehaviour
                         {
 
                     comp.Add(go);
+                    compLayers.Add(layernew3);
 
 
                 }
@@ -571,6 +581,7 @@ public class DxfExporter : MonoBehaviour
                     {
                     Transform cr = go.gameObject.transform.GetChild(0);
                     comp.Add(cr.gameObject);
+                    compLayers.Add(layernew);
                 }
 
                 if (go.name.Length < 40)
@@ -585,6 +596,7 @@ public class DxfExporter : MonoBehaviour
                         {
                             Transform cr1 = go.gameObject.transform.GetChild(1);
                             comp.Add(cr1.gameObject);
+                            compLayers.Add(layernew2);
                         }
                     }
                     catch
@@ -594,6 +606,7 @@ public class DxfExporter : MonoBehaviour
 
                     
                     comp.Add(go);
+                    compLayers.Add(layernew2);
                 }
 
                 if (go.name.Length < 40)
@@ -604,17 +617,15 @@ public class DxfExporter : MonoBehaviour
                         
 
                     comp.Add(go);
+                    compLayers.Add(layernew3);
 
 
                 }
             }
         }
         
-        Layer layernew = new Layer(BarKeys.StringTable.drh());
-        Layer layernew2 = new Layer(BarKeys.StringTable.dri());
-        Layer layernew3 = new Layer(BarKeys.StringTable.drj());
-
         CombineInstance[] combine = new CombineInstance[comp.Count];
+        List<Layer> faceLayers = new List<Layer>();
 
         for (int i = 0; i < comp.Count; i++)
             {
@@ -626,6 +637,9 @@ public class DxfExporter : MonoBehaviour
                 // World matrices put every merged vertex in scene coordinates, so parts under
                 // different parents line up in the file.
                 combine[i].transform = mf.transform.localToWorldMatrix;
+                // The merged triangles keep this order, so each of this object's triangles takes
+                // its layer.
+                faceLayers.AddRange(Enumerable.Repeat(compLayers[i], mf.mesh.GetTriangles(0).Length / 3));
             }
             
             GameObject ss = new GameObject(BarKeys.StringTable.drk());
@@ -670,6 +684,7 @@ public class DxfExporter : MonoBehaviour
                Face3d r2 = new Face3d(new Vector3(vertices[vertex[i]].x, vertices[vertex[i]].z, vertices[vertex[i]].y),
                                    new Vector3(vertices[vertex[i + 1]].x, vertices[vertex[i + 1]].z, vertices[vertex[i + 1]].y),
                                    new Vector3(vertices[vertex[i + 2]].x, vertices[vertex[i + 2]].z, vertices[vertex[i + 2]].y));
+               r2.Layer = faceLayers[i / 3];
                lock (faces)
                {
                    faces.Add(r2);
