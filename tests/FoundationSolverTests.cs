@@ -1,0 +1,90 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using BarKeys;
+using UnityEngine;
+using Xunit;
+
+public class FoundationSolverTests : Scene
+{
+    // A slab triangle as FoundationController's slab builder leaves it: a 3-vertex mesh in world
+    // coordinates.
+    static void Triangle(params Vector3[] corners)
+    {
+        var triangle = new GameObject(StringTable.qi());
+        triangle.AddComponent<MeshFilter>().mesh = new Mesh { vertices = corners, triangles = new[] { 0, 1, 2 } };
+    }
+
+    static void Box(string name, Vector3 position, Vector3 scale)
+    {
+        var box = new GameObject(name);
+        box.transform.position = position;
+        box.transform.localScale = scale;
+    }
+
+    static string Text(string name) => GameObject.Find(name).GetComponent<TMPro.TextMeshProUGUI>().text;
+
+    [Fact]
+    public void PileReactionsOfASymmetricSlabShareTheWholeLoadEqually()
+    {
+        // Two slab layers (y 0 and the copy 3 m up) of 2 × 2 cells of 0.2 m, each cell cut along
+        // the diagonal through the centre (so the mesh has the square's symmetry); four strip bars
+        // join the layers at the corners, and a pile hangs under each lower corner.
+        foreach (float y in new[] { 0f, 3f })
+            for (int i = 0; i < 2; i++)
+                for (int j = 0; j < 2; j++)
+                {
+                    Vector3 p(int a, int b) => new Vector3(0.2f * a, y, 0.2f * b);
+                    if (i == j)
+                    {
+                        Triangle(p(i, j), p(i, j + 1), p(i + 1, j + 1));
+                        Triangle(p(i, j), p(i + 1, j + 1), p(i + 1, j));
+                    }
+                    else
+                    {
+                        Triangle(p(i, j), p(i, j + 1), p(i + 1, j));
+                        Triangle(p(i + 1, j), p(i, j + 1), p(i + 1, j + 1));
+                    }
+                }
+        foreach (float x in new[] { 0f, 0.4f })
+            foreach (float z in new[] { 0f, 0.4f })
+            {
+                Box(StringTable.ewy(), new Vector3(x, 1.5f, z), new Vector3(0.1f, 3f, 0.1f));
+                Box(StringTable.exb(), new Vector3(x, -5f, z), new Vector3(0.3f, 10f, 0.3f));
+            }
+
+        var log = new List<string>();
+        EngineLoop.Output = log.Add;
+        try
+        {
+            Run("open FoundationController",
+                "set BoundBox.transform.position 0.2,-0.15,0.2", "set BoundBox.transform.localScale 0.4,0.3,0.4",
+                "set glubina.TMP_InputField.text 10000", "set NnaPlitu.TMP_InputField.text 1000",
+                "set NumEtagey.TMP_InputField.text 25", "set Hetaga.TMP_InputField.text 3000",
+                "set costSvai.TMP_InputField.text 1500", "set costRabotaSvai.TMP_InputField.text 500",
+                "set Iterator.TextMeshProUGUI.text 0",
+                "call FoundationController.RunSolver", "wait 3");
+        }
+        finally
+        {
+            EngineLoop.Output = System.Console.WriteLine;
+        }
+
+        // By hand: each of the 9 upper nodes carries the floor load 1000 × 9.81 × 25 × 0.2²; each
+        // of the 9 lower nodes the slab's own weight 0.3/1000 × 2500 × 1.1 × 9.81 × 0.2² plus
+        // 1000 × 9.81 × 0.2²; each strip top the strip weight 3 × 0.2 × 0.1 × 2500 × 1.1 × 9.81 × 25.
+        // The four piles are alike and the model is symmetric about both mid-lines, so each pile
+        // takes a quarter of the total, shown in tonnes-force (÷ 9800) to two decimals.
+        double total = 9 * (1000 * 9.81 * 25 * 0.04) + 9 * (0.3 / 1000 * 2500 * 1.1 * 9.81 * 0.04 + 1000 * 9.81 * 0.04)
+            + 4 * (3 * 0.2 * 0.1 * 2500 * 1.1 * 9.81 * 25);
+        Assert.True(Text("Iterator") == "1", string.Join("\n", log));
+        Assert.Equal("4", Text("CountSvai"));
+        Assert.InRange(double.Parse(Text("MaxText"), CultureInfo.InvariantCulture), total / 4 / 9800 - 0.005, total / 4 / 9800 + 0.005);
+        Assert.Equal(Text("MaxText"), Text("MinText"));
+        Assert.InRange(double.Parse(Text("SumMass"), CultureInfo.InvariantCulture), total / 9800 - 0.02, total / 9800 + 0.02);
+        // The piles' axial forces (compression, ÷ 10) sum to the whole load as well.
+        string pileSum = log.Single(line => line.EndsWith(StringTable.ext()));
+        double pileForces = double.Parse(pileSum.Substring(0, pileSum.Length - StringTable.ext().Length), CultureInfo.InvariantCulture);
+        Assert.InRange(pileForces, -total / 10 * 1.0001, -total / 10 * 0.9999);
+    }
+}
