@@ -518,9 +518,12 @@ public partial class WallRebarGenerator : MonoBehaviour
         // Setting the color on sharedMaterial changes the one material asset, so every renderer
         // using wallRebarMat shows the color set last.
         test1Rend.sharedMaterial.color = GetBarColor((int)width);
-        // The callers have already halved a cylinder's length (arm), as that primitive is two
-        // units tall.
-        test1.transform.localScale = new V(width / 1000.0f, hight, width / 1000.0f);
+        // The cylinder primitive is two units tall, so its height scale is halved to match the
+        // cube's length.
+        if (tm.prim == PrimitiveType.Cube)
+            test1.transform.localScale = new V(width / 1000.0f, hight, width / 1000.0f);
+        else
+            test1.transform.localScale = new V(width / 1000.0f, hight / 2.0f, width / 1000.0f);
         test1.transform.position = pos;
         test1.transform.rotation = rot;
         // worldPositionStays is true, so the pos and rot given in world space are kept under the
