@@ -159,17 +159,11 @@ public static class Player
 
     // <object>.<member>...: a scene object's name or a component type name, then fields, properties
     // or components by type name.
-    static object Resolve(string path) => Walk(path, out _, out _);
-    static object Walk(string path, out object owner, out MemberInfo member)
+    static object Resolve(string path)
     {
         string[] parts = path.Split('.');
         object current = Root(parts[0]);
-        owner = null; member = null;
-        foreach (string p in parts.Skip(1))
-        {
-            owner = current;
-            current = Member(current, p, out member);
-        }
+        foreach (string p in parts.Skip(1)) current = Member(current, p, out _);
         return current;
     }
     static object Root(string name)
@@ -180,23 +174,26 @@ public static class Player
         if (c == null) throw new ArgumentException("no object or component " + name);
         return c;
     }
+    static MemberInfo FieldOrProperty(object target, string name) =>
+        (MemberInfo)target.GetType().GetField(name, Members) ?? target.GetType().GetProperty(name, Members);
+    // The target itself when it has the member, else the first of its object's components that has it.
+    static object OwnerOf(object target, string name)
+    {
+        if (FieldOrProperty(target, name) != null) return target;
+        GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+        return go?.GetComponents<Component>().FirstOrDefault(c => FieldOrProperty(c, name) != null) ?? target;
+    }
     static object Member(object target, string name, out MemberInfo member)
     {
-        Type t = target.GetType();
-        member = (MemberInfo)t.GetField(name, Members) ?? t.GetProperty(name, Members);
+        target = OwnerOf(target, name);
+        member = FieldOrProperty(target, name);
         if (member is FieldInfo f) return f.GetValue(target);
         if (member is PropertyInfo p) return p.GetValue(target);
         if (int.TryParse(name, out int index) && target is IList list) return list[index];
-        GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-        if (go != null)
-        {
-            // A member of one of the object's components, or the component of that type.
-            Component owner = go.GetComponents<Component>().FirstOrDefault(c => c.GetType().GetField(name, Members) != null || c.GetType().GetProperty(name, Members) != null);
-            if (owner != null && !ReferenceEquals(owner, target)) return Member(owner, name, out member);
-            Component c = go.GetComponent(FindType(name));
-            if (c != null) return c;
-        }
-        throw new ArgumentException("no member " + name + " on " + t.Name);
+        // The component of that type.
+        Component c = (target as GameObject ?? (target as Component)?.gameObject)?.GetComponent(FindType(name));
+        if (c != null) return c;
+        throw new ArgumentException("no member " + name + " on " + target.GetType().Name);
     }
 
     static void Assign(string path, string text)
@@ -212,11 +209,8 @@ public static class Player
             current = next;
         }
         string last = parts[parts.Length - 1];
-        if (current is GameObject go && typeof(GameObject).GetProperty(last) == null)
-            current = go.GetComponents<Component>().FirstOrDefault(c => c.GetType().GetField(last, Members) != null || c.GetType().GetProperty(last, Members) != null) ?? current;
-        Type t = current.GetType();
-        MemberInfo leaf = (MemberInfo)t.GetField(last, Members) ?? t.GetProperty(last, Members);
-        if (leaf == null) throw new ArgumentException("no member " + last + " on " + t.Name);
+        current = OwnerOf(current, last);
+        MemberInfo leaf = FieldOrProperty(current, last) ?? throw new ArgumentException("no member " + last + " on " + current.GetType().Name);
         Type type = leaf is FieldInfo lf ? lf.FieldType : ((PropertyInfo)leaf).PropertyType;
         SetMember(current, leaf, Convert(text, type));
         for (int i = chain.Count - 1; i >= 0 && current.GetType().IsValueType; i--)

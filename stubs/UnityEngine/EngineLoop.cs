@@ -35,14 +35,17 @@ namespace UnityEngine
             Output(e.GetType().FullName + ": " + e.Message + Environment.NewLine + e.StackTrace);
         }
 
-        internal static MethodInfo Message(Type t, string name)
+        // Looked up once per type and message: the loop asks for them every frame.
+        static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
+        internal static MethodInfo Message(Type type, string name)
         {
-            for (; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            if (messages.TryGetValue((type, name), out MethodInfo found)) return found;
+            for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
-                MethodInfo m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-                if (m != null) return m;
+                found = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                if (found != null) break;
             }
-            return null;
+            return messages[(type, name)] = found;
         }
         // Calls a message; an IEnumerator Start runs as a coroutine, as the engine does.
         internal static void Send(MonoBehaviour mb, string name, object arg = null)
