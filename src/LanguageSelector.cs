@@ -147,10 +147,8 @@ public class LanguageSelector : MonoBehaviour
             int[] vjv = new int[1];
             vjv[0] = Langvich.value;
             FileStream sdsa = new FileStream(Application.persistentDataPath + BarKeys.StringTable.hm(), FileMode.Create);
-            BinaryWriter bis = new BinaryWriter(sdsa);
-            // Writes a four-byte int, which is what ReadInt32 below expects.
-            bis.Write(vjv[0]);
-            bis.Flush();
+            // Written as the int[] that every screen's Start reads back with BinaryFormatter.
+            new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(sdsa, vjv);
             sdsa.Close();
 
         }
@@ -159,9 +157,7 @@ public class LanguageSelector : MonoBehaviour
             int[] nfg = new int[1];
 
             FileStream m = new FileStream(Application.persistentDataPath + BarKeys.StringTable.hm(), FileMode.Open);
-            BinaryReader iiop = new BinaryReader(m);
-            // Reads the first four bytes; a file shorter than that makes ReadInt32 throw.
-            nfg[0] = iiop.ReadInt32();
+            nfg = (int[])new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(m);
             m.Close();
 
             fkh = nfg[0];
@@ -204,7 +200,7 @@ public class LanguageSelector : MonoBehaviour
     }
 
     /// <summary>
-    /// Saves the current dropdown value over the first four bytes of the file.
+    /// Saves the current dropdown value over the file's int[].
     /// </summary>
     public void RecordLangVal()
     {
@@ -213,9 +209,7 @@ public class LanguageSelector : MonoBehaviour
         // FileMode.Open needs the file that Start creates; it overwrites in place and does not
         // truncate.
         FileStream sdsa = new FileStream(Application.persistentDataPath + BarKeys.StringTable.hm(), FileMode.Open);
-        BinaryWriter bis = new BinaryWriter(sdsa);
-        bis.Write(vjv[0]);
-        bis.Flush();
+        new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(sdsa, vjv);
         sdsa.Close();
     }
 }
