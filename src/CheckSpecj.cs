@@ -74,7 +74,7 @@ public class GpuWarningController : MonoBehaviour
         int[] BitsLanguage = new int[1];
         BinaryFormatter BFormatter = new BinaryFormatter();
         BFormatter.Binder = new LanguageFileBinder();
-        FileStream FileStream = new FileStream(Application.persistentDataPath + "language.fir", FileMode.Open);
+        FileStream FileStream = new FileStream(Application.persistentDataPath + "/language.fir", FileMode.Open);
         BitsLanguage = (int[])BFormatter.Deserialize(FileStream);
         FileStream.Close();
 

@@ -18,5 +18,5 @@ public static class Global
     public static string Error5_1_English = "Error5_1_English";
     public static string Error5_2 = "Error5_2";
     public static string Error5_2_English = "Error5_2_English";
-    public static string selectedLanguageSetting = "/selectedLanguageSetting"; // persistentDataPath + at WarningDisplay.cs:93
+    public static string selectedLanguageSetting = "/language.fir"; // the language file (as StringTable.hm()) that WarningDisplay.cs:93 reads
 }

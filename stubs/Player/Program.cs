@@ -72,6 +72,8 @@ public static class Player
             case "get": Console.WriteLine(words[1] + " = " + Show(Resolve(words[1]))); break;
             case "scene": PrintScene(words.Length > 1 ? words[1] : ""); break;
             case "load": UnityEngine.SceneManagement.SceneManager.LoadScene(words[1]); break;
+            // What closing the window does: the program may hold the quit (Application.wantsToQuit).
+            case "close": Application.Quit(); break;
             default: Console.WriteLine("unknown command: " + words[0]); break;
         }
     }
