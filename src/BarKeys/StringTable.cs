@@ -154,7 +154,7 @@ namespace BarKeys
         public static string brc() => "/language.fir"; // the language file (as hm()) read for the link language at MainMenuController.cs:282
         public static string brd() => "brd";
         public static string bre() => "bre";
-        public static string brf() => "/brf"; // persistentDataPath + at MainMenuController.cs:303
+        public static string brf() => "/language.fir"; // the language file (as hm()) read for the link language at MainMenuController.cs:303
         public static string brg() => "brg";
         public static string brh() => "brh";
         public static string bri() => "/language.fir"; // the language file (as hm()) read for the link language at MainMenuController.cs:324
