@@ -122,6 +122,9 @@ namespace UnityEngine
         // One frame of the engine.
         public static void Frame()
         {
+            // Frames run as fast as they can, but while a web request is on the network a frame
+            // takes its real time, so that waits and time-outs measured in game time hold.
+            if (UnityEngine.Networking.UnityWebRequest.inFlight > 0) System.Threading.Thread.Sleep((int)(FrameTime * 1000));
             Time.BeginFrame(FrameTime);
             RunStarts();
             foreach (MonoBehaviour mb in Live()) if (mb.started && Object.Alive(mb) && mb.isActiveAndEnabled) Send(mb, "FixedUpdate");

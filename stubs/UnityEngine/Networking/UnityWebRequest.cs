@@ -25,6 +25,8 @@ namespace UnityEngine.Networking
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
         internal const string BaseVariable = "UNITY_WEB_BASE";
+        // Requests on the network now: while there are any, a frame lasts its real time.
+        internal static int inFlight;
         const int MaxRedirects = 8;
         readonly List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
         string verb = "GET";
@@ -72,7 +74,11 @@ namespace UnityEngine.Networking
             Uri target = Resolve(url, out string failure);
             if (target == null) Finish(Result.ConnectionError, failure);
             // Its own thread: a blocking send on the pool starves the pool under Mono.
-            else new Thread(() => Run(target)) { IsBackground = true, Name = "UnityWebRequest" }.Start();
+            else
+            {
+                Interlocked.Increment(ref inFlight);
+                new Thread(() => { try { Run(target); } finally { Interlocked.Decrement(ref inFlight); } }) { IsBackground = true, Name = "UnityWebRequest" }.Start();
+            }
             return op;
         }
 

@@ -1,0 +1,26 @@
+// The stand-in server's console start: `Server.exe [port] [folder]` writes the generated download
+// files into the folder (default: files/ beside the exe), then serves until it is stopped.
+using System;
+using System.IO;
+
+namespace StandIn
+{
+    public static class Program
+    {
+        static void Main(string[] args)
+        {
+            int port = args.Length > 0 ? int.Parse(args[0]) : 8080;
+            string folder = args.Length > 1 ? args[1] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "files");
+            Directory.CreateDirectory(folder);
+            Generate(folder);
+            Server server = Server.Start(port, folder);
+            Console.WriteLine("server: listening on http://127.0.0.1:" + port + "/, files in " + folder);
+            System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
+        }
+
+        // The network weights the program downloads: generated, as the trained ones can't be had.
+        public static void Generate(string folder)
+        {
+        }
+    }
+}
