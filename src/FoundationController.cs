@@ -1330,7 +1330,7 @@ public class FoundationController : MonoBehaviour
 				yield return new WaitForSeconds (0.5f);
 				RunSolver ();
 				yield return new WaitForSeconds (0.1f);
-				float stringRS1 = ProgressSlider.LowValue; // variance
+				float stringRS1 = ProgressSlider.HighValue; // the progress so far
 				float nextRS = 1.0f / (itera + 2.0f);
 				ProgressSlider.SetValues(0f, nextRS + stringRS1);
 				yield return new WaitForSeconds (1.0f);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -10,12 +11,24 @@ using Xunit;
 public abstract class Scene : IDisposable
 {
     protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "building-tests-" + Guid.NewGuid().ToString("N"));
+    // The stand-in server, as the start script runs it beside the program; its files in ServerPath.
+    protected readonly string ServerPath;
+    readonly StandIn.Server server;
 
     protected Scene()
     {
         Directory.CreateDirectory(DataPath);
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", DataPath);
         SceneManager.LoadScene("Test");
+        // A fresh program start: the licence gate holds its start values until its first check
+        // comes back (from the server, which refuses).
+        foreach (var (field, value) in new (string, object)[] { ("_licensed", true), ("_lastCheck", 0f), ("_busy", false) })
+            typeof(LicenseGate).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
+        ServerPath = Path.Combine(DataPath, "server");
+        Directory.CreateDirectory(ServerPath);
+        int port = StandIn.Server.FreePort();
+        server = StandIn.Server.Start(port, ServerPath);
+        Environment.SetEnvironmentVariable("UNITY_WEB_BASE", "http://127.0.0.1:" + port + "/");
     }
 
     protected static void Run(params string[] lines)
@@ -23,5 +36,10 @@ public abstract class Scene : IDisposable
         foreach (string line in lines) Player.Run(line);
     }
 
-    public void Dispose() => Directory.Delete(DataPath, true);
+    public void Dispose()
+    {
+        server.Stop();
+        Environment.SetEnvironmentVariable("UNITY_WEB_BASE", null);
+        Directory.Delete(DataPath, true);
+    }
 }

@@ -1505,7 +1505,7 @@ namespace BarKeys
         public static string exr() => "exr";
         public static string exs() => "exs";
         public static string ext() => "ext";
-        public static string exu() => "exu";
+        public static string exu() => "N"; // number format at FoundationController.cs:1268, whose NumberFormatInfo sets NumberDecimalDigits and NumberGroupSeparator, which only "N" reads
         public static string exv() => "exv";
         public static string exw() => "exw";
         public static string exx() => "exx";
