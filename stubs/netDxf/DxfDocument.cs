@@ -267,7 +267,8 @@ namespace netDxf
 
         static Encoding CodePage1251()
         {
-            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            // .NET Framework and Mono carry code page 1251; CodePagesEncodingProvider, once registered,
+            // asks Windows for the system code page on every code-page lookup (HttpListener's too).
             return Encoding.GetEncoding(1251);
         }
 
