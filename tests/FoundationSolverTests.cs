@@ -87,4 +87,67 @@ public class FoundationSolverTests : Scene
         double pileForces = double.Parse(pileSum.Substring(0, pileSum.Length - StringTable.ext().Length), CultureInfo.InvariantCulture);
         Assert.InRange(pileForces, -total / 10 * 1.0001, -total / 10 * 0.9999);
     }
+
+    [Fact]
+    public void IteratorDesignsThePilesOfASlabWithAWallAndTwoPylons()
+    {
+        // A 3 m × 2 m slab outline (fields from 3 on: x, z in mm), a wall along it and two pylons
+        // across it, as FoundationController reads their records; off the 0.2 m slab grid, so
+        // each strip cube and pile lies inside the triangles it snaps to.
+        new GameObject("plan;0;0;000;000;3000;000;3000;2000;000;2000").transform.SetParent(new GameObject("plan").transform);
+        var wall = new GameObject(StringTable.qb() + "1");
+        new GameObject("wall;000;200;0;530;1070;2470;1070").transform.SetParent(wall.transform);
+        foreach (string x in new[] { "730", "2270" })
+        {
+            var pylon = new GameObject(StringTable.pz() + x);
+            new GameObject("body").transform.SetParent(pylon.transform);
+            new GameObject("pylon;" + x + ";1570;000;600;0;0;0;0").transform.SetParent(pylon.transform);
+        }
+        var log = new List<string>();
+        EngineLoop.Output = log.Add;
+        try
+        {
+            Run("open FoundationController", "set name.TextMeshProUGUI.text plan",
+                "set BoundBox.transform.position 1.5,-0.15,1", "set BoundBox.transform.localScale 3,0.3,2",
+                "set SizeXInput.TMP_InputField.text 300", "set SizeYInput.TMP_InputField.text 300",
+                "set PredShag.TMP_InputField.text 1000", "set glubina.TMP_InputField.text 10000",
+                "set MShag.TMP_InputField.text 900", "set Hetaga.TMP_InputField.text 3000",
+                "set NnaPlitu.TMP_InputField.text 1000", "set NumEtagey.TMP_InputField.text 5",
+                "set MaxN.TMP_InputField.text 100", "set ProcentOtklon.TMP_InputField.text 50",
+                "set NumIter.TMP_InputField.text 2", "set costSvai.TMP_InputField.text 1500",
+                "set costRabotaSvai.TMP_InputField.text 500", "call FoundationController.iterator");
+            for (int i = 0; i < 20 && Text("Iterator") != "1"; i++) Run("wait 1");
+            Assert.True(Text("Iterator") == "1", string.Join("\n", log));
+
+            // The load applied to the first solve: each distinct slab node of the lower layer
+            // (y 0) and of the upper one (y 3), and each strip cube's top.
+            var nodes = Object.FindObjectsByType<MeshFilter>(FindObjectsInactive.Exclude, FindObjectsSortMode.InstanceID)
+                .Where(m => m.name == StringTable.qi())
+                .SelectMany(m => m.mesh.vertices.Select(v => m.transform.localToWorldMatrix.MultiplyPoint3x4(v)))
+                .Select(v => (System.Math.Round(v.x, 3), System.Math.Round(v.y, 3), System.Math.Round(v.z, 3))).Distinct().ToList();
+            int strips = Object.FindObjectsByType<Transform>(FindObjectsInactive.Exclude, FindObjectsSortMode.InstanceID).Count(t => t.name == StringTable.ewy());
+            double load = nodes.Count(n => n.Item2 == 3) * (1000 * 9.81 * 5 * 0.04)
+                + nodes.Count(n => n.Item2 == 0) * (0.3 / 1000 * 2500 * 1.1 * 9.81 * 0.04 + 1000 * 9.81 * 0.04)
+                + strips * (3 * 0.2 * 0.1 * 2500 * 1.1 * 9.81 * 5);
+            // Each pile's reaction is its label, in tonnes-force to two decimals; they carry the load.
+            var reactions = GameObject.Find(StringTable.dt()).GetComponentsInChildren<TextMesh>()
+                .Select(t => double.Parse(t.text.Substring(StringTable.exs().Length), CultureInfo.CurrentCulture)).ToList();
+            Assert.True(strips > 0 && reactions.Count > 4);
+            Assert.Equal(reactions.Count.ToString(), Text("CountSvai"));
+            Assert.InRange(reactions.Sum(), load / 9800 - 0.005 * reactions.Count, load / 9800 + 0.005 * reactions.Count);
+
+            // The second pass thins the piles, solves again and ends: the layout is cleared, the
+            // count and cost (10 m × (1500 + 500) a pile) shown.
+            for (int i = 0; i < 20 && GameObject.Find(StringTable.qh()) != null; i++) Run("wait 1");
+            Assert.Equal("2", Text("Iterator"));
+            Assert.Null(GameObject.Find(StringTable.ewz()));
+            int piles = int.Parse(Text("CountSvai"));
+            Assert.True(piles <= reactions.Count);
+            Assert.Equal((10 * piles * 2000).ToString("N0", CultureInfo.InvariantCulture).Replace(",", StringTable.ehy()), Text("StoimostItogo"));
+        }
+        finally
+        {
+            EngineLoop.Output = System.Console.WriteLine;
+        }
+    }
 }
