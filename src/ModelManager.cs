@@ -71,7 +71,84 @@ public class ModelManager : MonoBehaviour
     /// </summary>
     public void CreateBeamWithRebar(string name, float x, float z, float y, float length, float thickness, float height, float cover, float rotation, float barCount, float barDiameter, float tieDiameter, float tieStep, float force)
     {
-        throw new NotImplementedException();
+        // The parts are laid out about the root's origin, as PylonBuilder.BuildPylon lays them
+        // about the pylon point: the concrete block, the vertical bars inside the cover and the
+        // tie rings, cylinders of the built-in primitive (two units tall).
+        List<GameObject> parts = new List<GameObject>();
+        GameObject body = GameObject.CreatePrimitive(PrimitiveType.Cube);
+        body.transform.position = new Vector3(0, height / 2, 0);
+        body.transform.localScale = new Vector3(length, height, thickness);
+        parts.Add(body);
+
+        // Half the bars on each long face, corners included, evenly spaced between the corners.
+        float bx = length / 2 - cover - barDiameter / 2;
+        float bz = thickness / 2 - cover - barDiameter / 2;
+        int perFace = Math.Max(2, (int)barCount / 2);
+        for (int i = 0; i < perFace; i++)
+        {
+            float px = -bx + 2 * bx * i / (perFace - 1);
+            foreach (float pz in new[] { -bz, bz })
+            {
+                GameObject bar = GameObject.CreatePrimitive(PrimitiveType.Cylinder);
+                bar.transform.position = new Vector3(px, height / 2, pz);
+                bar.transform.localScale = new Vector3(barDiameter, height / 2, barDiameter);
+                parts.Add(bar);
+            }
+        }
+
+        // A ring of four ties every tieStep up the height, just outside the bars.
+        float tx = bx + barDiameter / 2 + tieDiameter / 2;
+        float tz = bz + barDiameter / 2 + tieDiameter / 2;
+        for (float ty = tieStep; tieStep > 0 && ty < height; ty += tieStep)
+        {
+            foreach (float pz in new[] { -tz, tz })
+            {
+                GameObject tie = GameObject.CreatePrimitive(PrimitiveType.Cylinder);
+                tie.transform.position = new Vector3(0, ty, pz);
+                tie.transform.rotation = Quaternion.Euler(0, 0, 90);
+                tie.transform.localScale = new Vector3(tieDiameter, tx, tieDiameter);
+                parts.Add(tie);
+            }
+            foreach (float px in new[] { -tx, tx })
+            {
+                GameObject tie = GameObject.CreatePrimitive(PrimitiveType.Cylinder);
+                tie.transform.position = new Vector3(px, ty, 0);
+                tie.transform.rotation = Quaternion.Euler(90, 0, 0);
+                tie.transform.localScale = new Vector3(tieDiameter, tz, tieDiameter);
+                parts.Add(tie);
+            }
+        }
+
+        CombineInstance[] combine = new CombineInstance[parts.Count];
+        for (int i = 0; i < parts.Count; i++)
+        {
+            combine[i].mesh = parts[i].GetComponent<MeshFilter>().sharedMesh;
+            combine[i].transform = parts[i].transform.localToWorldMatrix;
+            DestroyImmediate(parts[i]);
+        }
+        GameObject merged = new GameObject(BarKeys.StringTable.eis());
+        Mesh mesh = new Mesh();
+        mesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
+        mesh.CombineMeshes(combine);
+        merged.AddComponent<MeshFilter>().mesh = mesh;
+        merged.AddComponent<MeshRenderer>().material = CombineMat;
+
+        GameObject pylon = new GameObject(name);
+        merged.transform.parent = pylon.transform;
+        BoxCollider collider = pylon.AddComponent<BoxCollider>();
+        collider.center = new Vector3(0, height / 2, 0);
+        collider.size = new Vector3(length, height, thickness);
+        pylon.transform.position = new Vector3(x, y, z);
+        pylon.transform.rotation = Quaternion.Euler(0, rotation, 0);
+
+        // The record, in millimetres where the readers divide by 1000 (FemNetController.5,
+        // PylonBuilder.RenameAndRefreshElements, CityBuilder's loader).
+        GameObject record = new GameObject();
+        record.transform.parent = pylon.transform;
+        string s = BarKeys.StringTable.qr();
+        record.name = name + s + Math.Round(x * 1000) + s + Math.Round(z * 1000) + s + Math.Round(y * 1000)
+            + s + Math.Round(length * 1000) + s + Math.Round(thickness * 1000) + s + Math.Round(height * 1000) + s + Math.Round(cover * 1000)
+            + s + rotation + s + barCount + s + Math.Round(barDiameter * 1000) + s + Math.Round(tieDiameter * 1000) + s + Math.Round(tieStep * 1000) + s + force;
     }
 
     /// <summary>
@@ -117,10 +194,23 @@ public class ModelManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Run once the generator has written all its save files to the folder (PylonController).
+    /// Run once the generator has written all its save files to the folder (PylonController):
+    /// removes the saves of passes that gave no result, so the folder's loaders read only results.
     /// </summary>
     public void PruneDatedArchives(string folder, string fileName)
     {
-        throw new NotImplementedException();
+        // Each pass saved "<total deflection><dyv()><fileName>" (PylonController.Generator). A pass
+        // whose analysis gave no number (NaN, infinity) left a variant with no result: drop those.
+        string tail = BarKeys.StringTable.dyv() + fileName;
+        foreach (string path in Directory.GetFiles(folder))
+        {
+            string file = Path.GetFileName(path);
+            if (!file.EndsWith(tail)) continue;
+            float summary;
+            if (!float.TryParse(file.Substring(0, file.Length - tail.Length), out summary) || float.IsNaN(summary) || float.IsInfinity(summary))
+            {
+                File.Delete(path);
+            }
+        }
     }
 }

@@ -1225,7 +1225,7 @@ namespace BarKeys
         public static string dvm() => "dvm";
         public static string dvn() => "dvn";
         public static string dvo() => "dvo";
-        public static string dxk() => "dxk";
+        public static string dxk() => "Plane"; // the layer PlaneHoleEditor.cs:624 puts slabs on (11), named "Plane" at NeuralClassifier.3.cs:73; the hole modes click it (PlaneHoleEditor.cs:250)
         public static string dxl() => "dxl";
         public static string dyf() => "dyf";
         public static string dyt() => "dyt_____"; // Substring(0, 8) compare at RebarCageBuilder.2.cs:36
@@ -1971,14 +1971,14 @@ namespace BarKeys
         public static string ob() => "ob";
         public static string p() => "p";
         public static string Plane() => "Plane";
-        public static string pm() => "pm__________"; // Substring(0, 12) compare at DistanceRecorder.2.cs:164
+        public static string pm() => "ПЛИТА_______"; // slabs matched with StartsWith("ПЛИТА") at TransformGizmo.cs:439, padded for the Substring(0, 12) compare at DistanceRecorder.2.cs:164
         public static string pp() => "pp";
         public static string py() => "py";
         public static string PylonGroupName() => "PylonGroupName";
-        public static string pz() => "pz__________"; // Substring(0, 12) compare at DxfExporter.cs:464
+        public static string pz() => "ПЕРЕКРЫТИЕ__"; // pylons (record in child 1) matched with StartsWith("ПЕРЕКРЫТИЕ") at TransformGizmo.cs:405, padded for the Substring(0, 12) compare at DxfExporter.cs:464
         public static string q() => "q";
         public static string qa() => "qa";
-        public static string qb() => "qb__________"; // Substring(0, 12) compare at DxfExporter.cs:469
+        public static string qb() => "КРОВЛЯ______"; // walls (WallMat) matched with StartsWith("КРОВЛЯ") at TransformGizmo.cs:482, padded for the Substring(0, 12) compare at DxfExporter.cs:469
         public static string qc() => "qc";
         public static string qd() => "/qd"; // persistentDataPath + at DistanceRecorder.9.cs:26
         public static string qe() => "qe";
