@@ -402,11 +402,11 @@ public class TransformGizmo : MonoBehaviour
     /// </summary>
     public void CommitMove(GameObject selectedObject, Vector3 startPos, Vector3 delta)
     {
-        if (selectedObject.name.StartsWith("ПЕРЕКРЫТИЕ"))
+        if (selectedObject.name.StartsWith(BarKeys.StringTable.pz()))
         {
             // A timestamp plus a random suffix gives the object a new name that still keeps its
             // prefix, so the later prefix checks do not match it.
-            selectedObject.name = "ПЕРЕКРЫТИЕ" + System.DateTime.Now.ToString("yyyyMMddHHmmss") + UnityEngine.Random.Range(1, 9999);
+            selectedObject.name = BarKeys.StringTable.pz() + System.DateTime.Now.ToString("yyyyMMddHHmmss") + UnityEngine.Random.Range(1, 9999);
             try
             {
                 List<string> info = selectedObject.transform.GetChild(1).gameObject.name.Split(';').Select(s => s.Trim()).ToList();
@@ -436,11 +436,11 @@ public class TransformGizmo : MonoBehaviour
             catch { }
         }
 
-        if (selectedObject.name.StartsWith("ПЛИТА"))
+        if (selectedObject.name.StartsWith(BarKeys.StringTable.pm()))
         {
             // This name goes to the newly built slab. The old object keeps its name and is queued
             // for destruction.
-            string OLDNAME = "ПЛИТА" + System.DateTime.Now.ToString("yyyyMMddHHmmss") + UnityEngine.Random.Range(1, 9999);
+            string OLDNAME = BarKeys.StringTable.pm() + System.DateTime.Now.ToString("yyyyMMddHHmmss") + UnityEngine.Random.Range(1, 9999);
             try
             {
                 Vector3 pos = delta;
@@ -479,9 +479,9 @@ public class TransformGizmo : MonoBehaviour
             }
             catch { }
         }
-        if (selectedObject.name.StartsWith("КРОВЛЯ"))
+        if (selectedObject.name.StartsWith(BarKeys.StringTable.qb()))
         {
-            string OLDNAME = "КРОВЛЯ" + System.DateTime.Now.ToString("yyyyMMddHHmmss") + UnityEngine.Random.Range(1, 9999);
+            string OLDNAME = BarKeys.StringTable.qb() + System.DateTime.Now.ToString("yyyyMMddHHmmss") + UnityEngine.Random.Range(1, 9999);
             try
             {
                 selectedObject.name = OLDNAME;
@@ -504,9 +504,9 @@ public class TransformGizmo : MonoBehaviour
             }
             catch { }
         }
-        if (selectedObject.name.StartsWith("ПЕРЕМЫЧКАДВЕРНАЯ"))
+        if (selectedObject.name.StartsWith(BarKeys.StringTable.dzq()))
         {
-            string OLDNAME = "ПЕРЕМЫЧКАДВЕРНАЯ" + System.DateTime.Now.ToString("yyyyMMddHHmmss") + UnityEngine.Random.Range(1, 9999);
+            string OLDNAME = BarKeys.StringTable.dzq() + System.DateTime.Now.ToString("yyyyMMddHHmmss") + UnityEngine.Random.Range(1, 9999);
             try
             {
                 selectedObject.name = OLDNAME;

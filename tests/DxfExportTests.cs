@@ -48,11 +48,11 @@ public class DxfExportTests : Scene
     {
         // A slab, a wall (record child, then its rebar child) and a pylon (its body child), named
         // with the 12-character prefixes GeometryToDXF selects by.
-        Cube(BarKeys.StringTable.pm() + "20261213", new UnityEngine.Vector3(0, 0, 0), new UnityEngine.Vector3(10, 0.3f, 8));
-        GameObject wall = Cube(BarKeys.StringTable.qb() + "20261213", new UnityEngine.Vector3(-3, 1.5f, 0), new UnityEngine.Vector3(0.2f, 3, 6));
-        new GameObject(BarKeys.StringTable.qb() + "20261213;0;200;3000;-3000;3000;-3000;-3000;0;0;0;0;1").transform.SetParent(wall.transform);
+        Cube("pm__________20261213", new UnityEngine.Vector3(0, 0, 0), new UnityEngine.Vector3(10, 0.3f, 8));
+        GameObject wall = Cube("qb__________20261213", new UnityEngine.Vector3(-3, 1.5f, 0), new UnityEngine.Vector3(0.2f, 3, 6));
+        new GameObject("qb__________20261213;0;200;3000;-3000;3000;-3000;-3000;0;0;0;0;1").transform.SetParent(wall.transform);
         Cube("rebar", UnityEngine.Vector3.zero, new UnityEngine.Vector3(0.5f, 0.5f, 0.5f), wall.transform);
-        GameObject pylon = new GameObject(BarKeys.StringTable.pz() + "20261213");
+        GameObject pylon = new GameObject("pz__________20261213");
         pylon.transform.position = new UnityEngine.Vector3(2, 1.5f, 2);
         Cube("body", UnityEngine.Vector3.zero, new UnityEngine.Vector3(0.4f, 3, 0.4f), pylon.transform);
 

@@ -26,7 +26,7 @@ public class PlaneHoleEditorTests : Scene
         Run("key Return down", "frames 2");
 
         ProBuilderMesh slab = UnityEngine.Object.FindObjectsOfType<ProBuilderMesh>().Single();
-        Assert.StartsWith(BarKeys.StringTable.pm(), slab.name);
+        Assert.StartsWith("pm", slab.name);
         Mesh mesh = slab.GetComponent<MeshFilter>().sharedMesh;
         Assert.Same(mesh, slab.GetComponent<MeshCollider>().sharedMesh);
         // Two caps of 6 corners and 4 triangles, 6 side quads, each face with its own vertices.

@@ -33,6 +33,10 @@ namespace UnityEngine
             var n = new string[32];
             n[0] = "Default"; n[1] = "TransparentFX"; n[2] = "Ignore Raycast"; n[4] = "Water"; n[5] = "UI";
             n[9] = "Wall"; n[10] = "Pilon"; n[11] = "Plane";
+            // Layers that code asks for only by name (a scene puts objects on them): named as the
+            // keys return, the outline markers (PolylineEditor.cs:157/182), the view cube's faces
+            // (ViewCubeController.cs:81) and the move arrows that block selection (SelectionManager.cs:32).
+            n[28] = "din"; n[29] = "fyw"; n[30] = "fsg"; n[31] = "fpy";
             return n;
         }
         int mask;
