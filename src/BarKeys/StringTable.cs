@@ -1225,7 +1225,7 @@ namespace BarKeys
         public static string dvm() => "dvm";
         public static string dvn() => "dvn";
         public static string dvo() => "dvo";
-        public static string dxk() => "dxk";
+        public static string dxk() => "Plane"; // the layer PlaneHoleEditor.cs:624 puts slabs on (11), named "Plane" at NeuralClassifier.3.cs:73; the hole modes click it (PlaneHoleEditor.cs:250)
         public static string dxl() => "dxl";
         public static string dyf() => "dyf";
         public static string dyt() => "dyt_____"; // Substring(0, 8) compare at RebarCageBuilder.2.cs:36
@@ -1967,12 +1967,12 @@ namespace BarKeys
         public static string nj() => "nj";
         public static string nk() => "nk";
         public static string o() => "o";
-        public static string oa() => "oa";
-        public static string ob() => "ob";
+        public static string oa() => "Mouse X"; // the mouse axis that CameraController.cs:89 reads by name; moving the mouse cancels the orbit
+        public static string ob() => "Mouse Y"; // the mouse axis that CameraController.cs:90 reads by name
         public static string p() => "p";
         public static string Plane() => "Plane";
         public static string pm() => "pm__________"; // Substring(0, 12) compare at DistanceRecorder.2.cs:164
-        public static string pp() => "pp";
+        public static string pp() => "Mouse ScrollWheel"; // the wheel axis that CameraController.cs:95 reads by name
         public static string py() => "py";
         public static string PylonGroupName() => "PylonGroupName";
         public static string pz() => "pz__________"; // Substring(0, 12) compare at DxfExporter.cs:464
