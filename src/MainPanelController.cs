@@ -1486,11 +1486,12 @@ public class MainPanelController : MonoBehaviour
 
         foreach (FileInfo f in info)
         {
-            // The selected object's name must be the file name plus "(Clone)2". A button with any
-            // other suffix loads nothing here.
-            if (f.Name + "(Clone)2" == EventSystem.current.currentSelectedGameObject.name)
+            // The selected object's name must be the file name plus "2", the second child that the
+            // thumbnail loaders name. A button with any other suffix loads nothing here.
+            if (f.Name + "2" == EventSystem.current.currentSelectedGameObject.name)
             {
-                string fname = f.Name.Substring(0, f.Name.Length - 4);
+                // The name without its ".gm".
+                string fname = f.Name.Substring(0, f.Name.Length - 3);
 
                 GameObject.Find("Название модели 2 (2)").gameObject.GetComponent<Text>().text = fname;
 
@@ -1809,7 +1810,8 @@ public class MainPanelController : MonoBehaviour
         FileInfo[] info = dicInf.GetFiles("*.png");
         foreach (FileInfo f in info)
         {
-            if (f.Name + "(Clone)" == EventSystem.current.currentSelectedGameObject.name)
+            // The first child that the thumbnail loaders name: the file name plus "1".
+            if (f.Name + "1" == EventSystem.current.currentSelectedGameObject.name)
             {
                 f.Delete();
             }
@@ -2120,9 +2122,10 @@ public class MainPanelController : MonoBehaviour
         FileInfo[] info = dicInf.GetFiles("*.gm");
         foreach (FileInfo f in info)
         {
-            // Matching needs a selected UI object named the file name plus "(Clone)". With no
-            // match, nothing is deleted but the list is still rebuilt.
-            if (f.Name + "(Clone)" == EventSystem.current.currentSelectedGameObject.name)
+            // Matching needs a selected UI object named the file name plus "1", the first child that
+            // the thumbnail loaders name. With no match, nothing is deleted but the list is still
+            // rebuilt.
+            if (f.Name + "1" == EventSystem.current.currentSelectedGameObject.name)
             {
                 f.Delete();
             }
@@ -2575,9 +2578,9 @@ public class MainPanelController : MonoBehaviour
     /// </summary>
     public void SaveAnchorsToFile()
     {
-        if (!Directory.Exists(Application.persistentDataPath + "/MassiveOfSavedModels3"))
+        if (!Directory.Exists(Application.persistentDataPath + "/MassiveOfSavedModels"))
         {
-            Directory.CreateDirectory(Application.persistentDataPath + "/MassiveOfSavedModels3");
+            Directory.CreateDirectory(Application.persistentDataPath + "/MassiveOfSavedModels");
         }
 
         string _nameModelz = SaveInputField.GetComponent<Text>().text;
