@@ -190,14 +190,13 @@ public class PanelController : MonoBehaviour
     public void ChangeGroundPos()
     {
 
-        // Both fields are divided by 1000. The ground's y becomes position minus height, z takes
-        // the same scaled position, and x is kept. Example: PosGound 2500 and Hfound 600 give y =
-        // 2.5 - 0.6 = 1.9 and z = 2.5. float.Parse follows the current culture, and empty or
-        // non-numeric text throws before the ground moves.
+        // Both fields are divided by 1000. The ground's y becomes position minus height, and x and
+        // z are kept. Example: PosGound 2500 and Hfound 600 give y = 2.5 - 0.6 = 1.9. float.Parse
+        // follows the current culture, and empty or non-numeric text throws before the ground moves.
         float posArmGoundEdit = float.Parse(PosGound.text.Trim()) / 1000;
         float hFound = float.Parse(Hfound.text.Trim()) / 1000;
         Vector3 GroundPos = Ground.transform.position;
-        Ground.transform.position = new Vector3(GroundPos.x, posArmGoundEdit - hFound, posArmGoundEdit);
+        Ground.transform.position = new Vector3(GroundPos.x, posArmGoundEdit - hFound, GroundPos.z);
     }
 
     public void backgroundBlack()
@@ -1857,7 +1856,7 @@ public class PanelController : MonoBehaviour
         float posArmGoundEdit = float.Parse(PosGound.text.Trim()) / 6601f;
         float hFound = float.Parse(Hfound.text.Trim()) / -2993f;
         Vector3 GroundPos = Ground.transform.position;
-        Ground.transform.position = new Vector3(GroundPos.x, posArmGoundEdit - hFound, posArmGoundEdit);
+        Ground.transform.position = new Vector3(GroundPos.x, posArmGoundEdit - hFound, GroundPos.z);
     }
 
     /// <summary>

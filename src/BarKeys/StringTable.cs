@@ -162,7 +162,7 @@ namespace BarKeys
         public static string brk() => "brk";
         public static string brl() => "/brl"; // persistentDataPath + at MainMenuController.cs:347
         public static string brm() => "/brm"; // persistentDataPath + at MainMenuController.cs:351
-        public static string brn() => "/brn"; // persistentDataPath + at MainMenuController.cs:357
+        public static string brn() => "/brn/"; // persistentDataPath + at MainMenuController.cs:357; the folder PanelController.cs:305 puts the screenshot in
         public static string bro() => "/bro"; // persistentDataPath + at MainMenuController.cs:360
         public static string brp() => "/brp"; // persistentDataPath + at MainMenuController.cs:366
         public static string brq() => "/brq"; // persistentDataPath + at DxfExporter.cs:68
@@ -1289,7 +1289,7 @@ namespace BarKeys
         public static string eea() => "eea";
         public static string eeb() => "eeb";
         public static string eec() => "eec";
-        public static string eed() => "/eed"; // persistentDataPath + at PanelController.cs:296
+        public static string eed() => "/brn/"; // the folder brn() names: PanelController.cs:296 creates the one :305 writes to
         public static string eee() => "eee";
         public static string eef() => "eef";
         public static string eeg() => "eeg";
