@@ -1,0 +1,225 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using BarKeys;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class EditorScreensTests : Scene
+{
+    // The language file as the launcher's LanguageSelector writes it.
+    static void Language(int index) =>
+        Run("open LanguageSelector", "call Langvich.Dropdown.AddOptions a,b", $"set Langvich.Dropdown.value {index}",
+            "call LanguageSelector.RecordLangVal");
+
+    static GameObject Child(GameObject parent, string name, params Type[] components)
+    {
+        var go = new GameObject(name, components);
+        go.transform.parent = parent.transform;
+        return go;
+    }
+
+    [Fact]
+    public void ToolbarShowsOnePanelAtATimeUntilTheLicenceCheckComesBackRefused()
+    {
+        // A player of its own, as the gate's state lasts the process: it starts licensed and stays
+        // so while its first check is on the network; the stand-in licence server refuses it.
+        int port = StandIn.Server.FreePort();
+        StandIn.Server server = StandIn.Server.Start(port, DataPath);
+        string script = Path.Combine(DataPath, "toolbar.txt");
+        File.WriteAllLines(script, new[]
+        {
+            "open LanguageSelector", "open PanelController", "call PanelController.CloseEditLevelPos",
+            "call PanelController.OpenWallPanel", "get WallPanel.activeSelf", "get PipePanel.activeSelf",
+            "call PanelController.OpenPipePanel", "get WallPanel.activeSelf", "get PipePanel.activeSelf",
+            "call PanelController.OpenPipePanel", "get PipePanel.activeSelf",
+            "wait 2", "call PanelController.OpenWallPanel", "get WallPanel.activeSelf",
+        });
+        var start = new ProcessStartInfo("mono", $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Player.exe")}\" \"{script}\"")
+        {
+            UseShellExecute = false,
+            RedirectStandardOutput = true,
+        };
+        start.EnvironmentVariables["UNITY_PERSISTENT_DATA"] = DataPath;
+        start.EnvironmentVariables["UNITY_WEB_BASE"] = $"http://127.0.0.1:{port}/";
+        string output;
+        using (Process player = Process.Start(start))
+        {
+            output = player.StandardOutput.ReadToEnd();
+            player.WaitForExit();
+        }
+        server.Stop();
+
+        string[] got = output.Split('\n').Where(l => l.Contains(".activeSelf = ")).Select(l => l.Trim()).ToArray();
+        Assert.Equal(new[]
+        {
+            "WallPanel.activeSelf = True", "PipePanel.activeSelf = False",
+            "WallPanel.activeSelf = False", "PipePanel.activeSelf = True",
+            "PipePanel.activeSelf = False",
+            "WallPanel.activeSelf = False",
+        }, got);
+    }
+
+    [Fact]
+    public void ToolbarViewSettingsDeletesScreenshotAndMessages()
+    {
+        Language(1);
+        Run("new Cam Camera", "open PanelController", "set lightShadow.Light.shadows Hard",
+            "set Ground.transform.position 3,0,4", "set PosGound.TMP_InputField.text 2500", "set Hfound.TMP_InputField.text 600",
+            "set NumLevelBuildingSolver.TMP_InputField.text 007");
+        var panels = UnityEngine.Object.FindObjectOfType<PanelController>();
+        // A slab and a pylon as the modelling tools name them (prefix, time, random number).
+        var slab = GameObject.CreatePrimitive(PrimitiveType.Cube);
+        slab.name = StringTable.pm() + StringTable.nj() + "42";
+        var pylon = GameObject.CreatePrimitive(PrimitiveType.Cube);
+        pylon.name = StringTable.pz() + StringTable.nj() + "43";
+        // InfoPanel > Canvas > Name Panel > Panel > "Text (TMP) name", where messages go.
+        GameObject label = Child(Child(Child(Child(GameObject.Find("InfoPanel"), "Canvas"), "Name Panel"), "Panel"), "Text (TMP) name", typeof(TextMeshProUGUI));
+
+        Run("call PanelController.backgroundBlack");
+        Assert.Equal(Color.black, Camera.main.backgroundColor);
+        Run("call PanelController.SetBackgroundWhiteB", "call PanelController.OnOffShadow");
+        Assert.Equal(Color.white, Camera.main.backgroundColor);
+        Assert.Equal(LightShadows.None, panels.lightShadow.GetComponent<Light>().shadows);
+
+        Run("call PanelController.DeletePylons", "frames 1");
+        Assert.False(pylon);
+        Assert.True(slab);
+        // The delete flipped the shared flag, so the next swap puts the normal material back.
+        Run("call PanelController.ChangeMatPlane");
+        Assert.Same(panels.normalMaterial, slab.GetComponent<Renderer>().sharedMaterial);
+        Run("call PanelController.ChangeMatPlane");
+        Assert.Same(panels.transparentMaterial, slab.GetComponent<Renderer>().sharedMaterial);
+
+        Run("call PanelController.CaptureScreenShot", "call PanelController.InfoSaveCaptures",
+            "call PanelController.ChangeGroundPos", "call PanelController.ChangedNumLevel");
+        Assert.Single(Directory.GetFiles(DataPath + StringTable.eed()));
+        Assert.Equal(StringTable.edl(), label.GetComponent<TextMeshProUGUI>().text);
+        Vector3 ground = panels.Ground.transform.position;
+        Assert.Equal(new[] { 3f, 1.9f, 4f }, new[] { ground.x, ground.y, ground.z });
+        Assert.Equal("7", panels.NumLevelCreatePylon.text);
+    }
+
+    [Theory]
+    [InlineData("347", "340")]
+    [InlineData("805", "800")]
+    [InlineData("810", "edx")]
+    [InlineData("139", "edy")]
+    public void PylonLengthIsRoundedDownTo10AndOutOfRangeTextReplaced(string typed, string shown)
+    {
+        Run("open PanelController", $"set PilonLenth.TMP_InputField.text {typed}", "call PanelController.ChangedPilonLenth");
+        string expected = shown == "edx" ? StringTable.edx() : shown == "edy" ? StringTable.edy() : shown;
+        Assert.Equal(expected, GameObject.Find("PilonLenth").GetComponent<TMP_InputField>().text);
+    }
+
+    [Theory]
+    [InlineData(0)]
+    [InlineData(1)]
+    public void CaptionsAndTooltipsComeInTheSavedLanguage(int language)
+    {
+        Language(language);
+        Run("open DesignPanelController");
+        var captions = UnityEngine.Object.FindObjectOfType<DesignPanelController>();
+        Assert.Equal(new[] { StringTable.buk(), StringTable.bul() }[language], captions.SaveFile.text);
+        Assert.Equal(new[] { StringTable.cnd(), StringTable.cne() }[language], captions.Info2SSN.text);
+        Assert.Equal(new[] { StringTable.cjf(), StringTable.cjg() }[language], captions.TooltipButton1.GetComponent<TooltipHandler>().tooltipText);
+        Assert.Equal(new[] { StringTable.ckb(), StringTable.ckc() }[language], captions.TooltipButton12.GetComponent<TooltipHandler>().tooltipText);
+    }
+
+    // The labels and the list the main screen finds by name.
+    void MainScreen()
+    {
+        new GameObject("Название модели 2 (2)", typeof(Text));
+        new GameObject("Loaded Ckey 33333");
+        new GameObject("LoadPanelContent", typeof(RectTransform));
+        new GameObject("ES", typeof(EventSystem));
+        Run("open MainPanelController", "set MainPanelController.LoadPanel LoadPanelContent");
+    }
+
+    static GameObject Thumbnail(string name) => GameObject.Find("LoadPanelContent").GetComponentsInChildren<Transform>().Single(t => t.name == name).gameObject;
+
+    static void Select(GameObject button) => EventSystem.current.SetSelectedGameObject(button);
+
+    [Fact]
+    public void MainScreenSavesAModelListsLoadsAndDeletesIt()
+    {
+        MainScreen();
+        var pylon = new GameObject("Pilon Anchor for Save");
+        pylon.transform.position = new Vector3(1f, 0f, 2f);
+        foreach (var (axis, load) in new[] { ("X", "10"), ("Y", "20"), ("Z", "30") })
+            Child(pylon, "Pilon Load Data" + axis, typeof(Text)).GetComponent<Text>().text = load;
+        new GameObject("Wall Anchor for Save").transform.position = new Vector3(4f, 0f, 5f);
+        var joint = new GameObject("Pilon Joint for Save", typeof(LineRenderer)).GetComponent<LineRenderer>();
+        joint.SetPosition(0, new Vector3(1f, 0f, 2f));
+        joint.SetPosition(1, new Vector3(4f, 0f, 5f));
+        Run("set SaveInputField.Text.text house", "set InputScaleValue.InputField.text 0.5",
+            "call MainPanelController.SaveAnchorsToFile");
+        string file = Path.Combine(DataPath, "MassiveOfSavedModels", "house.gm");
+        Assert.True(File.Exists(file));
+
+        // A new session lists the file and loads it back through its thumbnail.
+        Run("load Main");
+        MainScreen();
+        Run("call MainPanelController.LoadStampImagesFromFolder");
+        Assert.Equal("house.gm", Thumbnail("house.gm3").GetComponent<Text>().text);
+        Select(Thumbnail("house.gm2"));
+        Run("call MainPanelController.LoadStats", "call MainPanelController.NameOfModel");
+
+        GameObject loaded = GameObject.Find("Pilon Anchor for Save");
+        Assert.Equal(new Vector3(1f, 0f, 2f), loaded.transform.position);
+        Assert.Equal(new[] { "10", "20", "30" }, new[] { "X", "Y", "Z" }.Select(a => loaded.transform.Find("Pilon Load Data" + a).GetComponent<Text>().text));
+        Assert.Equal(new Vector3(4f, 0f, 5f), GameObject.Find("Wall Anchor for Save").transform.position);
+        LineRenderer line = GameObject.Find("Pilon Joint for Save").GetComponent<LineRenderer>();
+        Assert.Equal(new[] { new Vector3(1f, 0f, 2f), new Vector3(4f, 0f, 5f) }, new[] { line.GetPosition(0), line.GetPosition(1) });
+        Assert.Equal("house", GameObject.Find("ReportName").GetComponent<InputField>().text);
+
+        // An existing model is not overwritten; its delete button removes the file and the list.
+        byte[] saved = File.ReadAllBytes(file);
+        loaded.transform.position = Vector3.zero;
+        Run("set SaveInputField.Text.text house", "set InputScaleValue.InputField.text 0.5", "call MainPanelController.SaveAnchorsToFile");
+        Assert.Equal(saved, File.ReadAllBytes(file));
+        Select(Thumbnail("house.gm1"));
+        Run("call MainPanelController.UpdateLoadModel", "frames 1");
+        Assert.False(File.Exists(file));
+        Assert.Equal(0, GameObject.Find("LoadPanelContent").transform.childCount);
+    }
+
+    [Fact]
+    public void PicturesAreListedAndTheSelectedOneDeleted()
+    {
+        Directory.CreateDirectory(Path.Combine(DataPath, "Gallery"));
+        foreach (string name in new[] { "a.png", "b.png" })
+            File.WriteAllBytes(Path.Combine(DataPath, "Gallery", name), new Texture2D(4, 2).EncodeToPNG());
+        new GameObject("Selectable 4", typeof(RectTransform));
+        new GameObject("ES", typeof(EventSystem));
+        Run("open MainPanelController");
+        Child(GameObject.Find("ImageGallery"), "Delete", typeof(Button));
+        Run("call MainPanelController.LoadGalleryFromDisk");
+        Transform gallery = GameObject.Find("GallaryPanel").transform;
+        Assert.Equal(new[] { "a.png1", "b.png1" }, Enumerable.Range(0, gallery.childCount).Select(i => gallery.GetChild(i).GetChild(0).name).OrderBy(n => n));
+        Assert.Equal(4, gallery.GetChild(0).GetComponent<RawImage>().texture.width);
+
+        Select(gallery.GetComponentsInChildren<Transform>().Single(t => t.name == "a.png1").gameObject);
+        Run("call MainPanelController.actionToButton", "frames 1");
+        Assert.Equal(new[] { "b.png" }, Directory.GetFiles(Path.Combine(DataPath, "Gallery")).Select(Path.GetFileName));
+        Transform rebuilt = GameObject.Find("Selectable 4").transform;
+        Assert.Equal("b.png1", rebuilt.GetChild(0).GetChild(0).name);
+        Assert.Equal(1, rebuilt.childCount);
+    }
+
+    [Fact]
+    public void RescaleMultipliesEveryUnderlayAcrossAndAlong()
+    {
+        Run("open MainPanelController", "set RescalePic.InputField.text 1.5");
+        var underlays = new[] { new GameObject("GM_Image"), new GameObject("GM_Image") };
+        underlays[0].transform.localScale = new Vector3(2f, 5f, 4f);
+        Run("call MainPanelController.RescaleFromInputScale", "call MainPanelController.RescaleFromInputScale");
+        Assert.Equal(new Vector3(4.5f, 1f, 9f), underlays[0].transform.localScale);
+        Assert.Equal(new Vector3(2.25f, 1f, 2.25f), underlays[1].transform.localScale);
+    }
+}
