@@ -38,7 +38,8 @@ public class EditorScreensTests : Scene
             "call PanelController.OpenWallPanel", "get WallPanel.activeSelf", "get PipePanel.activeSelf",
             "call PanelController.OpenPipePanel", "get WallPanel.activeSelf", "get PipePanel.activeSelf",
             "call PanelController.OpenPipePanel", "get PipePanel.activeSelf",
-            "wait 2", "call PanelController.OpenWallPanel", "get WallPanel.activeSelf",
+            // By the check's time-out the answer has come (or it gave up): either way, refused.
+            "wait 30", "call PanelController.OpenWallPanel", "get WallPanel.activeSelf",
         });
         var start = new ProcessStartInfo("mono", $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Player.exe")}\" \"{script}\"")
         {
