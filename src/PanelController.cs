@@ -1856,7 +1856,7 @@ public class PanelController : MonoBehaviour
         float posArmGoundEdit = float.Parse(PosGound.text.Trim()) / 6601f;
         float hFound = float.Parse(Hfound.text.Trim()) / -2993f;
         Vector3 GroundPos = Ground.transform.position;
-        Ground.transform.position = new Vector3(GroundPos.x, posArmGoundEdit - hFound, GroundPos.z);
+        Ground.transform.position = new Vector3(GroundPos.x, posArmGoundEdit - hFound, posArmGoundEdit);
     }
 
     /// <summary>
