@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using BarKeys;
@@ -27,43 +26,18 @@ public class EditorScreensTests : Scene
     [Fact]
     public void ToolbarShowsOnePanelAtATimeUntilTheLicenceCheckComesBackRefused()
     {
-        // A player of its own, as the gate's state lasts the process: it starts licensed and stays
-        // so while its first check is on the network; the stand-in licence server refuses it.
-        int port = StandIn.Server.FreePort();
-        StandIn.Server server = StandIn.Server.Start(port, DataPath);
-        string script = Path.Combine(DataPath, "toolbar.txt");
-        File.WriteAllLines(script, new[]
-        {
-            "open LanguageSelector", "open PanelController", "call PanelController.CloseEditLevelPos",
-            "call PanelController.OpenWallPanel", "get WallPanel.activeSelf", "get PipePanel.activeSelf",
-            "call PanelController.OpenPipePanel", "get WallPanel.activeSelf", "get PipePanel.activeSelf",
-            "call PanelController.OpenPipePanel", "get PipePanel.activeSelf",
-            // By the check's time-out the answer has come (or it gave up): either way, refused.
-            "wait 30", "call PanelController.OpenWallPanel", "get WallPanel.activeSelf",
-        });
-        var start = new ProcessStartInfo("mono", $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Player.exe")}\" \"{script}\"")
-        {
-            UseShellExecute = false,
-            RedirectStandardOutput = true,
-        };
-        start.EnvironmentVariables["UNITY_PERSISTENT_DATA"] = DataPath;
-        start.EnvironmentVariables["UNITY_WEB_BASE"] = $"http://127.0.0.1:{port}/";
-        string output;
-        using (Process player = Process.Start(start))
-        {
-            output = player.StandardOutput.ReadToEnd();
-            player.WaitForExit();
-        }
-        server.Stop();
+        // The gate starts licensed and stays so while its first check is on the network.
+        Run("open LanguageSelector", "open PanelController", "call PanelController.CloseEditLevelPos", "call PanelController.OpenWallPanel");
+        var panels = UnityEngine.Object.FindObjectOfType<PanelController>();
+        Assert.Equal(new[] { true, false }, new[] { panels.WallPanel.activeSelf, panels.PipePanel.activeSelf });
+        Run("call PanelController.OpenPipePanel");
+        Assert.Equal(new[] { false, true }, new[] { panels.WallPanel.activeSelf, panels.PipePanel.activeSelf });
+        Run("call PanelController.OpenPipePanel");
+        Assert.False(panels.PipePanel.activeSelf);
 
-        string[] got = output.Split('\n').Where(l => l.Contains(".activeSelf = ")).Select(l => l.Trim()).ToArray();
-        Assert.Equal(new[]
-        {
-            "WallPanel.activeSelf = True", "PipePanel.activeSelf = False",
-            "WallPanel.activeSelf = False", "PipePanel.activeSelf = True",
-            "PipePanel.activeSelf = False",
-            "WallPanel.activeSelf = False",
-        }, got);
+        // By the check's time-out the stand-in server's refusal has come (or the check gave up).
+        Run("wait 30", "call PanelController.OpenWallPanel");
+        Assert.False(panels.WallPanel.activeSelf);
     }
 
     [Fact]
