@@ -702,11 +702,23 @@ public partial class DistanceRecorder : MonoBehaviour
         // position.
         return objects.OrderBy(m => Vector3.Distance(m.transform.position, target.transform.position)).ToList()[index];
     }
-    // Renamed from RunAnalysis, the name the public handler in DistanceRecorder.cs holds. The body
-    // of its routine (AnalysisRoutine) stands nowhere in src.
+    // Renamed from RunAnalysis, the name the public handler in DistanceRecorder.cs holds. The
+    // routine runs that handler's three timed stages, but waits for each classification half to
+    // finish before the next stage, so the logs time the whole of each stage.
     IEnumerator RunAnalysisRoutine()
     {
-        throw new NotImplementedException();
+        startTime = DateTime.UtcNow;
+        var results = new List<int>();
+        var collectedTime = DateTime.UtcNow;
+        Debug.Log(((int)(collectedTime - startTime).TotalSeconds).ToString() + S.qk());
+        yield return StartCoroutine(BuildRoutine(results, 0, samplePoints.Count / 2));
+        yield return StartCoroutine(BuildRoutine(results, samplePoints.Count / 2, samplePoints.Count));
+        var builtTime = DateTime.UtcNow;
+        Debug.Log(((int)(builtTime - collectedTime).TotalSeconds).ToString() + S.ql());
+        var distances = new List<int>();
+        ComputeNodeDistances(distances, 0, samplePoints.Count);
+        Debug.Log(((int)(DateTime.UtcNow - builtTime).TotalSeconds).ToString() + S.qm());
+        ClearResults(results);
     }
 
     GameObject NthClosestToPosition(List<GameObject> objects, Vector3 origin, int index)

@@ -522,7 +522,7 @@ public partial class DistanceRecorder : MonoBehaviour
     /// Same sheet layout and slicing rules as ReadMatrixSheets: "x-rows-cols" names, one entry per
     /// row, empty cells as 0, and sheets sliced consecutively by declared row count.
     /// </summary>
-    private List<double[,]> ReadMatrixSheetsDefault(string Path)
+    internal List<double[,]> ReadMatrixSheetsDefault(string Path)
     {
         List<double[,]> doubles = new List<double[,]>();
         List<string> SheetName = new List<string>();

@@ -498,10 +498,10 @@ public partial class DistanceRecorder : MonoBehaviour
         {
             if (go.name.Length < 40)
             {
-                // A length of at least 12 keeps Substring(0, 12) from throwing.
+                // A length of at least 12 keeps the prefix Substring from throwing.
                 if (go.name.Length > 11)
                 {
-                    if (go.name.Substring(0, 12) == "ЛЭП")
+                    if (go.name.Substring(0, 3) == "ЛЭП")
                     {
                         List<GameObject> pylonline = new List<GameObject>();
                         pylonline.Add(go);
@@ -585,7 +585,7 @@ public partial class DistanceRecorder : MonoBehaviour
             {
                 if (go.name.Length > 11)
                 {
-                    if (go.name.Substring(0, 12) == "Кабель")
+                    if (go.name.Substring(0, 6) == "Кабель")
                     {
                         List<GameObject> pylonline = new List<GameObject>();
                         pylonline.Add(go);

@@ -22,9 +22,9 @@ using Double = System.Double;
             foreach (GameObject gameObject in allObjects)
             {
                 // The length check keeps Substring(0, 6) from throwing on names shorter than six
-                // characters. Only objects whose name starts with "newRay" are removed here, which
-                // are the markers and labels.
-                if (gameObject.name.Length>5 && gameObject.name.Substring(0,6) == "newRay")
+                // characters. The markers and labels ("newRay") and the ray lines of the last
+                // build are removed, so that a line looked up by its name is the current one.
+                if (gameObject.name.Length>5 && (gameObject.name.Substring(0,6) == "newRay" || gameObject.name.StartsWith("Line1(") || gameObject.name.StartsWith("Line_0(") || gameObject.name.StartsWith("Line_2(")))
                 {
                     Destroy(gameObject);
                 }

@@ -289,12 +289,38 @@ public partial class NeuralClassifier : MonoBehaviour
 	}
 	/// <summary>
 	/// Takes the 48 line lengths in the order calculateNN2 passes them and returns the class index
-	/// (0 stop, 1-4 a move) and its confidence as a whole percent. No weights for it stand in src.
+	/// (0 stop, 1-4 a move) and its confidence as a whole percent. The network is read once, as
+	/// DistanceRecorder reads its own: a workbook persistentDataPath/excels/NeuralClassifier.xlsx of
+	/// "x-rows-cols" sheets in layer order, 48 rows in the first and 5 columns in the last, no
+	/// biases. Each layer is Swish of its weighted sums, and the last output equal to the maximum
+	/// wins, its value times 100 truncated being the percent, as in DistanceRecorder.Predict.
 	/// </summary>
 	List<int> Classify (params double[] lengths)
 	{
-		throw new NotImplementedException ();
+		if (classifierLayers == null) {
+			classifierLayers = new DistanceRecorder ().ReadMatrixSheetsDefault (nameof (NeuralClassifier));
+		}
+		double[] values = lengths;
+		foreach (double[,] layer in classifierLayers) {
+			double[] next = new double[layer.GetLength (1)];
+			for (int i = 0; i < next.Length; i++) {
+				double sum = 0;
+				for (int j = 0; j < layer.GetLength (0); j++) {
+					sum += layer [j, i] * values [j];
+				}
+				next [i] = DistanceRecorder.Swish (sum);
+			}
+			values = next;
+		}
+		int best = 0;
+		for (int i = 1; i < values.Length; i++) {
+			if (values [i] >= values [best]) {
+				best = i;
+			}
+		}
+		return new List<int> { best, (int)(values [best] * 100) };
 	}
+	private List<double[,]> classifierLayers;
 	IEnumerator IterationRoutine ()
 	{
 		// Both values are read once at the start, so edits to IterNum or TimeIter do not affect a
