@@ -540,12 +540,72 @@ public partial class PylonBuilder : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The creep factor of the BetonKlass class, which the solver takes as Fibcr. Its table stands
-	/// only as GetConcreteClassFactor, whose numbers are scrambled, so it is not joined yet.
+	/// The creep factor of the BetonKlass class, which the solver takes as Fibcr (El = 3.25E+06 / (1
+	/// + Fibcr)). GetConcreteClassFactor holds the same fourteen classes, B15 to B100 as in
+	/// GetSupplierConcreteStrength, with scrambled numbers; these are the SP 63 creep factors of
+	/// those classes. Text that matches no entry returns 0.
 	/// </summary>
 	private float bom()
 	{
-		throw new System.NotImplementedException();
+		float a = 0f;
+		string text = BetonKlass.options[BetonKlass.value].text.Trim();
+		if (text == BarKeys.StringTable.eme())
+		{
+			a = 2.4f;
+		}
+		if (text == BarKeys.StringTable.emf())
+		{
+			a = 2f;
+		}
+		if (text == BarKeys.StringTable.emg())
+		{
+			a = 1.8f;
+		}
+		if (text == BarKeys.StringTable.emh())
+		{
+			a = 1.6f;
+		}
+		if (text == BarKeys.StringTable.emi())
+		{
+			a = 1.5f;
+		}
+		if (text == BarKeys.StringTable.emj())
+		{
+			a = 1.4f;
+		}
+		if (text == BarKeys.StringTable.emk())
+		{
+			a = 1.3f;
+		}
+		if (text == BarKeys.StringTable.eml())
+		{
+			a = 1.2f;
+		}
+		if (text == BarKeys.StringTable.emm())
+		{
+			a = 1.1f;
+		}
+		if (text == BarKeys.StringTable.emn())
+		{
+			a = 1f;
+		}
+		if (text == BarKeys.StringTable.emo())
+		{
+			a = 1f;
+		}
+		if (text == BarKeys.StringTable.emp())
+		{
+			a = 1f;
+		}
+		if (text == BarKeys.StringTable.emq())
+		{
+			a = 1f;
+		}
+		if (text == BarKeys.StringTable.emr())
+		{
+			a = 1f;
+		}
+		return a;
 	}
 
 	public void StartOptimizeRoutine()

@@ -195,13 +195,88 @@ public partial class PylonBuilder : MonoBehaviour
     /// <summary>
     /// The section solver: fills a JobSolvePilon from the panel, runs FindOptimalDesign with these
     /// bounds, shows the result and writes width, length, bar count and bar diameter back to the
-    /// fields. It throws when no draw passes, and the callers catch that and paint NoOptimalMat.
-    /// Its body stands only as RunPilonCalculation and CalculatePylonLoads, whose numbers are
-    /// scrambled, so it is not joined yet.
+    /// fields. It throws when no draw passes (Min of an empty list), and the callers catch that
+    /// and paint NoOptimalMat. The row is [ProcArm, Nmax, DefArm, Beta, Mmax, h, b, n, d,
+    /// punching]; h is the width field and b the length field, both in metres.
     /// </summary>
     void boo(int iterations, float minProcArm, float minNmax, float maxNmax, float minWidth, float maxWidth, float minHeight, float maxHeight, int designMode)
     {
-        throw new NotImplementedException();
+        // Section depths from 0.2 to 3 m in 50 mm steps. An integer count of millimetres over 1000
+        // rounds to the same float as the width field parsed and divided, so a fixed depth
+        // (minHeight = maxHeight) is found in the list.
+        List<float> h = new List<float>();
+        for (int mm = 200; mm <= 3000; mm += 50)
+        {
+            h.Add(mm / 1000f);
+        }
+
+        // The order is fixed: minWidth first, then maxWidth.
+        List<float> b = new List<float>();
+        b.Add(minWidth);
+        b.Add(maxWidth);
+
+        // Bar diameters in metres, 12 to 40 mm.
+        List<float> DarmList = new List<float>();
+        DarmList.Add(0.012f);
+        DarmList.Add(0.014f);
+        DarmList.Add(0.016f);
+        DarmList.Add(0.018f);
+        DarmList.Add(0.02f);
+        DarmList.Add(0.022f);
+        DarmList.Add(0.025f);
+        DarmList.Add(0.028f);
+        DarmList.Add(0.032f);
+        DarmList.Add(0.036f);
+        DarmList.Add(0.04f);
+
+        // Bars per face, 2 to 25.
+        List<int> NarmList = new List<int>();
+        for (int n = 2; n <= 25; n++)
+        {
+            NarmList.Add(n);
+        }
+
+        JobSolvePilon job = new JobSolvePilon();
+
+        // float.Parse throws on empty or non-numeric text, before any field is changed.
+        job.HP = float.Parse(hightPilon.text.Trim()) / 1000f;
+        job.CoverDepth = float.Parse(thiknesPilon.text.Trim()) / 1000f;
+        job.ArmPercentLimit = float.Parse(angleOfRotation.text.Trim());
+        job.BarDiameterTier1 = float.Parse(DiamRebarTrans1.text.Trim()) / 1000f;
+        job.STR1 = float.Parse(StepTransRein1.text.Trim()) / 1000f;
+        job.EccentricityBase = float.Parse(Excentrisitet.text.Trim()) / 1000f;
+        job.Fibcr = bom();
+        job.AxialForce = float.Parse(AxialForceInput.text.Trim());
+        job.BendingMoment = float.Parse(bendingMoment.text.Trim());
+        job.Rs = GetRebarStrength();
+        job.Rb = GetConcreteStrength();
+        job.hlist = h;
+        job.blist = b;
+        job.Darm = DarmList;
+        job.Narm = NarmList;
+        job.NumLevel = float.Parse(NumLevel.text.Trim());
+        job.Hplite = float.Parse(PlateH.text.Trim()) / 1000f;
+        job.RbtPliti = GetSupplierConcreteStrength();
+        job.Karkasi = KarkasiProdav.value;
+
+        List<float> ResList = job.FindOptimalDesign(iterations, minProcArm, minNmax, maxNmax, minWidth, maxWidth, minHeight, maxHeight, designMode);
+
+        CameraController RIP = new CameraController();
+        // Only modes 0 and 1 show a message. Any other mode still writes the results below.
+        if (calculationMode == 0)
+        {
+            StartCoroutine(RIP.ShowMessage(InfoPanel, BarKeys.StringTable.eoz() + System.Math.Round(ResList[1], 3) + BarKeys.StringTable.epa() + System.Math.Round(ResList[2], 3) + BarKeys.StringTable.epb()
+                + System.Math.Round(ResList[3], 3) + BarKeys.StringTable.epc() + System.Math.Round(ResList[0], 2) + BarKeys.StringTable.epd() + System.Math.Round(ResList[4], 3) + BarKeys.StringTable.epe(),
+                5000f));
+        }
+        if (calculationMode == 1)
+        {
+            StartCoroutine(RIP.ShowMessage(InfoPanel, BarKeys.StringTable.epf() + System.Math.Round(ResList[1], 3) + BarKeys.StringTable.epg() + System.Math.Round(ResList[2], 3) + BarKeys.StringTable.eph() + System.Math.Round(ResList[3], 3) + BarKeys.StringTable.epi() + System.Math.Round(ResList[0], 2) + BarKeys.StringTable.epj() + System.Math.Round(ResList[4], 3) + BarKeys.StringTable.epk(), 5000f));
+        }
+        widthPilon.text = System.Math.Round(ResList[5] * 1000).ToString();
+        lengthPilon.text = System.Math.Round(ResList[6] * 1000).ToString();
+        numRebarX.text = System.Math.Round(ResList[7]).ToString();
+        DiamRebarX.text = System.Math.Round(ResList[8] * 1000).ToString();
     }
 
     /// <summary>

@@ -242,17 +242,20 @@ public partial class PylonBuilder : MonoBehaviour
     }
 
     /// <summary>
-    /// The single solver that StartSolve and RunSolverCheck start when BetonOptimOnOff is off. No
-    /// body for it stands in the pieces.
+    /// The solver that StartSolve and RunSolverCheck start when BetonOptimOnOff is off: it waits
+    /// for the next frame, so the solver background shows, then runs SelectedToggle, which solves
+    /// the lowest pylons on their own records and gives the upper ones the section below.
     /// </summary>
     IEnumerator WaitNextFrameSolvePilon()
     {
-        throw new System.NotImplementedException();
+        yield return null;
+        yield return SelectedToggle();
     }
 
     /// <summary>
-    /// The iterator of OptimizeConcreteRoutine, the run with concrete optimisation. No body for it
-    /// stands in the pieces, so its first step throws.
+    /// The iterator of OptimizeConcreteRoutine, the run with concrete optimisation (BetonOptimOnOff
+    /// on): step 0 waits for the next frame, step 1 hands on SelectedToggle, whose BetonOptimOnOff
+    /// branch keeps each lowest pylon's section and optimises its bars.
     /// </summary>
     private sealed class OptimizeIterator : IEnumerator<object>, IEnumerator, System.IDisposable
     {
@@ -271,12 +274,22 @@ public partial class PylonBuilder : MonoBehaviour
 
         bool IEnumerator.MoveNext()
         {
-            if (state != 0)
+            switch (state)
             {
-                return false;
+                case 0:
+                    state = -1;
+                    current = null;
+                    state = 1;
+                    return true;
+                case 1:
+                    state = -1;
+                    current = Owner.SelectedToggle();
+                    state = 2;
+                    return true;
+                default:
+                    state = -1;
+                    return false;
             }
-            state = -1;
-            throw new System.NotImplementedException();
         }
 
         object IEnumerator<object>.Current

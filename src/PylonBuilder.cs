@@ -621,13 +621,208 @@ public partial class PylonBuilder : MonoBehaviour
 
     /// <summary>
     /// Builds the pylon at the point from the panel inputs as BuildPylon lays it out: the concrete
-    /// block, the bars and the stirrup rings merged into one mesh under a pz() root with the record
-    /// child, namePylon set to the root's name. BuildPylon, BuildPylon2 and BuildPylon3 have
-    /// scrambled numbers, so it is not joined yet.
+    /// block, the corner and intermediate bars and the stirrup rings as temporary primitives,
+    /// merged into one mesh under a pz() root with the ';' record child that
+    /// RenameAndRefreshElements, Update and RebarCalculator read. Lengths are entered in
+    /// millimetres, so 400 becomes 0.4.
     /// </summary>
-    GameObject boe(Vector3 point)
+    GameObject boe(Vector3 pyloos)
     {
-        throw new NotImplementedException();
+        float KK = float.Parse(ZcoordPilon.text.Trim());
+        // Only the height comes from the input field. The x and z of the given point are kept.
+        pyloos = new Vector3(pyloos.x, KK / 1000f, pyloos.z);
+        float sizeX = float.Parse(widthPilon.text.Trim()) / 1000f;
+        float sizeZ = float.Parse(lengthPilon.text.Trim()) / 1000f;
+        float hightPilon1 = float.Parse(hightPilon.text.Trim()) / 1000f;
+        float thiknesPilon1 = float.Parse(thiknesPilon.text.Trim()) / 1000f;
+        float AnglPilon = float.Parse(angleOfRotation.text.Trim());
+        int numRebX = int.Parse(numRebarX.text.Trim());
+        float diamRebarX = float.Parse(DiamRebarX.text.Trim()) / 1000f;
+        float diamRebarTra = float.Parse(DiamRebarTrans1.text.Trim()) / 1000f;
+        float shagRebar = float.Parse(StepTransRein1.text.Trim()) / 1000f;
+
+        List<GameObject> listObj = new List<GameObject>();
+
+        // The parts are built standing on y = 0; the merged mesh is lifted to the pylon's level
+        // below.
+        GameObject pylons = GameObject.CreatePrimitive(PrimitiveType.Cube);
+        pylons.name = BarKeys.StringTable.eib();
+        pylons.transform.position = new Vector3(pyloos.x, hightPilon1 / 2f, pyloos.z);
+        pylons.transform.localScale = new Vector3(sizeX, hightPilon1, sizeZ);
+        pylons.GetComponent<Renderer>().material = PylonMat;
+        listObj.Add(pylons);
+
+        int ResolutionSection = 0;
+        if (ArmOnOff.isOn)
+        {
+            PrimitiveType typeSet = PrimitiveType.Cylinder;
+            if (ArmOptim.isOn)
+            {
+                typeSet = PrimitiveType.Cube;
+                ResolutionSection = 1;
+            }
+            if (!ArmOptim.isOn)
+            {
+                typeSet = PrimitiveType.Cylinder;
+                ResolutionSection = 2;
+            }
+
+            // The bars run the full height, the length RebarCalculator takes from the collider.
+            // Each sits inside the cover at a corner of the section.
+            float barX = sizeX / 2f - thiknesPilon1 - diamRebarX / 2f;
+            float barZ = sizeZ / 2f - thiknesPilon1 - diamRebarX / 2f;
+            float[,] corners = { { -barX, -barZ }, { barX, barZ }, { -barX, barZ }, { barX, -barZ } };
+            for (int c = 0; c < 4; c++)
+            {
+                GameObject MainRebar = GameObject.CreatePrimitive(typeSet);
+                MainRebar.name = BarKeys.StringTable.eic();
+                MainRebar.transform.position = new Vector3(pyloos.x + corners[c, 0], hightPilon1 / 2f, pyloos.z + corners[c, 1]);
+                MainRebar.transform.localScale = new Vector3(diamRebarX, hightPilon1 / ResolutionSection, diamRebarX);
+                MainRebar.GetComponent<Renderer>().material = RebarMat;
+                listObj.Add(MainRebar);
+            }
+
+            // The spacing between the corner bars of a face, centre to centre.
+            float ShagMeg = 0f;
+            if (numRebX > 2)
+            {
+                ShagMeg = (sizeX - diamRebarX - thiknesPilon1 * 2f) / (numRebX - 1);
+            }
+            for (int oooo = 0; oooo < numRebX - 1; oooo++)
+            {
+                GameObject MainRebarXx = GameObject.CreatePrimitive(typeSet);
+                MainRebarXx.name = BarKeys.StringTable.eic();
+                MainRebarXx.transform.position = new Vector3(pyloos.x - barX + ShagMeg * (oooo + 1), hightPilon1 / 2f, pyloos.z - barZ);
+                MainRebarXx.transform.localScale = new Vector3(diamRebarX, hightPilon1 / ResolutionSection, diamRebarX);
+                MainRebarXx.GetComponent<Renderer>().material = RebarMat;
+                listObj.Add(MainRebarXx);
+
+                GameObject MainRebarXz = GameObject.CreatePrimitive(typeSet);
+                MainRebarXz.name = BarKeys.StringTable.eic();
+                MainRebarXz.transform.position = new Vector3(pyloos.x - barX + ShagMeg * (oooo + 1), hightPilon1 / 2f, pyloos.z + barZ);
+                MainRebarXz.transform.localScale = new Vector3(diamRebarX, hightPilon1 / ResolutionSection, diamRebarX);
+                MainRebarXz.GetComponent<Renderer>().material = RebarMat;
+                listObj.Add(MainRebarXz);
+            }
+
+            // One stirrup ring is four legs laid round the bars, outside them: the top ring under
+            // the cover, then one ring every step from the base. The cast truncates, so 3000 / 200
+            // gives 15 rings, and rings are made only when that count is above 1.
+            int KeyVert = (int)(hightPilon1 / shagRebar);
+            List<float> ringLevels = new List<float>();
+            ringLevels.Add(hightPilon1 - thiknesPilon1);
+            if (KeyVert > 1)
+            {
+                for (int f = 0; f < KeyVert; f++)
+                {
+                    ringLevels.Add((f + 1) * shagRebar);
+                }
+            }
+            float ringX = sizeX / 2f - thiknesPilon1 + diamRebarTra / 2f;
+            float ringZ = sizeZ / 2f - thiknesPilon1 + diamRebarTra / 2f;
+            foreach (float level in ringLevels)
+            {
+                for (int side = -1; side <= 1; side += 2)
+                {
+                    // Legs along x lie on the two z faces: turned from the vertical onto z, then
+                    // onto x.
+                    GameObject HorisRebar = GameObject.CreatePrimitive(typeSet);
+                    HorisRebar.name = BarKeys.StringTable.eii();
+                    HorisRebar.transform.localScale = new Vector3(diamRebarTra, sizeX / ResolutionSection - thiknesPilon1, diamRebarTra);
+                    HorisRebar.GetComponent<Renderer>().material = RebarMat;
+                    HorisRebar.transform.RotateAround(pyloos, Vector3.left, 90f);
+                    HorisRebar.transform.RotateAround(pyloos, Vector3.up, 90f);
+                    HorisRebar.transform.position = new Vector3(pyloos.x, level, pyloos.z + side * ringZ);
+                    listObj.Add(HorisRebar);
+
+                    // Legs along z lie on the two x faces.
+                    GameObject HorisRebar2 = GameObject.CreatePrimitive(typeSet);
+                    HorisRebar2.name = BarKeys.StringTable.eii();
+                    HorisRebar2.transform.localScale = new Vector3(diamRebarTra, sizeZ / ResolutionSection - thiknesPilon1, diamRebarTra);
+                    HorisRebar2.GetComponent<Renderer>().material = RebarMat;
+                    HorisRebar2.transform.RotateAround(pyloos, Vector3.left, 90f);
+                    HorisRebar2.transform.position = new Vector3(pyloos.x + side * ringX, level, pyloos.z);
+                    listObj.Add(HorisRebar2);
+                }
+            }
+        }
+
+        // The concrete takes a light grey with a little noise, the bars combolor[1]; the stirrups
+        // keep the default colour.
+        CombineInstance[] combine = new CombineInstance[listObj.Count];
+        List<Color> combolor = new List<Color>();
+        combolor.Add(new Color(0.75f, 0.75f, 0.75f));
+        combolor.Add(new Color(0.8f, 0.2f, 0.1f));
+        for (int i = 0; i < listObj.Count; i++)
+        {
+            MeshFilter mf = listObj[i].GetComponent<MeshFilter>();
+            Color[] cols = new Color[mf.mesh.vertices.Length];
+            for (int k = 0; k < mf.mesh.vertices.Length; k++)
+            {
+                if (listObj[i].name == BarKeys.StringTable.eib())
+                {
+                    cols[k] = new Color(UnityEngine.Random.Range(0.7f, 0.8f), UnityEngine.Random.Range(0.7f, 0.8f), UnityEngine.Random.Range(0.7f, 0.8f));
+                }
+                if (listObj[i].name == BarKeys.StringTable.eic())
+                {
+                    cols[k] = combolor[1];
+                }
+            }
+            combine[i].mesh = mf.mesh;
+            combine[i].transform = mf.transform.localToWorldMatrix;
+            combine[i].mesh.colors = cols;
+        }
+        GameObject NewCumulMesh = new GameObject(BarKeys.StringTable.eis());
+        NewCumulMesh.isStatic = true;
+        MeshRenderer mrW = NewCumulMesh.AddComponent<MeshRenderer>();
+        mrW.material = CombineMat;
+        MeshFilter mar = NewCumulMesh.AddComponent(typeof(MeshFilter)) as MeshFilter;
+        mar.mesh = new Mesh();
+        mar.mesh.indexFormat = IndexFormat.UInt32;
+        NewCumulMesh.GetComponent<MeshFilter>().mesh.CombineMeshes(combine);
+        NewCumulMesh.layer = 23;
+        // Fitted to the combined bounds; its size and centre height go to the root below.
+        BoxCollider collider = NewCumulMesh.AddComponent<BoxCollider>();
+        NewCumulMesh.transform.position = new Vector3(NewCumulMesh.transform.position.x, pyloos.y, NewCumulMesh.transform.position.z);
+
+        // The root is named as RenameAndRefreshElements names a copy: the readers take roots of
+        // fewer than 34 characters.
+        GameObject mainObject = new GameObject(BarKeys.StringTable.pz() + System.DateTime.Now.ToString(BarKeys.StringTable.nj()) + UnityEngine.Random.Range(1, 9999).ToString());
+        // Layer 23 is the one PylonBuilder.Update and ViewCubeController mask by dxk().
+        mainObject.layer = 23;
+        mainObject.isStatic = true;
+        mainObject.transform.position = new Vector3(pyloos.x, pyloos.y, pyloos.z);
+        NewCumulMesh.transform.parent = mainObject.transform;
+        mainObject.AddComponent<BoxCollider>();
+        mainObject.GetComponent<BoxCollider>().center = new Vector3(0f, collider.center.y, 0f);
+        mainObject.GetComponent<BoxCollider>().size = collider.size;
+        Destroy(collider);
+
+        namePylon.GetComponent<TMPro.TextMeshProUGUI>().text = mainObject.name;
+
+        mainObject.transform.RotateAround(pyloos, Vector3.up, AnglPilon);
+
+        // Child 1: the record, the x and z in whole millimetres and the input texts as typed.
+        GameObject TEKI = new GameObject();
+        TEKI.transform.parent = mainObject.transform;
+        TEKI.name = mainObject.name + BarKeys.StringTable.qr() + Math.Round((double)(pyloos.x * 1000f)).ToString().Trim()
+                                    + BarKeys.StringTable.qr() + Math.Round((double)(pyloos.z * 1000f)).ToString().Trim()
+                                    + BarKeys.StringTable.qr() + ZcoordPilon.text.Trim()
+                                    + BarKeys.StringTable.qr() + widthPilon.text.Trim()
+                                    + BarKeys.StringTable.qr() + lengthPilon.text.Trim()
+                                    + BarKeys.StringTable.qr() + hightPilon.text.Trim()
+                                    + BarKeys.StringTable.qr() + thiknesPilon.text.Trim()
+                                    + BarKeys.StringTable.qr() + angleOfRotation.text.Trim()
+                                    + BarKeys.StringTable.qr() + numRebarX.text.Trim()
+                                    + BarKeys.StringTable.qr() + DiamRebarX.text.Trim()
+                                    + BarKeys.StringTable.qr() + DiamRebarTrans1.text.Trim()
+                                    + BarKeys.StringTable.qr() + StepTransRein1.text.Trim()
+                                    + BarKeys.StringTable.qr() + AxialForceInput.text.Trim();
+        foreach (GameObject obj in listObj)
+        {
+            Destroy(obj);
+        }
+        return mainObject;
     }
 
     /// <summary>

@@ -33,6 +33,8 @@ namespace UnityEngine
             var n = new string[32];
             n[0] = "Default"; n[1] = "TransparentFX"; n[2] = "Ignore Raycast"; n[4] = "Water"; n[5] = "UI";
             n[9] = "Wall"; n[10] = "Pilon"; n[11] = "Plane";
+            // PylonBuilder.boe puts pylon roots on 23, which PylonBuilder.Update masks by dxk().
+            n[23] = "dxk"; // BarKeys.StringTable.dxk()
             return n;
         }
         int mask;
