@@ -773,7 +773,9 @@ public partial class PylonBuilder : MonoBehaviour
 				}
 				else
 				{
-					ProcArmAndReinBrsOpt(20, num2, 0.7f, 0.75f, 0.2f, 0.2f, 0.2f, 3f, 1);
+					// The length stays the column's own, as in ModifiPilon and SelectedToggle.
+					float length = float.Parse(lengthPilon.text.Trim()) / 1000f;
+					ProcArmAndReinBrsOpt(20, num2, 0.7f, 0.75f, length, length, 0.2f, 3f, 1);
 				}
 				ApplyPylonParameters();
 				list5.Add(float.Parse(widthPilon.text.Trim()) / 1000f);
