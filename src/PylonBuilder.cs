@@ -706,8 +706,9 @@ public partial class PylonBuilder : MonoBehaviour
             }
 
             // One stirrup ring is four legs laid round the bars, outside them: the top ring under
-            // the cover, then one ring every step from the base. The cast truncates, so 3000 / 200
-            // gives 15 rings, and rings are made only when that count is above 1.
+            // the cover, then one ring every step from the cover above the base. The cast
+            // truncates, so 3000 / 200 gives 15 rings, and rings are made only when that count is
+            // above 1.
             int KeyVert = (int)(hightPilon1 / shagRebar);
             List<float> ringLevels = new List<float>();
             ringLevels.Add(hightPilon1 - thiknesPilon1);
@@ -715,7 +716,7 @@ public partial class PylonBuilder : MonoBehaviour
             {
                 for (int f = 0; f < KeyVert; f++)
                 {
-                    ringLevels.Add((f + 1) * shagRebar);
+                    ringLevels.Add(thiknesPilon1 + f * shagRebar);
                 }
             }
             float ringX = sizeX / 2f - thiknesPilon1 + diamRebarTra / 2f;

@@ -24,6 +24,9 @@ public abstract class Scene : IDisposable
         // comes back (from the server, which refuses).
         foreach (var (field, value) in new (string, object)[] { ("_licensed", true), ("_lastCheck", 0f), ("_busy", false) })
             typeof(LicenseGate).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
+        // The check runner outlives scene loads: a check of an earlier test must not come back in this one.
+        foreach (MonoBehaviour runner in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>(true))
+            if (runner.GetType().Name == "LicensePingRunner") UnityEngine.Object.DestroyImmediate(runner.gameObject);
         ServerPath = Path.Combine(DataPath, "server");
         Directory.CreateDirectory(ServerPath);
         int port = StandIn.Server.FreePort();
