@@ -1,16 +1,22 @@
-using System;
+using UnityEngine;
 
 namespace ProceduralPrimitivesUtil
 {
-    /// <summary>
-    /// Added by ProceduralPrimitiveFactory for ProceduralPrimitiveType.Plane. No caller sets its shape
-    /// yet, so its fields and its BuildShape are still to be written.
-    /// </summary>
     public class Plane : ProceduralMeshBase
     {
+
+        public float width = 1f;
+        public float length = 1f;
+
         protected override void BuildShape()
         {
-            throw new NotImplementedException();
+            //check values
+            width = Mathf.Clamp(width, 0.00001f, 10000f);
+            length = Mathf.Clamp(length, 0.00001f, 10000f);
+
+            //build plane: width runs along right, length along forward, facing up
+            AddCenteredRectangle(pivotOffset + Vector3.zero, orientation * Vector3.forward, orientation * Vector3.right, width, length, 1, 1, true, false, false);
         }
+
     }
 }

@@ -1,16 +1,24 @@
-using System;
+using UnityEngine;
 
 namespace ProceduralPrimitivesUtil
 {
-    /// <summary>
-    /// Added by ProceduralPrimitiveFactory for ProceduralPrimitiveType.Trapezoid. No caller sets its shape
-    /// yet, so its fields and its BuildShape are still to be written.
-    /// </summary>
     public class Trapezoid : ProceduralMeshBase
     {
+
+        public float bottomWidth = 1f;
+        public float topWidth = 0.5f;
+        public float length = 1f;
+
         protected override void BuildShape()
         {
-            throw new NotImplementedException();
+            //check values
+            bottomWidth = Mathf.Clamp(bottomWidth, 0f, 10000f);
+            topWidth = Mathf.Clamp(topWidth, 0f, 10000f);
+            length = Mathf.Clamp(length, 0.00001f, 10000f);
+
+            //build trapezoid: the bottom edge lies back and the top edge ahead along forward, facing up
+            AddRoundedSlab(pivotOffset + Vector3.zero, orientation * Vector3.forward, orientation * Vector3.right, bottomWidth, topWidth, length, 0f, 1, 1, true, false, Vector2.zero, Vector2.one, false);
         }
+
     }
 }
