@@ -228,14 +228,16 @@ public static class Player
     static void Call(string path, string argText)
     {
         int dot = path.LastIndexOf('.');
-        object target = Resolve(path.Substring(0, dot));
+        // A static class's method (ProceduralPrimitiveFactory.CreatePrimitive): no object to call it on.
+        Type statics = path.IndexOf('.') == dot ? AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types).FirstOrDefault(t => t.Name == path.Substring(0, dot) && t.IsAbstract && t.IsSealed) : null;
+        object target = statics != null ? null : Resolve(path.Substring(0, dot));
         string name = path.Substring(dot + 1);
         string[] args = argText.Length == 0 ? new string[0] : argText.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        Func<object, MethodInfo> find = o => o.GetType().GetMethods(Members).FirstOrDefault(x => x.Name == name && x.GetParameters().Length == args.Length);
+        Func<object, MethodInfo> find = o => (o?.GetType() ?? statics).GetMethods(Members | BindingFlags.Static).FirstOrDefault(x => x.Name == name && x.GetParameters().Length == args.Length);
         if (find(target) == null && target is GameObject go)
             target = go.GetComponents<Component>().FirstOrDefault(c => find(c) != null) ?? target;
         MethodInfo m = find(target)
-            ?? throw new ArgumentException("no method " + name + " with " + args.Length + " arguments on " + target.GetType().Name);
+            ?? throw new ArgumentException("no method " + name + " with " + args.Length + " arguments on " + (target?.GetType() ?? statics).Name);
         object[] values = m.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
         object result;
         try { result = m.Invoke(target, values); }
