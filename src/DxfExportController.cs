@@ -117,7 +117,7 @@ public class DxfExportController : MonoBehaviour
             {
                 if (PolObj.name.Length > 9)
                 {
-                    if (PolObj.name.Substring(0, 10) == "Измерительные_точки_(уровень_над_поверхностью_земли_H=10_мм)")
+                    if (PolObj.name.StartsWith("Измерительные_точки_(уровень_над_поверхностью_земли_H=10_мм)"))
                     {
                         // Measurement points are flattened to elevation 0, using only scene X and
                         // Z.
@@ -543,7 +543,7 @@ public class DxfExportController : MonoBehaviour
         {
             if (colGen.name.Length > 10)
             {
-                if (colGen.name.Substring(0, 11) == "Karkas_working")
+                if (colGen.name.StartsWith("Karkas_working"))
                 {
                     foreach (Transform child in colGen.transform)
                     {

@@ -123,4 +123,37 @@ public class DxfExportTests : Scene
         Assert.Equal(new UnityEngine.Vector3(174, 1, 264), label.transform.position);
         Assert.True(Quaternion.Angle(Quaternion.Euler(90, -90, 0), label.transform.rotation) < 0.01f);
     }
+
+    [Fact]
+    public void LayerColumnAndSceneExportsWriteTheirObjects()
+    {
+        // A rebar cage's bar named by its diameter, a numbered column in the column group and in
+        // an AI group, and a measuring point.
+        GameObject cage = new GameObject(BarKeys.StringTable.dl() + "cage");
+        Cube("12", new UnityEngine.Vector3(1, 2, 3), new UnityEngine.Vector3(0.1f, 0.1f, 2), cage.transform);
+        Cube("8", new UnityEngine.Vector3(4, 1.5f, 0), new UnityEngine.Vector3(0.4f, 3, 0.4f), new GameObject("Kolonni_Stroitelstvo_работы").transform);
+        Cube("10", new UnityEngine.Vector3(-4, 1.5f, 0), new UnityEngine.Vector3(0.4f, 3, 0.4f), new GameObject("Karkas_working_1").transform);
+        new GameObject("Измерительные_точки_(уровень_над_поверхностью_земли_H=10_мм)_1").transform.position = new UnityEngine.Vector3(3, 0, 4);
+
+        Run("open DxfExporter", "call DxfExporter.ExportDxfLayers cage",
+            "open DxfExportController", "set Triangle.isOn false", "set Countur.isOn false", "set Text.isOn false", "set PilonsPoints.isOn true",
+            "set SaveText.Text.text scene", "set Export.text columns", "set AIexport.text ai",
+            "call DxfExportController.SaveSceneDxfAlternate", "call DxfExportController.ExportMeshDxf", "call DxfExportController.ExportAiGroupDxf _1");
+
+        var cageFile = Pairs(Path.Combine(DataPath, "brqcagedc"));
+        var bar = Objects(cageFile, "3DFACE");
+        Assert.Equal(6, bar.Count(f => Value(f, 8) == BarKeys.StringTable.cp()));
+        Assert.Equal(1.05, bar.SelectMany(f => new[] { 10, 11, 12, 13 }.Select(c => Number(f, c))).Max(), 4);
+        Assert.Equal("12", Value(Objects(cageFile, "TEXT").Single(), 1));
+
+        var column = Objects(Pairs(Path.Combine(DataPath, "Karkasы_zdanij_работы", "columns.dxf")), "3DFACE");
+        Assert.Equal(6, column.Count(f => Value(f, 8) == "Pilony_4m"));
+        var group = Objects(Pairs(Path.Combine(DataPath, "AG_Karkasы_работы", "ai_1.dxf")), "3DFACE");
+        Assert.Equal(6, group.Count(f => Value(f, 8) == "Pilony_3m"));
+        Assert.Equal(-4.2, group.Min(f => Number(f, 10)), 4);
+
+        var point = Objects(Pairs(Path.Combine(DataPath, "Karkasы_zdanij_работы", "scene.dxf")), "CIRCLE").Single();
+        Assert.Equal("Пилоны", Value(point, 8));
+        Assert.Equal(4, Number(point, 20), 4);
+    }
 }
