@@ -150,4 +150,34 @@ public class FoundationSolverTests : Scene
             EngineLoop.Output = System.Console.WriteLine;
         }
     }
+
+    // FilterResultsCoarse on the reactions of the last solve: the lowest tenth of the piles (a
+    // whole number of them) goes where a reaction is under MaxN and under 0.8 of the average,
+    // unless the share of piles above MaxN has reached ProcentOtklon.
+    [Theory]
+    [InlineData(10, "100", 1)]
+    [InlineData(10, "5", 0)]
+    [InlineData(9, "100", 0)]
+    [InlineData(20, "100", 2)]
+    public void ThinningRemovesTheWeakestTenthUnlessTooManyPilesAreOverloaded(int count, string maxN, int removed)
+    {
+        var reactions = new List<double>();
+        var positions = new List<Vector3>();
+        for (int i = 0; i < count; i++)
+        {
+            Box(StringTable.exb(), new Vector3(i, -5f, 0.5f), Vector3.one);
+            positions.Add(new Vector3(i, -0.001f, 0.5f));
+            reactions.Add(i + 1);
+        }
+        Run("open FoundationController", "set MaxN.TMP_InputField.text " + maxN, "set ProcentOtklon.TMP_InputField.text 50");
+        var controller = Object.FindObjectOfType<FoundationController>();
+        typeof(FoundationController).GetField("GlobalZapasNesushagoi", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(controller, reactions);
+        typeof(FoundationController).GetField("endWhitePoints", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(controller, positions);
+
+        Run("call FoundationController.FilterResultsCoarse", "frames 1");
+
+        var left = Object.FindObjectsByType<Transform>(FindObjectsInactive.Exclude, FindObjectsSortMode.InstanceID)
+            .Where(t => t.name == StringTable.exb()).Select(t => (int)t.position.x).OrderBy(x => x).ToList();
+        Assert.Equal(Enumerable.Range(removed, count - removed), left);
+    }
 }
