@@ -678,7 +678,51 @@ public partial class RebarCageBuilder : MonoBehaviour
 
         bool IEnumerator.MoveNext()
         {
-            throw new NotImplementedException();
+            RebarCageBuilder owner = Owner;
+            switch (state)
+            {
+                case 0:
+                {
+                    state = -1;
+                    float sizeFEM = float.Parse(owner.FEMsize.options[owner.FEMsize.value].text.Trim()) / 1000f;
+                    float slabTop = owner.BoundBox.transform.position.y + owner.BoundBox.transform.localScale.y / 2f;
+                    GameObject group = new GameObject(BarKeys.StringTable.ColumnGroupName());
+                    foreach (GameObject pylon in owner.createdObjects)
+                    {
+                        // The record (child 1) holds x, z, y, length, thickness, height and the
+                        // rotation in degrees at fields 1 to 6 and 8, in millimetres.
+                        List<string> fields = pylon.transform.GetChild(1).name.Split(';').ToList();
+                        float x = float.Parse(fields[1].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) / 1000f;
+                        float z = float.Parse(fields[2].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) / 1000f;
+                        float length = float.Parse(fields[4].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) / 1000f;
+                        float thickness = float.Parse(fields[5].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) / 1000f;
+                        float height = float.Parse(fields[6].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) / 1000f;
+                        float angle = (float.Parse(fields[8].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) + 90f) * Mathf.Deg2Rad;
+                        Vector3 along = new Vector3(Mathf.Sin(angle), 0f, Mathf.Cos(angle)) * length;
+                        // One column per element size of the pylon's length, at the middles of equal
+                        // parts; each is named after the pylon so that its bar's force goes back to it.
+                        int count = Math.Max(1, (int)Math.Round(length / sizeFEM));
+                        for (int i = 0; i < count; i++)
+                        {
+                            Vector3 point = new Vector3(x, slabTop - height / 2f, z) + along * ((i + 0.5f) / count - 0.5f);
+                            GameObject column = GameObject.CreatePrimitive(PrimitiveType.Cube);
+                            column.name = pylon.name;
+                            column.transform.position = point;
+                            column.transform.localScale = new Vector3(thickness, height, length / count);
+                            column.GetComponent<Renderer>().material = owner.PylonMat;
+                            column.transform.SetParent(group.transform);
+                        }
+                        // The floor height and slab thickness that DuplicateFloorLabels steps by.
+                        owner.elapsedTime = height;
+                        owner.SlabHeight = owner.BoundBox.transform.localScale.y;
+                    }
+                    currentValue = new WaitForSeconds(0.1f);
+                    state = 1;
+                    return true;
+                }
+                default:
+                    return false;
+            }
         }
 
         object IEnumerator<object>.Current
@@ -723,7 +767,44 @@ public partial class RebarCageBuilder : MonoBehaviour
 
         bool IEnumerator.MoveNext()
         {
-            throw new NotImplementedException();
+            RebarCageBuilder owner = Owner;
+            switch (state)
+            {
+                case 0:
+                    state = -1;
+                    // A frame for the bars that RebuildSelectedRebar destroyed to go.
+                    currentValue = new WaitForSeconds(0.1f);
+                    state = 1;
+                    return true;
+                case 1:
+                {
+                    state = -1;
+                    // The collected parts are merged, in world space, into one building mesh named
+                    // after the result; the summary lies flat beside it, at Position's x and the
+                    // Height the caller measured in z.
+                    List<CombineInstance> parts = new List<CombineInstance>();
+                    foreach (GameObject part in Meshes)
+                    {
+                        MeshFilter filter = part.GetComponent<MeshFilter>();
+                        if (filter != null && filter.sharedMesh != null)
+                        {
+                            parts.Add(new CombineInstance { mesh = filter.sharedMesh, transform = part.transform.localToWorldMatrix });
+                        }
+                    }
+                    GameObject building = new GameObject(ObjectName);
+                    building.AddComponent<MeshRenderer>().material = owner.RebarMat;
+                    Mesh mesh = new Mesh();
+                    mesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
+                    mesh.CombineMeshes(parts.ToArray());
+                    building.AddComponent<MeshFilter>().mesh = mesh;
+                    owner.CreateTextLabel(ObjectName, Labels, Position, 0.1f, Color.black, Height, 0f).transform.SetParent(building.transform);
+                    owner.LoadRangeSlider.SetProgress(0f, 1f);
+                    owner.SolverFon.SetActive(false);
+                    return false;
+                }
+                default:
+                    return false;
+            }
         }
 
         object IEnumerator<object>.Current

@@ -1062,7 +1062,65 @@ public partial class RebarCageBuilder : MonoBehaviour
 
         bool IEnumerator.MoveNext()
         {
-            throw new NotImplementedException();
+            RebarCageBuilder owner = Owner;
+            switch (state)
+            {
+                case 0:
+                {
+                    state = -1;
+                    // BoundBox takes the slab's box: the routines after this one, DuplicateFloorLabels
+                    // and the background cage read the slab's height, thickness and plan from it.
+                    Bounds slab = owner.selectedObject.GetComponent<Collider>().bounds;
+                    owner.BoundBox.transform.position = slab.center;
+                    owner.BoundBox.transform.localScale = slab.size;
+                    float sizeFEM = float.Parse(owner.FEMsize.options[owner.FEMsize.value].text.Trim()) / 1000f;
+                    float top = slab.max.y;
+                    int countX = (int)Math.Ceiling(slab.size.x / sizeFEM);
+                    int countZ = (int)Math.Ceiling(slab.size.z / sizeFEM);
+                    List<Vector2> outline = owner.ReadSectionPoints();
+                    GameObject mesh = new GameObject(BarKeys.StringTable.qh());
+                    // Each cell whose centre lies inside the slab outline is cut along its diagonal,
+                    // row by row in z (BuildStressColumns draws a half while z does not fall). All
+                    // first halves are made before all second halves, so FemModelRunner's first half
+                    // of the elements has one node order and its second half the other: it reads the
+                    // two halves' stresses on opposite local faces and draws them with opposite
+                    // windings.
+                    for (int half = 0; half < 2; half++)
+                    {
+                        for (int j = 0; j < countZ; j++)
+                        {
+                            for (int i = 0; i < countX; i++)
+                            {
+                                float x0 = slab.min.x + sizeFEM * i;
+                                float z0 = slab.min.z + sizeFEM * j;
+                                float x1 = x0 + sizeFEM;
+                                float z1 = z0 + sizeFEM;
+                                if (!owner.IsInTriangle(outline, new Vector2(x0 + sizeFEM / 2, z0 + sizeFEM / 2)))
+                                {
+                                    continue;
+                                }
+                                Vector3 corner = half == 0 ? new Vector3(x1, top, z0) : new Vector3(x0, top, z1);
+                                Mesh triangle = new Mesh
+                                {
+                                    vertices = new[] { new Vector3(x0, top, z0), corner, new Vector3(x1, top, z1) },
+                                    triangles = new[] { 0, 1, 2 }
+                                };
+                                triangle.RecalculateNormals();
+                                triangle.RecalculateBounds();
+                                GameObject element = new GameObject(BarKeys.StringTable.SlabTriangleName());
+                                element.AddComponent<MeshFilter>().mesh = triangle;
+                                element.layer = 12;
+                                element.transform.SetParent(mesh.transform);
+                            }
+                        }
+                    }
+                    currentValue = new WaitForSeconds(0.1f);
+                    state = 1;
+                    return true;
+                }
+                default:
+                    return false;
+            }
         }
 
         object IEnumerator<object>.Current

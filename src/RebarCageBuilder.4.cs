@@ -234,8 +234,8 @@ public partial class RebarCageBuilder : MonoBehaviour
     {
         List<Vector2> polygon = new List<Vector2>();
         // The contour is encoded in the name of the first child of the object named by this
-        // label's text. Fields are separated by ']'.
-        List<string> GridLoScl = (GameObject.Find(name.GetComponent<TextMeshProUGUI> ().text).gameObject.transform.GetChild(0).name.Split(']')).ToList();
+        // label's text. Fields are separated by ';', as the slab record is written.
+        List<string> GridLoScl = (GameObject.Find(name.GetComponent<TextMeshProUGUI> ().text).gameObject.transform.GetChild(0).name.Split(';')).ToList();
 
         int Polcount = 3;
         // Coordinates start at field 3 and come in x, y pairs. Fields of 2 characters or fewer are

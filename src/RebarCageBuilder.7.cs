@@ -319,7 +319,48 @@ public partial class RebarCageBuilder : MonoBehaviour
 
         bool IEnumerator.MoveNext()
         {
-            throw new NotImplementedException();
+            RebarCageBuilder owner = Owner;
+            switch (state)
+            {
+                case 0:
+                {
+                    state = -1;
+                    float sizeFEM = float.Parse(owner.FEMsize.options[owner.FEMsize.value].text.Trim()) / 1000f;
+                    float slabTop = owner.BoundBox.transform.position.y + owner.BoundBox.transform.localScale.y / 2f;
+                    GameObject group = new GameObject(BarKeys.StringTable.PylonGroupName());
+                    foreach (GameObject wall in owner.createdLabels)
+                    {
+                        // The record (child 0) holds thickness, height and the two ends' x and z at
+                        // fields 2 to 7, in millimetres.
+                        List<string> fields = wall.transform.GetChild(0).name.Split(';').ToList();
+                        float thickness = float.Parse(fields[2].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) / 1000f;
+                        float height = float.Parse(fields[3].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) / 1000f;
+                        Vector3 start = new Vector3(float.Parse(fields[4].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) / 1000f, slabTop - height / 2f,
+                            float.Parse(fields[5].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) / 1000f);
+                        Vector3 end = new Vector3(float.Parse(fields[6].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) / 1000f, slabTop - height / 2f,
+                            float.Parse(fields[7].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) / 1000f);
+                        // A line of columns about one element size apart, both ends included; each
+                        // is named after the wall so that its bar's force goes back to it.
+                        int count = Math.Max(1, (int)Math.Round(Vector3.Distance(start, end) / sizeFEM));
+                        for (int i = 0; i <= count; i++)
+                        {
+                            GameObject column = GameObject.CreatePrimitive(PrimitiveType.Cube);
+                            column.name = wall.name;
+                            column.transform.position = Vector3.Lerp(start, end, (float)i / count);
+                            column.transform.localScale = new Vector3(thickness, height, Vector3.Distance(start, end) / (count + 1));
+                            column.GetComponent<Renderer>().material = owner.PylonMat;
+                            column.transform.SetParent(group.transform);
+                        }
+                        owner.elapsedTime = height;
+                        owner.SlabHeight = owner.BoundBox.transform.localScale.y;
+                    }
+                    currentValue = new WaitForSeconds(0.1f);
+                    state = 1;
+                    return true;
+                }
+                default:
+                    return false;
+            }
         }
 
         object IEnumerator<object>.Current
@@ -364,7 +405,7 @@ public partial class RebarCageBuilder : MonoBehaviour
             }
             if (el.name.Length < 40
                 && el.name.Length > 11
-                && el.name.Substring(0, 12) == "Slab")
+                && el.name.Substring(0, 4) == "Slab")
             {
                 Transform Line = el.gameObject.transform.GetChild(1);
                 ListObj.Add(Line.gameObject);
@@ -372,7 +413,7 @@ public partial class RebarCageBuilder : MonoBehaviour
             }
             if (el.name.Length < 40
                 && el.name.Length > 11
-                && el.name.Substring(0, 12) == "Pylon")
+                && el.name.Substring(0, 5) == "Pylon")
             {
                 fonpos = el.transform.position;
                 Transform Mesh1 = el.gameObject.transform.GetChild(1);

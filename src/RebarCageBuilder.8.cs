@@ -352,6 +352,7 @@ public partial class RebarCageBuilder : MonoBehaviour
 								(element as BarElement).Material = pylonMaterial;
 								(element as BarElement).Section = pylonSection;
 								this.model.Elements.Add(element);
+								this.elementIndices.Add(1);
 								barIndex++;
 							}
 							catch

@@ -12,7 +12,7 @@ namespace BarKeys
         public static string bae() => "bae";
         public static string baf() => "baf_____________________________________________________________"; // Substring(0, 64) compare at FemNetController.6.cs:451
         public static string baq() => "baq";
-        public static string BarElementTypeName() => "BarElementTypeName";
+        public static string BarElementTypeName() => "BarElement"; // compared with an element's GetType().Name at RebarCageBuilder.8.cs:863
         public static string bb() => "bb";
         public static string bc() => "bc";
         public static string bd() => "bd";
@@ -719,7 +719,7 @@ namespace BarKeys
         public static string cnd() => "cnd";
         public static string cne() => "cne";
         public static string co() => "co";
-        public static string ColumnGroupName() => "ColumnGroupName";
+        public static string ColumnGroupName() => "qa"; // the group ClearSolver destroys as qa() at RebarCageBuilder.4.cs:484
         public static string Concrete() => "Concrete";
         public static string cos() => "cos";
         public static string cp() => "cp";
@@ -1947,10 +1947,10 @@ namespace BarKeys
         public static string ld() => "ld";
         public static string le() => "le";
         public static string lf() => "lf__________"; // Substring(0, 12) compare at NeuralClassifier.cs:552
-        public static string LowerXLayerName() => "LowerXLayerName";
+        public static string LowerXLayerName() => "dl_________"; // Substring(0, 11) compare with dl() at DxfExporter.cs:88
         public static string LowerXRebarFile() => "LowerXRebarFile";
         public static string LowerXRebarName() => "LowerXRebarName";
-        public static string LowerYLayerName() => "LowerYLayerName";
+        public static string LowerYLayerName() => "dl_________"; // Substring(0, 11) compare with dl() at DxfExporter.cs:88
         public static string LowerYRebarFile() => "LowerYRebarFile";
         public static string LowerYRebarName() => "LowerYRebarName";
         public static string ls() => "ls";
@@ -1974,7 +1974,7 @@ namespace BarKeys
         public static string pm() => "pm__________"; // Substring(0, 12) compare at DistanceRecorder.2.cs:164
         public static string pp() => "pp";
         public static string py() => "py";
-        public static string PylonGroupName() => "PylonGroupName";
+        public static string PylonGroupName() => "py"; // the group ClearSolver destroys as py() at RebarCageBuilder.4.cs:485
         public static string pz() => "pz__________"; // Substring(0, 12) compare at DxfExporter.cs:464
         public static string q() => "q";
         public static string qa() => "qa";
@@ -2003,7 +2003,7 @@ namespace BarKeys
         public static string qx() => "qx";
         public static string qy() => "qy";
         public static string r() => "r";
-        public static string ReactionRootName() => "ReactionRootName";
+        public static string ReactionRootName() => "dt"; // the root ClearSolver destroys as dt() at RebarCageBuilder.4.cs:487
         public static string RebarJSONMesh() => "RebarJSONMesh";
         public static string RebarName() => "RebarName";
         public static string RebarText() => "RebarText";
@@ -2020,7 +2020,7 @@ namespace BarKeys
         public static string sm() => "sm";
         public static string sn() => "sn";
         public static string so() => "/so"; // persistentDataPath + at DistanceRecorder.6.cs:452
-        public static string SolverRootName() => "SolverRootName";
+        public static string SolverRootName() => "eyo"; // the root ClearSolver destroys as eyo() at RebarCageBuilder.4.cs:486
         public static string sp() => "sp";
         public static string su() => "/su"; // persistentDataPath + at DistanceRecorder.7.cs:484
         public static string sv() => "/sv"; // persistentDataPath + at DistanceRecorder.7.cs:486
@@ -2056,10 +2056,10 @@ namespace BarKeys
         public static string um() => "um";
         public static string un() => "un";
         public static string uo() => "uo";
-        public static string UpperXLayerName() => "UpperXLayerName";
+        public static string UpperXLayerName() => "dl_________"; // Substring(0, 11) compare with dl() at DxfExporter.cs:88
         public static string UpperXRebarFile() => "UpperXRebarFile";
         public static string UpperXRebarName() => "UpperXRebarName";
-        public static string UpperYLayerName() => "UpperYLayerName";
+        public static string UpperYLayerName() => "dl_________"; // Substring(0, 11) compare with dl() at DxfExporter.cs:88
         public static string UpperYRebarFile() => "UpperYRebarFile";
         public static string UpperYRebarName() => "UpperYRebarName";
         public static string ut() => "ut";
