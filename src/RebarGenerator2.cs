@@ -601,8 +601,8 @@ public void GreateFonRebar()
 
         List<float> Colums = new List<float>();
         string Namingrebar = BarKeys.StringTable.RebarName();
-        // The name is reassigned for each distinct diameter, so the object takes the last one's.
-        // With no bars it keeps the default name.
+        // The name collects one segment per distinct diameter, after the default name it keeps
+        // when there are no bars.
         foreach (var Colum in distincList)
         {
             List<float> Temp = new List<float>();
@@ -617,7 +617,7 @@ public void GreateFonRebar()
 
             // Bars of one diameter have their y scales summed. For example, two 0.012 bars with y
             // scale 1.475 give "0.012", the text, "2.95", then the unit text.
-            Namingrebar = Colum.ToString() +  BarKeys.StringTable.RebarText() + Temp.Sum().ToString() + BarKeys.StringTable.RebarTextMM();
+            Namingrebar += Colum.ToString() +  BarKeys.StringTable.RebarText() + Temp.Sum().ToString() + BarKeys.StringTable.RebarTextMM();
 
         }
 
