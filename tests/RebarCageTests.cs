@@ -1,0 +1,203 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class RebarCageTests : Scene
+{
+    // A 4 x 4 m slab, 200 mm thick, its top at 3 m, with its record child (level, thickness and
+    // the outline in mm), and four 200 x 200 pylons 2.8 m high near its corners, each with a body
+    // child and its record child (x, z, y, length, thickness, height, ..., force).
+    static readonly string[] Building =
+    {
+        "new pm__________nj1 BoxCollider", "set pm__________nj1.transform.position 3,2.9,3", "set pm__________nj1.transform.localScale 4,0.2,4",
+        "new pm__________nj1;3000;200;1000;1000;5000;1000;5000;5000;1000;5000;",
+        "set pm__________nj1;3000;200;1000;1000;5000;1000;5000;5000;1000;5000;.transform.parent pm__________nj1",
+    };
+
+    static string[] Pylon(int n, int x, int z) => new[]
+    {
+        $"new pz__________nj{n}", $"new body{n}", $"set body{n}.transform.parent pz__________nj{n}",
+        $"new pz__________nj{n};{x};{z};0;200;200;2800;20;0;4;12;6;200;0",
+        $"set pz__________nj{n};{x};{z};0;200;200;2800;20;0;4;12;6;200;0.transform.parent pz__________nj{n}",
+    };
+
+    static readonly string[] Inputs =
+    {
+        "open RebarCageBuilder", "call FEMsize.AddOptions 500", "set Nvremen.text 1500", "set Npost.text 1500",
+        "call Kvremen.AddOptions 1.2", "call Kpost.AddOptions 1.1", "set NumEtagey.text 2", "call ConcreteGradeDropdown.AddOptions ejk",
+        "call Kzapasa.AddOptions 1", "set ConcreteCoverInput.text 25", "call TreshinaDiam.AddOptions 12", "call TresinaStoikost.AddOptions fbe",
+        "call DiamFona.AddOptions 6", "call ShagFon.AddOptions 300", "set Slider.value 1", "call DminWall.AddOptions 10",
+        "call DminWallhor.AddOptions 8", "set ArmWallOptim.isOn true", "call BetonKlassVert.AddOptions elq",
+        "call Diagramma.AddOptions 0,1,2,3,4,5,6,7,8",
+    };
+
+    static void Solve(bool dataSet)
+    {
+        Run(Building);
+        Run(Pylon(1, 1250, 1250)); Run(Pylon(2, 4750, 1250)); Run(Pylon(3, 4750, 4750)); Run(Pylon(4, 1250, 4750));
+        Run(Inputs);
+        Run("set CreateDataSet.isOn " + dataSet, "call RebarCageBuilder.PreProcessor", "wait 15");
+    }
+
+    static GameObject Find(string name) => GameObject.Find(name);
+    static string Text(string name) => Find(name).GetComponent<TMPro.TMP_Text>().text;
+    static float Field(string pylon, int field) =>
+        float.Parse(Find(pylon).transform.GetChild(1).name.Split(';')[field], CultureInfo.InvariantCulture);
+
+    // The licence check of a fresh start, its answer pending: UNITY_WEB_BASE points at a listener
+    // that never replies, so the check stays busy (the gate keeps its start value) for the test.
+    static readonly TcpListener Silent = StartSilent();
+    static TcpListener StartSilent()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        return listener;
+    }
+
+    static void FreshLicenceCheck()
+    {
+        Environment.SetEnvironmentVariable("UNITY_WEB_BASE", "http://127.0.0.1:" + ((IPEndPoint)Silent.LocalEndpoint).Port + "/");
+        Type gate = typeof(RebarCageBuilder).Assembly.GetType("LicenseGate");
+        gate.GetField("_licensed", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
+        gate.GetField("_lastCheck", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0f);
+        gate.GetField("_busy", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+    }
+
+    [Fact]
+    public void SolvingASlabOnFourPylonsGivesTheirForcesTheDiagramsTheSlabRebarAndTheDxf()
+    {
+        Solve(false);
+
+        // Every top node carries the floor load (1500 + 1500) × 9.81 and the slab's weight 0.2 ×
+        // 2500 × 1.1 × 9.81 on its 0.5 × 0.5 square (9 × 9 nodes), each pylon top its own weight
+        // 2.8 × 0.2 × 0.2 × 2500 × 1.1 × 9.81; the pylons carry it all, in tonnes (÷ 9.81 ÷ 1000)
+        // times the two floors.
+        double total = 81 * (3000 * 9.81 * 0.25 + 0.2 * 0.25 * 9.81 * 2750) + 4 * (2.8 * 0.2 * 0.2 * 2500 * 1.1 * 9.81);
+        double forces = Enumerable.Range(1, 4).Sum(n => Field("pz__________nj" + n, 13));
+        Assert.InRange(forces, -total / 9.81 * 2 / 1000 * 1.001, -total / 9.81 * 2 / 1000 * 0.999);
+        Assert.All(Enumerable.Range(1, 4), n => Assert.True(Field("pz__________nj" + n, 13) < 0));
+
+        foreach (string diagram in new[] { "displasment", "MomentXDiagram", "MomentYDiagram", "AxLowerView", "Ayniz", "Axverh", "Ayverh" })
+        {
+            Transform root = Find(diagram).transform;
+            Assert.Equal("dh", root.GetChild(0).name);
+            string[] range = root.GetChild(1).name.Split(';');
+            Assert.True(float.Parse(range[0], CultureInfo.InvariantCulture) >= float.Parse(range[1], CultureInfo.InvariantCulture), diagram);
+        }
+        // One sign convention over the slab: the two triangles of a cell (in the first and second
+        // half of the elements, 8 × 8 cells row by row) show the same moment colour.
+        Color[] colours = Find("MomentXDiagram").transform.GetChild(0).GetComponent<MeshFilter>().sharedMesh.colors;
+        foreach (int cell in new[] { 19, 27, 28, 35, 36, 44 })
+        {
+            Color a = colours[3 * cell], b = colours[3 * (cell + 64)];
+            Assert.True(Math.Abs(a.r - b.r) + Math.Abs(a.g - b.g) + Math.Abs(a.b - b.b) < 0.5f, $"cell {cell}: {a} / {b}");
+        }
+
+        // The slab rebar runs merged under the slab (a segment per diameter: its total length),
+        // the DXF of the rebar layers, the timer.
+        Transform rebar = Find("pm__________nj1").transform.GetChild(1);
+        Assert.Matches(@"^hh(0\.\d+dyv[\d.]+cwi){2,}$", rebar.name);
+        Assert.True(rebar.GetComponent<MeshFilter>().sharedMesh.vertexCount > 0);
+        Assert.Single(Directory.GetFiles(DataPath, "brq*dc"));
+        Assert.False(UnityEngine.Object.FindObjectOfType<RebarCageBuilder>().SolverFon.activeSelf);
+        Assert.True(int.Parse(Text("Timer")) >= 0);
+    }
+
+    [Fact]
+    public void WithTheDataSetOnTheRunCopiesTheFloorAndSaveDataSetWritesThreeCsvFiles()
+    {
+        FreshLicenceCheck();
+        try
+        {
+            Solve(true);
+            // One copy of the slab, one of each pylon, a floor step (2.8 + 0.2) up; the first
+            // floor's pylon loads as labels.
+            var slabs = UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.name.StartsWith("pm__________") && g.transform.parent == null).ToList();
+            Assert.Equal(new[] { 2.9f, 5.9f }, slabs.Select(s => s.transform.position.y).OrderBy(y => y), new Close());
+            Assert.Equal(8, UnityEngine.Object.FindObjectsOfType<GameObject>().Count(g => g.name.StartsWith("pz__________") && g.transform.parent == null));
+            Assert.Equal(4, Find("LoadPylon1stFloor").transform.childCount);
+
+            Run("call RebarCageBuilder.SaveDataSet", "frames 1");
+            string[] files = Directory.GetFiles(Path.Combine(DataPath, "qp"));
+            Assert.Equal(new[] { "ezt", "vp", "vq" }, files.Select(f => Path.GetFileName(f).Split(new[] { "qsnj" }, StringSplitOptions.None)[0]).OrderBy(f => f));
+            Assert.All(files, f => Assert.NotEmpty(File.ReadAllLines(f)));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("UNITY_WEB_BASE", null);
+        }
+    }
+
+    [Theory]
+    [InlineData("SwitchDiagram")]
+    [InlineData("PereklychenieIpyr")]
+    [InlineData("ShowSelectedDiagram")]
+    public void EachHandlerShowsTheChosenDiagramAndItsScale(string handler)
+    {
+        string[] diagrams = { "displasment", "MomentXDiagram", "MomentYDiagram", "AxLowerView", "Ayniz", "Axverh", "Ayverh", "LoadPylon1stFloor" };
+        Run("open RebarCageBuilder", "call Diagramma.AddOptions 0,1,2,3,4,5,6,7,8");
+        // Each result root holds its mesh and the child named "max;min", as the solve leaves them.
+        for (int i = 0; i < diagrams.Length; i++)
+        {
+            Run($"new dh{i}", $"set dh{i}.transform.parent {diagrams[i]}", $"new {19 * (i + 1)};0", $"set {19 * (i + 1)};0.transform.parent {diagrams[i]}");
+        }
+        for (int value = 1; value <= 8; value++)
+        {
+            Run($"set Diagramma.value {value}", $"call RebarCageBuilder.{handler}");
+            Assert.Equal(diagrams.Select((d, i) => i == value - 1), diagrams.Select(d => Find(d) != null));
+            // The twenty labels step from min to max; the pylon loads (8) leave them as they were.
+            int max = 19 * Math.Min(value, 7);
+            Assert.Equal("0", Text("ResultLabel1"));
+            Assert.Equal((max / 19).ToString(), Text("ResultLabel2"));
+            Assert.Equal(max.ToString(), Text("ResultLabel20"));
+        }
+        Run("set Diagramma.value 0", $"call RebarCageBuilder.{handler}");
+        Assert.All(diagrams, d => Assert.Null(Find(d)));
+    }
+
+    [Theory]
+    [InlineData("0", "0.01dyv")]
+    [InlineData("-2000", "0.036dyv")]
+    public void AWallsCageTakesTheMinimumOrTheForcesDiameter(string force, string name)
+    {
+        Run(Inputs);
+        Run("new qb__________nj1 BoxCollider", "set qb__________nj1.transform.position 3,1.4,3", "set qb__________nj1.transform.localScale 3,2.8,0.2",
+            $"new qb__________nj1;0;200;2800;3000;1500;3000;4500;0;0;0;0;{force}",
+            $"set qb__________nj1;0;200;2800;3000;1500;3000;4500;0;0;0;0;{force}.transform.parent qb__________nj1",
+            "call RebarCageBuilder.RebuildSelectedRebar", "frames 1");
+        Transform wall = Find("qb__________nj1").transform;
+        Assert.Equal(2, wall.childCount);
+        Transform cage = wall.GetChild(1);
+        Assert.StartsWith(name, cage.name);
+        Assert.Equal(18, cage.gameObject.layer);
+        Assert.True(cage.GetComponent<MeshFilter>().sharedMesh.vertexCount > 0);
+    }
+
+    [Fact]
+    public void TheBackgroundMeshNamesEveryDiameterItMerged()
+    {
+        Run("new pm__________nj1 BoxCollider", "set pm__________nj1.transform.position 3,2.9,3", "set pm__________nj1.transform.localScale 4,0.2,4",
+            "set pm__________nj1.layer 11", "open RebarGenerator2", "set name.TextMeshProUGUI.text pm__________nj1",
+            "set BoundBox.transform.position 3,2.9,3", "set BoundBox.transform.localScale 4,0.2,4",
+            "set Hverh.text 25", "set Hniz.text 25", "set Hbok.text 25",
+            "call ArmVerhDX.AddOptions 10", "call ArmVerhShagX.AddOptions 200", "call ArmVerhDY.AddOptions 10", "call ArmVerhShagY.AddOptions 200",
+            "call ArmNizDX.AddOptions 8", "call ArmNizShagX.AddOptions 200", "call ArmNizDY.AddOptions 8", "call ArmNizShagY.AddOptions 200",
+            "set ArmOptim.isOn true", "set Arm1.isOn true", "call RebarGenerator2.GreateFonRebar", "frames 1");
+        // 20 bars a layer, 4 m less 2 × 25 mm cover each, two layers of each diameter.
+        Transform mesh = Find("pm__________nj1").transform.GetChild(0);
+        Assert.Equal("RebarName0.01RebarText158RebarTextMM0.008RebarText158RebarTextMM", mesh.name);
+        Assert.Equal(14, mesh.gameObject.layer);
+    }
+
+    class Close : System.Collections.Generic.IEqualityComparer<float>
+    {
+        public bool Equals(float a, float b) => Math.Abs(a - b) < 1e-3f;
+        public int GetHashCode(float f) => 0;
+    }
+}
