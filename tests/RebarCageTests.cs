@@ -2,9 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -50,25 +47,6 @@ public class RebarCageTests : Scene
     static float Field(string pylon, int field) =>
         float.Parse(Find(pylon).transform.GetChild(1).name.Split(';')[field], CultureInfo.InvariantCulture);
 
-    // The licence check of a fresh start, its answer pending: UNITY_WEB_BASE points at a listener
-    // that never replies, so the check stays busy (the gate keeps its start value) for the test.
-    static readonly TcpListener Silent = StartSilent();
-    static TcpListener StartSilent()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        return listener;
-    }
-
-    static void FreshLicenceCheck()
-    {
-        Environment.SetEnvironmentVariable("UNITY_WEB_BASE", "http://127.0.0.1:" + ((IPEndPoint)Silent.LocalEndpoint).Port + "/");
-        Type gate = typeof(RebarCageBuilder).Assembly.GetType("LicenseGate");
-        gate.GetField("_licensed", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
-        gate.GetField("_lastCheck", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0f);
-        gate.GetField("_busy", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-    }
-
     [Fact]
     public void SolvingASlabOnFourPylonsGivesTheirForcesTheDiagramsTheSlabRebarAndTheDxf()
     {
@@ -112,26 +90,19 @@ public class RebarCageTests : Scene
     [Fact]
     public void WithTheDataSetOnTheRunCopiesTheFloorAndSaveDataSetWritesThreeCsvFiles()
     {
-        FreshLicenceCheck();
-        try
-        {
-            Solve(true);
-            // One copy of the slab, one of each pylon, a floor step (2.8 + 0.2) up; the first
-            // floor's pylon loads as labels.
-            var slabs = UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.name.StartsWith("pm__________") && g.transform.parent == null).ToList();
-            Assert.Equal(new[] { 2.9f, 5.9f }, slabs.Select(s => s.transform.position.y).OrderBy(y => y), new Close());
-            Assert.Equal(8, UnityEngine.Object.FindObjectsOfType<GameObject>().Count(g => g.name.StartsWith("pz__________") && g.transform.parent == null));
-            Assert.Equal(4, Find("LoadPylon1stFloor").transform.childCount);
+        // The run's first gated call is the floor copy (the data set keeps ClearSolver out).
+        Solve(true);
+        // One copy of the slab, one of each pylon, a floor step (2.8 + 0.2) up; the first
+        // floor's pylon loads as labels.
+        var slabs = UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.name.StartsWith("pm__________") && g.transform.parent == null).ToList();
+        Assert.Equal(new[] { 2.9f, 5.9f }, slabs.Select(s => s.transform.position.y).OrderBy(y => y), new Close());
+        Assert.Equal(8, UnityEngine.Object.FindObjectsOfType<GameObject>().Count(g => g.name.StartsWith("pz__________") && g.transform.parent == null));
+        Assert.Equal(4, Find("LoadPylon1stFloor").transform.childCount);
 
-            Run("call RebarCageBuilder.SaveDataSet", "frames 1");
-            string[] files = Directory.GetFiles(Path.Combine(DataPath, "qp"));
-            Assert.Equal(new[] { "ezt", "vp", "vq" }, files.Select(f => Path.GetFileName(f).Split(new[] { "qsnj" }, StringSplitOptions.None)[0]).OrderBy(f => f));
-            Assert.All(files, f => Assert.NotEmpty(File.ReadAllLines(f)));
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("UNITY_WEB_BASE", null);
-        }
+        Run("call RebarCageBuilder.SaveDataSet", "frames 1");
+        string[] files = Directory.GetFiles(Path.Combine(DataPath, "qp"));
+        Assert.Equal(new[] { "ezt", "vp", "vq" }, files.Select(f => Path.GetFileName(f).Split(new[] { "qsnj" }, StringSplitOptions.None)[0]).OrderBy(f => f));
+        Assert.All(files, f => Assert.NotEmpty(File.ReadAllLines(f)));
     }
 
     [Theory]
