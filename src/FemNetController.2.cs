@@ -887,7 +887,8 @@ public partial class FemNetController : MonoBehaviour
 
         // The file must exist and hold an int array. A missing file or any other serialized type
         // throws here.
-        FileStream stream = new FileStream(UnityEngine.Application.persistentDataPath + BarKeys.StringTable.hm(), FileMode.Open);
+        // Read-only and sharing writes, so a stream another screen still holds doesn't block it.
+        FileStream stream = new FileStream(UnityEngine.Application.persistentDataPath + BarKeys.StringTable.hm(), FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
         d = (int[])new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = new IntArrayBinder() }.Deserialize(stream);
         stream.Close();
 

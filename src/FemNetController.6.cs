@@ -145,7 +145,7 @@ public partial class FemNetController : MonoBehaviour
         foreach (GameObject obj in allObjects)
         {
             // The length check above 11 keeps Substring(0, 12) from throwing on short names.
-            if (obj.name.Length < 40 && obj.name.Length > 11 && obj.name.Substring(0, 12) == "structors3d_")
+            if (obj.name.Length < 40 && obj.name.Length > 11 && obj.name.Substring(0, 12) == BarKeys.StringTable.qb()) // the walls WallPlacer.DrawWallSegments names
             {
                 pylonObjects.Add(obj);
                 List<Vector3> verhPlita1 = new List<Vector3>();

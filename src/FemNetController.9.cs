@@ -82,12 +82,13 @@ public partial class FemNetController : MonoBehaviour
         return builder.Features;
     }
     /// <summary>
-    /// The file goes to StorageDirectory/fileName.dat. The request is not sent here; the caller
+    /// The file goes to StorageDirectory/fileName + qe(), where ReadMatrixSheets and ReadSheetRows
+    /// read it. The request is not sent here; the caller
     /// must send and dispose it, and an abort deletes the partial file.
     /// </summary>
     UnityWebRequest CreateDownloadRequest(string fileName, string url)
     {
-        string path = Path.Combine(StorageDirectory, fileName + ".dat");
+        string path = Path.Combine(StorageDirectory, fileName + BarKeys.StringTable.qe());
 
         UnityWebRequest webRequest = UnityWebRequest.Get(url);
 

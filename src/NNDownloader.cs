@@ -292,13 +292,13 @@ public class NNDownloader : MonoBehaviour
 
 
     /// <summary>
-    /// Needs &lt;s&gt;_weigths.xlsx and &lt;s&gt;_bias.xlsx with at least four sheets each, or
+    /// Needs the downloaded &lt;s&gt;.xlsx and &lt;b&gt;.xlsx with at least four sheets each, or
     /// indexing throws. Sheet order sets layer order.
     /// </summary>
-    void LoadAndAssignTensor(string s, out double[,] weights1, out double[,] weights2, out double[,] weights3, out double[,] weights4, out double[] bias1, out double[] bias2, out double[] bias3, out double[] bias4)
+    void LoadAndAssignTensor(string s, string b, out double[,] weights1, out double[,] weights2, out double[,] weights3, out double[,] weights4, out double[] bias1, out double[] bias2, out double[] bias3, out double[] bias4)
     {
-        var weights = GetTensors(s + "_weigths");
-        var biases  = GetBiases(s + "_bias");
+        var weights = GetTensors(s);
+        var biases  = GetBiases(b);
         weights1 = weights[0];
         weights2 = weights[1];
         weights3 = weights[2];
@@ -310,10 +310,10 @@ public class NNDownloader : MonoBehaviour
     }
 
     /// <summary>
-    /// The weights1 files fill the unsuffixed set, weights2 fills the Mx set and weights3 fills the
-    /// My set.
+    /// The first two downloads fill the unsuffixed set, the next two the Mx set and the last two the
+    /// My set, read under the names DownloadNeuronFiles saved them as.
     /// </summary>
-    void LoadAndAssignTensor_weights1() => LoadAndAssignTensor("weights1", out weights1, out weights2, out weights3, out weights4, out bias1, out bias2, out bias3, out bias4);
-    void LoadAndAssignTensor_weights2() => LoadAndAssignTensor("weights2", out weights1Mx, out weights2Mx, out weights3Mx, out weights4Mx, out bias1Mx, out bias2Mx, out bias3Mx, out bias4Mx);
-    void LoadAndAssignTensor_weights3() => LoadAndAssignTensor("weights3", out weights1My, out weights2My, out weights3My, out weights4My, out bias1My, out bias2My, out bias3My, out bias4My);
+    void LoadAndAssignTensor_weights1() => LoadAndAssignTensor(BarKeys.StringTable.tz(), BarKeys.StringTable.ub(), out weights1, out weights2, out weights3, out weights4, out bias1, out bias2, out bias3, out bias4);
+    void LoadAndAssignTensor_weights2() => LoadAndAssignTensor(BarKeys.StringTable.ud(), BarKeys.StringTable.uf(), out weights1Mx, out weights2Mx, out weights3Mx, out weights4Mx, out bias1Mx, out bias2Mx, out bias3Mx, out bias4Mx);
+    void LoadAndAssignTensor_weights3() => LoadAndAssignTensor(BarKeys.StringTable.uh(), BarKeys.StringTable.uj(), out weights1My, out weights2My, out weights3My, out weights4My, out bias1My, out bias2My, out bias3My, out bias4My);
 }
