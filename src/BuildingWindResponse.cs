@@ -100,7 +100,7 @@ public class BuildingWindResponse : MonoBehaviour
                 minY = element_height;
             }
 
-            Vector3 worldScale = Vector3.Scale(size, element.transform.lossyScale);
+            Vector3 worldScale = Vector3.Scale(collider.size, element.transform.lossyScale);
             float minX = position.x - Mathf.Abs(worldScale.x) / 2;
             float maxX = position.x + Mathf.Abs(worldScale.x) / 2;
             float zMinCurrent = position.z - Mathf.Abs(worldScale.z) / 2;

@@ -308,8 +308,9 @@ public partial class FemNetController : MonoBehaviour
 
         float minAreaZoneCSM = script.allZoneAreas.Min();
 
-        // The object's name carries the zone-area range as "min-max".
-        new GameObject(minAreaZoneCSM.ToString() + "-" + maxAreaZoneCSM.ToString()).transform.SetParent(CsmRoot.transform);
+        // The object's name carries the zone-area range as "min;max", the record the legend
+        // (ChildNameParser) splits on ';' as for the other result roots.
+        new GameObject(minAreaZoneCSM.ToString() + BarKeys.StringTable.qr() + maxAreaZoneCSM.ToString()).transform.SetParent(CsmRoot.transform);
 
 
 

@@ -21,6 +21,7 @@ namespace StandIn
         // The network weights the program downloads: generated, as the trained ones can't be had.
         public static void Generate(string folder)
         {
+            FemNetWeights.Write(folder);
         }
     }
 }
