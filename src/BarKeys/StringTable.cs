@@ -2157,7 +2157,7 @@ namespace BarKeys
         public static string yg() => "yg";
         public static string yh() => "yh";
         public static string yx() => "yx";
-        public static string yy() => "/yy"; // persistentDataPath + at FemNetController.5.cs:530
+        public static string yy() => "/yy/"; // a folder under persistentDataPath (FemNetController.5.cs:535, MainMenuController.cs:376) that FemNetController.5.cs:544 appends the export file name to
         public static string z() => "z";
         public static string zf() => "zf";
         public static string zj() => "zj";
