@@ -15,10 +15,11 @@ public class PlateBendingSolver : MonoBehaviour
         int height = width;
         double[,] W = new double[width, height];
         
+        // Sorted by X first, each run of width points shares one X, so the run number is the X index.
         for (int i = 0; i < sortedDisplacements.Count; i++)
         {
-            int x = i % width;
-            int y = i / width;
+            int x = i / width;
+            int y = i % width;
             W[x, y] = sortedDisplacements[i].Deflection;
         }
         

@@ -283,7 +283,10 @@ public static class Player
         if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
         {
             var list = (IList)Activator.CreateInstance(type);
-            foreach (string s in text.Split(',')) list.Add(Convert(s, type.GetGenericArguments()[0]));
+            // Items that hold commas themselves (vectors, lists) are separated by ';' (lists of lists by '|').
+            Type item = type.GetGenericArguments()[0];
+            char separator = item.IsGenericType ? '|' : item == typeof(Vector3) || item == typeof(Vector2) ? ';' : ',';
+            foreach (string s in text.Split(separator)) list.Add(Convert(s, item));
             return list;
         }
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
