@@ -25,6 +25,11 @@ namespace StandIn
 
         public static Server Start(int port, string folder)
         {
+            // The listener reads the system code page once, when it builds its first request URI;
+            // once the program has registered CodePagesEncodingProvider (FemNetController,
+            // NNDownloader) that lookup calls Windows' GetCPInfoExW and fails under Mono, so a
+            // server in the program's process reads it at its first start, before the program runs.
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(HttpListener).Assembly.GetType("System.Net.HttpListenerRequestUriBuilder").TypeHandle);
             Server server = new Server(port, folder);
             server.listener.Start();
             new Thread(server.Serve) { IsBackground = true }.Start();
