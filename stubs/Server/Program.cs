@@ -22,6 +22,7 @@ namespace StandIn
         public static void Generate(string folder)
         {
             FemNetWeights.Write(folder);
+            ClassifierWeights.Write(folder);
         }
     }
 }
