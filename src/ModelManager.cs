@@ -140,6 +140,8 @@ public class ModelManager : MonoBehaviour
         collider.size = new Vector3(length, height, thickness);
         pylon.transform.position = new Vector3(x, y, z);
         pylon.transform.rotation = Quaternion.Euler(0, rotation, 0);
+        // The layer PylonBuilder.Update's click masks by dxk(), as PylonBuilder.boe's pylons.
+        pylon.layer = LayerMask.NameToLayer(BarKeys.StringTable.dxk());
 
         // The record, in millimetres where the readers divide by 1000 (FemNetController.5,
         // PylonBuilder.RenameAndRefreshElements, CityBuilder's loader).
@@ -200,14 +202,15 @@ public class ModelManager : MonoBehaviour
     public void PruneDatedArchives(string folder, string fileName)
     {
         // Each pass saved "<total deflection><dyv()><fileName>" (PylonController.Generator). A pass
-        // whose analysis gave no number (NaN, infinity) left a variant with no result: drop those.
+        // whose analysis gave no number (NaN, infinity) or never ran (FemNetController.Summary
+        // left at 0: FEMnetData1 refused) left a variant with no result: drop those.
         string tail = BarKeys.StringTable.dyv() + fileName;
         foreach (string path in Directory.GetFiles(folder))
         {
             string file = Path.GetFileName(path);
             if (!file.EndsWith(tail)) continue;
             float summary;
-            if (!float.TryParse(file.Substring(0, file.Length - tail.Length), out summary) || float.IsNaN(summary) || float.IsInfinity(summary))
+            if (!float.TryParse(file.Substring(0, file.Length - tail.Length), out summary) || float.IsNaN(summary) || float.IsInfinity(summary) || summary == 0)
             {
                 File.Delete(path);
             }
