@@ -101,7 +101,7 @@ public class RebarCageTests : Scene
 
         Run("call RebarCageBuilder.SaveDataSet", "frames 1");
         string[] files = Directory.GetFiles(Path.Combine(DataPath, "qp"));
-        Assert.Equal(new[] { "ezt", "vp", "vq" }, files.Select(f => Path.GetFileName(f).Split(new[] { "qsnj" }, StringSplitOptions.None)[0]).OrderBy(f => f));
+        Assert.Equal(new[] { "ezt", BarKeys.StringTable.vp(), BarKeys.StringTable.vq() }.OrderBy(f => f), files.Select(f => Path.GetFileName(f).Split(new[] { "qsnj" }, StringSplitOptions.None)[0]).OrderBy(f => f));
         Assert.All(files, f => Assert.NotEmpty(File.ReadAllLines(f)));
     }
 
