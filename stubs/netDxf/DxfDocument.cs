@@ -267,8 +267,7 @@ namespace netDxf
 
         static Encoding CodePage1251()
         {
-            // .NET Framework and Mono carry code page 1251; CodePagesEncodingProvider, once registered,
-            // asks Windows for the system code page on every code-page lookup (HttpListener's too).
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             return Encoding.GetEncoding(1251);
         }
 
