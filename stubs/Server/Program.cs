@@ -18,11 +18,15 @@ namespace StandIn
             System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
         }
 
-        // The network weights the program downloads: generated, as the trained ones can't be had.
+        // The files the program downloads: the network weights, generated, as the trained ones
+        // can't be had, and the licence list.
         public static void Generate(string folder)
         {
             FemNetWeights.Write(folder);
             ClassifierWeights.Write(folder);
+            // The licence list that LicenseManager2 downloads (cux): it names no device, so its
+            // check always refuses, as the licence server does.
+            Workbook.Write(Path.Combine(folder, "cux"), ("Sheet1", new object[0, 0]));
         }
     }
 }

@@ -18,7 +18,7 @@ namespace StandIn
         public static void Write(string path, params (string sheet, object[,] cells)[] sheets)
         {
             StringBuilder types = new StringBuilder(), list = new StringBuilder(), links = new StringBuilder();
-            using (ZipArchive zip = ZipFile.Open(path, ZipArchiveMode.Create))
+            using (ZipArchive zip = new ZipArchive(File.Create(path), ZipArchiveMode.Create))
             {
                 for (int s = 1; s <= sheets.Length; s++)
                 {
