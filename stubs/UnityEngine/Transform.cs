@@ -42,9 +42,22 @@ namespace UnityEngine
             get
             {
                 if (parentTransform == null) return localScl;
-                Vector3 p = parentTransform.lossyScale;
+                Vector3 p = ParentScale();
                 return new Vector3(p.x * localScl.x, p.y * localScl.y, p.z * localScl.z);
             }
+        }
+        // The parent's scale along each of this transform's axes: turned a quarter against a
+        // stretched parent, an axis takes the scale of the parent's axis it lies along.
+        Vector3 ParentScale()
+        {
+            Vector3 p = parentTransform.lossyScale;
+            float Along(Vector3 axis)
+            {
+                Vector3 a = localRot * axis;
+                float x = Mathf.Abs(a.x), y = Mathf.Abs(a.y), z = Mathf.Abs(a.z);
+                return x >= y && x >= z ? p.x : y >= z ? p.y : p.z;
+            }
+            return new Vector3(Along(Vector3.right), Along(Vector3.up), Along(Vector3.forward));
         }
         public Matrix4x4 localToWorldMatrix
         {
@@ -84,7 +97,7 @@ namespace UnityEngine
             {
                 position = pos;
                 rotation = rot;
-                Vector3 ps = parentTransform == null ? Vector3.one : parentTransform.lossyScale;
+                Vector3 ps = parentTransform == null ? Vector3.one : ParentScale();
                 localScl = new Vector3(Div(scl.x, ps.x), Div(scl.y, ps.y), Div(scl.z, ps.z));
             }
             bool isActive = gameObject != null && gameObject.activeInHierarchy;
