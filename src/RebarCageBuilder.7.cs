@@ -53,16 +53,16 @@ public partial class RebarCageBuilder : MonoBehaviour
                 float HPan = el.transform.localScale.y;
                 float LPan = el.transform.localScale.z;
 
-                // Example: WPan 2000 gives gorizstr = 2000 / 663 = 3 bars plus the closing bar. A
-                // panel narrower than 663 gets only the closing bar.
-                float step = 662 + 1;
-                float step1 = 2530 + 1;
+                // The panel is in metres and the steps in mm. Example: WPan 2 gives gorizstr = 2 /
+                // 0.663 = 3 bars plus the closing bar. A panel narrower than 0.663 gets only the
+                // closing bar.
+                float step = (662 + 1) / 1000f;
+                float step1 = (2530 + 1) / 1000f;
                 int gorizstr = (int)(WPan / step);
                 int vertstr = (int)(HPan / step1);
 
-                // The cover text is divided by 1000 and then reduced by 5. An input of 30 gives
-                // 0.03 − 5 = −4.97.
-                float protectionslab = (float.Parse(ConcreteCoverInput.text) / 1000) - 5;
+                // The cover text (mm) less 5 mm, in metres. An input of 30 gives 0.025.
+                float protectionslab = (float.Parse(ConcreteCoverInput.text) - 5) / 1000;
                 float protectionslab1 = protectionslab;
 
                 float compression = GetRebarStrength();
@@ -113,7 +113,7 @@ public partial class RebarCageBuilder : MonoBehaviour
                 el.transform.localRotation = Quaternion.Euler(0, 0, 0);//ВНИМАНИЕ!!!!!!!!!!!!ВНИМАНИЕ!!!!!!!!!!!!ВНИМАНИЕ!!!!!!!!!!!!ВНИМАНИЕ!!!!!!!!!!!!ВНИМАНИЕ!!!!!!!!!!!!ВНИМАНИЕ!!!!!!!!!!!!ВНИМАНИЕ!!!!!!!!!!!!ВНИМАНИЕ!!!!!!!!!!!!ВНИМАНИЕ!!!!!!!!!!!!ВНИМАНИЕ!!!!!!!!!!!!
                 // posY lowers each vertical bar and lengthens it by 2·posY, so the bar extends
                 // past the panel at both ends.
-                float posY = (diam / 2) + (delta / 2);
+                float posY = ((diam / 2) + (delta / 2)) / 1000;
 
 
 
@@ -126,7 +126,7 @@ public partial class RebarCageBuilder : MonoBehaviour
                     // non-numeric cover text throws FormatException here.
                     panV.transform.position = new Vector3(posAll.x - (WPan / 2) + ((float.Parse(ConcreteCoverInput.text) / 1000)) + (step * i), posAll.y - (posY), posAll.z - (LPan / 2) + (protectionslab1));
                     panV.transform.localScale = new Vector3(diam / 1000, ((HPan) / arm_wall_optim) + (posY * 2), diam / 1000);
-                    panV.transform.localRotation = Quaternion.Euler(90, 0, 0);
+                    panV.transform.localRotation = Quaternion.Euler(0, 0, 0);
                     panV.GetComponent<Renderer>().material = RebarMat;
                     // Assigning through .material gives each bar its own material instance, so
                     // setting the colour touches only this bar.
@@ -140,7 +140,7 @@ public partial class RebarCageBuilder : MonoBehaviour
                 pan_h1.name = ((int)diam).ToString() + "_корд_г2_" + hight_str;
                 pan_h1.transform.position = new Vector3(posAll.x + (WPan / 2) - ((float.Parse(ConcreteCoverInput.text) / 1000)), posAll.y - (posY), posAll.z - (LPan / 2) + (protectionslab1));
                 pan_h1.transform.localScale = new Vector3(diam / 1000, ((HPan) / arm_wall_optim) + (posY * 2), diam / 1000);
-                pan_h1.transform.localRotation = Quaternion.Euler(90, 0, 0);
+                pan_h1.transform.localRotation = Quaternion.Euler(0, 0, 0);
                 pan_h1.GetComponent<Renderer>().material = RebarMat;
                 pan_h1.GetComponent<Renderer>().material.color = GetLayerColor((int)diam);
                 ListRebar.Add(pan_h1);
@@ -154,7 +154,7 @@ public partial class RebarCageBuilder : MonoBehaviour
                     panV_2.name = ((int)diam).ToString() + "_корд_г3_" + hight_str;
                     panV_2.transform.position = new Vector3(posAll.x - (WPan / 2) + ((float.Parse(ConcreteCoverInput.text) / 1000)) + (step * i), posAll.y - (posY), posAll.z + (LPan / 2) - protectionslab1);
                     panV_2.transform.localScale = new Vector3(diam / 1000, ((HPan) / arm_wall_optim) + (posY * 2), diam / 1000);
-                    panV_2.transform.localRotation = Quaternion.Euler(90, 0, 0);
+                    panV_2.transform.localRotation = Quaternion.Euler(0, 0, 0);
                     panV_2.GetComponent<Renderer>().material = RebarMat;
                     panV_2.GetComponent<Renderer>().material.color = GetLayerColor((int)diam);
                     ListRebar.Add(panV_2);
@@ -164,18 +164,18 @@ public partial class RebarCageBuilder : MonoBehaviour
                 pan_h2.name = ((int)diam).ToString() + "_корд_г4_" + hight_str;
                 pan_h2.transform.position = new Vector3(posAll.x + (WPan / 2) - ((float.Parse(ConcreteCoverInput.text) / 1000)), posAll.y - (posY), posAll.z + (LPan / 2) - protectionslab1);
                 pan_h2.transform.localScale = new Vector3(diam / 1000, ((HPan) / arm_wall_optim) + (posY * 2), diam / 1000);
-                pan_h2.transform.localRotation = Quaternion.Euler(90, 0, 0);
+                pan_h2.transform.localRotation = Quaternion.Euler(0, 0, 0);
                 pan_h2.GetComponent<Renderer>().material = RebarMat;
                 pan_h2.GetComponent<Renderer>().material.color = GetLayerColor((int)diam);
                 ListRebar.Add(pan_h2);
                 pan_h2.transform.SetParent(el.transform);
 
 
-                // step1 becomes an even spacing over the height. Example: HPan 6000 with vertstr 2
-                // gives 3000. With vertstr 0 the loops below do not run and only the top bars are
+                // step1 becomes an even spacing over the height. Example: HPan 6 with vertstr 2
+                // gives 3. With vertstr 0 the loops below do not run and only the top bars are
                 // made.
                 step1 = HPan / vertstr;
-                protectionslab = ((float.Parse(ConcreteCoverInput.text) / 1000)) - 5;
+                protectionslab = (float.Parse(ConcreteCoverInput.text) - 5) / 1000;
                 protectionslab1 = protectionslab;
 
                 float low1  = ((float.Parse(ConcreteCoverInput.text) / 1000));
@@ -191,7 +191,7 @@ public partial class RebarCageBuilder : MonoBehaviour
                     panH1.name = ((int)Dhor1).ToString() +"_кор_в1_" + WPan;
                     // The bar has no parent yet, so localPosition here is the same as the world
                     // position.
-                    panH1.transform.localPosition = new Vector3(posAll.x, posAll.y - (HPan / 2) + protectionslab1 + (step1 * i), posAll.z + (LPan / 2) - low1 + (Dhor1/2));
+                    panH1.transform.localPosition = new Vector3(posAll.x, posAll.y - (HPan / 2) + protectionslab1 + (step1 * i), posAll.z + (LPan / 2) - low1 + (Dhor1 / 2000));
                     panH1.transform.localScale = new Vector3(Dhor1 / 1000, WPan/ arm_wall_optim, Dhor1 / 1000);
                     panH1.transform.localRotation = Quaternion.Euler(90, 90, 0);
                     panH1.GetComponent<Renderer>().material = RebarMat;
@@ -202,7 +202,7 @@ public partial class RebarCageBuilder : MonoBehaviour
 
                 GameObject panH2 = GameObject.CreatePrimitive(objPrimitive);
                 panH2.name = ((int)Dhor1).ToString() + "_кор_в2_" + WPan;
-                panH2.transform.localPosition = new Vector3(posAll.x, posAll.y + (HPan / 2) - protectionslab1, posAll.z + (LPan / 2) - low1 + (Dhor1 / 2));
+                panH2.transform.localPosition = new Vector3(posAll.x, posAll.y + (HPan / 2) - protectionslab1, posAll.z + (LPan / 2) - low1 + (Dhor1 / 2000));
                 panH2.transform.localScale = new Vector3(Dhor1 / 1000, WPan / arm_wall_optim, Dhor1 / 1000);
                 panH2.transform.localRotation = Quaternion.Euler(90, 90, 0);
                 panH2.GetComponent<Renderer>().material = RebarMat;
@@ -216,7 +216,7 @@ public partial class RebarCageBuilder : MonoBehaviour
                 {
                     GameObject panG1 = GameObject.CreatePrimitive(objPrimitive);
                     panG1.name = ((int)Dhor1).ToString() + "_кор_в3_" + WPan;
-                    panG1.transform.localPosition = new Vector3(posAll.x, posAll.y - (HPan / 2) + protectionslab1 + (step1 * i), posAll.z - (LPan / 2) + low2 - (Dhor1 / 2));
+                    panG1.transform.localPosition = new Vector3(posAll.x, posAll.y - (HPan / 2) + protectionslab1 + (step1 * i), posAll.z - (LPan / 2) + low2 - (Dhor1 / 2000));
                     panG1.transform.localScale = new Vector3(Dhor1 / 1000, WPan / arm_wall_optim, Dhor1 / 1000);
                     panG1.transform.localRotation = Quaternion.Euler(90, 90, 0);
                     panG1.GetComponent<Renderer>().material = RebarMat;
@@ -226,7 +226,7 @@ public partial class RebarCageBuilder : MonoBehaviour
                 }
                 GameObject panG2 = GameObject.CreatePrimitive(objPrimitive);
                 panG2.name = ((int)Dhor1).ToString() + "_кор_в4_" + WPan;
-                panG2.transform.localPosition = new Vector3(posAll.x, posAll.y + (HPan / 2) - protectionslab1, posAll.z - (LPan / 2) + low2 - (Dhor1 / 2));
+                panG2.transform.localPosition = new Vector3(posAll.x, posAll.y + (HPan / 2) - protectionslab1, posAll.z - (LPan / 2) + low2 - (Dhor1 / 2000));
                 panG2.transform.localScale = new Vector3(Dhor1 / 1000, WPan / arm_wall_optim, Dhor1 / 1000);
                 panG2.transform.localRotation = Quaternion.Euler(90, 90, 0);
                 panG2.GetComponent<Renderer>().material = RebarMat;
@@ -501,13 +501,13 @@ public partial class RebarCageBuilder : MonoBehaviour
                 float HPan = el.transform.localScale.y;
                 float LPan = el.transform.localScale.z;
 
-                float step = 332 + 1;
-                float step1 = 5989 + 1;
+                float step = (332 + 1) / 1000f;
+                float step1 = (5989 + 1) / 1000f;
 
                 int gorizstr = (int)(WPan / step);
                 int vertstr = (int)(HPan / step1);
 
-                float protectionslab = (float.Parse(ConcreteCoverInput.text) / 1000) - 5;
+                float protectionslab = (float.Parse(ConcreteCoverInput.text) - 5) / 1000;
                 float protectionslab1 = protectionslab;
 
                 float compression = GetRebarStrength();
@@ -543,7 +543,7 @@ public partial class RebarCageBuilder : MonoBehaviour
 
                 List<GameObject> ListRebar = new List<GameObject> { };
                 el.transform.localRotation = Quaternion.Euler(0, 0, 0);//ВНИМАНИЕ!!!!!!!!!!!!ВНИМАНИЕ!!!!!!!!!!!!ВНИМАНИЕ!!!!!!!!!!!!ВНИМАНИЕ!!!!!!!!!!!!ВНИМАНИЕ!!!!!!!!!!!!ВНИМАНИЕ!!!!!!!!!!!!ВНИМАНИЕ!!!!!!!!!!!!ВНИМАНИЕ!!!!!!!!!!!!ВНИМАНИЕ!!!!!!!!!!!!
-                float posY = (diam / 2) + (delta / 2);
+                float posY = ((diam / 2) + (delta / 2)) / 1000;
                 float hight_str = HPan + (diam / 2) * 1.8f;
                 for (int i = 0; i < gorizstr; i++)
                 {
@@ -551,7 +551,7 @@ public partial class RebarCageBuilder : MonoBehaviour
                     panV.name = ((int)diam).ToString() + "§корд_г0_" + hight_str;
                     panV.transform.position = new Vector3(posAll.x - (WPan / 2) + ((float.Parse(ConcreteCoverInput.text) / 1000)) + (step * i), posAll.y - (posY), posAll.z - (LPan / 2) + (protectionslab1));
                     panV.transform.localScale = new Vector3(diam / 1000, ((HPan) / arm_wall_optim) + (posY * 2), diam / 1000);
-                    panV.transform.localRotation = Quaternion.Euler(90, 0, 0);
+                    panV.transform.localRotation = Quaternion.Euler(0, 0, 0);
                     panV.GetComponent<Renderer>().material = RebarMat;
                     panV.GetComponent<Renderer>().material.color = GetLayerColor((int)diam);
                     ListRebar.Add(panV);
@@ -561,7 +561,7 @@ public partial class RebarCageBuilder : MonoBehaviour
                 pan_h1.name = ((int)diam).ToString() + "§корд_г1_" + hight_str;
                 pan_h1.transform.position = new Vector3(posAll.x + (WPan / 2) - ((float.Parse(ConcreteCoverInput.text) / 1000)), posAll.y - (posY), posAll.z - (LPan / 2) + (protectionslab1));
                 pan_h1.transform.localScale = new Vector3(diam / 1000, ((HPan) / arm_wall_optim) + (posY * 2), diam / 1000);
-                pan_h1.transform.localRotation = Quaternion.Euler(90, 0, 0);
+                pan_h1.transform.localRotation = Quaternion.Euler(0, 0, 0);
                 pan_h1.GetComponent<Renderer>().material = RebarMat;
                 pan_h1.GetComponent<Renderer>().material.color = GetLayerColor((int)diam);
                 ListRebar.Add(pan_h1);
@@ -574,7 +574,7 @@ public partial class RebarCageBuilder : MonoBehaviour
                     panV_2.name = ((int)diam).ToString() + "§корд_г2_" + hight_str;
                     panV_2.transform.position = new Vector3(posAll.x - (WPan / 2) + ((float.Parse(ConcreteCoverInput.text) / 1000)) + (step * i), posAll.y - (posY), posAll.z + (LPan / 2) - protectionslab1);
                     panV_2.transform.localScale = new Vector3(diam / 1000, ((HPan) / arm_wall_optim) + (posY * 2), diam / 1000);
-                    panV_2.transform.localRotation = Quaternion.Euler(90, 0, 0);
+                    panV_2.transform.localRotation = Quaternion.Euler(0, 0, 0);
                     panV_2.GetComponent<Renderer>().material = RebarMat;
                     panV_2.GetComponent<Renderer>().material.color = GetLayerColor((int)diam);
                     ListRebar.Add(panV_2);
@@ -584,7 +584,7 @@ public partial class RebarCageBuilder : MonoBehaviour
                 pan_h2.name = ((int)diam).ToString() + "§корд_г3_" + hight_str;
                 pan_h2.transform.position = new Vector3(posAll.x + (WPan / 2) - ((float.Parse(ConcreteCoverInput.text) / 1000)), posAll.y - (posY), posAll.z + (LPan / 2) - protectionslab1);
                 pan_h2.transform.localScale = new Vector3(diam / 1000, ((HPan) / arm_wall_optim) + (posY * 2), diam / 1000);
-                pan_h2.transform.localRotation = Quaternion.Euler(90, 0, 0);
+                pan_h2.transform.localRotation = Quaternion.Euler(0, 0, 0);
                 pan_h2.GetComponent<Renderer>().material = RebarMat;
                 pan_h2.GetComponent<Renderer>().material.color = GetLayerColor((int)diam);
                 ListRebar.Add(pan_h2);
@@ -592,7 +592,7 @@ public partial class RebarCageBuilder : MonoBehaviour
 
 
                 step1 = HPan / vertstr;
-                protectionslab = ((float.Parse(ConcreteCoverInput.text) / 1000)) - 5;
+                protectionslab = (float.Parse(ConcreteCoverInput.text) - 5) / 1000;
                 protectionslab1 = protectionslab;
 
 
@@ -601,9 +601,8 @@ public partial class RebarCageBuilder : MonoBehaviour
 
                 float Dhor1 = Dhor;
 
-                // mathR mixes the cover in metres with Dhor1 as given, not divided by 1000. The
-                // inner face bars are inset by that sum.
-                float mathR = ((((float.Parse(ConcreteCoverInput.text) / 1000)) + (Dhor1)));
+                // The inner face bars are inset by the cover plus Dhor1, both in mm, in metres.
+                float mathR = (float.Parse(ConcreteCoverInput.text) + Dhor1) / 1000;
 
 
                 for (int i = 0; i < vertstr; i++)

@@ -150,6 +150,28 @@ public class RebarCageTests : Scene
         Assert.True(cage.GetComponent<MeshFilter>().sharedMesh.vertexCount > 0);
     }
 
+    // A 3 x 2.8 x 0.2 m panel (its force in field 35, a pillar's in field 21): two faces of bars
+    // 663 (333) mm apart and a closing bar, rows 2531 (5990) mm apart and a top row, all in the panel.
+    [Theory]
+    [InlineData("GenerateRebarCage", "analiz_plits_panel_0000000000000001", 35, 9, 2 * 5 + 2 * 2, "0.01_87.36_0.008_23.4")]
+    [InlineData("GenerateRebarCageAlt", "analiz_plits_pillar_000000000000001", 21, 17, 2 * 10 + 2 * 1, "0.01§158.76§0.008§0")]
+    public void APanelsCageLiesInThePanel(string handler, string panel, int field, int layer, int bars, string name)
+    {
+        Run(Inputs);
+        string record = string.Join("§", Enumerable.Repeat("0", field).Concat(new[] { "-50" }));
+        Run($"new {panel}", $"set {panel}.transform.position 3,1.4,3", $"set {panel}.transform.localScale 3,2.8,0.2",
+            $"new {record}", $"set {record}.transform.parent {panel}", $"call RebarCageBuilder.{handler}", "frames 1");
+        Transform cage = Find(panel).transform.GetChild(1);
+        Assert.Equal(name, cage.name);
+        Assert.Equal(layer, cage.gameObject.layer);
+        Mesh mesh = cage.GetComponent<MeshFilter>().sharedMesh;
+        Assert.Equal(24 * bars, mesh.vertexCount);
+        // The vertical bars reach a few mm below the panel, into the floor under it.
+        Bounds box = mesh.bounds;
+        Assert.True(box.min.x >= 1.5f && box.min.y >= -0.02f && box.min.z >= 2.9f, box.min + " " + box.max);
+        Assert.True(box.max.x <= 4.5f && box.max.y <= 2.8f && box.max.z <= 3.1f, box.min + " " + box.max);
+    }
+
     [Fact]
     public void TheBackgroundMeshNamesEveryDiameterItMerged()
     {
