@@ -275,6 +275,14 @@ public static class Player
             float[] v = text.Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
             return type == typeof(Vector2) ? (object)new Vector2(v[0], v[1]) : new Vector3(v[0], v[1], v.Length > 2 ? v[2] : 0f);
         }
+        // An argument left out ("null": a reference or an optional value), an optional value, a colour r,g,b[,a].
+        if (text == "null" && (!type.IsValueType || Nullable.GetUnderlyingType(type) != null)) return null;
+        if (Nullable.GetUnderlyingType(type) != null) return Convert(text, Nullable.GetUnderlyingType(type));
+        if (type == typeof(Color))
+        {
+            float[] c = text.Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+            return new Color(c[0], c[1], c[2], c.Length > 3 ? c[3] : 1f);
+        }
         if (typeof(Object).IsAssignableFrom(type))
         {
             object o = Root(text);
