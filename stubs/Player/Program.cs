@@ -72,6 +72,8 @@ public static class Player
             case "get": Console.WriteLine(words[1] + " = " + Show(Resolve(words[1]))); break;
             case "scene": PrintScene(words.Length > 1 ? words[1] : ""); break;
             case "load": UnityEngine.SceneManagement.SceneManager.LoadScene(words[1]); break;
+            // What closing the window does: the program may hold the quit (Application.wantsToQuit).
+            case "close": Application.Quit(); break;
             default: Console.WriteLine("unknown command: " + words[0]); break;
         }
     }
@@ -293,7 +295,10 @@ public static class Player
         if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
         {
             var list = (IList)Activator.CreateInstance(type);
-            foreach (string s in text.Split(',')) list.Add(Convert(s, type.GetGenericArguments()[0]));
+            // Items that hold commas themselves (vectors, lists) are separated by ';' (lists of lists by '|').
+            Type item = type.GetGenericArguments()[0];
+            char separator = item.IsGenericType ? '|' : item == typeof(Vector3) || item == typeof(Vector2) ? ';' : ',';
+            foreach (string s in text.Split(separator)) list.Add(Convert(s, item));
             return list;
         }
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
