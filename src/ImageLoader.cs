@@ -14,6 +14,7 @@ public class ImageLoader : MonoBehaviour
 		using (UnityWebRequest request = UnityWebRequestTexture.GetTexture(path))
 		{
 			yield return request.SendWebRequest();
+			rawImage.texture = ((DownloadHandlerTexture)request.downloadHandler).texture;
 		}
 	}
 

@@ -20,5 +20,6 @@ public class RandomTextureGenerator : MonoBehaviour
             }
         }
         tex.Apply();
+        target.GetComponent<Renderer>().material.mainTexture = tex;
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using UnityEngine;
 
 /// <summary>
 /// Resolves a SourceRequest to a path and hands it to the callback; ImageLoader then loads that
@@ -6,8 +8,9 @@ using System;
 /// </summary>
 public class SourceResolver
 {
+    // The key names the source file in the program's folder.
     public void eta(SourceRequest request, Action<string> onResolved)
     {
-        throw new NotImplementedException();
+        onResolved(Path.Combine(Application.persistentDataPath, request.idr));
     }
 }

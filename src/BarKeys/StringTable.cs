@@ -1939,7 +1939,7 @@ namespace BarKeys
         public static string itq() => "itq";
         public static string k() => "k";
         public static string kt() => "/kt"; // persistentDataPath + at MainMenuController.cs:354
-        public static string ky() => "/ky"; // persistentDataPath + at MainMenuController.cs:358
+        public static string ky() => "/brn/"; // the folder brn() names: MainMenuController.cs:357 checks the one :358 creates; WebCamController.cs:71 writes the photo into it
         public static string l() => "l";
         public static string LabelSeparator() => "LabelSeparator";
         public static string lb() => "lb";
@@ -1963,7 +1963,7 @@ namespace BarKeys
         public static string ms() => "/ms"; // persistentDataPath + at BuildingSettings.cs:20
         public static string n() => "n";
         public static string nb() => "nb";
-        public static string ni() => "/ni"; // persistentDataPath + at WebCamController.cs:69
+        public static string ni() => "/brn/"; // the folder ky() names: WebCamController.cs:69 creates the one :71 writes to
         public static string nj() => "nj";
         public static string nk() => "nk";
         public static string o() => "o";

@@ -41,11 +41,18 @@ public static class Player
         switch (words[0])
         {
             case "open": foreach (string t in words.Skip(1)) Open(FindType(t)); break;
+            // What the physics engine does at a contact (the stand-in simulates none): collide <a> <b> [x,y,z].
+            case "collide": Collide(Root(words[1]), Root(words[2]), words.Length > 3 ? (Vector3?)Convert(words[3], typeof(Vector3)) : null); break;
             case "new":
                 var go = new GameObject(words[1]);
                 go.SetActive(false);
                 foreach (string t in words.Skip(2)) FillPlaceholders(go.AddComponent(FindType(t)));
                 go.SetActive(true);
+                EngineLoop.RunStarts();
+                break;
+            // Components added to a scene object; on an inactive one they wake and start when it is activated.
+            case "add":
+                foreach (string t in words.Skip(2)) FillPlaceholders(((GameObject)Root(words[1])).AddComponent(FindType(t)));
                 EngineLoop.RunStarts();
                 break;
             case "set":
@@ -205,7 +212,7 @@ public static class Player
         foreach (string p in parts.Skip(1).Take(parts.Length - 2))
         {
             object next = Member(current, p, out MemberInfo m);
-            chain.Add((current, m));
+            chain.Add((OwnerOf(current, p), m));
             current = next;
         }
         string last = parts[parts.Length - 1];
@@ -266,6 +273,8 @@ public static class Player
     static object Convert(string text, Type type)
     {
         if (type == typeof(string)) return text;
+        // A reference left empty in the scene (the player fills null references with placeholders).
+        if (text == "null" && typeof(Object).IsAssignableFrom(type)) return null;
         if (type == typeof(bool)) return bool.Parse(text);
         if (type.IsEnum) return Enum.Parse(type, text);
         if (type == typeof(Vector3) || type == typeof(Vector2))
@@ -288,6 +297,18 @@ public static class Player
         }
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
+    // OnCollisionEnter on each of the two objects, told of the other's collider, with one contact at
+    // the given point or else on b's collider nearest to a.
+    static void Collide(object a, object b, Vector3? at)
+    {
+        GameObject ga = a as GameObject ?? ((Component)a).gameObject, gb = b as GameObject ?? ((Component)b).gameObject;
+        Collider ca = ga.GetComponents<Collider>().FirstOrDefault() ?? throw new ArgumentException(ga.name + " has no collider");
+        Collider cb = gb.GetComponents<Collider>().FirstOrDefault() ?? throw new ArgumentException(gb.name + " has no collider");
+        var contact = new ContactPoint { point = at ?? cb.ClosestPoint(ga.transform.position) };
+        foreach (MonoBehaviour mb in ga.GetComponents<MonoBehaviour>()) EngineLoop.Send(mb, "OnCollisionEnter", new Collision(cb, contact));
+        foreach (MonoBehaviour mb in gb.GetComponents<MonoBehaviour>()) EngineLoop.Send(mb, "OnCollisionEnter", new Collision(ca, contact));
+    }
+
     static Array ToArray(List<object> items, Type element)
     {
         Array a = Array.CreateInstance(element, items.Count);

@@ -128,6 +128,7 @@ namespace UnityEngine
             Time.BeginFrame(FrameTime);
             RunStarts();
             foreach (MonoBehaviour mb in Live()) if (mb.started && Object.Alive(mb) && mb.isActiveAndEnabled) Send(mb, "FixedUpdate");
+            MouseDown();
             foreach (MonoBehaviour mb in Live()) if (mb.started && Object.Alive(mb) && mb.isActiveAndEnabled) Send(mb, "Update");
             foreach (Invocation i in invokes.ToArray())
             {
@@ -145,6 +146,16 @@ namespace UnityEngine
                 d.obj.DestroyNow();
             }
             Input.EndFrame();
+        }
+
+        // The left button pressed over a collider (a ray from the main camera): OnMouseDown on its
+        // object's behaviours, as the engine sends it before Update.
+        static void MouseDown()
+        {
+            Camera cam = Camera.main;
+            if (!Input.GetMouseButtonDown(0) || cam == null || !Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out RaycastHit hit)) return;
+            foreach (MonoBehaviour mb in hit.collider.gameObject.GetComponents<MonoBehaviour>())
+                if (Object.Alive(mb) && mb.isActiveAndEnabled) Send(mb, "OnMouseDown");
         }
 
         static void StepCoroutines(bool endOfFrame)

@@ -120,7 +120,7 @@ namespace UnityEngine
             foreach (GameObject go in GameObject.All.ToArray())
             {
                 if (!Alive(go) || (!includeInactive && !go.activeInHierarchy)) continue;
-                if (go is T t) { yield return t; continue; }
+                if (go is T t) yield return t;
                 foreach (Component c in go.components.ToArray())
                     if (c is T tc && Alive(c)) yield return tc;
             }

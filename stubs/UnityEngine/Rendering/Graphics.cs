@@ -134,7 +134,8 @@ namespace UnityEngine
         public void GetKernelThreadGroupSizes(int kernelIndex, out uint x, out uint y, out uint z) { x = 64; y = 1; z = 1; }
         public void Dispatch(int kernelIndex, int threadGroupsX, int threadGroupsY, int threadGroupsZ)
         {
-            if (kernelIndex < 0 || kernelIndex >= kernels.Count) throw new ArgumentException("Kernel index (" + kernelIndex + ") out of range");
+            // A shader asset holds at least one kernel, so index 0 is always there.
+            if (kernelIndex < 0 || kernelIndex >= Math.Max(1, kernels.Count)) throw new ArgumentException("Kernel index (" + kernelIndex + ") out of range");
         }
     }
 

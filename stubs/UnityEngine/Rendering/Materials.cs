@@ -167,16 +167,17 @@ namespace UnityEngine
         public string name { get; internal set; }
     }
 
-    // The player has no camera device: the device list is empty and the texture never plays.
+    // The player has one plain camera device: it delivers the requested size and sees nothing
+    // (black frames once it plays).
     public sealed class WebCamTexture : Texture
     {
-        public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight) { width = 16; height = 16; }
-        public static WebCamDevice[] devices => new WebCamDevice[0];
-        public bool isPlaying => false;
+        public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight) { width = requestedWidth; height = requestedHeight; }
+        public static WebCamDevice[] devices => new[] { new WebCamDevice { name = "Stand-in camera" } };
+        public bool isPlaying { get; private set; }
         public bool videoVerticallyMirrored => false;
         public int videoRotationAngle => 0;
-        public void Play() { }
-        public Color[] GetPixels() => new Color[width * height];
+        public void Play() { isPlaying = true; }
+        public Color[] GetPixels() => Enumerable.Repeat(isPlaying ? Color.black : Color.clear, width * height).ToArray();
     }
 
     // Image files for the stand-in: the size in a PNG or JPEG header, and a plain PNG writer.
