@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using BarKeys;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class DemoTests : Scene, IDisposable
+{
+    // The slow-motion demos change the engine's time scale, which outlives the scene.
+    void IDisposable.Dispose()
+    {
+        Time.timeScale = 1f;
+        Time.fixedDeltaTime = 0.02f;
+        Dispose();
+    }
+
+    static GameObject[] Named(string name) => UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => g.name == name).ToArray();
+
+    // A camera looking straight down onto y = 0, 100 pixels a metre, the screen's centre at the origin.
+    static void TopCamera() =>
+        Run("new Cam Camera", "set Cam.transform.position 0,10,0", "set Cam.transform.eulerAngles 90,0,0",
+            "set Cam.orthographic true", "set Cam.orthographicSize 5.4");
+
+    [Theory]
+    [InlineData("ClipWall", true)]
+    [InlineData("Wall", false)]
+    public void ProjectileShattersOnlyClipTargetsIntoTimedCubesAndRestartsTheSlowMotion(string target, bool shatters)
+    {
+        // The slow motion ramps in after 2 s over 3 s (real time) to 0.3.
+        Run("open FpsModeController", "wait 6");
+        Assert.Equal(0.3f, Time.timeScale, 4);
+        Assert.Equal(0.006f, Time.fixedDeltaTime, 4);
+
+        // A 1 x 0.5 x 0.25 m wall, cut into 0.25 m cubes on the CPU (no compute shader).
+        var wall = GameObject.CreatePrimitive(PrimitiveType.Cube);
+        wall.name = target;
+        wall.transform.position = new Vector3(0f, 1f, 5f);
+        wall.transform.localScale = new Vector3(1f, 0.5f, 0.25f);
+        Run("new particleCube Rigidbody BoxCollider DelayedDestroyer", "set particleCube.transform.position 0,-100,0",
+            "new Bullet Rigidbody BoxCollider ImpactCube", "set Bullet.ImpactCube.subdivideShader null",
+            "set Bullet.ImpactCube.particleCubePrefab particleCube", "set Bullet.ImpactCube.cubeSize 0.25",
+            "collide Bullet ClipWall 0,1,4.875".Replace("ClipWall", target), "frames 1");
+
+        Assert.Empty(Named("Bullet"));
+        GameObject[] cubes = Named("particleCube(Clone)");
+        if (!shatters)
+        {
+            Assert.True(wall);
+            Assert.Empty(cubes);
+            Assert.Equal(0.3f, Time.timeScale, 4);
+            return;
+        }
+        Assert.False(wall);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(0.02f, Time.fixedDeltaTime, 4);
+        // 4 x 2 x 1 cubes, each pushed from the hit point at 5 m/s.
+        Vector3 hit = new Vector3(0f, 1f, 4.875f);
+        var expected = from x in new[] { -0.375f, -0.125f, 0.125f, 0.375f } from y in new[] { 0.875f, 1.125f } select new Vector3(x, y, 5f);
+        Assert.Equal(expected.OrderBy(p => p.x).ThenBy(p => p.y), cubes.Select(c => c.transform.position).OrderBy(p => p.x).ThenBy(p => p.y));
+        Assert.All(cubes, c => Assert.True(Vector3.Distance((c.transform.position - hit).normalized * 5f, c.GetComponent<Rigidbody>().linearVelocity) < 1e-4f));
+        // Each lives 5 +/- 1 s.
+        Run("wait 3.9");
+        Assert.Equal(8, Named("particleCube(Clone)").Length);
+        Run("wait 2.2");
+        Assert.Empty(Named("particleCube(Clone)"));
+    }
+
+    [Fact]
+    public void FallingBoxBreaksOnceIntoSubdivisionsCubedFragmentsUnderAFadingFlash()
+    {
+        Run("new Ground BoxCollider", "set Ground.transform.localScale 20,0.1,20",
+            "new bigBox BoxShatter BoxCollider", "set bigBox.transform.position 0,-100,0",
+            "open BoxSpawner", "set BoxSpawner.bigBoxPrefab bigBox", "wait 1.05");
+        GameObject box = Named("bigBox(Clone)").Single();
+        Assert.Equal(10f, box.transform.position.y);
+        // Two contacts in one frame: the box breaks once.
+        Run("collide bigBox(Clone) Ground", "collide bigBox(Clone) Ground", "frames 1");
+        Assert.False(box);
+        GameObject[] fragments = Named("subBoxPrefab(Clone)");
+        Assert.Equal(125, fragments.Length);
+        Assert.All(fragments, f => Assert.Equal(CollisionDetectionMode.ContinuousDynamic, f.GetComponent<Rigidbody>().collisionDetectionMode));
+        Light flash = UnityEngine.Object.FindObjectsOfType<FlashFader>().Single().GetComponent<Light>();
+        Assert.InRange(flash.intensity, 7.9f, 8f);
+
+        // A 2 s fade; the fragments live 5 s.
+        Run("wait 1");
+        Assert.InRange(flash.intensity, 3.7f, 4.1f);
+        Run("wait 1.1");
+        Assert.False(flash);
+        Run("wait 3");
+        Assert.Empty(Named("subBoxPrefab(Clone)"));
+    }
+
+    [Fact]
+    public void CubeRingWindsItsCubesIntoAHelix()
+    {
+        Run("new cubePrefab BoxCollider", "open CubeRing", "wait 1");
+        Transform ring = UnityEngine.Object.FindObjectOfType<CubeRing>().transform;
+        Assert.Equal(100, ring.childCount);
+        // 0.1 m every 0.05 s towards its place on one turn of radius 10, rising 20 m.
+        Assert.InRange(ring.GetChild(25).position.magnitude, 1.8f, 2.2f);
+        Run("wait 12");
+        foreach (int i in new[] { 0, 25, 50, 99 })
+        {
+            float a = i * 2f * Mathf.PI / 100f;
+            Assert.True(Vector3.Distance(new Vector3(10f * Mathf.Cos(a), 0.2f * i, 10f * Mathf.Sin(a)), ring.GetChild(i).position) < 1e-3f);
+        }
+    }
+
+    [Theory]
+    [InlineData(2500, new[] { 1023, 1023, 454 })]
+    [InlineData(1023, new[] { 1023, 0 })]
+    public void TornadoBatchesItsInstancesByTheDrawCallLimitAndSwirlsThem(int count, int[] batches)
+    {
+        Run("new Tornado", "call Tornado.SetActive false", "add Tornado TornadoInstancer",
+            $"set Tornado.TornadoInstancer.instance {count}", "set Tornado.TornadoInstancer.radiusOfTornadoBase 1",
+            "set Tornado.TornadoInstancer.radiusOfTornadoTop 6", "set Tornado.TornadoInstancer.heightOfTornado 20",
+            "set Tornado.TornadoInstancer.tornadoSpeed 1", "set Tornado.TornadoInstancer.positionChangeSpeed 2",
+            "call Tornado.SetActive true", "frames 1");
+        var block = (List<List<InstanceTransform>>)typeof(TornadoInstancer).GetField("block", BindingFlags.NonPublic | BindingFlags.Instance)
+            .GetValue(UnityEngine.Object.FindObjectOfType<TornadoInstancer>());
+        Assert.Equal(batches, block.Select(b => b.Count));
+        InstanceTransform last = block.SelectMany(b => b).Last();
+        Vector3 start = last.Position;
+        Run("frames 60");
+        Assert.NotEqual(start, last.Position);
+    }
+
+    [Fact]
+    public void WebcamPhotoIsSavedBesideTheScreenshotsAndLaidOnThePlane()
+    {
+        Run("open WebCamController", "frames 1", "call WebCamController.CaptureAndApplyPhoto");
+        var cam = UnityEngine.Object.FindObjectOfType<WebCamController>();
+        Assert.Equal(16f / 9f, cam.fit.aspectRatio, 4);
+        // The folder the screenshots go into; the name is the time in the table's format.
+        string photo = DataPath + StringTable.brn() + DateTime.Now.ToString(StringTable.nj()) + StringTable.nk();
+        byte[] png = File.ReadAllBytes(photo);
+        Assert.Equal(new[] { 1920, 1080 }, new[] { png[16] << 24 | png[17] << 16 | png[18] << 8 | png[19], png[20] << 24 | png[21] << 16 | png[22] << 8 | png[23] });
+        Assert.Equal(1920, cam.texture.GetComponent<MeshRenderer>().material.mainTexture.width);
+        Assert.True(Vector3.Distance(new Vector3(12.7f, 0.4f, 12.7f * 1080f / 1920f), cam.gameObj.transform.localScale) < 1e-4f);
+    }
+
+    [Fact]
+    public void ImageLoaderShowsTheSourceFileOfItsKey()
+    {
+        // A 3 x 2 PNG named as source A's key, in the program's folder.
+        var tex = new Texture2D(3, 2);
+        File.WriteAllBytes(Path.Combine(DataPath, StringTable.b()), tex.EncodeToPNG());
+        Run("open ImageLoader", "call ImageLoader.LoadFromSourceA", "frames 30");
+        Texture shown = UnityEngine.Object.FindObjectOfType<ImageLoader>().rawImage.texture;
+        Assert.Equal(new[] { 3, 2 }, new[] { shown.width, shown.height });
+    }
+
+    [Theory]
+    [InlineData("0;95", 1f, true, true)]
+    [InlineData("SCM_ZonesVoronoi_Layer", 1f, true, false)]
+    [InlineData("0;95", 0.5f, true, false)]
+    [InlineData("0;95", 1f, false, false)]
+    public void TexturePickerReadsTheScaleOnlyFromOpaqueRangeNamedSurfacesWithItsPanelShown(string name, float alpha, bool panel, bool reads)
+    {
+        TopCamera();
+        // A quad over the origin, facing the camera, in one band colour (index 7 of 20).
+        var quad = GameObject.CreatePrimitive(PrimitiveType.Quad);
+        quad.name = name;
+        quad.transform.eulerAngles = new Vector3(90f, 0f, 0f);
+        quad.transform.localScale = new Vector3(4f, 4f, 1f);
+        var tex = new Texture2D(4, 4);
+        tex.SetPixels(Enumerable.Repeat(new Color(0f, 1f, 0.5f, alpha), 16).ToArray());
+        quad.GetComponent<Renderer>().material.mainTexture = tex;
+        Run("open TexturePicker", "set TexturePicker.mainCamera Cam", "set TexturePicker.layerMask.value -1",
+            $"call infoPanel.SetActive {panel.ToString().ToLower()}", "mouse 1010 560", "frames 1");
+
+        var picker = UnityEngine.Object.FindObjectOfType<TexturePicker>();
+        Assert.Equal(reads ? StringTable.fzm() : StringTable.hh(), picker.infoText.text);
+        Assert.Equal(reads ? new Vector3(1030f, 540f, 0f) : Vector3.zero, picker.infoTextTransform.position);
+    }
+
+    [Fact]
+    public void PointerToolsShowTheGroundPointTextureAndDestroyTheClickedParent()
+    {
+        TopCamera();
+        var ground = GameObject.CreatePrimitive(PrimitiveType.Cube);
+        ground.name = "Ground";
+        ground.transform.localScale = new Vector3(4.7f, 3.2f, 2f);
+        Run("open RandomTextureGenerator", "call RandomTextureGenerator.FillRandomPixels Ground");
+        var tex = (Texture2D)ground.GetComponent<Renderer>().material.mainTexture;
+        Assert.Equal(new[] { 4, 3 }, new[] { tex.width, tex.height });
+        Assert.All(Enumerable.Range(0, 12), i => Assert.Equal(1f, tex.GetPixel(i % 4, i / 4).a));
+
+        Run("open CursorPositionDisplay", "mouse 1150 520", "frames 1");
+        Assert.Equal("1.90, -0.20", UnityEngine.Object.FindObjectOfType<CursorPositionDisplay>().cursorPositionText.text);
+
+        Run("new Holder", "new Marker BoxCollider DestroyParentOnClick", "set Marker.transform.parent Holder",
+            "set Holder.transform.position 4,0,3", "mouse 1360 840 down", "frames 1");
+        Assert.Empty(Named("Holder"));
+        Assert.Empty(Named("Marker"));
+        Assert.Single(Named("Ground"));
+    }
+}
