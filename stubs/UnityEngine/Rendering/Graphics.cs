@@ -134,8 +134,9 @@ namespace UnityEngine
         public void GetKernelThreadGroupSizes(int kernelIndex, out uint x, out uint y, out uint z) { x = 64; y = 1; z = 1; }
         public void Dispatch(int kernelIndex, int threadGroupsX, int threadGroupsY, int threadGroupsZ)
         {
-            // A shader asset holds at least one kernel, so index 0 is always there.
-            if (kernelIndex < 0 || kernelIndex >= Math.Max(1, kernels.Count)) throw new ArgumentException("Kernel index (" + kernelIndex + ") out of range");
+            // A compute shader asset holds at least its first kernel, which code may dispatch as 0
+            // without FindKernel (DescriptorCalculator).
+            if (kernelIndex < 0 || kernelIndex >= Math.Max(kernels.Count, 1)) throw new ArgumentException("Kernel index (" + kernelIndex + ") out of range");
         }
     }
 
