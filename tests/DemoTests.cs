@@ -26,6 +26,77 @@ public class DemoTests : Scene, IDisposable
         Run("new Cam Camera", "set Cam.transform.position 0,10,0", "set Cam.transform.eulerAngles 90,0,0",
             "set Cam.orthographic true", "set Cam.orthographicSize 5.4");
 
+    // The city demo's scene: a camera over the model, the modelling tools, the selection (first,
+    // so that it is the one the pylon form and the demo find), the pylon form and the quantities.
+    void OpenCity(params List<string>[] parts)
+    {
+        Run("open LanguageSelector", "new Cam Camera", "set Cam.transform.position 0,40,0", "set Cam.transform.eulerAngles 90,0,0",
+            "open ModelManager", "open SelectionManager", "set SelectionManager.selectionLayersMainGeom.value 18433",
+            "open PylonBuilder", "call diameterDropdown.AddOptions 12", "call ArmKlass.AddOptions ejj,ejk", "set ArmKlass.value 1",
+            "call BetonKlass.AddOptions eme,emf,emg,emh", "set BetonKlass.value 3", "call BetonKlassProdav.AddOptions elq,elr,els,elt",
+            "set BetonKlassProdav.value 3", "call KarkasiProdav.AddOptions 0", "set MinProcArm.text 0.1", "set NumLevel.text 10",
+            "set PlateH.text 200", "open RebarCalculator", "set ProcentArm.text 10", "set CoastBetona.text 8000",
+            "set CoastArm.text 90000", "set CoastRabot.text 5000");
+        // A save as the pylon generator writes it: slabs, walls, pylons, architectural walls.
+        string saves = Path.Combine(DataPath, "MyDir", "Saves");
+        Directory.CreateDirectory(saves);
+        UnityEngine.Object.FindObjectOfType<ModelManager>().WriteSerializedFileNamed(saves, "model1", parts.ToList());
+        Run("open CityBuilder", "call CityBuilder.StartAI", "frames 1");
+    }
+
+    const string Slab = "pm__________A;3000;200;0;0;8000;0;8000;6000;0;6000;", Wall = "qb__________B;0;200;3000;0;0;8000;0",
+        Pylon = "pz__________C;4000;3000;0;400;400;3000;30;0;8;16;8;200;100", ArchWall = "dzq_________D;0;100;3000;0;6000;8000;6000";
+
+    static List<string> L(params string[] records) => records.ToList();
+
+    [Fact]
+    public void CityDemoBuildsASavedModelThroughTheModellingTools()
+    {
+        OpenCity(L(Slab), L(Wall), L(Pylon), L(ArchWall));
+
+        // The slab: the 8 x 6 m outline at 3 m, 0.2 m thick downwards, its record as a child.
+        GameObject slab = Named("pm__________A").Single();
+        Bounds b = slab.GetComponent<MeshFilter>().sharedMesh.bounds;
+        Assert.True(Vector3.Distance(new Vector3(0f, 2.8f, 0f), b.min) < 1e-4f && Vector3.Distance(new Vector3(8f, 3f, 6f), b.max) < 1e-4f);
+        Assert.Equal(Slab, slab.transform.GetChild(0).name);
+        // The walls along their ends, 3 m high, with their own materials.
+        GameObject wall = Named("qb__________B").Single(), arch = Named("dzq_________D").Single();
+        var factory = UnityEngine.Object.FindObjectOfType<ModelManager>();
+        Assert.Equal(new Vector3(4f, 1.5f, 0f), wall.transform.position);
+        Assert.Equal(new Vector3(8f, 3f, 0.2f), wall.transform.localScale);
+        Assert.Same(factory.WallMat, wall.GetComponent<Renderer>().sharedMaterial);
+        Assert.Equal(new Vector3(4f, 1.5f, 6f), arch.transform.position);
+        Assert.Same(factory.WallArchMat, arch.GetComponent<Renderer>().sharedMaterial);
+        Assert.Equal(ArchWall, arch.transform.GetChild(0).name);
+
+        // A second later the pylons, and the model's name on its label.
+        Run("wait 1.1");
+        GameObject pylon = Named("pz__________C").Single();
+        Assert.Equal(new Vector3(4f, 0f, 3f), pylon.transform.position);
+        Assert.Equal(Pylon, pylon.transform.GetChild(1).name);
+        Assert.Equal("model1", factory.NameModel.GetComponent<TextMeshProUGUI>().text);
+    }
+
+    [Theory]
+    [InlineData(1)]
+    [InlineData(2)]
+    public void CityDemoSkipsTheRestOfAGroupAfterABadRecord(int group)
+    {
+        // A record cut short, then a good one of the same group.
+        var parts = new[] { L(Slab), L(Wall), L(Pylon), L(ArchWall) };
+        string good = parts[group][0];
+        parts[group] = L(good.Substring(0, good.LastIndexOf(';')), good.Replace("B;", "E;").Replace("C;", "F;"));
+        OpenCity(parts);
+        Run("wait 1.1");
+
+        Assert.Single(Named("pm__________A"));
+        Assert.Single(Named("dzq_________D"));
+        Assert.Equal(group == 1 ? 0 : 1, Named("qb__________B").Length + Named("qb__________E").Length);
+        Assert.Equal(group == 2 ? 0 : 1, Named("pz__________C").Length + Named("pz__________F").Length);
+        // The model's name is set in the pylons' group.
+        Assert.Equal(group == 2 ? "" : "model1", UnityEngine.Object.FindObjectOfType<ModelManager>().NameModel.GetComponent<TextMeshProUGUI>().text);
+    }
+
     [Theory]
     [InlineData("ClipWall", true)]
     [InlineData("Wall", false)]
