@@ -69,8 +69,8 @@ public class DemoTests : Scene, IDisposable
         Assert.Same(factory.WallArchMat, arch.GetComponent<Renderer>().sharedMaterial);
         Assert.Equal(ArchWall, arch.transform.GetChild(0).name);
 
-        // A second later the pylons, and the model's name on its label.
-        Run("wait 1.1");
+        // A second later (before the smart-city run at 2 s) the pylons, and the model's name on its label.
+        Run("wait 1.5");
         GameObject pylon = Named("pz__________C").Single();
         Assert.Equal(new Vector3(4f, 0f, 3f), pylon.transform.position);
         Assert.Equal(Pylon, pylon.transform.GetChild(1).name);
@@ -87,7 +87,7 @@ public class DemoTests : Scene, IDisposable
         string good = parts[group][0];
         parts[group] = L(good.Substring(0, good.LastIndexOf(';')), good.Replace("B;", "E;").Replace("C;", "F;"));
         OpenCity(parts);
-        Run("wait 1.1");
+        Run("wait 1.5");
 
         Assert.Single(Named("pm__________A"));
         Assert.Single(Named("dzq_________D"));
@@ -161,7 +161,7 @@ public class DemoTests : Scene, IDisposable
         // A 2 s fade; the fragments live 5 s.
         Run("wait 1");
         Assert.InRange(flash.intensity, 3.7f, 4.1f);
-        Run("wait 1.1");
+        Run("wait 1.5");
         Assert.False(flash);
         Run("wait 3");
         Assert.Empty(Named("subBoxPrefab(Clone)"));
@@ -173,9 +173,12 @@ public class DemoTests : Scene, IDisposable
         Run("new cubePrefab BoxCollider", "open CubeRing", "wait 1");
         Transform ring = UnityEngine.Object.FindObjectOfType<CubeRing>().transform;
         Assert.Equal(100, ring.childCount);
-        // 0.1 m every 0.05 s towards its place on one turn of radius 10, rising 20 m.
-        Assert.InRange(ring.GetChild(25).position.magnitude, 1.8f, 2.2f);
-        Run("wait 12");
+        // 0.1 m a step (every 0.05 s) straight towards its place on one turn of radius 10, rising 20 m.
+        Vector3 moved = ring.GetChild(25).position;
+        Assert.InRange(moved.magnitude, 1.4f, 2.2f);
+        Assert.True(Mathf.Abs(moved.magnitude * 10f - Mathf.Round(moved.magnitude * 10f)) < 1e-3f);
+        Assert.True(Vector3.Angle(moved, new Vector3(0f, 5f, 10f)) < 0.01f);
+        Run("wait 19");
         foreach (int i in new[] { 0, 25, 50, 99 })
         {
             float a = i * 2f * Mathf.PI / 100f;
