@@ -277,8 +277,6 @@ public static class Player
     static object Convert(string text, Type type)
     {
         if (type == typeof(string)) return text;
-        // A reference left empty in the scene (the player fills null references with placeholders).
-        if (text == "null" && typeof(Object).IsAssignableFrom(type)) return null;
         if (type == typeof(bool)) return bool.Parse(text);
         if (type.IsEnum) return Enum.Parse(type, text);
         if (type == typeof(Vector3) || type == typeof(Vector2))
