@@ -1963,7 +1963,7 @@ namespace BarKeys
         public static string ms() => "/ms"; // persistentDataPath + at BuildingSettings.cs:20
         public static string n() => "n";
         public static string nb() => "nb";
-        public static string ni() => "/ni"; // persistentDataPath + at WebCamController.cs:69
+        public static string ni() => "/brn/"; // the folder ky() names: WebCamController.cs:69 creates the one :71 writes to
         public static string nj() => "nj";
         public static string nk() => "nk";
         public static string o() => "o";
