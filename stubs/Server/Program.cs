@@ -22,6 +22,7 @@ namespace StandIn
         public static void Generate(string folder)
         {
             ClassifierWeights.Write(folder);
+            FemNetWeights.Write(folder);
         }
     }
 }
