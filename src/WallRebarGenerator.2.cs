@@ -317,21 +317,21 @@ public partial class WallRebarGenerator : MonoBehaviour
             double zniz = -1 * Math.Round(nagruzka * allZoneAreas[i] + massaPileVolum * 2.5f * 1.1f, 1);
 
             Erasi.Add(zniz.ToString() + "кН.");
-            // The name is rewritten with '&' separators, so it no longer splits on ';' into 13
-            // fields. Running this again on the same object would fail at names[4].
-            wallObjects[i].transform.GetChild(1).name = names[0] + "&" +
-              names[1] + "&" +
-              names[2] + "&" +
-              names[3] + "&" +
-              names[4] + "&" +
-              names[5] + "&" +
-              names[6] + "&" +
-              names[7] + "&" +
-              names[8] + "&" +
-              names[9] + "&" +
-              names[10] + "&" +
-              names[11] + "&" +
-              names[12] + "&" +
+            // The name is rewritten with ';' separators and the load as field 13, the record
+            // ApplyPilonResults and SlabGrouper read.
+            wallObjects[i].transform.GetChild(1).name = names[0] + ";" +
+              names[1] + ";" +
+              names[2] + ";" +
+              names[3] + ";" +
+              names[4] + ";" +
+              names[5] + ";" +
+              names[6] + ";" +
+              names[7] + ";" +
+              names[8] + ";" +
+              names[9] + ";" +
+              names[10] + ";" +
+              names[11] + ";" +
+              names[12] + ";" +
               zniz.ToString();
 
         }
@@ -418,7 +418,7 @@ public partial class WallRebarGenerator : MonoBehaviour
             };
             FemSolver.Predict();
             double[][] displacements = FemSolver.Outputs;
-            ShowFemResults(1.5f, displacements, "FEM1", stepX, rostStart, agameObject, AllConstructions);
+            ShowFemResults(1.5f, displacements, "X", stepX, rostStart, agameObject, AllConstructions);
         }
         catch
         {
@@ -457,7 +457,7 @@ public partial class WallRebarGenerator : MonoBehaviour
             elapsedSeconds += (int)(now2 - now1).TotalMilliseconds;
 
             double[][] momentsX = FemSolver1.Outputs;
-            ShowFemResults(0.8f, momentsX, "FEM2", stepY, rostStart, agameObject, AllConstructions);
+            ShowFemResults(0.8f, momentsX, "Mx", stepY, rostStart, agameObject, AllConstructions);
         }
         catch
         {
@@ -492,7 +492,7 @@ public partial class WallRebarGenerator : MonoBehaviour
             elapsedSeconds += (int)(now4 - now3).TotalMilliseconds;
 
             double[][] momentsY = FemSolver2.Outputs;
-            ShowFemResults(0.8f, momentsY, "FEM3", step, rostStart, agameObject, AllConstructions);
+            ShowFemResults(0.8f, momentsY, "My", step, rostStart, agameObject, AllConstructions);
         }
         catch
         {
@@ -1132,7 +1132,7 @@ public partial class WallRebarGenerator : MonoBehaviour
             };
             FemSolver.Predict();
             double[][] displacements = FemSolver.Outputs;
-            ShowFemResults(1.5f, displacements, "FEM1", stepX, rostStart, agameObject, AllConstructions);
+            ShowFemResults(1.5f, displacements, "X", stepX, rostStart, agameObject, AllConstructions);
 
 
 
@@ -1172,7 +1172,7 @@ public partial class WallRebarGenerator : MonoBehaviour
             elapsedSeconds += (int)(now2 - now1).TotalMilliseconds;
 
             double[][] momentsX = FemSolver1.Outputs;
-            ShowFemResults(0.8f, momentsX, "FEM2", stepY, rostStart, agameObject, AllConstructions);
+            ShowFemResults(0.8f, momentsX, "Mx", stepY, rostStart, agameObject, AllConstructions);
 
         }
         catch
@@ -1208,7 +1208,7 @@ public partial class WallRebarGenerator : MonoBehaviour
             elapsedSeconds += (int)(now4 - now3).TotalMilliseconds;
 
             double[][] momentsY = FemSolver2.Outputs;
-            ShowFemResults(0.8f, momentsY, "FEM3", step, rostStart, agameObject, AllConstructions);
+            ShowFemResults(0.8f, momentsY, "My", step, rostStart, agameObject, AllConstructions);
         }
         catch
         {

@@ -457,7 +457,7 @@ public partial class WallRebarGenerator : MonoBehaviour
         if (klass == BarKeys.StringTable.elt()) return 1700;
         if (klass == BarKeys.StringTable.elu()) return 1950;
         if (klass == BarKeys.StringTable.elv()) return 2200;
-        if (klass == BarKeys.StringTable.elw()) return 1950;
+        if (klass == BarKeys.StringTable.elw()) return 2500;
         if (klass == BarKeys.StringTable.elx()) return 2750;
         if (klass == BarKeys.StringTable.ely()) return 3000;
         if (klass == BarKeys.StringTable.elz()) return 3300;

@@ -506,6 +506,49 @@ public partial class WallRebarGenerator : MonoBehaviour
         return new GenerationEnumerator(0) { Owner = this };
     }
 
+    /// <summary>
+    /// What both analysis coroutines take before their first slab: the predictor weights
+    /// NNDownloader put on FNE, and the panel's inputs in metres (background bar diameter and
+    /// spacing, zone width, extra bar spacing, cover, crack-check bar) and factors.
+    /// </summary>
+    void ReadSolverInputs()
+    {
+        WeightMatrix1 = FNE.weights1;
+        WeightMatrix2 = FNE.weights2;
+        WeightMatrix3 = FNE.weights3;
+        WeightMatrix4 = FNE.weights4;
+        bias1 = FNE.bias1;
+        bias2 = FNE.bias2;
+        bias3 = FNE.bias3;
+        bias4 = FNE.bias4;
+        WeightMatrixMx1 = FNE.weights1Mx;
+        WeightMatrixMx2 = FNE.weights2Mx;
+        WeightMatrixMx3 = FNE.weights3Mx;
+        WeightMatrixMx4 = FNE.weights4Mx;
+        bias1Mx = FNE.bias1Mx;
+        bias2Mx = FNE.bias2Mx;
+        bias3Mx = FNE.bias3Mx;
+        bias4Mx = FNE.bias4Mx;
+        WeightMatrixMy1 = FNE.weights1My;
+        WeightMatrixMy2 = FNE.weights2My;
+        WeightMatrixMy3 = FNE.weights3My;
+        WeightMatrixMy4 = FNE.weights4My;
+        bias1My = FNE.bias1My;
+        bias2My = FNE.bias2My;
+        bias3My = FNE.bias3My;
+        bias4My = FNE.bias4My;
+        crackWidth = float.Parse(DiamFona.options[DiamFona.value].text.Trim()) / 1000f;
+        crackDepth = float.Parse(ShagFon.options[ShagFon.value].text.Trim()) / 1000f;
+        fieldOffset = float.Parse(Shirina.options[Shirina.value].text.Trim()) / 1000f;
+        pilonOffset = float.Parse(ShagDop.options[ShagDop.value].text.Trim()) / 1000f;
+        edgeOffset = pilonOffset;
+        armDiameter = float.Parse(CoverInput.text.Trim()) / 1000f;
+        barSpacingX = float.Parse(TreshinaDiam.options[TreshinaDiam.value].text.Trim()) / 1000f;
+        lateralLoadX = float.Parse(Kzapasa.options[Kzapasa.value].text.Trim());
+        lateralLoadY = ParseFloatOrZero(BetonPlate.options[BetonPlate.value].text.Trim());
+        momentFactor = GetCrackGapFactor();
+    }
+
     private sealed class ProcessingIterator : IEnumerator<object>, IEnumerator, IDisposable
     {
         private int state;
@@ -530,11 +573,32 @@ public partial class WallRebarGenerator : MonoBehaviour
             get { return current; }
         }
 
-        // The calculation steps StartCalculation and StartNew run are the job of the slab analysis
-        // issue.
+        // One frame after the solver inputs are taken, every slab group SlabGrouper finds is run
+        // through RunScaledAnalysis in that same step; then the time is shown.
         bool IEnumerator.MoveNext()
         {
-            throw new NotImplementedException();
+            WallRebarGenerator @this = owner;
+            switch (state)
+            {
+                case 0:
+                    state = -1;
+                    @this.lastUpdateTime = DateTime.UtcNow;
+                    @this.ReadSolverInputs();
+                    current = new WaitForSeconds(0.1f);
+                    state = 1;
+                    return true;
+                case 1:
+                    state = -1;
+                    foreach (List<GameObject> group in @this.slabSupportFinder.GroupSlabs(@this.slabSupportFinder.Tolerance))
+                    {
+                        @this.RunScaledAnalysis(group);
+                    }
+                    @this.timer.text = ((int)(DateTime.UtcNow - @this.lastUpdateTime).TotalSeconds).ToString();
+                    @this.ClearButton.interactable = true;
+                    return false;
+                default:
+                    return false;
+            }
         }
 
         [System.Diagnostics.DebuggerHidden]
@@ -590,11 +654,42 @@ public partial class WallRebarGenerator : MonoBehaviour
             get { return current; }
         }
 
-        // The generation steps over the slab groups (PilonGroups, groupIndex) are the job of the
-        // slab analysis issue.
+        // Each step is one frame. The first takes the solver inputs and the slab groups; each next
+        // one runs one group (the slab, its supports and walls) through RunFullAnalysis and moves
+        // the progress on; the last shows the time and hides SolveFon. state is -1 while a step
+        // runs, so an exception leaves the enumerator finished.
         bool IEnumerator.MoveNext()
         {
-            throw new NotImplementedException();
+            WallRebarGenerator @this = Owner;
+            switch (state)
+            {
+                case 0:
+                    state = -1;
+                    @this.lastUpdateTime = DateTime.UtcNow;
+                    @this.ReadSolverInputs();
+                    PilonGroups = @this.slabSupportFinder.GroupSlabs(@this.slabSupportFinder.Tolerance);
+                    groupIndex = 0;
+                    current = new WaitForSeconds(0.1f);
+                    state = 1;
+                    return true;
+                case 1:
+                    state = -1;
+                    if (groupIndex < PilonGroups.Count)
+                    {
+                        @this.RunFullAnalysis(PilonGroups[groupIndex]);
+                        groupIndex++;
+                        @this.UpdateLoadProgress(groupIndex, PilonGroups.Count);
+                        current = null;
+                        state = 1;
+                        return true;
+                    }
+                    @this.timer.text = ((int)(DateTime.UtcNow - @this.lastUpdateTime).TotalSeconds).ToString();
+                    @this.ClearButton.interactable = true;
+                    @this.SolveFon.SetActive(false);
+                    return false;
+                default:
+                    return false;
+            }
         }
 
         [System.Diagnostics.DebuggerHidden]

@@ -799,11 +799,13 @@ public partial class WallRebarGenerator : MonoBehaviour
         StartCoroutine(RunCoroutine());
     }
 
-    // CityBuilder's demo runs the slab analysis of the whole model through this; the job of the
-    // slab analysis issue.
+    // CityBuilder's demo runs the slab analysis of the model it has just loaded: the last run's
+    // results go, then the generation runs on every slab group, as StartGeneration starts it.
     public void RunSmartCity()
     {
-        throw new NotImplementedException();
+        ClearSnartCity();
+        SolveFon.SetActive(true);
+        StartCoroutine(GenerateRebarRoutine());
     }
 
     public (double[][], double[][], double[][], double[][], double[][]) RunMomentToAsCompute(

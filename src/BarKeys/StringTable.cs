@@ -1689,11 +1689,11 @@ namespace BarKeys
         public static string gea() => "gea";
         public static string geb() => "geb";
         public static string gez() => "gez";
-        public static string gfi() => "gfi";
-        public static string gfj() => "gfj";
-        public static string gfk() => "gfk";
-        public static string gfl() => "gfl";
-        public static string gfm() => "gfm";
+        public static string gfi() => "Xz"; // the layer key RunFullAnalysis passes ShowReinforcementResults (WallRebarGenerator.2.cs:558)
+        public static string gfj() => "mx"; // the layer key RunFullAnalysis passes ShowReinforcementResults (WallRebarGenerator.2.cs:559)
+        public static string gfk() => "my"; // the layer key RunFullAnalysis passes ShowReinforcementResults (WallRebarGenerator.2.cs:560)
+        public static string gfl() => "Axniz"; // the layer key RunFullAnalysis passes ShowReinforcementResults (WallRebarGenerator.2.cs:561)
+        public static string gfm() => "Axverh"; // the layer key RunFullAnalysis passes ShowReinforcementResults (WallRebarGenerator.2.cs:562)
         public static string gjs() => "gjs";
         public static string gjt() => "gjt";
         public static string gju() => "gju";
