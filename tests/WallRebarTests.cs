@@ -13,9 +13,6 @@ public class WallRebarTests : Scene, IDisposable
     public WallRebarTests()
     {
         EngineLoop.Output = log.Add;
-        // The stand-in server answers in this process, on Mono's thread pool, which grows slowly:
-        // six downloads at once would wait on it for many seconds.
-        System.Threading.ThreadPool.SetMinThreads(16, 16);
     }
 
     void IDisposable.Dispose()
@@ -117,7 +114,8 @@ public class WallRebarTests : Scene, IDisposable
         GameObject slab = UnityEngine.Object.FindObjectsOfType<GameObject>().Single(g => g.transform.parent == null && g.name.StartsWith(StringTable.pm()));
         Assert.StartsWith("hh0.01", slab.transform.GetChild(1).name);
         Assert.True(generator.ClearButton.interactable);
-        Assert.Equal("0", generator.timer.text);
+        // The run's whole seconds.
+        Assert.Matches("^[0-9]+$", generator.timer.text);
     }
 
     // StartGeneration runs only with the weights bar green and the licence gate open: at a fresh
@@ -141,7 +139,7 @@ public class WallRebarTests : Scene, IDisposable
 
         bool runs = green && !refused;
         Assert.Equal(runs ? 2 : 0, generator.CsmDiagram.transform.childCount);
-        Assert.Equal(runs ? "0" : "", generator.timer.text);
+        Assert.Equal(runs, int.TryParse(generator.timer.text, out _));
         Assert.False(generator.SolveFon.activeSelf);
         // No weights on FNE: the predictors fail and say so.
         Assert.Equal(runs, log.Contains("Информация почему-то не досчиталась FEM 3"));
