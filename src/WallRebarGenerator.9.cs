@@ -573,8 +573,8 @@ public partial class WallRebarGenerator : MonoBehaviour
             get { return current; }
         }
 
-        // One frame after the solver inputs are taken, every slab group SlabGrouper finds is run
-        // through RunScaledAnalysis in that same step; then the time is shown.
+        // A tenth of a second after the solver inputs are taken, every slab group SlabGrouper finds
+        // is run through RunScaledAnalysis in one step; then the time is shown.
         bool IEnumerator.MoveNext()
         {
             WallRebarGenerator @this = owner;
@@ -654,9 +654,9 @@ public partial class WallRebarGenerator : MonoBehaviour
             get { return current; }
         }
 
-        // Each step is one frame. The first takes the solver inputs and the slab groups; each next
-        // one runs one group (the slab, its supports and walls) through RunFullAnalysis and moves
-        // the progress on; the last shows the time and hides SolveFon. state is -1 while a step
+        // The first step takes the solver inputs and the slab groups and waits a tenth of a second;
+        // each next one, a frame apart, runs one group (the slab, its supports and walls) through
+        // RunFullAnalysis and moves the progress on; the last shows the time and hides SolveFon. state is -1 while a step
         // runs, so an exception leaves the enumerator finished.
         bool IEnumerator.MoveNext()
         {
