@@ -800,9 +800,12 @@ public partial class WallRebarGenerator : MonoBehaviour
     }
 
     // CityBuilder's demo runs the slab analysis of the model it has just loaded: the last run's
-    // results go, then the generation runs on every slab group, as StartGeneration starts it.
+    // results go, then the generation runs on every slab group, as StartGeneration starts it
+    // (behind the licence gate).
     public void RunSmartCity()
     {
+        if (!LicenseGate.IsLicensed())
+            return;
         ClearSnartCity();
         SolveFon.SetActive(true);
         StartCoroutine(GenerateRebarRoutine());

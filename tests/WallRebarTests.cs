@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using BarKeys;
 using TMPro;
@@ -59,9 +60,21 @@ public class WallRebarTests : Scene, IDisposable
     // The generator's panel as the scene sets it; with weights, the stand-in server's generated
     // workbooks are downloaded first (that first press starts the licence check, which the server
     // refuses).
-    WallRebarGenerator Generator(bool weights)
+    // Without download, the workbooks lie where an earlier session's download left them and are
+    // loaded from there, so that this session's first licence check is still to come.
+    WallRebarGenerator Generator(bool weights, bool download = true)
     {
-        if (weights)
+        if (weights && !download)
+        {
+            StandIn.Program.Generate(ServerPath);
+            Directory.CreateDirectory(Path.Combine(DataPath, "NueralNetwork"));
+            foreach (var (file, url) in new[] { (StringTable.tz(), StringTable.ua()), (StringTable.ub(), StringTable.uc()), (StringTable.ud(), StringTable.ue()),
+                (StringTable.uf(), StringTable.ug()), (StringTable.uh(), StringTable.ui()), (StringTable.uj(), StringTable.uk()) })
+                File.Copy(Path.Combine(ServerPath, url), Path.Combine(DataPath, "NueralNetwork", file + ".xlsx"));
+            Run("open NNDownloader", "set NNDownloader.progressBar.name WeightsBar", "call NNDownloader.LoadAndAssignTensor_weights1",
+                "call NNDownloader.LoadAndAssignTensor_weights2", "call NNDownloader.LoadAndAssignTensor_weights3", "call NNDownloader.AssignTensorToTarget");
+        }
+        else if (weights)
         {
             StandIn.Program.Generate(ServerPath);
             Run("open NNDownloader", "set NNDownloader.progressBar.name WeightsBar", "call NNDownloader.DownLoadNN");
@@ -149,7 +162,7 @@ public class WallRebarTests : Scene, IDisposable
     public void RunSmartCityClearsTheLastResultsAndAnalysesEverySlab()
     {
         Model(true);
-        var generator = Generator(true);
+        var generator = Generator(true, download: false);
         new GameObject("old").transform.SetParent(generator.Ayverh.transform);
         generator.SolveFon.SetActive(false);
         Run("call WallRebarGenerator.RunSmartCity", "frames 1");
