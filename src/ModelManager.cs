@@ -140,8 +140,10 @@ public class ModelManager : MonoBehaviour
         collider.size = new Vector3(length, height, thickness);
         pylon.transform.position = new Vector3(x, y, z);
         pylon.transform.rotation = Quaternion.Euler(0, rotation, 0);
-        // The layer PylonBuilder.Update's click masks by dxk(), as PylonBuilder.boe's pylons.
+        // The layer PylonBuilder.Update's click masks by dxk(), as PylonBuilder.boe's pylons (root
+        // and merged mesh, so that a selection box takes the root).
         pylon.layer = LayerMask.NameToLayer(BarKeys.StringTable.dxk());
+        merged.layer = pylon.layer;
 
         // The record, in millimetres where the readers divide by 1000 (FemNetController.5,
         // PylonBuilder.RenameAndRefreshElements, CityBuilder's loader).

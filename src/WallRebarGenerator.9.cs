@@ -654,8 +654,8 @@ public partial class WallRebarGenerator : MonoBehaviour
             get { return current; }
         }
 
-        // The first step takes the solver inputs and the slab groups and waits a tenth of a second;
-        // each next one, a frame apart, runs one group (the slab, its supports and walls) through
+        // The first step takes the solver inputs and waits a tenth of a second; then, as in
+        // ProcessingIterator, the slab groups are taken, and each next step, a frame apart, runs one group (the slab, its supports and walls) through
         // RunFullAnalysis and moves the progress on; the last shows the time and hides SolveFon. state is -1 while a step
         // runs, so an exception leaves the enumerator finished.
         bool IEnumerator.MoveNext()
@@ -667,12 +667,14 @@ public partial class WallRebarGenerator : MonoBehaviour
                     state = -1;
                     @this.lastUpdateTime = DateTime.UtcNow;
                     @this.ReadSolverInputs();
-                    PilonGroups = @this.slabSupportFinder.GroupSlabs(@this.slabSupportFinder.Tolerance);
-                    groupIndex = 0;
                     current = new WaitForSeconds(0.1f);
                     state = 1;
                     return true;
                 case 1:
+                    PilonGroups = @this.slabSupportFinder.GroupSlabs(@this.slabSupportFinder.Tolerance);
+                    groupIndex = 0;
+                    goto case 2;
+                case 2:
                     state = -1;
                     if (groupIndex < PilonGroups.Count)
                     {
@@ -680,7 +682,7 @@ public partial class WallRebarGenerator : MonoBehaviour
                         groupIndex++;
                         @this.UpdateLoadProgress(groupIndex, PilonGroups.Count);
                         current = null;
-                        state = 1;
+                        state = 2;
                         return true;
                     }
                     @this.timer.text = ((int)(DateTime.UtcNow - @this.lastUpdateTime).TotalSeconds).ToString();

@@ -35,12 +35,18 @@ public class DemoTests : Scene, IDisposable
             "open PylonBuilder", "call diameterDropdown.AddOptions 12", "call ArmKlass.AddOptions ejj,ejk", "set ArmKlass.value 1",
             "call BetonKlass.AddOptions eme,emf,emg,emh", "set BetonKlass.value 3", "call BetonKlassProdav.AddOptions elq,elr,els,elt",
             "set BetonKlassProdav.value 3", "call KarkasiProdav.AddOptions 0", "set MinProcArm.text 0.1", "set NumLevel.text 10",
-            "set PlateH.text 200", "open RebarCalculator", "set ProcentArm.text 10", "set CoastBetona.text 8000",
+            "set PlateH.text 200", "set bendingMoment.text 5", "set Excentrisitet.text 20", "open RebarCalculator", "set ProcentArm.text 10", "set CoastBetona.text 8000",
             "set CoastArm.text 90000", "set CoastRabot.text 5000");
         // A save as the pylon generator writes it: slabs, walls, pylons, architectural walls.
         string saves = Path.Combine(DataPath, "MyDir", "Saves");
         Directory.CreateDirectory(saves);
         UnityEngine.Object.FindObjectOfType<ModelManager>().WriteSerializedFileNamed(saves, "model1", parts.ToList());
+        Run("new PlanePrefab MeshFilter MeshRenderer", "open WallRebarGenerator", "set WallRebarGenerator.FEMnetTextures PlanePrefab",
+            "set Nvremen.text 150", "set Npost.text 300", "set CoverInput.text 30", "set wallZahitniy.text 25");
+        foreach (var (dropdown, option) in new[] { ("Kvremen", "1.2"), ("Kpost", "1.1"), ("FEMsize", "250"), ("resCSM", "50"), ("DiamFona", "10"),
+            ("ShagFon", "200"), ("Shirina", "1000"), ("ShagDop", "200"), ("TreshinaDiam", "12"), ("Kzapasa", "1.1"), ("BetonPlate", "25"),
+            ("CrackGap", "0.3"), ("ProfileDropdown", "B25"), ("wallBetonKlassVert", StringTable.elt()) })
+            Run($"call {dropdown}.AddOptions {option}");
         Run("open CityBuilder", "call CityBuilder.StartAI", "frames 1");
     }
 
@@ -48,6 +54,21 @@ public class DemoTests : Scene, IDisposable
         Pylon = "pz__________C;4000;3000;0;400;400;3000;30;0;8;16;8;200;100", ArchWall = "dzq_________D;0;100;3000;0;6000;8000;6000";
 
     static List<string> L(params string[] records) => records.ToList();
+
+    // The smart-city run takes the slab groups after its first tenth of a second, once the pylon
+    // optimisation started a frame after it has rebuilt the pylon: the slab, its wall and the
+    // rebuilt pylon (both up to the slab's underside) are analysed.
+    [Fact]
+    public void CitySmartRunAnalysesTheSlabWithThePylonTheOptimisationRebuilt()
+    {
+        OpenCity(L(Slab), L("qb__________B;0;200;2800;1000;1000;7000;1000"), L(Pylon.Replace(";3000;30;", ";2800;30;")), L());
+        Run("wait 2.5");
+
+        var generator = UnityEngine.Object.FindObjectOfType<WallRebarGenerator>();
+        Assert.Empty(Named("pz__________C"));
+        Assert.Equal(2, generator.CsmDiagram.transform.childCount);
+        Assert.False(generator.SolveFon.activeSelf);
+    }
 
     [Fact]
     public void CityDemoBuildsASavedModelThroughTheModellingTools()
@@ -75,6 +96,19 @@ public class DemoTests : Scene, IDisposable
         Assert.Equal(new Vector3(4f, 0f, 3f), pylon.transform.position);
         Assert.Equal(Pylon, pylon.transform.GetChild(1).name);
         Assert.Equal("model1", factory.NameModel.GetComponent<TextMeshProUGUI>().text);
+    }
+
+    // The demo's selection box over the screen takes a saved pylon by its root (the merged bars on
+    // the root's layer), so that destroying the selection leaves nothing of it for the next pass.
+    [Fact]
+    public void CitySelectionBoxDestroysAWholeSavedPylon()
+    {
+        Run("new Cam Camera", "set Cam.transform.position 0,40,0", "set Cam.transform.eulerAngles 90,0,0", "open ModelManager",
+            "open SelectionManager", "set SelectionManager.selectionLayersMainGeom.value 18433",
+            "call ModelManager.CreateBeamWithRebar pz__________C 4 3 0 0.4 0.4 2.8 0.03 0 8 0.016 0.008 0.2 100",
+            "frames 1", "call SelectionManager.SelectInRect 0,0 5120,1440", "call SelectionManager.DestroySelectedDeep", "frames 1");
+
+        Assert.Empty(Named("pz__________C"));
     }
 
     [Theory]
