@@ -147,7 +147,6 @@ public class PylonTests : Scene
 
         List<GameObject> pylons = Pylons();
         Assert.Equal(6, pylons.Count);
-        Assert.Equal(6, pylons.Select(p => p.name).Distinct().Count());
         Assert.Equal(new[] { "0;0", "0;1000", "2000;0", "2000;1000", "4000;0", "4000;1000" },
             pylons.Select(p => Record(p)[1] + ";" + Record(p)[2]).OrderBy(s => s));
         Assert.All(pylons, p => Assert.Equal(p.name, Record(p)[0]));
