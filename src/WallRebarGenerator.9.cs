@@ -655,9 +655,10 @@ public partial class WallRebarGenerator : MonoBehaviour
         }
 
         // The first step takes the solver inputs and waits a tenth of a second; then, as in
-        // ProcessingIterator, the slab groups are taken, and each next step, a frame apart, runs one group (the slab, its supports and walls) through
-        // RunFullAnalysis and moves the progress on; the last shows the time and hides SolveFon. state is -1 while a step
-        // runs, so an exception leaves the enumerator finished.
+        // ProcessingIterator, the slab groups are taken, and each next step, a frame apart, runs
+        // one group (the slab, its supports and walls) through RunFullAnalysis and moves the
+        // progress on; the last shows the time and hides SolveFon. state is -1 while a step runs,
+        // so an exception leaves the enumerator finished.
         bool IEnumerator.MoveNext()
         {
             WallRebarGenerator @this = Owner;

@@ -32,7 +32,6 @@ namespace StandIn
                         cells[r, c] = Math.Round((random.NextDouble() * 2 - 1) / Math.Sqrt(sizes[l]), 6);
                 sheets[l] = ("w" + (l + 1) + "-" + sizes[l] + "-" + sizes[l + 1], cells);
             }
-            File.Delete(path);
             Workbook.Write(path, sheets);
         }
     }

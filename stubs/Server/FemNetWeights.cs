@@ -43,8 +43,6 @@ namespace StandIn
                     weights[layer] = ($"w{layer + 1}-{rows}-{cols}", w);
                     biases[layer] = ($"b{layer + 1}-{cols}", b);
                 }
-                File.Delete(Path.Combine(folder, Urls[2 * net]));
-                File.Delete(Path.Combine(folder, Urls[2 * net + 1]));
                 Workbook.Write(Path.Combine(folder, Urls[2 * net]), weights);
                 Workbook.Write(Path.Combine(folder, Urls[2 * net + 1]), biases);
             }
