@@ -14,21 +14,21 @@ public class CursorAligner : MonoBehaviour
         // Throws if no camera is tagged MainCamera or somethingToTest is unassigned. The int casts
         // drop the fractional part.
         Vector3 screenPoint = Camera.main.WorldToScreenPoint(somethingToTest.transform.position);
-        SetCursorPos((int)screenPoint.x, (int)screenPoint.z);
+        SetCursorPos((int)screenPoint.x, Screen.height - (int)screenPoint.y);
     }
     public void RecenterCursor()
     {
         Vector3 screenPoint = Camera.main.WorldToScreenPoint(somethingToTest.transform.position);
-        SetCursorPos((int)screenPoint.x, (int)screenPoint.z);
+        SetCursorPos((int)screenPoint.x, Screen.height - (int)screenPoint.y);
     }
     public void SnapCursorToTarget()
     {
         Vector3 screenPoint = Camera.main.WorldToScreenPoint(somethingToTest.transform.position);
-        SetCursorPos((int)screenPoint.x, (int)screenPoint.z);
+        SetCursorPos((int)screenPoint.x, Screen.height - (int)screenPoint.y);
     }
     public void AlignCursorToTarget()
     {
         Vector3 screenPoint = Camera.main.WorldToScreenPoint(somethingToTest.transform.position);
-        SetCursorPos((int)screenPoint.x, (int)screenPoint.z);
+        SetCursorPos((int)screenPoint.x, Screen.height - (int)screenPoint.y);
     }
 }
