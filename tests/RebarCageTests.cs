@@ -100,7 +100,7 @@ public class RebarCageTests : Scene
         Assert.Equal(4, Find("LoadPylon1stFloor").transform.childCount);
 
         Run("call RebarCageBuilder.SaveDataSet", "frames 1");
-        string[] files = Directory.GetFiles(Path.Combine(DataPath, "qp"));
+        string[] files = Directory.GetFiles(Path.Combine(DataPath, "excels"));
         Assert.Equal(new[] { "ezt", BarKeys.StringTable.vp(), BarKeys.StringTable.vq() }.OrderBy(f => f), files.Select(f => Path.GetFileName(f).Split(new[] { "qsnj" }, StringSplitOptions.None)[0]).OrderBy(f => f));
         Assert.All(files, f => Assert.NotEmpty(File.ReadAllLines(f)));
     }

@@ -1992,7 +1992,7 @@ namespace BarKeys
         public static string qm() => "qm";
         public static string qn() => "qn";
         public static string qo() => "qo";
-        public static string qp() => "/qp"; // persistentDataPath + at DistanceRecorder.2.cs:203
+        public static string qp() => "/excels/"; // the folder NeuralClassifier.cs:834 checks and creates for the file it writes through qd() at :839
         public static string qq() => "qq";
         public static string qr() => ";"; // records split on ';': PylonBuilder.2.cs:376
         public static string qs() => "qs";
