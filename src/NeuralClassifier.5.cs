@@ -289,16 +289,30 @@ public partial class NeuralClassifier : MonoBehaviour
 	}
 	/// <summary>
 	/// Takes the 48 line lengths in the order calculateNN2 passes them and returns the class index
-	/// (0 stop, 1-4 a move) and its confidence as a whole percent. The network is read once, as
-	/// DistanceRecorder reads its own: a workbook persistentDataPath/excels/NeuralClassifier.xlsx of
-	/// "x-rows-cols" sheets in layer order, 48 rows in the first and 5 columns in the last, no
-	/// biases. Each layer is Swish of its weighted sums, and the last output equal to the maximum
-	/// wins, its value times 100 truncated being the percent, as in DistanceRecorder.Predict.
+	/// (0 stop, 1-4 a move) and its confidence as a whole percent. The network ships with the
+	/// program and is read once: the workbook Resources/NeuralClassifier.bytes (an .xlsx, under
+	/// the extension the engine loads as bytes) of "x-rows-cols" sheets in layer order, as
+	/// DistanceRecorder's, 48 rows in the first and 5 columns in the last, no biases. Each layer is
+	/// Swish of its weighted sums, and the last output equal to the maximum wins, its value times
+	/// 100 truncated being the percent, as in DistanceRecorder.Predict.
 	/// </summary>
 	List<int> Classify (params double[] lengths)
 	{
 		if (classifierLayers == null) {
-			classifierLayers = new DistanceRecorder ().ReadMatrixSheetsDefault (nameof (NeuralClassifier));
+			classifierLayers = new List<double[,]> ();
+			byte[] workbook = Resources.Load<TextAsset> (nameof (NeuralClassifier)).bytes;
+			using (var reader = ExcelDataReader.ExcelReaderFactory.CreateReader (new MemoryStream (workbook))) {
+				do {
+					string[] size = reader.Name.Split ('-');
+					double[,] layer = new double[Convert.ToInt32 (size [1]), Convert.ToInt32 (size [2])];
+					for (int row = 0; row < layer.GetLength (0) && reader.Read (); row++) {
+						for (int col = 0; col < layer.GetLength (1); col++) {
+							layer [row, col] = reader.IsDBNull (col) ? 0 : reader.GetDouble (col);
+						}
+					}
+					classifierLayers.Add (layer);
+				} while (reader.NextResult ());
+			}
 		}
 		double[] values = lengths;
 		foreach (double[,] layer in classifierLayers) {

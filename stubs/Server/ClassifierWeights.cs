@@ -1,6 +1,7 @@
 // Stand-in for the trained weights of the program's two classifiers, which can't be had: generated
-// (not trained) workbooks of the shapes their loader reads, DistanceRecorder.ReadMatrixSheetsDefault:
-// one sheet "name-rows-cols" per layer, in layer order, a matrix row per sheet row, no biases.
+// (not trained) workbooks of the shapes their loaders read (DistanceRecorder.ReadMatrixSheetsDefault,
+// NeuralClassifier.Classify): one sheet "name-rows-cols" per layer, in layer order, a matrix row per
+// sheet row, no biases.
 using System;
 using System.IO;
 
@@ -13,9 +14,8 @@ namespace StandIn
             // DistanceRecorder.LoadNNData downloads its network from the URL qc() into
             // excels/qg().xlsx: 8 distance features in, 5 outputs.
             Network(Path.Combine(folder, "qc"), 8, 5);
-            // NeuralClassifier.Classify reads excels/NeuralClassifier.xlsx, which no line downloads:
-            // 48 ray lengths in, classes 0-4 out.
-            Network(Path.Combine(folder, "NeuralClassifier.xlsx"), 48, 5);
+            // NeuralClassifier.Classify's network ships with the program instead: Network(path,
+            // 48, 5) wrote Resources/NeuralClassifier.bytes once (48 ray lengths in, classes 0-4 out).
         }
 
         // Three hidden layers of 16, weights drawn evenly in +-1/sqrt(rows) from a fixed seed.
