@@ -115,10 +115,10 @@ namespace UnityEngine
             float d = Vector3.Dot(a, b);
             if (d < -0.999999f)
             {
-                // Opposite directions: half a turn about any axis perpendicular to a.
-                Vector3 axis = Vector3.Cross(Vector3.right, a);
-                if (axis.sqrMagnitude < 1e-6f) axis = Vector3.Cross(Vector3.up, a);
-                return AngleAxis(180f, axis);
+                // Opposite directions: half a turn about e × a, e the coordinate axis on which a is
+                // smallest (left to right about y, up to down about x).
+                Vector3 e = Math.Abs(a.x) < Math.Abs(a.y) && Math.Abs(a.x) < Math.Abs(a.z) ? Vector3.right : Math.Abs(a.y) < Math.Abs(a.z) ? Vector3.up : Vector3.forward;
+                return AngleAxis(180f, Vector3.Cross(e, a));
             }
             Vector3 c = Vector3.Cross(a, b);
             return Normalized(new Quaternion(c.x, c.y, c.z, 1f + d));
