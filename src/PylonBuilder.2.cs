@@ -234,7 +234,7 @@ public partial class PylonBuilder : MonoBehaviour
 		}
 		if (text == BarKeys.StringTable.elw())
 		{
-			a = 1950f;
+			a = 2500f;
 		}
 		if (text == BarKeys.StringTable.elx())
 		{
