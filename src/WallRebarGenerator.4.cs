@@ -533,9 +533,13 @@ public partial class WallRebarGenerator : MonoBehaviour
         return test1;
     }
 
+    /// <summary>
+    /// The bar makers pass a cylinder's height already halved (arm = 2), a cube's whole;
+    /// CreatePiePrim takes the bar's length and halves it for the cylinder itself.
+    /// </summary>
     GameObject SpawnBar(float width, float hight, Vector3 pos, Quaternion rot, ref MeshPart tm)
     {
-        return CreatePiePrim(width, hight, pos, rot, ref tm);
+        return CreatePiePrim(width, tm.prim == PrimitiveType.Cylinder ? hight * 2f : hight, pos, rot, ref tm);
     }
     /// <summary>
     /// Returns a fixed fallback instead of throwing when the text does not parse. float.TryParse

@@ -713,8 +713,8 @@ public partial class WallRebarGenerator : MonoBehaviour
         NumX = Mathf.Max(1, Mathf.FloorToInt(s.y / step));
 
         payload.prim = wallArmOptim.isOn ? PrimitiveType.Cube : PrimitiveType.Cylinder;
-        // Cubes are drawn at full length and cylinders at half. A Unity cylinder primitive is two
-        // units tall at unit scale; a cube is one.
+        // Cubes are passed at full length and cylinders at half (SpawnBar doubles it back). A Unity
+        // cylinder primitive is two units tall at unit scale; a cube is one.
         arm = wallArmOptim.isOn ? 1 : 2;
         // Example: a 12 mm bar gives 12/1000·40·1.2 = 0.576 m. Each vertical bar is lengthened by
         // half of that and raised by half of that.
