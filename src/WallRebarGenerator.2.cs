@@ -298,8 +298,8 @@ public partial class WallRebarGenerator : MonoBehaviour
         for (int i = 0; i < wallObjects.Count; i++)
         {
            
-            // Adds to ListAllPilons without clearing it first, so repeated calls accumulate
-            // entries until ClearSnartCity runs.
+            // Adds to ListAllPilons without clearing it first: the slab groups of one run add up,
+            // and each run starts from the empty list (the analysis coroutines, ClearSnartCity).
             ListAllPilons.Add(wallObjects[i]);
             // Child 1's name must hold at least 13 ';'-separated fields, because indices 0 to 12
             // are read below.

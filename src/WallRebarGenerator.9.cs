@@ -573,7 +573,8 @@ public partial class WallRebarGenerator : MonoBehaviour
             get { return current; }
         }
 
-        // A tenth of a second after the solver inputs are taken, every slab group SlabGrouper finds
+        // The last run's supports and walls are let go (as RunSmartCity's ClearSnartCity does); a
+        // tenth of a second after the solver inputs are taken, every slab group SlabGrouper finds
         // is run through RunScaledAnalysis in one step; then the time is shown.
         bool IEnumerator.MoveNext()
         {
@@ -582,6 +583,8 @@ public partial class WallRebarGenerator : MonoBehaviour
             {
                 case 0:
                     state = -1;
+                    @this.ListAllPilons.Clear();
+                    @this.ListAllWalls.Clear();
                     @this.lastUpdateTime = DateTime.UtcNow;
                     @this.ReadSolverInputs();
                     current = new WaitForSeconds(0.1f);
@@ -654,11 +657,11 @@ public partial class WallRebarGenerator : MonoBehaviour
             get { return current; }
         }
 
-        // The first step takes the solver inputs and waits a tenth of a second; then, as in
-        // ProcessingIterator, the slab groups are taken, and each next step, a frame apart, runs
-        // one group (the slab, its supports and walls) through RunFullAnalysis and moves the
-        // progress on; the last shows the time and hides SolveFon. state is -1 while a step runs,
-        // so an exception leaves the enumerator finished.
+        // The first step lets the last run's supports and walls go, takes the solver inputs and
+        // waits a tenth of a second; then, as in ProcessingIterator, the slab groups are taken, and
+        // each next step, a frame apart, runs one group (the slab, its supports and walls) through
+        // RunFullAnalysis and moves the progress on; the last shows the time and hides SolveFon.
+        // state is -1 while a step runs, so an exception leaves the enumerator finished.
         bool IEnumerator.MoveNext()
         {
             WallRebarGenerator @this = Owner;
@@ -666,6 +669,8 @@ public partial class WallRebarGenerator : MonoBehaviour
             {
                 case 0:
                     state = -1;
+                    @this.ListAllPilons.Clear();
+                    @this.ListAllWalls.Clear();
                     @this.lastUpdateTime = DateTime.UtcNow;
                     @this.ReadSolverInputs();
                     current = new WaitForSeconds(0.1f);

@@ -211,7 +211,7 @@ public partial class WallRebarGenerator : MonoBehaviour
         float Wfinal = ((Wf * 1.0f * 1.0f * 2500.0f * 1.1f) + Nvr + Npt) / 1000.0f;
         // Only records from index wallObjects.Count onward are loaded. allZoneAreas must have an
         // entry for every such index. Calling this again adds the same objects to ListAllWalls
-        // again.
+        // again; each analysis run starts from the empty list.
         for (int i = wallObjects.Count; i < ParentObjects.Count; i++)
         {
             ListAllWalls.Add(ParentObjects[i]);

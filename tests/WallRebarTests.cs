@@ -182,11 +182,15 @@ public class WallRebarTests : Scene, IDisposable
     {
         Model(true);
         Generator(true);
-        Run("call WallRebarGenerator.StartCalculation", "wait 1", "call WallRebarGenerator.ApplyPilonResults");
+        // A second analysis starts from its own supports only: the same loads again.
+        foreach (int run in new[] { 1, 2 })
+        {
+            Run("call WallRebarGenerator.StartCalculation", "wait 1", "call WallRebarGenerator.ApplyPilonResults");
 
-        // The storey-two pylons keep their own loads; each one below takes in the one over it
-        // (3.1 m lies within the 0.4 m tolerance of 3 m).
-        Assert.Equal(new[] { "-12.4", "-11.4", "-7.6", "-6.9" }, new[] { 1, 2, 3, 4 }.Select(i => Record(StringTable.pz() + i, 1).Split(';')[13]));
+            // The storey-two pylons keep their own loads; each one below takes in the one over it
+            // (3.1 m lies within the 0.4 m tolerance of 3 m).
+            Assert.Equal(new[] { "-12.4", "-11.4", "-7.6", "-6.9" }, new[] { 1, 2, 3, 4 }.Select(i => Record(StringTable.pz() + i, 1).Split(';')[13]));
+        }
     }
 
     // Field 12 of the wall's record is its load (kN): a small one is carried by the concrete and
