@@ -74,9 +74,9 @@ public class ModellingTests : Scene
 
         string folder = Path.Combine(DataPath, "runs");
         Directory.CreateDirectory(folder);
-        foreach (string file in new[] { "12.5dyvplan", "NaNdyvplan", "Infinitydyvplan", "NaNdyvother", "notes" }) File.WriteAllText(Path.Combine(folder, file), "");
+        foreach (string file in new[] { "12.5-plan", "NaN-plan", "Infinity-plan", "NaN-other", "notes" }) File.WriteAllText(Path.Combine(folder, file), "");
         manager.PruneDatedArchives(folder, "plan");
-        Assert.Equal(new[] { "12.5dyvplan", "NaNdyvother", "notes" }, Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal));
+        Assert.Equal(new[] { "12.5-plan", "NaN-other", "notes" }, Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal));
     }
 
     [Fact]

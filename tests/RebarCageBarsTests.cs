@@ -64,7 +64,7 @@ public class RebarCageBarsTests : Scene
         // 1.5 + 3 + 3 m of 10 mm bars; the three cubes' vertices and triangles in one mesh, which
         // the kernels would fill (the compute stand-in runs none: its vertices stay at zero).
         Transform merged = GameObject.Find(Slab).transform.GetChild(1);
-        Assert.Equal("hh0.01dyv7.5cwi", merged.name);
+        Assert.Equal("0.01-7.5/", merged.name);
         Assert.Equal(new Vector3(3, 2.9f, 3), merged.position);
         Mesh mesh = merged.GetComponent<MeshFilter>().sharedMesh;
         Assert.Equal(3 * 24, mesh.vertexCount);

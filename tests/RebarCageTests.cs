@@ -80,7 +80,7 @@ public class RebarCageTests : Scene
         // The slab rebar runs merged under the slab (a segment per diameter: its total length),
         // the DXF of the rebar layers, the timer.
         Transform rebar = Find("pm__________nj1").transform.GetChild(1);
-        Assert.Matches(@"^hh(0\.\d+dyv[\d.]+cwi){2,}$", rebar.name);
+        Assert.Matches(@"^(0\.\d+-[\d.]+/){2,}$", rebar.name);
         Assert.True(rebar.GetComponent<MeshFilter>().sharedMesh.vertexCount > 0);
         Assert.Single(Directory.GetFiles(DataPath, "brq*dc"));
         Assert.False(UnityEngine.Object.FindObjectOfType<RebarCageBuilder>().SolverFon.activeSelf);
@@ -133,8 +133,8 @@ public class RebarCageTests : Scene
     }
 
     [Theory]
-    [InlineData("0", "0.01dyv")]
-    [InlineData("-2000", "0.036dyv")]
+    [InlineData("0", "0.01-")]
+    [InlineData("-2000", "0.036-")]
     public void AWallsCageTakesTheMinimumOrTheForcesDiameter(string force, string name)
     {
         Run(Inputs);

@@ -756,7 +756,7 @@ namespace BarKeys
         public static string cwe() => "cwe";
         public static string cwf() => "cwf";
         public static string cwg() => "cwg";
-        public static string cwi() => "cwi";
+        public static string cwi() => "/"; // after each bar entry, split on '/' at RebarCalculator.cs:200/555/634 (RebarMerger.cs:85)
         public static string cwm() => "/cwm"; // persistentDataPath + at LicenseManager2.cs:274
         public static string cwn() => "/cwm"; // the licence file that cwm() reads at LicenseManager2.cs:274, checked and deleted at :281
         public static string cwo() => "/cwm"; // the licence file that cwm() reads at LicenseManager2.cs:274, checked and deleted at :283
@@ -1230,7 +1230,7 @@ namespace BarKeys
         public static string dyf() => "dyf";
         public static string dyt() => "dyt_____"; // Substring(0, 8) compare at RebarCageBuilder.2.cs:36
         public static string dyu() => "dyu_"; // Substring(0, 4) compare at RebarCageBuilder.2.cs:37
-        public static string dyv() => "dyv";
+        public static string dyv() => "-"; // between a bar's diameter and length, split on '-' at RebarCalculator.cs:208/561/640 (RebarMerger.cs:85)
         public static string dzq() => "dzq_________"; // Substring(0, 12) compare at PylonBuilder.2.cs:361
         public static string dzx() => "dzx";
         public static string dzy() => "dzy";
@@ -1930,7 +1930,7 @@ namespace BarKeys
         public static string gwc() => "gwc";
         public static string gwd() => "gwd";
         public static string gwe() => "gwe";
-        public static string hh() => "hh";
+        public static string hh() => ""; // starts the merged bar names (RebarMerger.cs:78), whose first diameter is parsed at RebarCalculator.cs:563/642
         public static string hm() => "/language.fir"; // the language file that CheckSpecj.cs:77 names literally
         public static string i() => "i";
         public static string ig() => "ig";
