@@ -80,10 +80,11 @@ public class ModelManager : MonoBehaviour
         body.transform.localScale = new Vector3(length, height, thickness);
         parts.Add(body);
 
-        // Half the bars on each long face, corners included, evenly spaced between the corners.
+        // The record's count of bars on each long face, as PylonBuilder.boe lays them, corners
+        // included, evenly spaced between the corners.
         float bx = length / 2 - cover - barDiameter / 2;
         float bz = thickness / 2 - cover - barDiameter / 2;
-        int perFace = Math.Max(2, (int)barCount / 2);
+        int perFace = Math.Max(2, (int)barCount);
         for (int i = 0; i < perFace; i++)
         {
             float px = -bx + 2 * bx * i / (perFace - 1);

@@ -67,9 +67,9 @@ public class ModellingTests : Scene
         Bounds b = pylon.transform.GetChild(0).GetComponent<MeshRenderer>().bounds;
         Assert.Equal(new[] { 1.9f, 3f, 0.5f, 2.1f, 5.7f, 1.5f }, new[] { b.min.x, b.min.y, b.min.z, b.max.x, b.max.y, b.max.z }, new Tol());
         Assert.Same(manager.CombineMat, pylon.transform.GetChild(0).GetComponent<MeshRenderer>().sharedMaterial);
-        // The block, 6 bars and 13 rings of 4 ties: 24 cube and 23 x 88 cylinder vertices.
+        // The block, 6 bars on each long face and 13 rings of 4 ties: 24 cube and 64 cylinders' vertices.
         Mesh cylinder = GameObject.CreatePrimitive(PrimitiveType.Cylinder).GetComponent<MeshFilter>().sharedMesh;
-        Assert.Equal(24 + (6 + 13 * 4) * cylinder.vertexCount, pylon.transform.GetChild(0).GetComponent<MeshFilter>().sharedMesh.vertexCount);
+        Assert.Equal(24 + (2 * 6 + 13 * 4) * cylinder.vertexCount, pylon.transform.GetChild(0).GetComponent<MeshFilter>().sharedMesh.vertexCount);
         Assert.Equal(new List<string> { pylon.transform.GetChild(1).name }, manager.CollectPartNames()[2]);
 
         string folder = Path.Combine(DataPath, "runs");
