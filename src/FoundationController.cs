@@ -247,7 +247,7 @@ public class FoundationController : MonoBehaviour
 
 		for (int i = 3; i < substrings.Count; i=i+2) // every 2 number
 		{
-			if (substrings [i].Length > 2) 
+			if (substrings [i].Length > 0) 
 			{
 				// Example: fields holding 1500 and 2000 give the vertex (1.5, 2.0).
 				double resultx = double.Parse(substrings[cursorSubstring0].Replace(',', '.'), CultureInfo.InvariantCulture.NumberFormat) / 1000; //1000 = m for Unity

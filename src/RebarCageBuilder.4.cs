@@ -238,11 +238,11 @@ public partial class RebarCageBuilder : MonoBehaviour
         List<string> GridLoScl = (GameObject.Find(name.GetComponent<TextMeshProUGUI> ().text).gameObject.transform.GetChild(0).name.Split(';', ']')).ToList();
 
         int Polcount = 3;
-        // Coordinates start at field 3 and come in x, y pairs. Fields of 2 characters or fewer are
-        // skipped.
+        // Coordinates start at field 3 and come in x, y pairs. The empty field after the record's
+        // closing ';' is skipped.
         for (int i = 3; i < GridLoScl.Count; i=i+2)
         {
-            if (GridLoScl[i].Length > 2)
+            if (GridLoScl[i].Length > 0)
             {
                 // InvariantCulture makes '.' the decimal separator whatever the system locale.
                 // Values are divided by 1000.
