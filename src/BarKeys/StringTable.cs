@@ -1491,7 +1491,7 @@ namespace BarKeys
         public static string exd() => "exd";
         public static string exe() => "exe";
         public static string exf() => "exf";
-        public static string exg() => "G"; // ToString format of the node-label lookup at FoundationController.cs:1033, which must give the labels built with ToString() at :1006
+        public static string exg() => "0.####"; // ToString format of the node-label lookup at FoundationController.cs:1033, which must give the labels printed at :1006 from coordinates rounded to 4 decimals at :970-972
         public static string exh() => "exh";
         public static string exi() => "exi";
         public static string exj() => "exj";
