@@ -105,9 +105,9 @@ public class FoundationController : MonoBehaviour
     }
 
 	/// <summary>
-	/// Moves each strip cube lying inside a slab triangle onto the nearest of that triangle's first
-	/// three corners, with its bottom on the slab plane. This makes its bar ends coincide with
-	/// solver nodes.
+	/// Moves each strip cube lying inside a slab triangle, or on its edge, onto the nearest of that
+	/// triangle's first three corners, with its bottom on the slab plane. This makes its bar ends
+	/// coincide with solver nodes.
 	/// </summary>
 	IEnumerator PylonSnapCoroutine()
 	{
@@ -139,7 +139,7 @@ public class FoundationController : MonoBehaviour
 						Vector3 mesh_WorldCoordinateVert = localToWorld.MultiplyPoint3x4 (meshFilter.mesh.vertices [j]); 
 						AllEdge.Add (new Vector2 (mesh_WorldCoordinateVert.x, mesh_WorldCoordinateVert.z));
 					}
-                    if (IsPointInside(AllEdge, new Vector2(SvaiObj[i].transform.position.x, SvaiObj[i].transform.position.z)) == true)
+                    if (IsPointInside(AllEdge, new Vector2(SvaiObj[i].transform.position.x, SvaiObj[i].transform.position.z)) == true || IsPointOnEdge(AllEdge, new Vector2(SvaiObj[i].transform.position.x, SvaiObj[i].transform.position.z)))
 					{
 						List<float> offsertX = new List<float> ();
                         offsertX.Add(Vector3.Distance(SvaiObj[i].transform.position, new Vector3(AllEdge[0].x, c + SvaiObj[i].transform.localScale.y / 2, AllEdge[0].y))); // Bottom
@@ -323,7 +323,7 @@ public class FoundationController : MonoBehaviour
 						Vector3 mesh_WorldCoordinateVert = localToWorld.MultiplyPoint3x4 (meshFilter.mesh.vertices [j]); 
 						AllEdge.Add (new Vector2 (mesh_WorldCoordinateVert.x, mesh_WorldCoordinateVert.z));
 					}
-					if (IsPointInside (AllEdge,new Vector2(SvayObj[i].transform.position.x,SvayObj[i].transform.position.z)) == true)
+					if (IsPointInside (AllEdge,new Vector2(SvayObj[i].transform.position.x,SvayObj[i].transform.position.z)) == true || IsPointOnEdge (AllEdge,new Vector2(SvayObj[i].transform.position.x,SvayObj[i].transform.position.z)))
 					{
 						List<float> offsertX = new List<float>();
 						offsertX.Add(Vector3.Distance(SvayObj[i].transform.position, new Vector3 (AllEdge [0].x, h - d / 2, AllEdge [0].y))); //Bottom
@@ -1379,5 +1379,24 @@ public class FoundationController : MonoBehaviour
 			isIn = false;
 		
 		return isIn;
+	}
+
+	/// <summary>
+	/// True for a point on an edge or a vertex of poly, to within 0.1 mm of float noise. The
+	/// even-odd ray of IsPointInside may count such a point outside every triangle that shares it,
+	/// so the snaps test this as well.
+	/// </summary>
+	public static bool IsPointOnEdge(List<Vector2> poly, Vector2 point)
+	{
+		for (int i = 0; i < poly.Count; i++)
+		{
+			Vector2 vec1 = poly[i];
+			Vector2 edge = poly[WrapIndex(i + 1, poly.Count)] - vec1;
+			// The nearest point of the edge, its ends included.
+			float t = Mathf.Clamp01(Vector2.Dot(point - vec1, edge) / edge.sqrMagnitude);
+			if (Vector2.Distance(point, vec1 + t * edge) < 0.0001f)
+				return true;
+		}
+		return false;
 	}
 }

@@ -528,7 +528,10 @@ public partial class RebarCageBuilder : MonoBehaviour
 
     public bool InPoly(List<Vector2> polygon, Vector2 point)
     {
-        return IsPointInPolygon(polygon, point);
+        // A point on an edge or a vertex of the triangle, to within float noise, counts as inside:
+        // the parity test may find it outside every triangle that shares it (a vertex, an edge on
+        // the slab's border), and its column would not be snapped.
+        return IsPointInPolygon(polygon, point) || FoundationController.IsPointOnEdge(polygon, point);
     }
 
     public bool IsInTriangle(List<Vector2> polygon, Vector2 point)
