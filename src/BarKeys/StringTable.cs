@@ -1507,7 +1507,7 @@ namespace BarKeys
         public static string ext() => "ext";
         public static string exu() => "N"; // number format at FoundationController.cs:1268, whose NumberFormatInfo sets NumberDecimalDigits and NumberGroupSeparator, which only "N" reads
         public static string exv() => "exv";
-        public static string exw() => "exw";
+        public static string exw() => "qh(Clone)"; // the upper slab layer that FoundationController.cs:470 and :1309 destroy: the copy of the qh() layer made by Instantiate at :695, which the engine names with "(Clone)"
         public static string exx() => "exx";
         public static string exy() => "exy";
         public static string exz() => "exz";
@@ -1569,11 +1569,11 @@ namespace BarKeys
         public static string fav() => "fav";
         public static string faw() => "faw";
         public static string fax() => "fax";
-        public static string fay() => "fay";
-        public static string faz() => "faz";
-        public static string fba() => "fba";
-        public static string fbb() => "fbb";
-        public static string fbc() => "fbc";
+        public static string fay() => "qh"; // the FE run's root that ClearSolver2 destroys at RebarCageBuilder.2.cs:324, which ClearSolver finds as qh() at RebarCageBuilder.4.cs:483
+        public static string faz() => "qa"; // the FE run's root that ClearSolver2 destroys at RebarCageBuilder.2.cs:325, which ClearSolver finds as qa() at RebarCageBuilder.4.cs:484
+        public static string fba() => "py"; // the FE run's root that ClearSolver2 destroys at RebarCageBuilder.2.cs:326, which ClearSolver finds as py() at RebarCageBuilder.4.cs:485
+        public static string fbb() => "eyo"; // the FE run's root that ClearSolver2 destroys at RebarCageBuilder.2.cs:327, which ClearSolver finds as eyo() at RebarCageBuilder.4.cs:486
+        public static string fbc() => "dt"; // the FE run's root that ClearSolver2 destroys at RebarCageBuilder.2.cs:328, which ClearSolver finds as dt() at RebarCageBuilder.4.cs:487
         public static string fbd() => "fbd";
         public static string fbe() => "fbe";
         public static string fbf() => "fbf";
