@@ -702,6 +702,9 @@ public partial class RebarCageBuilder : MonoBehaviour
                         // One column per element size of the pylon's length, at the middles of equal
                         // parts; each is named after the pylon so that its bar's force goes back to it.
                         int count = Math.Max(1, (int)Math.Round(length / sizeFEM));
+                        // The data set's group (SaveDataSet): the pylon, then its columns, as
+                        // DistanceRecorder's own groups.
+                        List<GameObject> layer = new List<GameObject> { pylon };
                         for (int i = 0; i < count; i++)
                         {
                             Vector3 point = new Vector3(x, slabTop - height / 2f, z) + along * ((i + 0.5f) / count - 0.5f);
@@ -711,7 +714,9 @@ public partial class RebarCageBuilder : MonoBehaviour
                             column.transform.localScale = new Vector3(thickness, height, length / count);
                             column.GetComponent<Renderer>().material = owner.PylonMat;
                             column.transform.SetParent(group.transform);
+                            layer.Add(column);
                         }
+                        owner.createdLayers.Add(layer);
                         // The floor height and slab thickness that DuplicateFloorLabels steps by.
                         owner.elapsedTime = height;
                         owner.SlabHeight = owner.BoundBox.transform.localScale.y;

@@ -342,6 +342,8 @@ public partial class RebarCageBuilder : MonoBehaviour
                         // A line of columns about one element size apart, both ends included; each
                         // is named after the wall so that its bar's force goes back to it.
                         int count = Math.Max(1, (int)Math.Round(Vector3.Distance(start, end) / sizeFEM));
+                        // The data set's group (SaveDataSet): the wall, then its columns.
+                        List<GameObject> layer = new List<GameObject> { wall };
                         for (int i = 0; i <= count; i++)
                         {
                             GameObject column = GameObject.CreatePrimitive(PrimitiveType.Cube);
@@ -350,7 +352,9 @@ public partial class RebarCageBuilder : MonoBehaviour
                             column.transform.localScale = new Vector3(thickness, height, Vector3.Distance(start, end) / (count + 1));
                             column.GetComponent<Renderer>().material = owner.PylonMat;
                             column.transform.SetParent(group.transform);
+                            layer.Add(column);
                         }
+                        owner.createdLayers.Add(layer);
                         owner.elapsedTime = height;
                         owner.SlabHeight = owner.BoundBox.transform.localScale.y;
                     }
