@@ -91,24 +91,24 @@ public class FoundationSolverTests : Scene
     [Fact]
     public void IteratorDesignsThePilesOfASlabWithAWallAndTwoPylons()
     {
-        // A 3 m × 2 m slab outline (fields from 3 on: x, z in mm), a wall along it and two pylons
-        // across it, as FoundationController reads their records; off the 0.2 m slab grid, so
-        // each strip cube and pile lies inside the triangles it snaps to.
-        new GameObject("plan;0;0;000;000;3000;000;3000;2000;000;2000").transform.SetParent(new GameObject("plan").transform);
+        // A 6 m × 4 m slab outline drawn from the origin (fields from 3 on: x, z in mm), a wall
+        // across it and two pylons, as FoundationController reads their records; at round
+        // coordinates, so strip cubes and piles lie on the 0.2 m slab grid's vertices and edges.
+        new GameObject("plan;0;0;0;0;6000;0;6000;-4000;0;-4000").transform.SetParent(new GameObject("plan").transform);
         var wall = new GameObject(StringTable.qb() + "1");
-        new GameObject("wall;000;200;0;530;1070;2470;1070").transform.SetParent(wall.transform);
-        foreach (string x in new[] { "730", "2270" })
+        new GameObject("wall;0;200;0;1000;-2000;5000;-2000").transform.SetParent(wall.transform);
+        foreach (string x in new[] { "2000", "4000" })
         {
             var pylon = new GameObject(StringTable.pz() + x);
             new GameObject("body").transform.SetParent(pylon.transform);
-            new GameObject("pylon;" + x + ";1570;000;600;0;0;0;0").transform.SetParent(pylon.transform);
+            new GameObject("pylon;" + x + ";-3000;0;600;0;0;0;0").transform.SetParent(pylon.transform);
         }
         var log = new List<string>();
         EngineLoop.Output = log.Add;
         try
         {
             Run("open FoundationController", "set name.TextMeshProUGUI.text plan",
-                "set BoundBox.transform.position 1.5,-0.15,1", "set BoundBox.transform.localScale 3,0.3,2",
+                "set BoundBox.transform.position 3,-0.15,-2", "set BoundBox.transform.localScale 6,0.3,4",
                 "set SizeXInput.TMP_InputField.text 300", "set SizeYInput.TMP_InputField.text 300",
                 "set PredShag.TMP_InputField.text 1000", "set glubina.TMP_InputField.text 10000",
                 "set MShag.TMP_InputField.text 900", "set Hetaga.TMP_InputField.text 3000",
@@ -144,6 +144,10 @@ public class FoundationSolverTests : Scene
             int piles = int.Parse(Text("CountSvai"));
             Assert.True(piles <= reactions.Count);
             Assert.Equal((10 * piles * 2000).ToString("N0", CultureInfo.InvariantCulture).Replace(",", StringTable.ehy()), Text("StoimostItogo"));
+
+            // ClearSolver then leaves none of the run's objects: slab layers, piles, labels.
+            Run("call FoundationController.ClearSolver", "frames 1");
+            Assert.DoesNotContain(Object.FindObjectsOfType<GameObject>(), g => new[] { StringTable.qi(), StringTable.exb(), StringTable.ewy(), StringTable.dt() }.Contains(g.name));
         }
         finally
         {

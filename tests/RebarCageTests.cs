@@ -7,14 +7,23 @@ using Xunit;
 
 public class RebarCageTests : Scene
 {
-    // A 4 x 4 m slab, 200 mm thick, its top at 3 m, with its record child (level, thickness and
-    // the outline in mm), and four 200 x 200 pylons 2.8 m high near its corners, each with a body
-    // child and its record child (x, z, y, length, thickness, height, ..., force).
+    // A 4 x 4 m slab drawn from the origin, 200 mm thick, its top at 3 m, with its record child
+    // (level, thickness and the outline in mm), and four 200 x 200 pylons 2.8 m high at round
+    // coordinates, each with a body child and its record child (x, z, y, length, thickness,
+    // height, ..., force).
     static readonly string[] Building =
     {
-        "new pm__________nj1 BoxCollider", "set pm__________nj1.transform.position 3,2.9,3", "set pm__________nj1.transform.localScale 4,0.2,4",
-        "new pm__________nj1;3000;200;1000;1000;5000;1000;5000;5000;1000;5000;",
-        "set pm__________nj1;3000;200;1000;1000;5000;1000;5000;5000;1000;5000;.transform.parent pm__________nj1",
+        "new pm__________nj1 BoxCollider", "set pm__________nj1.transform.position 2,2.9,2", "set pm__________nj1.transform.localScale 4,0.2,4",
+        "new pm__________nj1;3000;200;0;0;4000;0;4000;4000;0;4000;",
+        "set pm__________nj1;3000;200;0;0;4000;0;4000;4000;0;4000;.transform.parent pm__________nj1",
+    };
+
+    // A 3.5 m wall on the slab's edge x = 0, under it, its record child as WallPlacer writes it
+    // (level, thickness, height, the two ends' x and z, ..., force).
+    static readonly string[] EdgeWall =
+    {
+        "new qb__________nj1 BoxCollider", "set qb__________nj1.transform.position 0,1.4,1.75", "set qb__________nj1.transform.localScale 3.5,2.8,0.2",
+        "new qb__________nj1;0;200;2800;0;0;0;3500;0;1;0;1;1", "set qb__________nj1;0;200;2800;0;0;0;3500;0;1;0;1;1.transform.parent qb__________nj1",
     };
 
     static string[] Pylon(int n, int x, int z) => new[]
@@ -34,18 +43,19 @@ public class RebarCageTests : Scene
         "call Diagramma.AddOptions 0,1,2,3,4,5,6,7,8",
     };
 
-    static void Solve(bool dataSet)
+    static void Solve(bool dataSet, params string[] more)
     {
         Run(Building);
-        Run(Pylon(1, 1250, 1250)); Run(Pylon(2, 4750, 1250)); Run(Pylon(3, 4750, 4750)); Run(Pylon(4, 1250, 4750));
+        Run(Pylon(1, 1000, 1000)); Run(Pylon(2, 3000, 1000)); Run(Pylon(3, 3000, 3000)); Run(Pylon(4, 1000, 3000));
         Run(Inputs);
+        Run(more);
         Run("set CreateDataSet.isOn " + dataSet, "call RebarCageBuilder.PreProcessor", "wait 15");
     }
 
     static GameObject Find(string name) => GameObject.Find(name);
     static string Text(string name) => Find(name).GetComponent<TMPro.TMP_Text>().text;
-    static float Field(string pylon, int field) =>
-        float.Parse(Find(pylon).transform.GetChild(1).name.Split(';')[field], CultureInfo.InvariantCulture);
+    static float Field(string pylon, int field, int child = 1) =>
+        float.Parse(Find(pylon).transform.GetChild(child).name.Split(';')[field], CultureInfo.InvariantCulture);
 
     [Fact]
     public void SolvingASlabOnFourPylonsGivesTheirForcesTheDiagramsTheSlabRebarAndTheDxf()
@@ -90,8 +100,21 @@ public class RebarCageTests : Scene
     [Fact]
     public void WithTheDataSetOnTheRunCopiesTheFloorAndSaveDataSetWritesThreeCsvFiles()
     {
-        // The run's first gated call is the floor copy (the data set keeps ClearSolver out).
-        Solve(true);
+        // The run's first gated call is the floor copy (the data set keeps ClearSolver out). The
+        // wall on the slab's edge, with 300 mm elements: its columns, 3.5 / 12 m apart, lie on the
+        // edge of the triangles they snap to.
+        Solve(true, EdgeWall.Concat(new[] { "call FEMsize.AddOptions 300", "set FEMsize.value 1" }).ToArray());
+
+        // Every top node carries its 0.3 × 0.3 square of floor load and slab weight, as in the
+        // first test, and every column top (pylons' and wall's) the column's own weight: the
+        // pylons and the wall carry it all, each its share, in tonnes times the two floors.
+        var nodes = UnityEngine.Object.FindObjectsOfType<MeshFilter>().Where(m => m.name == "SlabTriangleName")
+            .SelectMany(m => m.sharedMesh.vertices.Select(v => (Math.Round(v.x, 3), Math.Round(v.z, 3)))).Distinct().Count();
+        double columns = new[] { "qa", "py" }.SelectMany(g => Find(g).transform.Cast<Transform>()).Sum(c => 2.8 * 0.2 * c.localScale.z * 2750 * 9.81);
+        double total = nodes * (3000 * 9.81 * 0.09 + 0.2 * 0.09 * 9.81 * 2750) + columns;
+        float[] forces = Enumerable.Range(1, 4).Select(n => Field("pz__________nj" + n, 13)).Append(Field("qb__________nj1", 12, 0)).ToArray();
+        Assert.All(forces, f => Assert.True(f < 0));
+        Assert.InRange(forces.Sum(), -total / 9.81 * 2 / 1000 * 1.001, -total / 9.81 * 2 / 1000 * 0.999);
         // One copy of the slab, one of each pylon, a floor step (2.8 + 0.2) up; the first
         // floor's pylon loads as labels.
         var slabs = UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.name.StartsWith("pm__________") && g.transform.parent == null).ToList();
@@ -103,6 +126,22 @@ public class RebarCageTests : Scene
         string[] files = Directory.GetFiles(Path.Combine(DataPath, "qp"));
         Assert.Equal(new[] { "ezt", BarKeys.StringTable.vp(), BarKeys.StringTable.vq() }.OrderBy(f => f), files.Select(f => Path.GetFileName(f).Split(new[] { "qsnj" }, StringSplitOptions.None)[0]).OrderBy(f => f));
         Assert.All(files, f => Assert.NotEmpty(File.ReadAllLines(f)));
+        // Each row's first slot pairs hold the features of the five support groups (four pylons,
+        // the wall), the other three pairs the placeholder.
+        Assert.All(files.SelectMany(File.ReadAllLines), row => Assert.Equal(
+            Enumerable.Repeat(false, 10).Concat(Enumerable.Repeat(true, 6)), row.TrimStart('\uFEFF').Split(';').Take(16).Select(f => f == BarKeys.StringTable.qx())));
+    }
+
+    [Fact]
+    public void ClearSolver2RemovesTheRootsARunLeaves()
+    {
+        // The roots of a run whose data set keeps ClearSolver out: the slab triangles, the pylon
+        // and wall columns, the solver and the reactions, as ClearSolver names them.
+        string[] roots = { "qh", "qa", "py", "eyo", "dt" };
+        Run("open RebarCageBuilder");
+        Run(roots.Select(r => "new " + r).ToArray());
+        Run("call RebarCageBuilder.ClearSolver2", "frames 1");
+        Assert.All(roots, r => Assert.Null(Find(r)));
     }
 
     [Theory]
