@@ -238,11 +238,11 @@ public partial class RebarCageBuilder : MonoBehaviour
         List<string> GridLoScl = (GameObject.Find(name.GetComponent<TextMeshProUGUI> ().text).gameObject.transform.GetChild(0).name.Split(';', ']')).ToList();
 
         int Polcount = 3;
-        // Coordinates start at field 3 and come in x, y pairs. Fields of 2 characters or fewer are
-        // skipped.
+        // Coordinates start at field 3 and come in x, y pairs. The empty field after the record's
+        // closing ';' is skipped.
         for (int i = 3; i < GridLoScl.Count; i=i+2)
         {
-            if (GridLoScl[i].Length > 2)
+            if (GridLoScl[i].Length > 0)
             {
                 // InvariantCulture makes '.' the decimal separator whatever the system locale.
                 // Values are divided by 1000.
@@ -528,7 +528,10 @@ public partial class RebarCageBuilder : MonoBehaviour
 
     public bool InPoly(List<Vector2> polygon, Vector2 point)
     {
-        return IsPointInPolygon(polygon, point);
+        // A point on an edge or a vertex of the triangle, to within float noise, counts as inside:
+        // the parity test may find it outside every triangle that shares it (a vertex, an edge on
+        // the slab's border), and its column would not be snapped.
+        return IsPointInPolygon(polygon, point) || FoundationController.IsPointOnEdge(polygon, point);
     }
 
     public bool IsInTriangle(List<Vector2> polygon, Vector2 point)
