@@ -250,6 +250,27 @@ public class WallRebarTests : Scene, IDisposable
         Assert.Equal(new[] { StringTable.grg(), string.Format(StringTable.grh(), 2), "Warning: " + StringTable.grt(), StringTable.gri() }, log.Skip(log.IndexOf(StringTable.grg())));
     }
 
+    // Cylinder bars (wallArmOptim off) of the wall drawn toward +x, before the merge: each lies
+    // inside the wall in plan, the vertical ones from its foot up through its top, the
+    // horizontal ones along its whole length.
+    [Fact]
+    public void FindObjectsAndReinforceLaysCylinderBarsAcrossTheWholeWall()
+    {
+        Model(false);
+        Generator(false);
+        GameObject wall = UnityEngine.Object.FindObjectsOfType<GameObject>().Single(g => g.transform.parent == null && g.name.StartsWith(StringTable.qb()));
+        Run("call WallRebarGenerator.FindObjectsAndReinforce");
+
+        var bars = wall.transform.Cast<Transform>().Where(t => t.name == "Cylinder").Select(t => t.GetComponent<MeshRenderer>().bounds).ToList();
+        Assert.NotEmpty(bars);
+        Assert.All(bars, b => Assert.True(b.min.x > 0.99f && b.max.x < 3.51f && b.min.z > 0.39f && b.max.z < 0.61f));
+        var vertical = bars.Where(b => b.size.y > 1).ToList();
+        Assert.All(vertical, b => Assert.True(b.min.y > -0.01f && b.min.y < 0.05f && b.max.y > 2.8f));
+        Assert.All(bars.Except(vertical), b => Assert.True(b.min.x < 1.05f && b.max.x > 3.45f));
+        Assert.NotEmpty(vertical);
+        Assert.NotEqual(bars.Count, vertical.Count);
+    }
+
     // Both switches show the one diagram of the value (0 hides all); a value out of range leaves
     // them as they were.
     [Theory]
