@@ -99,6 +99,24 @@ public class PylonTests : Scene
         Assert.StartsWith("eoz", text.text);
     }
 
+    // The same 300 x 1200 pylon at N 1500 t optimised in B40, then in B45 (classes 6 and 7 of the
+    // series): the stronger concrete needs a shallower section.
+    [Fact]
+    public void OptimiseOneNeedsAShallowerSectionInAStrongerClass()
+    {
+        OpenForm();
+        Run("call BetonKlassProdav.AddOptions elu,elv,elw", "set AxialForceInput.text 1500");
+        var depths = new List<int>();
+        foreach (int concrete in new[] { 5, 6 })
+        {
+            Run($"set BetonKlassProdav.value {concrete}", "set widthPilon.text 300", "set lengthPilon.text 1200");
+            Build(concrete, 0);
+            Run("call PylonBuilder.ModifiPilon", "frames 1");
+            depths.Add(int.Parse(Text("widthPilon")));
+        }
+        Assert.True(depths[1] < depths[0], string.Join(" ", depths));
+    }
+
     [Theory]
     [InlineData(false, "1000")]
     [InlineData(true, "280")]
