@@ -127,9 +127,11 @@ public class RebarCageTests : Scene
         Assert.Equal(new[] { "ezt", BarKeys.StringTable.vp(), BarKeys.StringTable.vq() }.OrderBy(f => f), files.Select(f => Path.GetFileName(f).Split(new[] { "qsnj" }, StringSplitOptions.None)[0]).OrderBy(f => f));
         Assert.All(files, f => Assert.NotEmpty(File.ReadAllLines(f)));
         // Each row's first slot pairs hold the features of the five support groups (four pylons,
-        // the wall), the other three pairs the placeholder.
+        // the wall), numbers, the other three pairs the placeholder, then the distance to the
+        // outline, a number.
         Assert.All(files.SelectMany(File.ReadAllLines), row => Assert.Equal(
-            Enumerable.Repeat(false, 10).Concat(Enumerable.Repeat(true, 6)), row.TrimStart('\uFEFF').Split(';').Take(16).Select(f => f == BarKeys.StringTable.qx())));
+            Enumerable.Repeat("0", 10).Concat(Enumerable.Repeat(BarKeys.StringTable.qx(), 6)).Append("0"),
+            row.TrimStart('\uFEFF').Split(';').Take(17).Select(f => double.TryParse(f, NumberStyles.Float, CultureInfo.InvariantCulture, out _) ? "0" : f)));
     }
 
     [Fact]

@@ -1997,7 +1997,7 @@ namespace BarKeys
         public static string qr() => ";"; // records split on ';': PylonBuilder.2.cs:376
         public static string qs() => "qs";
         public static string qt() => "qt";
-        public static string qu() => "qu";
+        public static string qu() => "0.###"; // ToString format of the values DistanceRecorder.2.cs:245-258 rounds to 3 decimals, which would not print
         public static string qv() => "qv";
         public static string qw() => "qw";
         public static string qx() => "qx";
