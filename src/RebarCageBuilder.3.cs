@@ -1079,8 +1079,11 @@ public partial class RebarCageBuilder : MonoBehaviour
                     int countZ = (int)Math.Ceiling(slab.size.z / sizeFEM);
                     List<Vector2> outline = owner.ReadSectionPoints();
                     GameObject mesh = new GameObject(BarKeys.StringTable.qh());
-                    // Each cell whose centre lies inside the slab outline is cut along its diagonal,
-                    // row by row in z (BuildStressColumns draws a half while z does not fall). All
+                    // Each cell that the slab outline holds a corner of (taken a hair inside the cell,
+                    // so that a corner on the outline does not count) is cut along its diagonal, so the
+                    // mesh covers every edge of the outline whatever the element size: the last column
+                    // and row, which pass the far edges when the size does not divide the slab, are
+                    // kept. Row by row in z (BuildStressColumns draws a half while z does not fall). All
                     // first halves are made before all second halves, so FemModelRunner's first half
                     // of the elements has one node order and its second half the other: it reads the
                     // two halves' stresses on opposite local faces and draws them with opposite
@@ -1095,7 +1098,9 @@ public partial class RebarCageBuilder : MonoBehaviour
                                 float z0 = slab.min.z + sizeFEM * j;
                                 float x1 = x0 + sizeFEM;
                                 float z1 = z0 + sizeFEM;
-                                if (!owner.IsInTriangle(outline, new Vector2(x0 + sizeFEM / 2, z0 + sizeFEM / 2)))
+                                float hair = sizeFEM / 1000f;
+                                if (!owner.IsInTriangle(outline, new Vector2(x0 + hair, z0 + hair)) && !owner.IsInTriangle(outline, new Vector2(x1 - hair, z0 + hair))
+                                    && !owner.IsInTriangle(outline, new Vector2(x0 + hair, z1 - hair)) && !owner.IsInTriangle(outline, new Vector2(x1 - hair, z1 - hair)))
                                 {
                                     continue;
                                 }

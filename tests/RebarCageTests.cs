@@ -18,12 +18,12 @@ public class RebarCageTests : Scene
         "set pm__________nj1;3000;200;0;0;4000;0;4000;4000;0;4000;.transform.parent pm__________nj1",
     };
 
-    // A 3.5 m wall on the slab's edge x = 0, under it, its record child as WallPlacer writes it
-    // (level, thickness, height, the two ends' x and z, ..., force).
-    static readonly string[] EdgeWall =
+    // A 3.5 m wall on the slab's edge x = 0 or 4 m, under it, its record child as WallPlacer
+    // writes it (level, thickness, height, the two ends' x and z, ..., force).
+    static string[] EdgeWall(int n, int x) => new[]
     {
-        "new qb__________nj1 BoxCollider", "set qb__________nj1.transform.position 0,1.4,1.75", "set qb__________nj1.transform.localScale 3.5,2.8,0.2",
-        "new qb__________nj1;0;200;2800;0;0;0;3500;0;1;0;1;1", "set qb__________nj1;0;200;2800;0;0;0;3500;0;1;0;1;1.transform.parent qb__________nj1",
+        $"new qb__________nj{n} BoxCollider", $"set qb__________nj{n}.transform.position {x / 1000},1.4,1.75", $"set qb__________nj{n}.transform.localScale 3.5,2.8,0.2",
+        $"new qb__________nj{n};0;200;2800;{x};0;{x};3500;0;1;0;1;1", $"set qb__________nj{n};0;200;2800;{x};0;{x};3500;0;1;0;1;1.transform.parent qb__________nj{n}",
     };
 
     static string[] Pylon(int n, int x, int z) => new[]
@@ -101,18 +101,19 @@ public class RebarCageTests : Scene
     public void WithTheDataSetOnTheRunCopiesTheFloorAndSaveDataSetWritesThreeCsvFiles()
     {
         // The run's first gated call is the floor copy (the data set keeps ClearSolver out). The
-        // wall on the slab's edge, with 300 mm elements: its columns, 3.5 / 12 m apart, lie on the
-        // edge of the triangles they snap to.
-        Solve(true, EdgeWall.Concat(new[] { "call FEMsize.AddOptions 300", "set FEMsize.value 1" }).ToArray());
+        // walls on the slab's edges, with 300 mm elements: the near wall's columns, 3.5 / 12 m
+        // apart, lie on the edge of the triangles they snap to; the far wall's lie in the last
+        // column of cells, which 300 mm (not dividing 4 m) takes past the edge.
+        Solve(true, EdgeWall(1, 0).Concat(EdgeWall(2, 4000)).Concat(new[] { "call FEMsize.AddOptions 300", "set FEMsize.value 1" }).ToArray());
 
         // Every top node carries its 0.3 × 0.3 square of floor load and slab weight, as in the
-        // first test, and every column top (pylons' and wall's) the column's own weight: the
-        // pylons and the wall carry it all, each its share, in tonnes times the two floors.
+        // first test, and every column top (pylons' and walls') the column's own weight: the
+        // pylons and the walls carry it all, each its share, in tonnes times the two floors.
         var nodes = UnityEngine.Object.FindObjectsOfType<MeshFilter>().Where(m => m.name == "SlabTriangleName")
             .SelectMany(m => m.sharedMesh.vertices.Select(v => (Math.Round(v.x, 3), Math.Round(v.z, 3)))).Distinct().Count();
         double columns = new[] { "qa", "py" }.SelectMany(g => Find(g).transform.Cast<Transform>()).Sum(c => 2.8 * 0.2 * c.localScale.z * 2750 * 9.81);
         double total = nodes * (3000 * 9.81 * 0.09 + 0.2 * 0.09 * 9.81 * 2750) + columns;
-        float[] forces = Enumerable.Range(1, 4).Select(n => Field("pz__________nj" + n, 13)).Append(Field("qb__________nj1", 12, 0)).ToArray();
+        float[] forces = Enumerable.Range(1, 4).Select(n => Field("pz__________nj" + n, 13)).Append(Field("qb__________nj1", 12, 0)).Append(Field("qb__________nj2", 12, 0)).ToArray();
         Assert.All(forces, f => Assert.True(f < 0));
         Assert.InRange(forces.Sum(), -total / 9.81 * 2 / 1000 * 1.001, -total / 9.81 * 2 / 1000 * 0.999);
         // One copy of the slab, one of each pylon, a floor step (2.8 + 0.2) up; the first
@@ -126,11 +127,11 @@ public class RebarCageTests : Scene
         string[] files = Directory.GetFiles(Path.Combine(DataPath, "excels"));
         Assert.Equal(new[] { "ezt", BarKeys.StringTable.vp(), BarKeys.StringTable.vq() }.OrderBy(f => f), files.Select(f => Path.GetFileName(f).Split(new[] { "qsnj" }, StringSplitOptions.None)[0]).OrderBy(f => f));
         Assert.All(files, f => Assert.NotEmpty(File.ReadAllLines(f)));
-        // Each row's first slot pairs hold the features of the five support groups (four pylons,
-        // the wall), numbers, the other three pairs the placeholder, then the distance to the
+        // Each row's first slot pairs hold the features of the six support groups (four pylons,
+        // the two walls), numbers, the other two pairs the placeholder, then the distance to the
         // outline, a number.
         Assert.All(files.SelectMany(File.ReadAllLines), row => Assert.Equal(
-            Enumerable.Repeat("0", 10).Concat(Enumerable.Repeat(BarKeys.StringTable.qx(), 6)).Append("0"),
+            Enumerable.Repeat("0", 12).Concat(Enumerable.Repeat(BarKeys.StringTable.qx(), 4)).Append("0"),
             row.TrimStart('\uFEFF').Split(';').Take(17).Select(f => double.TryParse(f, NumberStyles.Float, CultureInfo.InvariantCulture, out _) ? "0" : f)));
     }
 
