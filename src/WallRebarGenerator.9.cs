@@ -507,12 +507,16 @@ public partial class WallRebarGenerator : MonoBehaviour
     }
 
     /// <summary>
-    /// What both analysis coroutines take before their first slab: the predictor weights
-    /// NNDownloader put on FNE, and the panel's inputs in metres (background bar diameter and
-    /// spacing, zone width, extra bar spacing, cover, crack-check bar) and factors.
+    /// What both analysis coroutines do before their first slab: let the last run's supports and
+    /// walls go (as RunSmartCity's ClearSnartCity does), start the clock, and take the predictor
+    /// weights NNDownloader put on FNE and the panel's inputs in metres (background bar diameter
+    /// and spacing, zone width, extra bar spacing, cover, crack-check bar) and factors.
     /// </summary>
-    void ReadSolverInputs()
+    void BeginAnalysis()
     {
+        ListAllPilons.Clear();
+        ListAllWalls.Clear();
+        lastUpdateTime = DateTime.UtcNow;
         WeightMatrix1 = FNE.weights1;
         WeightMatrix2 = FNE.weights2;
         WeightMatrix3 = FNE.weights3;
@@ -583,10 +587,7 @@ public partial class WallRebarGenerator : MonoBehaviour
             {
                 case 0:
                     state = -1;
-                    @this.ListAllPilons.Clear();
-                    @this.ListAllWalls.Clear();
-                    @this.lastUpdateTime = DateTime.UtcNow;
-                    @this.ReadSolverInputs();
+                    @this.BeginAnalysis();
                     current = new WaitForSeconds(0.1f);
                     state = 1;
                     return true;
@@ -669,10 +670,7 @@ public partial class WallRebarGenerator : MonoBehaviour
             {
                 case 0:
                     state = -1;
-                    @this.ListAllPilons.Clear();
-                    @this.ListAllWalls.Clear();
-                    @this.lastUpdateTime = DateTime.UtcNow;
-                    @this.ReadSolverInputs();
+                    @this.BeginAnalysis();
                     current = new WaitForSeconds(0.1f);
                     state = 1;
                     return true;
