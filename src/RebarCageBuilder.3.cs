@@ -1074,6 +1074,7 @@ public partial class RebarCageBuilder : MonoBehaviour
                     owner.BoundBox.transform.position = slab.center;
                     owner.BoundBox.transform.localScale = slab.size;
                     float sizeFEM = float.Parse(owner.FEMsize.options[owner.FEMsize.value].text.Trim()) / 1000f;
+                    float hair = sizeFEM / 1000f;
                     float top = slab.max.y;
                     int countX = (int)Math.Ceiling(slab.size.x / sizeFEM);
                     int countZ = (int)Math.Ceiling(slab.size.z / sizeFEM);
@@ -1098,7 +1099,6 @@ public partial class RebarCageBuilder : MonoBehaviour
                                 float z0 = slab.min.z + sizeFEM * j;
                                 float x1 = x0 + sizeFEM;
                                 float z1 = z0 + sizeFEM;
-                                float hair = sizeFEM / 1000f;
                                 if (!owner.IsInTriangle(outline, new Vector2(x0 + hair, z0 + hair)) && !owner.IsInTriangle(outline, new Vector2(x1 - hair, z0 + hair))
                                     && !owner.IsInTriangle(outline, new Vector2(x0 + hair, z1 - hair)) && !owner.IsInTriangle(outline, new Vector2(x1 - hair, z1 - hair)))
                                 {
