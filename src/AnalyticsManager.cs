@@ -196,11 +196,12 @@ public class AnalyticsManager : MonoBehaviour
 
         // The vendor is appended to the device name before matching. Checks run in order, so a
         // string that matches several keyword sets gets the first label.
-        if (check.Contains("nvidia") || check.Contains("geforce") || (check.Contains("intel") && check.Contains("arc")))
+        if (check.Contains("nvidia") || check.Contains("geforce") || (check.Contains("intel") && check.Contains("arc")) ||
+            check.Contains("amd") || check.Contains("radeon"))
         {
             return "Дискретная";
         }
-        else if (check.Contains("amd") || check.Contains("radeon") || check.Contains("iris"))
+        else if (check.Contains("iris"))
         {
             return "Встроенная";
         }
