@@ -111,7 +111,7 @@ public class AngleLineBuilder : MonoBehaviour
                     GameObject go = GameObject.CreatePrimitive(PrimitiveType.Cylinder);
                     go.transform.SetParent(ent_e.transform);
                     // Position is set in world space after parenting, so the bar stays on the
-                    // midpoint. Scale and rotation are local, so they are relative to the
+                    // midpoint. Scale is local, so it is relative to the
                     // container.
                     go.transform.position = reert;
                     // Unity's cylinder primitive is 2 units tall, so a Y scale of half the
@@ -119,7 +119,7 @@ public class AngleLineBuilder : MonoBehaviour
                     // 0.75.
                     go.transform.localScale = new Vector3(0.05f, ertg / 2, 0.05f);
 
-                    go.transform.localRotation = Quaternion.Euler(new Vector3(0f, (float)ert, 0));
+                    go.transform.rotation = Quaternion.FromToRotation(Vector3.up, entty - enrt);
                     go.GetComponent<MeshRenderer>().material = MarkerMaterial;
                     GameObject line = new GameObject() { name = BarKeys.StringTable.bpg(), transform = { position = enrt } };
                     line.AddComponent<LineRenderer>();

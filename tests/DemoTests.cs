@@ -309,4 +309,19 @@ public class DemoTests : Scene, IDisposable
         Assert.Empty(Named("Marker"));
         Assert.Single(Named("Ground"));
     }
+
+    // The demo bars: a pair of nodes 1.5 m apart gets a bar (each way) that runs from one to the other.
+    [Fact]
+    public void AngleLineBarsRunFromNodeToNode()
+    {
+        Run($"new {StringTable.bpe()}", $"new {StringTable.bpf()}A", $"new {StringTable.bpf()}B", $"set {StringTable.bpf()}B.transform.position 1.5,0,0",
+            "open AngleLineBuilder");
+
+        Transform[] bars = GameObject.Find(StringTable.bpe()).transform.Cast<Transform>().Where(t => t.name == "Cylinder").ToArray();
+        Assert.Equal(2, bars.Length);
+        // The cylinder is two units tall along its own y: on the midpoint, along x and half as long
+        // in scale, it reaches both nodes.
+        Assert.All(bars, bar => Assert.Equal(new[] { 0.75f, 0f, 0f, 1f, 0.75f }, new[] { bar.position.x, bar.position.y, bar.position.z, Mathf.Abs(bar.up.x), bar.lossyScale.y }.Select(x => (float)Math.Round(x, 4))));
+    }
+
 }
