@@ -20,6 +20,7 @@ internal sealed class BspNode {
 	/// because front and back exchange meaning.
 	/// </summary>
 	public void Invert() {
+		if (plane == null) return;
 		foreach (var p in polygons) p.Flip();
 		plane.Flip();
 		if (frontNode != null) frontNode.Invert();
@@ -34,7 +35,7 @@ internal sealed class BspNode {
 	/// marks an empty node, so the input is returned unchanged.
 	/// </summary>
 	public List<CsgPolygon> ClipPolygons(List<CsgPolygon> polygons) {
-		if (!plane.IsValid()) return polygons;
+		if (plane == null || !plane.IsValid()) return polygons;
 		var frontPolygons = new List<CsgPolygon>();
 		var backPolygons = new List<CsgPolygon>();
 		foreach (var polygon in polygons) {
@@ -55,7 +56,7 @@ internal sealed class BspNode {
 	public List<CsgPolygon> AllPolygons() {
 		List<CsgPolygon> frontPolygons;
 		List<CsgPolygon> backPolygons;
-		List<CsgPolygon> result = polygons;
+		List<CsgPolygon> result = new List<CsgPolygon>(polygons);
 
 		frontPolygons = frontNode?.AllPolygons() ?? new List<CsgPolygon>();
 		backPolygons = backNode?.AllPolygons() ?? new List<CsgPolygon>();
@@ -96,6 +97,7 @@ internal sealed class BspNode {
 	/// as needed.
 	/// </summary>
 	public void Build(List<CsgPolygon> polygons) {
+		if (this.polygons == null) this.polygons = new List<CsgPolygon>();
 		if (polygons.Count < 1) return;
 		// The values are copied into a new Plane so that flipping this node does not also flip the
 		// first polygon's plane.

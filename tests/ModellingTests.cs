@@ -145,6 +145,18 @@ public class ModellingTests : Scene
         Assert.True(HitsSlab(3.5f, 2.5f));
     }
 
+    // A rectangular hole larger than the slab cuts all of it away: an empty slab, no exception.
+    [Fact]
+    public void HoleOverTheWholeSlabLeavesItEmpty()
+    {
+        DrawSlab();
+        Run("set Ahole.text 6000", "set Bhole.text 6000", "set HoleOnOff2.isOn true");
+        Click(2f, 1.5f);
+        Run("frames 1");
+
+        Assert.Empty(Root(BarKeys.StringTable.pm()).GetComponent<MeshFilter>().sharedMesh.triangles);
+    }
+
     [Fact]
     public void LoadAreaModeBuildsAPrismNamedWithItsLoad()
     {
