@@ -233,6 +233,11 @@ public class CameraController : MonoBehaviour
 
         // Открытие бинарного файла
 
+        if (!File.Exists(Application.persistentDataPath + "/" + "date.cc"))
+        {
+            return;
+        }
+
         FileStream fs = new FileStream(Application.persistentDataPath + "/" + "date.cc", FileMode.Open);
 
         BinaryFormatter deserializer = new BinaryFormatter();
