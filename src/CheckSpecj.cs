@@ -22,7 +22,7 @@ public class GpuWarningController : MonoBehaviour
 
     void CheckDirectX()
     {
-        if (SystemInfo.graphicsDeviceType != UnityEngine.Rendering.GraphicsDeviceType.Vulkan)
+        if (SystemInfo.graphicsDeviceType != UnityEngine.Rendering.GraphicsDeviceType.Direct3D11)
         {
             Debug.LogWarning("UNITY WARNING! Selected III directX version");
             InfoPanel.SetActive(true);

@@ -286,7 +286,7 @@ public class LauncherTests : Scene
     [Fact]
     public void HardwareChecksAndPerformanceControlsRunOnTheStandIns()
     {
-        // The stand-in's graphics device: no Vulkan, no video memory.
+        // The stand-in's graphics device: not Direct3D 11, no video memory.
         Launcher(0);
         Run("open GpuWarningController", "frames 1");
         var info = (GameObject)FieldOf("GpuWarningController", "InfoPanel");
