@@ -234,14 +234,14 @@ public partial class DistanceRecorder : MonoBehaviour
                     float cc = t.position.x;
                     float yy = t.position.z;
 
-                    // This compares absolute coordinates, not signed ones. For x = -30 and 20 it
-                    // gives (30 - 20) / 10 = 1, even though the points are 50 apart.
-                    float ii = Mathf.Abs(k) > Mathf.Abs(cc)
-                        ? (Mathf.Abs(k) - Mathf.Abs(cc)) / 10f
-                        : (Mathf.Abs(cc) - Mathf.Abs(k)) / 10f;
-                    float jj = Mathf.Abs(xx) > Mathf.Abs(yy)
-                        ? (Mathf.Abs(xx) - Mathf.Abs(yy)) / 10f
-                        : (Mathf.Abs(yy) - Mathf.Abs(xx)) / 10f;
+                    // This compares signed coordinates. For x = -30 and 20 it
+                    // gives (20 - (-30)) / 10 = 5, as the points are 50 apart.
+                    float ii = k > cc
+                        ? (k - cc) / 10f
+                        : (cc - k) / 10f;
+                    float jj = xx > yy
+                        ? (xx - yy) / 10f
+                        : (yy - xx) / 10f;
                     sta1.Add(Math.Round(ii, 3).ToString(BarKeys.StringTable.qu(), CultureInfo.InvariantCulture));
                     sta1.Add(Math.Round(jj, 3).ToString(BarKeys.StringTable.qu(), CultureInfo.InvariantCulture));
                 }
