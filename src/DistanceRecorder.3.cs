@@ -40,8 +40,8 @@ public partial class DistanceRecorder : MonoBehaviour
         // With 10 parts, (10 - 4) / 2 = 3 points are read from parts 3..8, and part 9 is ignored.
         for (int i = 0; i < (nameParts.Count - 4) / 2; i++)
         {
-            float px = (float)float.Parse(Convert.ToString(nameParts[partIndex + 3].Trim())) / -7973.00f;
-            float pz = (float)float.Parse(Convert.ToString(nameParts[partIndex + 4].Trim())) / 5910.00f;
+            float px = (float)float.Parse(Convert.ToString(nameParts[partIndex + 3].Trim()), CultureInfo.InvariantCulture) / -7973.00f;
+            float pz = (float)float.Parse(Convert.ToString(nameParts[partIndex + 4].Trim()), CultureInfo.InvariantCulture) / 5910.00f;
             partIndex = partIndex + 2;
             // Every outline point gets the same y, so the points differ only in x and z.
             outline.Add(new Vector3(px, 7189.00f, pz));

@@ -209,8 +209,8 @@ public partial class DistanceRecorder : MonoBehaviour
         // field 9 is left unread. Every outline point lies on y = 0.
         for (int j = 0; j < (tempFalName.Count - 4) / 2; j++)
         {
-            var posX = (float.Parse(tempFalName[tempCount + 3].Trim()) / 1000);
-            var posZ = (float.Parse(tempFalName[tempCount + 4].Trim()) / 1000);
+            var posX = (float.Parse(tempFalName[tempCount + 3].Trim(), CultureInfo.InvariantCulture) / 1000);
+            var posZ = (float.Parse(tempFalName[tempCount + 4].Trim(), CultureInfo.InvariantCulture) / 1000);
             tempCount = tempCount + 2;
             tempFalPos.Add(new Vector3(posX, 0, posZ));
         }
