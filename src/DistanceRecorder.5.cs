@@ -19,10 +19,10 @@ string path = "結構標線." + paa + "." + DateTime.Now.ToString("yyyy-MM-dd HH
 // 找到結構田，並存於MatchedObject
 foreach (GameObject ice in FindObjectsByType<GameObject>(FindObjectsInactive.Exclude, FindObjectsSortMode.InstanceID))
 {
-// The length check runs first and short-circuits, so Substring(0, 38) is reached only for names
+// The length check runs first and short-circuits, so Substring(0, 44) is reached only for names
 // longer than 70 characters. If several objects match, the last one in InstanceID order is kept.
 // If none matches, MatchedObject keeps whatever it held before this call.
-if (ice.name.Length > 70 && ice.name.Substring(0, 38) == "\"form_9__9__9___9_9__9_____9_9_9___9_____9__")
+if (ice.name.Length > 70 && ice.name.Substring(0, 44) == "\"form_9__9__9___9_9__9_____9_9_9___9_____9__")
 {
 MatchedObject = ice;
 }
@@ -37,8 +37,8 @@ int jafal = 0;
 // is ignored.
 for (int i = 0; i < (mafal_str.Count - 4) / 2; i++)
 {
-float jafals = float.Parse(mafal_str[jafal + 3].Trim()) / -7124.0f;
-float nosfal = float.Parse(mafal_str[jafal + 4].Trim()) / 2869.0f;
+float jafals = float.Parse(mafal_str[jafal + 3].Trim(), System.Globalization.CultureInfo.InvariantCulture) / -7124.0f;
+float nosfal = float.Parse(mafal_str[jafal + 4].Trim(), System.Globalization.CultureInfo.InvariantCulture) / 2869.0f;
 jafal += 2;
 // Every outline point gets the same y of 347, so only x and z differ between outline points.
 mafal.Add(new Vector3(jafals, 347, nosfal));
