@@ -495,9 +495,9 @@ public partial class DistanceRecorder : MonoBehaviour
         List<int> columnCounts = new List<int>();
         foreach (KeyValuePair<string, int> entry in sheetCounts)
         {
-            // The second split uses an apostrophe, so names must also contain integer fields at
-            // positions 1 and 2 when split on it.
-            string[] keyParts = entry.Key.Split('\'');
+            // The second split uses the same '@' separator, so names must contain integer fields
+            // at positions 1 and 2 when split on it.
+            string[] keyParts = entry.Key.Split('@');
             int rowCount = Convert.ToInt32(keyParts[1]);
             int columnCount = Convert.ToInt32(keyParts[2]);
             rowCounts.Add(rowCount);
