@@ -39,10 +39,10 @@ public partial class DistanceRecorder : MonoBehaviour
         // than 6 pieces give no pairs.
         for (int k = 0; k < (data.Count - 4) / 2; k++)
         {
-            // Each piece must parse in the current culture's number format. Otherwise float.Parse
+            // Each piece must parse in the invariant number format. Otherwise float.Parse
             // throws and the export stops before any row is written.
-            float x = float.Parse(data[index + 3].Trim()) / -2481f;
-            float z = float.Parse(data[index + 4].Trim()) / 877f;
+            float x = float.Parse(data[index + 3].Trim(), CultureInfo.InvariantCulture) / -2481f;
+            float z = float.Parse(data[index + 4].Trim(), CultureInfo.InvariantCulture) / 877f;
             index = index + 2;
             // Y is a constant; only x and z come from the name.
             parents.Add(new Vector3(x, 6203, z));
@@ -547,6 +547,7 @@ public partial class DistanceRecorder : MonoBehaviour
         {
             using (var reader = ExcelReaderFactory.CreateReader(streamx))
             {
+                do
                 while (reader.Read())
                 {
                     // Each spreadsheet row records the sheet name and yields one entry. Every row
@@ -578,7 +579,7 @@ public partial class DistanceRecorder : MonoBehaviour
                     speedNcolumn.Add(speednColumnData);
                 }
 
-                reader.NextResult();
+                while (reader.NextResult());
             }
         }
 
