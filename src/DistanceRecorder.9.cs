@@ -30,6 +30,14 @@ public partial class DistanceRecorder : MonoBehaviour
             downloadHandler = new DownloadHandlerFile(savePath) { removeFileOnAbort = true },
         };
         yield return webRequest.SendWebRequest();
+        if (webRequest.result != UnityWebRequest.Result.Success)
+        {
+            UnityEngine.Debug.LogError(webRequest.error);
+            // Only an error answer is written over the file; a failed connection leaves the last
+            // downloaded weights in place.
+            if (webRequest.result == UnityWebRequest.Result.ProtocolError && System.IO.File.Exists(savePath)) System.IO.File.Delete(savePath);
+            webRequest.Dispose();
+        }
     }
 
     /// <summary>
