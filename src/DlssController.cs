@@ -92,6 +92,8 @@ public class DlssController : MonoBehaviour
         if (result == 0)
         {
             _isSLInitialized = false;
+            _previousUpscalingState = false;
+            _previousFrameGenState = false;
             Debug.Log(BarKeys.StringTable.dzy());
         }
         else
