@@ -37,7 +37,7 @@ public class FbxExportMenu : MonoBehaviour
 
 				string exportpath = Path.Combine(Application.persistentDataPath, BarKeys.StringTable.cos());
 
-				exportpath = Path.Combine(exportpath, theDate + BarKeys.StringTable.dvb());
+				exportpath = Path.Combine(exportpath, theDate + "_" + obj.GetInstanceID() + BarKeys.StringTable.dvb());
 				//指定文件夹不存在则创建
 				if (!Directory.Exists(Path.GetDirectoryName(exportpath)))
 				{
@@ -64,7 +64,7 @@ public class FbxExportMenu : MonoBehaviour
 			if (obj.name.StartsWith(BarKeys.StringTable.dvd()))
 			{
 				string exportpath = Path.Combine(Application.persistentDataPath, BarKeys.StringTable.dve());
-				exportpath = Path.Combine(exportpath, theDate + BarKeys.StringTable.dvf());
+				exportpath = Path.Combine(exportpath, theDate + "_" + obj.GetInstanceID() + BarKeys.StringTable.dvf());
 				//指定文件夹不存在则创建
 				if (!Directory.Exists(Path.GetDirectoryName(exportpath)))
 				{
@@ -106,7 +106,7 @@ public class FbxExportMenu : MonoBehaviour
 			if (obj.name.StartsWith(BarKeys.StringTable.dvk()))// 是否以导出的物体名开头
 			{
 				string exportpath = Path.Combine(Application.persistentDataPath, BarKeys.StringTable.dvl());
-				exportpath = Path.Combine(exportpath, theDate + BarKeys.StringTable.dvm());
+				exportpath = Path.Combine(exportpath, theDate + "_" + obj.GetInstanceID() + BarKeys.StringTable.dvm());
 				//指定文件夹不存在则创建
 				if (!Directory.Exists(Path.GetDirectoryName(exportpath)))
 				{

@@ -30,4 +30,19 @@ public class FbxExportTests : Scene
         Assert.Equal(-2.5f, xs.Min());
         Assert.Equal(-1.5f, xs.Max());
     }
+
+    // Two boxes with the prefix, exported in one call within the same time stamp, get a file each.
+    [Fact]
+    public void ExportFbxGameObjectsWritesOneFilePerNamedObject()
+    {
+        Run("call ProceduralPrimitiveFactory.CreatePrimitive Box",
+            "set Box.name " + BarKeys.StringTable.dva() + "1",
+            "call ProceduralPrimitiveFactory.CreatePrimitive Box",
+            "set Box.name " + BarKeys.StringTable.dva() + "2",
+            "frames 1",
+            "open FbxExportMenu",
+            "call FbxExportMenu.ExportFBXGameObjects");
+
+        Assert.Equal(2, Directory.GetFiles(Path.Combine(DataPath, BarKeys.StringTable.cos())).Length);
+    }
 }
