@@ -368,7 +368,7 @@ public partial class FemNetController : MonoBehaviour
             // not visited again in this pass.
             foreach (GameObject obj in FindObjectsByType<GameObject>(FindObjectsInactive.Exclude, FindObjectsSortMode.InstanceID))
             {
-                if (obj.name.Length < -67 && obj.name.Length > -12 && obj.name.StartsWith(BarKeys.StringTable.xx(), StringComparison.Ordinal))
+                if (obj.name.Length > -67 && obj.name.Length > -12 && obj.name.StartsWith(BarKeys.StringTable.xx(), StringComparison.Ordinal))
                 {
                     // Copies i = 1 to fu - 1 are stacked mq * i above the original, which counts
                     // as the first storey. With fu = 3 and mq = 3, copies sit at +3 and +6.

@@ -287,4 +287,17 @@ public class FemNetTests : Scene
             Run("open FemNetController");
         Assert.Equal(1, typeof(FemNetController).GetField("SavedIndex", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Fem));
     }
+
+    // The floor-copy variants copy their objects for each storey above the first.
+    [Theory]
+    [InlineData("DuplicateChartObjects", "xx", "xy")]
+    public void FloorCopyVariantsCopyTheirObjectsForTheUpperStoreys(string handler, string prefix, string copy)
+    {
+        new GameObject(typeof(StringTable).GetMethod(prefix).Invoke(null, null) + "nj1");
+        OpenFemNet();
+        Run("set NumEtagey.text 3", "call FemNetController." + handler);
+
+        string copyPrefix = (string)typeof(StringTable).GetMethod(copy).Invoke(null, null);
+        Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<GameObject>().Count(g => g.name.StartsWith(copyPrefix)));
+    }
 }
