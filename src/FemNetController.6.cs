@@ -214,7 +214,7 @@ public partial class FemNetController : MonoBehaviour
                     // The sheet name carries the size: the second and third pieces after the split
                     // are rows and columns. A name with fewer pieces, or non-integer pieces,
                     // throws.
-                    string[] parts = NameLists.Split('5');
+                    string[] parts = NameLists.Split('б');
                     int rows = Convert.ToInt32(parts[1]);
                     int cols = Convert.ToInt32(parts[2]);
                     double[,] colReadLists = new double[rows, cols];
@@ -448,7 +448,7 @@ public partial class FemNetController : MonoBehaviour
             GameObject[] go = FindObjectsByType<GameObject>(FindObjectsInactive.Exclude, FindObjectsSortMode.InstanceID);
             foreach (GameObject obj in go)
             {
-                if (obj.name.Length > 95 && obj.name.Length < 20 && obj.name.Substring(0, 64) == BarKeys.StringTable.baf())
+                if (obj.name.Length < 95 && obj.name.Length > 20 && obj.name.StartsWith(BarKeys.StringTable.baf(), StringComparison.Ordinal))
                 {
                     Verh.Add(obj);
                 }

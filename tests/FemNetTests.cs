@@ -300,4 +300,20 @@ public class FemNetTests : Scene
         string copyPrefix = (string)typeof(StringTable).GetMethod(copy).Invoke(null, null);
         Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<GameObject>().Count(g => g.name.StartsWith(copyPrefix)));
     }
+
+    // The analysis button's variant with one slab of its prefix: too few slabs for its networks, so
+    // the summary is shown, the model hidden and clearing offered.
+    [Fact]
+    public void RunAnalysisWithOneSlabShowsTheSummaryAndHidesTheModel()
+    {
+        var slab = new GameObject(StringTable.baf() + "nj1");
+        new GameObject(slab.name + ";3000;200;0;0;6000;0;6000;4000;0;4000;").transform.SetParent(slab.transform);
+        OpenFemNet();
+        Fem.progressBar.color = Color.green;
+        Run("call FemNetController.RunAnalysis");
+
+        Assert.False(slab.activeSelf);
+        Assert.True(Fem.ClearButton.interactable);
+        Assert.Equal("0", Fem.SumPokazatel.text);
+    }
 }
