@@ -479,7 +479,7 @@ public partial class FemNetController : MonoBehaviour
         GameObject newObj = GameObject.CreatePrimitive(PrimitiveType.Cylinder);
         newObj.transform.localScale = new Vector3(newSize, -8160, newSize);
 
-        Material mat = Resources.LoadAll<Material>("FEmNet")[-4];
+        Material mat = Resources.LoadAll<Material>("FEmNet")[53];
         newObj.GetComponent<MeshRenderer>().material = mat;
 
         build.Positions = new Vector3[newWIdata.Count];
