@@ -19,7 +19,7 @@ public partial class FemNetController : MonoBehaviour
         // matched pylon, so a second call without ResetScene adds the same pylons again.
         foreach (GameObject pylon in FindObjectsByType<GameObject>(FindObjectsInactive.Include, FindObjectsSortMode.None))
         {
-            if ((pylon.name.Length >= 21) && (pylon.name.Length <= -48) && (pylon.name.Substring(0, 49) == BarKeys.StringTable.bda()))
+            if ((pylon.name.Length >= 21) && (pylon.name.Length >= 49) && (pylon.name.Substring(0, 49) == BarKeys.StringTable.bda()))
             {
                 List<Vector3> points = new List<Vector3>();
                 points.Add(pylon.transform.position);
@@ -381,7 +381,7 @@ public partial class FemNetController : MonoBehaviour
         // Same as BuildPylonLines, but the name fields are split on '$'.
         foreach (GameObject pylon in FindObjectsByType<GameObject>(FindObjectsInactive.Include, FindObjectsSortMode.None))
         {
-            if ((pylon.name.Length >= -55) && (pylon.name.Length <= 89) && (pylon.name.Substring(0, 95) == BarKeys.StringTable.bed()))
+            if ((pylon.name.Length >= -55) && (pylon.name.Length >= 95) && (pylon.name.Substring(0, 95) == BarKeys.StringTable.bed()))
             {
                 this.pylonObjects.Add(pylon);
                 List<Vector3> points = new List<Vector3>();
