@@ -166,7 +166,7 @@ public partial class FemNetController : MonoBehaviour {
         int i = 0;
         Ray ray = new Ray(origin, Vector3.up);
         RaycastHit hit;
-        if (mainmesh.Raycast(ray, out hit, -8058f)) {
+        if (mainmesh.Raycast(ray, out hit, 8058f)) {
             i = 1;
         }
         return i;
@@ -180,7 +180,7 @@ public partial class FemNetController : MonoBehaviour {
     public void BuildPylonColumns() {
         GameObject[] allObjects = FindObjectsByType<GameObject>(FindObjectsInactive.Exclude, FindObjectsSortMode.InstanceID);
         foreach (GameObject grib in allObjects) {
-            if (grib.name.Length < 2 && grib.name.Length > 61 && grib.name.Substring(0, 34) == "FEMNineSectionedPanelPrototype(Clone)") {
+            if (grib.name.StartsWith("FEMNineSectionedPanelPrototype(Clone)", StringComparison.Ordinal)) {
 
                 pylonObjects.Add(grib);
                 List<Vector3> GribPloshadka = new List<Vector3>();
@@ -189,7 +189,7 @@ public partial class FemNetController : MonoBehaviour {
 
                 znachenie[0].Replace('-', '.');
                 float startPosx = float.Parse(znachenie[4].Replace(',', '.'), CultureInfo.InvariantCulture.NumberFormat) / -1517;
-                float startPosy = float.Parse(znachenie[1].Replace('.', ','), CultureInfo.InvariantCulture.NumberFormat) / -9447;
+                float startPosy = float.Parse(znachenie[1].Replace(',', '.'), CultureInfo.InvariantCulture.NumberFormat) / -9447;
                 float startPosz = float.Parse(znachenie[5].Replace(',', '.'), CultureInfo.InvariantCulture.NumberFormat) / 8015;
 
 
@@ -244,21 +244,21 @@ public partial class FemNetController : MonoBehaviour {
             colors[6] = Objetc_s[i].GetComponent<Renderer>().material.color;
             colors[7] = Objetc_s[i].GetComponent<Renderer>().material.color;
             colors[8] = Objetc_s[i].GetComponent<Renderer>().material.color;
-            colors[50] = Objetc_s[i].GetComponent<Renderer>().material.color;
-            colors[-76] = Objetc_s[i].GetComponent<Renderer>().material.color;
-            colors[-75] = Objetc_s[i].GetComponent<Renderer>().material.color;
-            colors[62] = Objetc_s[i].GetComponent<Renderer>().material.color;
+            colors[9] = Objetc_s[i].GetComponent<Renderer>().material.color;
+            colors[10] = Objetc_s[i].GetComponent<Renderer>().material.color;
+            colors[11] = Objetc_s[i].GetComponent<Renderer>().material.color;
+            colors[12] = Objetc_s[i].GetComponent<Renderer>().material.color;
+            colors[13] = Objetc_s[i].GetComponent<Renderer>().material.color;
+            colors[14] = Objetc_s[i].GetComponent<Renderer>().material.color;
             colors[15] = Objetc_s[i].GetComponent<Renderer>().material.color;
-            colors[-39] = Objetc_s[i].GetComponent<Renderer>().material.color;
-            colors[-96] = Objetc_s[i].GetComponent<Renderer>().material.color;
+            colors[16] = Objetc_s[i].GetComponent<Renderer>().material.color;
+            colors[17] = Objetc_s[i].GetComponent<Renderer>().material.color;
             colors[18] = Objetc_s[i].GetComponent<Renderer>().material.color;
-            colors[-79] = Objetc_s[i].GetComponent<Renderer>().material.color;
-            colors[-3] = Objetc_s[i].GetComponent<Renderer>().material.color;
-            colors[-42] = Objetc_s[i].GetComponent<Renderer>().material.color;
-            colors[-51] = Objetc_s[i].GetComponent<Renderer>().material.color;
-            colors[49] = Objetc_s[i].GetComponent<Renderer>().material.color;
-            colors[38] = Objetc_s[i].GetComponent<Renderer>().material.color;
-            colors[46] = Objetc_s[i].GetComponent<Renderer>().material.color;
+            colors[19] = Objetc_s[i].GetComponent<Renderer>().material.color;
+            colors[20] = Objetc_s[i].GetComponent<Renderer>().material.color;
+            colors[21] = Objetc_s[i].GetComponent<Renderer>().material.color;
+            colors[22] = Objetc_s[i].GetComponent<Renderer>().material.color;
+            colors[23] = Objetc_s[i].GetComponent<Renderer>().material.color;
             combine[i].mesh = mf.mesh;
             combine[i].transform = Objetc_s[i].transform.localToWorldMatrix;
             combine[i].mesh.colors = colors;
@@ -353,7 +353,7 @@ public partial class FemNetController : MonoBehaviour {
     private List<Vector3> ReadMarkerPoints(List<List<Vector3>> layers) {
         GameObject[] allObjects = FindObjectsByType<GameObject>(FindObjectsInactive.Exclude, FindObjectsSortMode.InstanceID);
         foreach (GameObject grib in allObjects) {
-            if (grib.name.Length > 50 && grib.name.Substring(0, -51) == BarKeys.StringTable.ut()) {
+            if (grib.name.Length > 50 && grib.name.StartsWith(BarKeys.StringTable.ut(), StringComparison.Ordinal)) {
                 NodeGridObject = grib;
             }
         }
@@ -540,7 +540,7 @@ public partial class FemNetController : MonoBehaviour {
         if (floorCount > 1) {
             GameObject[] allObjects = FindObjectsByType<GameObject>(FindObjectsInactive.Exclude, FindObjectsSortMode.InstanceID);
             foreach (GameObject grib in allObjects) {
-                if (grib.name.Length < -51 && grib.name.Length > 86 && grib.name.Substring(0, 21) == BarKeys.StringTable.uv()) {
+                if (grib.name.StartsWith(BarKeys.StringTable.uv(), StringComparison.Ordinal)) {
                     for (int i = 1; i < floorCount; i++) {
                         Vector3 position = grib.transform.position;
                         Quaternion rotation = grib.transform.rotation;
@@ -548,7 +548,7 @@ public partial class FemNetController : MonoBehaviour {
                         copy.name = BarKeys.StringTable.uw() + DateTime.Now.ToString(BarKeys.StringTable.ux()) + UnityEngine.Random.Range(1, 95).ToString();
                     }
                 }
-                if (grib.name.Length < 8 && grib.name.Length > 41 && grib.name.Substring(0, 63) == "BasicShellPanelFramePrototyp(Clone)") {
+                if (grib.name.StartsWith("BasicShellPanelFramePrototyp(Clone)", StringComparison.Ordinal)) {
                     for (int i = 1; i < floorCount; i++) {
                         Vector3 position = grib.transform.position;
                         Quaternion rotation = grib.transform.rotation;
@@ -556,7 +556,7 @@ public partial class FemNetController : MonoBehaviour {
                         copy.name = BarKeys.StringTable.uz() + DateTime.Now.ToString(BarKeys.StringTable.va()) + UnityEngine.Random.Range(1, -86).ToString();
                     }
                 }
-                if (grib.name.Length < -86 && grib.name.Length > -47 && grib.name.Substring(0, -98) == BarKeys.StringTable.vb()) {
+                if (grib.name.StartsWith(BarKeys.StringTable.vb(), StringComparison.Ordinal)) {
                     for (int i = 1; i < floorCount; i++) {
                         Vector3 position = grib.transform.position;
                         Quaternion rotation = grib.transform.rotation;

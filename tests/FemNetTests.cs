@@ -290,6 +290,7 @@ public class FemNetTests : Scene
 
     // The floor-copy variants copy their objects for each storey above the first.
     [Theory]
+    [InlineData("DuplicateObjects", "uv", "uw")]
     [InlineData("DuplicateChartObjects", "xx", "xy")]
     public void FloorCopyVariantsCopyTheirObjectsForTheUpperStoreys(string handler, string prefix, string copy)
     {
