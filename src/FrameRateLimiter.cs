@@ -29,10 +29,10 @@ public class FrameRateLimiter : MonoBehaviour
             }
             if (idleTime >= 0.5f)
             {
-                // Re-read every idle frame after half a second. float.Parse throws on text that is
-                // not a number.
-                maxFps = float.Parse(MaxFPS.text.Trim());
-                minFps = float.Parse(MinFPS.text.Trim());
+                // Re-read every idle frame after half a second. Text that is not a number keeps
+                // the previous value.
+                if (float.TryParse(MaxFPS.text.Trim(), out float parsedMax)) maxFps = parsedMax;
+                if (float.TryParse(MinFPS.text.Trim(), out float parsedMin)) minFps = parsedMin;
             }
         }
     }

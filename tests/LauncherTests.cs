@@ -333,4 +333,18 @@ public class LauncherTests : Scene
         Assert.All(z, v => Assert.InRange(v, 6.9f - 0.5f, 6.9f));
         Assert.Contains("HighlightMaterial", GameObject.Find("Wall1").GetComponent<Renderer>().material.name + GameObject.Find("Wall2").GetComponent<Renderer>().material.name);
     }
+
+    [Fact]
+    public void AnEmptyFrameRateFieldKeepsItsLimitWhileTheOtherIsRead()
+    {
+        Run("new MaxFPS TMP_InputField", "set MaxFPS.TMP_InputField.text 120", "new MinFPS TMP_InputField", "set MinFPS.TMP_InputField.text 15",
+            "open FrameRateLimiter");
+        GameObject.Find("MaxFPS").GetComponent<TMP_InputField>().text = "";
+        List<string> printed = Printed("set MinFPS.TMP_InputField.text 20", "wait 31");
+        Assert.DoesNotContain(printed, line => line.Contains("Exception"));
+        Assert.Equal(20, Application.targetFrameRate);
+        Run("key Space hold", "frames 1");
+        Assert.Equal(120, Application.targetFrameRate);
+        Run("key Space up");
+    }
 }
