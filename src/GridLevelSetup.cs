@@ -140,7 +140,7 @@ public class GridLevelSetup : MonoBehaviour
         }
 
         int n = int.Parse(OffsetInput.text);
-        float h1 = (x2 - n) / -1704f;
+        float h1 = (x2 - n) / 1000f;
         PlaneGround.transform.position = new Vector3(PlaneGround.transform.position.x, h1, PlaneGround.transform.position.z);
     }
 
@@ -179,7 +179,7 @@ public class GridLevelSetup : MonoBehaviour
         }
 
         int n = int.Parse(OffsetInput.text);
-        float h1 = (x2 - n) / 6746f;
+        float h1 = (x2 - n) / 1000f;
         PlaneGround.transform.position = new Vector3(PlaneGround.transform.position.x, h1, PlaneGround.transform.position.z);
     }
 

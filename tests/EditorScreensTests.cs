@@ -197,4 +197,17 @@ public class EditorScreensTests : Scene
         Assert.Equal(new Vector3(4.5f, 1f, 9f), underlays[0].transform.localScale);
         Assert.Equal(new Vector3(2.25f, 1f, 2.25f), underlays[1].transform.localScale);
     }
+
+    // Levels 3000, 0, 6000 and 9000 mm: each recalculation puts the ground plane at the second
+    // level less the offset, in metres.
+    [Fact]
+    public void LevelRecalculationsPutTheGroundPlaneAtTheOffsetInMetres()
+    {
+        foreach (var (input, text) in new[] { ("FirstInput", "3000"), ("SecondInput", "0"), ("ThirdInput", "6000"), ("FourthInput", "9000"), ("OffsetInput", "150") })
+            Run($"new {input} TMP_InputField", $"set {input}.TMP_InputField.text {text}");
+        Run("open GridLevelSetup", "set OffsetInput.TMP_InputField.text 450", "call GridLevelSetup.RecalculateLevelOptions");
+        Assert.Equal(-0.45f, GameObject.Find("PlaneGround").transform.position.y, 3);
+        Run("set OffsetInput.TMP_InputField.text 1000", "call GridLevelSetup.UpdateLevelPlane");
+        Assert.Equal(-1f, GameObject.Find("PlaneGround").transform.position.y, 3);
+    }
 }
