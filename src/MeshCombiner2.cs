@@ -52,7 +52,7 @@ public class MeshCombiner2 : ProceduralMeshBase
             for (int i = 0; i < _vertices.Length; ++i)
             {
                 //transform the mesh into target's space
-                _vertices[i] = _target.TransformVector(_vertices[i]) + _target.localPosition;
+                _vertices[i] = _target.TransformPoint(_vertices[i]);
             }
             for (int i = 0; i < _normals.Length; ++i)
             {

@@ -61,5 +61,19 @@ public class PrimitivesTests : Scene
         Assert.True(volume > 0, type + ": volume " + volume);
     }
 
+    // In children mode a child's mesh is laid where the child stands, under a moved parent too.
+    [Fact]
+    public void MeshCombinerLaysChildMeshesWhereTheyStand()
+    {
+        GameObject parent = new GameObject("Parent");
+        parent.transform.position = new Vector3(5f, 0f, 0f);
+        GameObject.CreatePrimitive(PrimitiveType.Cube).transform.SetParent(parent.transform, false);
+        Run("open MeshCombiner2", "set MeshCombiner2.includeChildren true");
+        Object.FindObjectOfType<MeshCombiner2>().elements.Add(parent);
+        Run("call MeshCombiner2.Rebuild");
+
+        Assert.Equal(new Vector3(5f, 0f, 0f), Object.FindObjectOfType<MeshCombiner2>().GeneratedMesh.bounds.center);
+    }
+
     static Vector3 Round(Vector3 p) => new Vector3(Mathf.Round(p.x * 1e4f), Mathf.Round(p.y * 1e4f), Mathf.Round(p.z * 1e4f));
 }
