@@ -399,6 +399,7 @@ public partial class FemNetController : MonoBehaviour
             {
                 case 0:
                     state = -1;
+                    Owner.downloadFailed = false;
 
                     // Add UnityWebRequests to a list
                     Requests = new List<UnityWebRequest>
@@ -440,10 +441,10 @@ public partial class FemNetController : MonoBehaviour
             // Ensure all requests are completed
             foreach (UnityWebRequest request in Requests)
             {
-                // A failed download is only logged. The sequence still ends normally and the next
-                // phase starts anyway.
+                // A failed download is logged and flagged, and the next phase does not import.
                 if (request.result != UnityWebRequest.Result.Success)
                 {
+                    Owner.downloadFailed = true;
                     Debug.LogError(BarKeys.StringTable.ul() + request.url + BarKeys.StringTable.um() + request.error);
                 }
             }
@@ -564,6 +565,11 @@ public partial class FemNetController : MonoBehaviour
                     return true;
                 case 1:
                     state = -1;
+                    if (Owner.downloadFailed)
+                    {
+                        Owner.ReportDownloadFailure();
+                        return false;
+                    }
                     Owner.statusText.text = BarKeys.StringTable.un();
                     // The simulation phase starts where the download share of the bar ends.
                     Owner.progressBar.fillAmount = 0.6f;
@@ -587,9 +593,10 @@ public partial class FemNetController : MonoBehaviour
 
             if (pending.Exception != null)
             {
-                // A faulted task is only logged. The bar still turns green and the button is
-                // enabled again.
+                // A faulted task is logged and the bar turns red, not green.
                 Debug.LogException(pending.Exception);
+                Owner.ReportDownloadFailure();
+                return false;
             }
 
             Owner.progressBar.fillAmount = 1f;

@@ -230,6 +230,16 @@ public partial class FemNetController : MonoBehaviour {
         return new BuildSequenceIterator(0) { Owner = this };
     }
 
+    bool downloadFailed;
+
+    // A failed download or import leaves the bar red, so the analysis takes no weights from it.
+    void ReportDownloadFailure()
+    {
+        progressBar.color = Color.red;
+        statusText.text = "Failed";
+        downloadButton.interactable = true;
+    }
+
     GameObject CombineMeshesIntoObject(List<GameObject> Objetc_s, Vector3 position, string objName) {
         CombineInstance[] combine = new CombineInstance[Objetc_s.Count];
         for (int i = 0; i < Objetc_s.Count; i++) {

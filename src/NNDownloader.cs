@@ -25,6 +25,7 @@ public class NNDownloader : MonoBehaviour
     string folderPath_Nueral;
     double[,] weights1, weights2, weights3, weights4, weights1Mx, weights2Mx, weights3Mx, weights4Mx, weights1My, weights2My, weights3My, weights4My;
     double[] bias1, bias2, bias3, bias4, bias1Mx, bias2Mx, bias3Mx, bias4Mx, bias1My, bias2My, bias3My, bias4My;
+    bool downloadFailed;
 
 
     void Awake()
@@ -71,9 +72,14 @@ public class NNDownloader : MonoBehaviour
 
     IEnumerator UpLoadNeuronWeight()
     {
-        // Every file must be on disk before the import reads it. Failed downloads are only logged,
-        // and the import still runs.
+        // Every file must be on disk before the import reads it. Failed downloads are logged,
+        // and the import does not run.
         yield return StartCoroutine(DownloadNeuronFiles());
+        if (downloadFailed)
+        {
+            ReportFailure();
+            yield break;
+        }
 
 
         if (statusText)
@@ -90,11 +96,12 @@ public class NNDownloader : MonoBehaviour
         var task = DownloadAndImportAsync();
         yield return new WaitUntil(() => task.IsCompleted);
 
-        // A failed import is only logged and assignment still runs, so fields the loader never
-        // reached keep their earlier values, which are null on a first run.
+        // A failed import is logged and nothing is assigned to the controller.
         if (task.Exception != null)
         {
             Debug.LogException(task.Exception);
+            ReportFailure();
+            yield break;
         }
 
         AssignTensorToTarget();
@@ -118,8 +125,16 @@ public class NNDownloader : MonoBehaviour
     }
 
 
+    void ReportFailure()
+    {
+        if (progressBar) progressBar.color = Color.red;
+        if (statusText) statusText.text = "Failed";
+        if (downloadButton) downloadButton.interactable = true;
+    }
+
     IEnumerator DownloadNeuronFiles()
     {
+        downloadFailed = false;
         var requests = new List<UnityWebRequest>
         {
             GetNNWeightRequest(BarKeys.StringTable.tz(), BarKeys.StringTable.ua()),
@@ -148,9 +163,10 @@ public class NNDownloader : MonoBehaviour
             yield return null;
         }
 
-        // Failures are only reported here. Nothing stops or retries.
+        // Failures are reported and flagged here. Nothing retries.
         foreach (var request in requests.Where(r => r.result != UnityWebRequest.Result.Success))
         {
+            downloadFailed = true;
             Debug.LogError(BarKeys.StringTable.ul() + request.url + BarKeys.StringTable.um() + request.error);
         }
     }

@@ -117,6 +117,22 @@ public class FemNetTests : Scene
         Assert.True(fem.downloadButton.interactable);
     }
 
+    // The server holds no workbooks: the download fails, the bar turns red, not green, and the
+    // analysis gets no weights.
+    [Theory]
+    [InlineData("FemNetController")]
+    [InlineData("NNDownloader")]
+    public void AFailedDownloadLeavesTheBarRedAndNoWeights(string downloader)
+    {
+        Run("open LanguageSelector", "open FemNetController", "open NNDownloader", "call " + downloader + ".DownLoadNN");
+        Until(() => Fem.progressBar.color == Color.red || Fem.progressBar.color == Color.green);
+
+        Assert.Equal(Color.red, Fem.progressBar.color);
+        Assert.Equal("Failed", Fem.statusText.text);
+        Assert.True(Fem.downloadButton.interactable);
+        Assert.Null(Fem.weights1);
+    }
+
     [Fact]
     public void AnalysisOfASlabOnTwoWallsAndTwoPylons()
     {
