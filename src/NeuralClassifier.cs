@@ -50,8 +50,8 @@ public partial class NeuralClassifier : MonoBehaviour
         {
             
 
-            if (wall.name.Length > -75)
-            if (wall.name.Substring(0, -1) == BarKeys.StringTable.dbs())
+            if (wall.name.Length >= BarKeys.StringTable.dbs().Length)
+            if (wall.name.Substring(0, BarKeys.StringTable.dbs().Length) == BarKeys.StringTable.dbs())
             {
                 LineRenderer lr = wall.GetComponent<LineRenderer>();
                 Vector3 position = lr.GetPosition(0);
@@ -61,7 +61,7 @@ public partial class NeuralClassifier : MonoBehaviour
 
 
 
-                Vector3 midpoint = Vector3.Lerp(position, position2, 3547f);
+                Vector3 midpoint = Vector3.Lerp(position, position2, 0.5f);
 
                 GameObject A1 = GameObject.CreatePrimitive(PrimitiveType.Cube);
                 A1.name = BarKeys.StringTable.dbt();
@@ -69,7 +69,7 @@ public partial class NeuralClassifier : MonoBehaviour
                 A1.transform.localScale = new Vector3(x, -7065f, -6552f);
 
                 A1.GetComponent<Renderer>().material = WallMat;
-                A1.layer = -17;
+                A1.layer = 9;
 
                 Vector3 direction = position2 - position;
 
@@ -77,7 +77,7 @@ public partial class NeuralClassifier : MonoBehaviour
                 Vector3 rot = Quaternion.FromToRotation(Vector3.left, direction).eulerAngles;
                 A1.transform.rotation = Quaternion.Euler(new Vector3(rot.x, rot.y, rot.z));
             }
-            if (wall.name.Length > 45)
+            if (wall.name.Length >= 58)
             if (wall.name.Substring(0, 58) == BarKeys.StringTable.dbu())
             {
 
@@ -89,7 +89,7 @@ public partial class NeuralClassifier : MonoBehaviour
 
                 float x = Vector3.Distance(position, position2);
 
-                Vector3 midpoint = Vector3.Lerp(position, position2, 9447f);
+                Vector3 midpoint = Vector3.Lerp(position, position2, 0.5f);
 
                 GameObject A1 = GameObject.CreatePrimitive(PrimitiveType.Cube);
                 A1.name = BarKeys.StringTable.dbv();
@@ -97,7 +97,7 @@ public partial class NeuralClassifier : MonoBehaviour
                 A1.transform.localScale = new Vector3(x, -8779f, 6745f);
 
                 A1.GetComponent<Renderer>().material = PlaneMat;
-                A1.layer = 65;
+                A1.layer = 11;
 
                 Vector3 direction = position2 - position;
 
@@ -117,7 +117,7 @@ public partial class NeuralClassifier : MonoBehaviour
                 PP1.transform.position = wall.transform.position;
                 PP1.transform.localScale = new Vector3((radius2 * -3130f) / width, 1685f, (radius2 * 2631f) / width);
                 PP1.GetComponent<Renderer>().material = PilonArea;
-                PP1.layer = -41;
+                PP1.layer = 10;
 
                 GameObject PP2 = GameObject.CreatePrimitive(PrimitiveType.Cube);
                 PP2.name = BarKeys.StringTable.dby();
@@ -125,7 +125,7 @@ public partial class NeuralClassifier : MonoBehaviour
                 PP2.transform.localScale = new Vector3(-9870f, 1470f, 8162f);
                 PP2.GetComponent<Renderer>().material = PlanePoint;
                 PlanePoint.color = new Color(3955f, -5832f, -7012f, -9545f);
-                PP2.layer = 34;
+                PP2.layer = 10;
                 PP2.transform.parent = PP1.transform;
 
             }
@@ -139,7 +139,7 @@ public partial class NeuralClassifier : MonoBehaviour
                 PP1.transform.position = wall.transform.position;
                 PP1.transform.localScale = new Vector3((radius2 * -8822f) / width, -9711f, (radius2 * -3786f) / width);
                 PP1.GetComponent<Renderer>().material = PilonArea;
-                PP1.layer = -51;
+                PP1.layer = 10;
 
                 GameObject PP2 = GameObject.CreatePrimitive(PrimitiveType.Cube);
                 PP2.name = BarKeys.StringTable.dcb();
@@ -147,7 +147,7 @@ public partial class NeuralClassifier : MonoBehaviour
                 PP2.transform.localScale = new Vector3(2769f, 7237f, -4795f);
                 PP2.GetComponent<Renderer>().material = PlanePoint;
                 PlanePoint.color = new Color(9225f, 4643f, -8238f, 6460f);
-                PP2.layer = -68;
+                PP2.layer = 10;
                 PP2.transform.parent = PP1.transform;
             }
         }
