@@ -38,10 +38,11 @@ public class NewMainMenu : MonoBehaviour
 
     private void FixedUpdate()
     {
-        if (Time.time > timer)
+        if (Time.time <= timer)
         {
-            timer += delayTime;
+            return;
         }
+        timer = Time.time + delayTime;
         wallForMove = wall[UnityEngine.Random.Range(0, wall.Count)];
         if (wallForMove.transform.position.z > 6.9f)
         {

@@ -327,9 +327,10 @@ public class LauncherTests : Scene
     {
         Run("new ParentObj", "new Wall1 MeshRenderer", "set Wall1.transform.position 0,0,8", "set Wall1.transform.parent ParentObj",
             "new Wall2 MeshRenderer", "set Wall2.transform.position 1,0,8", "set Wall2.transform.parent ParentObj",
-            "open NewMainMenu", "wait 2");
+            "open NewMainMenu", "wait 45");
         float[] z = { GameObject.Find("Wall1").transform.position.z, GameObject.Find("Wall2").transform.position.z };
-        // Each wall is pulled from z = 8 by 0.5 (RandomA = RandomB) while it stands beyond 6.9.
+        // Every 1.5 s a wall is picked at random, and pulled from z = 8 by 0.5 (RandomA = RandomB)
+        // while it stands beyond 6.9.
         Assert.All(z, v => Assert.InRange(v, 6.9f - 0.5f, 6.9f));
         Assert.Contains("HighlightMaterial", GameObject.Find("Wall1").GetComponent<Renderer>().material.name + GameObject.Find("Wall2").GetComponent<Renderer>().material.name);
     }
