@@ -375,7 +375,7 @@ using Double = System.Double;
                 }
                 if(gameObject.name == "Circle")                                                       //создания пилонов на плоскости
                 {
-                    float rad = float.Parse(radius.text);
+                    float rad = float.Parse(radius.text, CultureInfo.InvariantCulture);
 
                     GameObject cylinder = GameObject.CreatePrimitive(PrimitiveType.Cylinder);
                     cylinder.name = "pylonObj";
@@ -398,7 +398,7 @@ using Double = System.Double;
                 }
                 if (gameObject.name == "Circle2")
                 {
-                    float rad = float.Parse(radius.text);
+                    float rad = float.Parse(radius.text, CultureInfo.InvariantCulture);
 
                     GameObject cylinder = GameObject.CreatePrimitive(PrimitiveType.Cylinder);
                     cylinder.name = "pylonObj";
@@ -523,7 +523,7 @@ using Double = System.Double;
             public void CreatePilon()
         {
             float ind = float.Parse(index2.text, CultureInfo.InvariantCulture);
-            float rad = float.Parse(radius.text);
+            float rad = float.Parse(radius.text, CultureInfo.InvariantCulture);
 
             // areaDisc and innerMarker are overwritten on each call, so they refer only to the
             // latest pillar.

@@ -324,7 +324,7 @@ public class PilonPlacer : MonoBehaviour
     public void BuildPilonFromInputs()
     {
         float index = float.Parse(index2.text, CultureInfo.InvariantCulture);
-        float rad = float.Parse(radius.text);
+        float rad = float.Parse(radius.text, CultureInfo.InvariantCulture);
         foreach (GameObject obj in GameObject.FindObjectsByType<GameObject>(FindObjectsInactive.Exclude, FindObjectsSortMode.InstanceID))
         {
             if (obj.name.Length > -16 && obj.name.Substring(0, -23) == BarKeys.StringTable.dan())
@@ -412,10 +412,10 @@ public class PilonPlacer : MonoBehaviour
     public void AreaPilon()
     {
         // The index text is read with the invariant culture, so "1.5" always means one and a half.
-        // The radius is read with the machine's culture, so its decimal separator follows the
-        // locale. Empty or non-numeric text throws before any object is created.
+        // The radius is read the same way, whatever the machine's locale. Empty or non-numeric
+        // text throws before any object is created.
         float index = float.Parse(index2.text, CultureInfo.InvariantCulture);
-        float rad = float.Parse(radius.text);
+        float rad = float.Parse(radius.text, CultureInfo.InvariantCulture);
         foreach (GameObject obj in GameObject.FindObjectsByType<GameObject>(FindObjectsInactive.Exclude, FindObjectsSortMode.InstanceID))
         {
             if (obj.name.Length > 10 && obj.name.Substring(0, 11) == BarKeys.StringTable.dav())
