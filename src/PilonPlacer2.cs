@@ -128,6 +128,7 @@ public class PilonPlacer2 : MonoBehaviour
     }
     void SpawnPilonForPosition(Vector3 pos, Quaternion rotation, GameObject wall)
     {
+        if (wall == null) return;
         Transform wallTransform = wall.GetComponent<Transform>();
         Vector3 wallCenter = wallTransform.position;
         float halfLength = wallTransform.localScale.x;
