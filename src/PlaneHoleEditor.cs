@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine.ProBuilder;
 using UnityEngine.ProBuilder.MeshOperations;
@@ -163,7 +164,7 @@ public class PlaneHoleEditor : MonoBehaviour
         float hp = ((float.Parse(DD)) / 1000);
         if (PlanePanel.activeInHierarchy == true && PlaneOnOff.isOn == true)
         {
-            if (Input.GetMouseButtonDown(0))
+            if (Input.GetMouseButtonDown(0) && (EventSystem.current == null || !EventSystem.current.IsPointerOverGameObject()))
             {
                 // This horizontal plane passes through the origin. Clicks are projected onto y =
                 // 0, and the height is then replaced with the dropdown level.
@@ -243,7 +244,7 @@ public class PlaneHoleEditor : MonoBehaviour
     {
         if (HolePlanePanel.activeInHierarchy == true && HoleOnOff.isOn == true)
         {
-            if (Input.GetMouseButtonDown(0))
+            if (Input.GetMouseButtonDown(0) && (EventSystem.current == null || !EventSystem.current.IsPointerOverGameObject()))
             {
                 Ray screenPointToRay = Camera.main.GetComponent<Camera>().ScreenPointToRay(Input.mousePosition);
 
@@ -280,17 +281,18 @@ public class PlaneHoleEditor : MonoBehaviour
             {
                 HoleOnOff.isOn = false;
                 GameObject mesh = BuildHolePlaneFromPoints(points);
+                if (hit.transform != null && points.Count > 2 && hit.transform.GetComponent<Collider>().bounds.Intersects(mesh.GetComponent<Collider>().bounds))
                 {
                     // hit is a field, so this uses the surface from the most recent successful
                     // click raycast in this mode.
                     CreateOne(hit.transform.gameObject, mesh);
+
+
+
+                    // The cut result from CreateOne takes the place of both the clicked slab and the
+                    // cutter.
+                    Destroy(hit.transform.gameObject);
                 }
-
-
-
-                // The cut result from CreateOne takes the place of both the clicked slab and the
-                // cutter.
-                Destroy(hit.transform.gameObject);
                 Destroy(mesh);
                 GameObject[] objs;
                 objs = FindObjectsByType<GameObject>(FindObjectsInactive.Exclude, FindObjectsSortMode.InstanceID);
@@ -442,7 +444,7 @@ public class PlaneHoleEditor : MonoBehaviour
     {
         if (PipePanel.activeInHierarchy == true && LoadAreaOnOff.isOn == true)
         {
-            if (Input.GetMouseButtonDown(0))
+            if (Input.GetMouseButtonDown(0) && (EventSystem.current == null || !EventSystem.current.IsPointerOverGameObject()))
             {
                 Plane plane = new Plane(Vector3.up, 0);
                 float distance;
@@ -511,7 +513,7 @@ public class PlaneHoleEditor : MonoBehaviour
     {
         if (HolePlanePanel.activeInHierarchy == true && HoleOnOff2.isOn == true)
         {
-            if (Input.GetMouseButtonDown(0))
+            if (Input.GetMouseButtonDown(0) && (EventSystem.current == null || !EventSystem.current.IsPointerOverGameObject()))
             {
                 Ray screenPointToRay = Camera.main.GetComponent<Camera>().ScreenPointToRay(Input.mousePosition);
 
@@ -536,6 +538,16 @@ public class PlaneHoleEditor : MonoBehaviour
                         float hplxxc2 = (float.Parse(Bhole.text)) / 1000;
 
 
+                        if (HolePlanePanel.activeInHierarchy == true)
+                        {
+                            hpl = (float.Parse(hplit2.text.Trim()) / 1000);
+                        }
+
+                        if (PlanePanel.activeInHierarchy == true)
+                        {
+                            hpl = (float.Parse(hplit.text.Trim()) / 1000);
+                        }
+
                         // Builds an Ahole by Bhole rectangle centred on the hit point, with both
                         // sizes read in millimetres. Ahole runs along X and Bhole along Z, and
                         // each corner is rounded to two decimals. For example, Ahole 600 and Bhole
@@ -546,17 +558,6 @@ public class PlaneHoleEditor : MonoBehaviour
                         planeFaceVector3s.Add(new Vector3((float)Math.Round(hit.point.x + (hplxxc / 2), 2), (float)Math.Round(hit.point.y - hpl - 0, 2), (float)Math.Round(hit.point.z - (hplxxc2 / 2), 2)));
 
                         ProBuilderMesh loadPointMesh = parentMesh.AddComponent<ProBuilderMesh>();
-
-
-                        if (HolePlanePanel.activeInHierarchy == true)
-                        {
-                            hpl = (float.Parse(hplit.text.Trim()) / 1000);
-                        }
-
-                        if (PlanePanel.activeInHierarchy == true)
-                        {
-                            hpl = (float.Parse(hplit2.text.Trim()) / 1000);
-                        }
 
 
                         loadPointMesh.CreateShapeFromPolygon(planeFaceVector3s, hpl + 0, false);
@@ -605,9 +606,9 @@ public class PlaneHoleEditor : MonoBehaviour
         ProBuilderMesh planeMesh = parentMesh.AddComponent<ProBuilderMesh>();
 
 
-        if (HolePlanePanel.activeInHierarchy == true)
+        if (HolePlanePanel.activeInHierarchy == true && PlanePanel.activeInHierarchy == false)
         {
-            hpl = (float.Parse(hplit.text.Trim()) / 1000);
+            hpl = (float.Parse(hplit2.text.Trim()) / 1000);
         }
 
         if (PlanePanel.activeInHierarchy == true)

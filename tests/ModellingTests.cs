@@ -371,4 +371,23 @@ public class ModellingTests : Scene
         public bool Equals(float a, float b) => Math.Abs(a - b) < tolerance;
         public int GetHashCode(float f) => 0;
     }
+
+    // Return in hole mode with no click, or after two points only, cuts nothing and keeps the slab.
+    [Fact]
+    public void HoleModeKeepsTheSlabWhenNoHoleWasOutlined()
+    {
+        DrawSlab();
+        GameObject slab = Root(BarKeys.StringTable.pm());
+        Run("set HoleOnOff.isOn true");
+        Return();
+        Run("set HoleOnOff.isOn true");
+        Click(1, 1);
+        Click(2, 1);
+        Return();
+        Run("frames 1");
+
+        Assert.Same(slab, Root(BarKeys.StringTable.pm()));
+        Assert.Equal(12 * 0.2f, Volume(slab.GetComponent<MeshFilter>().sharedMesh), 2);
+        Assert.Null(GameObject.Find(BarKeys.StringTable.x()));
+    }
 }

@@ -38,6 +38,8 @@ namespace UnityEngine.EventSystems
         public GameObject currentSelectedGameObject { get; private set; }
         // The player selects the UI object it clicks, as a pointer click does.
         public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
+        // The player draws no UI, so the pointer is never over a UI object.
+        public bool IsPointerOverGameObject() => false;
     }
 
     public class PointerEventData
