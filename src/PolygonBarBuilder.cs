@@ -21,6 +21,7 @@ public class PolygonBarBuilder : MonoBehaviour
         public float midZ;
         public float yVal;
         public float scaleY;
+        public float scaleCross;
     }
 
     // Intersection in the XZ plane
@@ -46,7 +47,7 @@ public class PolygonBarBuilder : MonoBehaviour
     /// <summary>
     /// Clips each bar to the archPath polygon.
     /// Bars with both ends inside are kept whole, bars with one end inside
-    /// are cut at the first boundary edge they cross, and bars with no end inside are dropped.
+    /// are cut at the boundary crossing nearest the inside end, and bars with no end inside are dropped.
     /// After computing new geometry, we destroy originals and create new cubes.
     /// </summary>
     public List<GameObject> BuildClippedBarsHalf(List<GameObject> originalBars, GameObject archPath)
@@ -133,6 +134,7 @@ public class PolygonBarBuilder : MonoBehaviour
                     col = oldCol,
                     yVal = oldPos.y,
                     scaleY = oldScale.y,
+                    scaleCross = barIsAlongX ? oldScale.z : oldScale.x,
                     midX = oldPos.x,
                     midZ = oldPos.z
                 };
@@ -140,22 +142,23 @@ public class PolygonBarBuilder : MonoBehaviour
             }
             else if (startIn || endIn)
             {
-                // Partial intersection => cut at the first boundary edge crossed
+                // Partial intersection => cut at the boundary crossing nearest the inside end
                 Vector2 inHalf = startIn ? fullBarStart : fullBarEnd;
                 Vector2 outHalf = startIn ? fullBarEnd : fullBarStart;
 
                 Vector2? intersectPt = null;
-                // Edges are tested in path order and the first hit wins. If no edge reports a hit,
+                float bestDist = float.MaxValue;
+                // Every edge is tested and the hit nearest the inside end wins. If no edge reports a hit,
                 // the partial bar is dropped.
                 for (int j = 0; j < archVerts.Count - 1; j++)
                 {
                     Vector2 aStart = archVerts[j];
                     Vector2 aEnd   = archVerts[j+1];
                     var iPt = LineIntersection(inHalf, outHalf, aStart, aEnd);
-                    if (iPt.HasValue)
+                    if (iPt.HasValue && (iPt.Value - inHalf).sqrMagnitude < bestDist)
                     {
+                        bestDist = (iPt.Value - inHalf).sqrMagnitude;
                         intersectPt = iPt;
-                        break;
                     }
                 }
 
@@ -179,6 +182,7 @@ public class PolygonBarBuilder : MonoBehaviour
                         col = oldCol,
                         yVal = oldPos.y,
                         scaleY = oldScale.y,
+                        scaleCross = barIsAlongX ? oldScale.z : oldScale.x,
                         midX = newMidX,
                         midZ = newMidZ
                     };
@@ -208,11 +212,11 @@ public class PolygonBarBuilder : MonoBehaviour
             if (seg.isAlongX)
             {
                 newLengthX = seg.length; 
-                newLengthZ = seg.scaleY; 
+                newLengthZ = seg.scaleCross; 
             }
             else
             {
-                newLengthX = seg.scaleY; 
+                newLengthX = seg.scaleCross; 
                 newLengthZ = seg.length; 
             }
 
