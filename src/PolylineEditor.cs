@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using System;
 
 public class PolylineEditor  : MonoBehaviour
@@ -126,8 +127,8 @@ public class PolylineEditor  : MonoBehaviour
             {
                 if (pointObjects[cur] != null)
                 {
-                    float kat = pointObjects[cur].transform.position.x;
-                    float kap = pointObjects[cur].transform.position.z;
+                    float kat = pointObjects[cur].transform.position.x - delta.x;
+                    float kap = pointObjects[cur].transform.position.z - delta.z;
                     pack += Math.Round(kat * 1000).ToString().Trim() + BarKeys.StringTable.qr() + Math.Round(kap * 1000).ToString().Trim() + BarKeys.StringTable.qr();
                 }
             }
@@ -140,6 +141,7 @@ public class PolylineEditor  : MonoBehaviour
             // Reached only if parsing and creation succeeded; any exception above is logged and
             // the old slab is kept.
             Destroy(selectedObject);
+            FinishEditing();
         }
         catch (Exception ist)
         {
@@ -359,7 +361,6 @@ public class PolylineEditor  : MonoBehaviour
             if (Input.GetKeyDown(KeyCode.Return))
             {
                 ApplyChanges();
-                FinishEditing();
                 return;
             }
 
@@ -382,7 +383,7 @@ public class PolylineEditor  : MonoBehaviour
             UpdateLine();
         }
 
-        if (Input.GetMouseButtonDown(0))
+        if (Input.GetMouseButtonDown(0) && (EventSystem.current == null || !EventSystem.current.IsPointerOverGameObject()))
         {
             float doubleClickTime = Time.time;
             if (doubleClickTime - lastClickTime < DoubleClickTime)

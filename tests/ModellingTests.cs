@@ -390,4 +390,23 @@ public class ModellingTests : Scene
         Assert.Equal(12 * 0.2f, Volume(slab.GetComponent<MeshFilter>().sharedMesh), 2);
         Assert.Null(GameObject.Find(BarKeys.StringTable.x()));
     }
+
+    // An outline kept shifted by the editor's delta is saved back where it was loaded from; Return
+    // with a height that is no number keeps the edit until one is given.
+    [Fact]
+    public void PolylineEditorSavesTheOutlineWhereItWasAndKeepsTheEditOnABadHeight()
+    {
+        DrawSlab();
+        GameObject slab = Root(BarKeys.StringTable.pm());
+        Run("open SelectionManager", "set SelectionManager.SelectionManager.selectionLayersMainGeom.value 2048", "set PolylineEditor.delta 1,0,1",
+            "key LeftShift hold", "wait 1", $"mouse {Px(3, 2)} down", "frames 2", $"mouse {Px(3, 2)} down", "frames 2", "key LeftShift up", "frames 1");
+        Run("set Hplita.text x", "key Return down", "frames 2");
+        Assert.True(slab);
+        Assert.Equal(4, GameObject.FindGameObjectsWithTag(BarKeys.StringTable.fyx()).Length);
+
+        Run("set Hplita.text 200", "key Return down", "frames 2");
+        Assert.False(slab);
+        GameObject rebuilt = Root(BarKeys.StringTable.pm());
+        Assert.Equal(rebuilt.name + ";3000;200;0;0;4000;0;4000;3000;0;3000;", rebuilt.transform.GetChild(0).name);
+    }
 }
