@@ -8,10 +8,19 @@ using UnityEngine;
 /// </summary>
 public class PositionCollector : MonoBehaviour
 {
+    public List<Vector2f> spline_zaitou = new List<Vector2f>();
+    public List<GameObject> spline_zaitou_name = new List<GameObject>();
+    public List<Vector2f> spline_JYS = new List<Vector2f>();
+    public List<GameObject> spline_JYS_name = new List<GameObject>();
+    public List<Vector2f> spline_Joint = new List<Vector2f>();
+    public List<GameObject> spline_Joint_name = new List<GameObject>();
+    public List<Vector2f> spline_WireRope = new List<Vector2f>();
+    public List<GameObject> spline_WireRope_name = new List<GameObject>();
+
     public void CollectFirstPositions()
     {
-        List<Vector2f> spline_zaitou = new List<Vector2f>();
-        List<GameObject> spline_zaitou_name = new List<GameObject>();
+        spline_zaitou = new List<Vector2f>();
+        spline_zaitou_name = new List<GameObject>();
 
         // Inactive objects are skipped, and results follow instance-ID order.
         GameObject[] activeObjects = UnityEngine.Object.FindObjectsByType<GameObject>(FindObjectsInactive.Exclude, FindObjectsSortMode.InstanceID);
@@ -44,8 +53,8 @@ public class PositionCollector : MonoBehaviour
 
     public void CollectSecondPositions()
     {
-        List<Vector2f> spline_JYS = new List<Vector2f>();
-        List<GameObject> spline_JYS_name = new List<GameObject>();
+        spline_JYS = new List<Vector2f>();
+        spline_JYS_name = new List<GameObject>();
 
         GameObject[] activeObjects = UnityEngine.Object.FindObjectsByType<GameObject>(FindObjectsInactive.Exclude, FindObjectsSortMode.InstanceID);
         foreach (GameObject gameObject in activeObjects)
@@ -75,8 +84,8 @@ public class PositionCollector : MonoBehaviour
 
     public void CollectThirdPositions()
     {
-        List<Vector2f> spline_Joint = new List<Vector2f>();
-        List<GameObject> spline_Joint_name = new List<GameObject>();
+        spline_Joint = new List<Vector2f>();
+        spline_Joint_name = new List<GameObject>();
 
         GameObject[] activeObjects = UnityEngine.Object.FindObjectsByType<GameObject>(FindObjectsInactive.Exclude, FindObjectsSortMode.InstanceID);
         foreach (GameObject gameObject in activeObjects)
@@ -106,8 +115,8 @@ public class PositionCollector : MonoBehaviour
 
     public void CollectFourthPositions()
     {
-        List<Vector2f> spline_WireRope = new List<Vector2f>();
-        List<GameObject> spline_WireRope_name = new List<GameObject>();
+        spline_WireRope = new List<Vector2f>();
+        spline_WireRope_name = new List<GameObject>();
 
         GameObject[] activeObjects = UnityEngine.Object.FindObjectsByType<GameObject>(FindObjectsInactive.Exclude, FindObjectsSortMode.InstanceID);
         foreach (GameObject gameObject in activeObjects)
