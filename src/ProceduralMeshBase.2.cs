@@ -931,10 +931,6 @@ public abstract partial class ProceduralMeshBase : MonoBehaviour
                 for (int point = 0; point < bottom.Length; point++)
                 {
                     Vector3 normal = (bottom[point] - bottomCenter + (top[point] - topCenter)).normalized * direction;
-                    if (flip)
-                    {
-                        normal = -normal;
-                    }
                     for (int ring = 0; ring <= rings; ring++)
                     {
                         Vertices.Add(bottom[point] + ringStep * ring);
