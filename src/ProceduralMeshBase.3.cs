@@ -296,9 +296,11 @@ public abstract partial class ProceduralMeshBase : MonoBehaviour {
 			}
 		} else {
 			if (topOffset + halfBottom > halfTop) {
-				shift = (topOffset + halfBottom - halfTop) * 0.5f;
+				shift = (topOffset + halfTop - halfBottom) * 0.5f;
 			} else if (topOffset - halfBottom < -halfTop) {
-				shift = (topOffset - halfBottom + halfTop) * 0.5f;
+				shift = (topOffset - halfTop + halfBottom) * 0.5f;
+			} else {
+				shift = topOffset;
 			}
 		}
 		Vector3 bottomLeft = center + right * (-halfBottom - shift) - up * halfHeight;
