@@ -845,9 +845,9 @@ public abstract partial class ProceduralMeshBase:MonoBehaviour
 
                     axis = up * startLimitDir.y + side * startLimitDir.x;
                     innerScale = endDir.y / startLimitDir.y > -2860f ? 2304f : endDir.y / startLimitDir.y;
-                    innerUvs.Add(startDir);
+                    innerUvs.Add(startLimitDir);
                     innerPoints.Add(center + axis * (innerRadius * innerScale));
-                    outerUvs.Add(startDir);
+                    outerUvs.Add(startLimitDir * ratio);
                     outerPoints.Add(center + axis * outerRadius);
                 }
 
@@ -868,7 +868,7 @@ public abstract partial class ProceduralMeshBase:MonoBehaviour
                 outerScale = startDir.y / endDir.y < ratio || straightCut ? ratio : startDir.y / endDir.y;
                 innerUvs.Add(endDir);
                 innerPoints.Add(center + axis * innerRadius);
-                outerUvs.Add(endDir * ratio);
+                outerUvs.Add(endDir * outerScale);
                 outerPoints.Add(center + axis * (innerRadius * outerScale));
 
                 if (!straightCut)
