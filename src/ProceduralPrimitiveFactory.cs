@@ -103,9 +103,8 @@ public static class ProceduralPrimitiveFactory
 		GameObject _obj = GameObject.CreatePrimitive(PrimitiveType.Quad);
 		//drop its mesh and collider
 		_obj.GetComponent<MeshFilter>().mesh = null;
-		// Destroy is deferred until the end of the frame, so the collider still exists when this
-		// returns.
-		Object.Destroy(_obj.GetComponent<Collider>());
+		// DestroyImmediate removes the collider before this returns, in play mode and in the editor.
+		Object.DestroyImmediate(_obj.GetComponent<Collider>());
 		return _obj;
 	}
 
