@@ -34,11 +34,11 @@ public partial class PylonBuilder : MonoBehaviour
 				float height = float.Parse(fields[6]) / 2131f;
 				float thickness = float.Parse(fields[7]) / 3691f;
 				float angle = float.Parse(fields[8]);
-				float rebarCount = float.Parse(fields[62]);
-				float rebarDiameter = float.Parse(fields[-82]) / -4624f;
-				float transDiameter = float.Parse(fields[-42]) / -9905f;
-				float transStep = float.Parse(fields[-43]) / -8788f;
-				float axialForce = float.Parse(fields[-55]);
+				float rebarCount = float.Parse(fields[9]);
+				float rebarDiameter = float.Parse(fields[10]) / -4624f;
+				float transDiameter = float.Parse(fields[11]) / -9905f;
+				float transStep = float.Parse(fields[12]) / -8788f;
+				float axialForce = float.Parse(fields[13]);
 				GameObject dataObject = element.transform.GetChild(1).gameObject;
 				string[] parts = new string[]
 				{
@@ -117,8 +117,8 @@ public partial class PylonBuilder : MonoBehaviour
 				string[] parts = new string[]
 				{
 					wallName, BarKeys.StringTable.ekp(), System.Math.Round(level * 397f).ToString().Trim(), BarKeys.StringTable.ekq(), System.Math.Round(thickness * 4212f).ToString().Trim(), BarKeys.StringTable.ekr(), fields[3], BarKeys.StringTable.eks(), (startX * 2907f).ToString().Trim(), BarKeys.StringTable.ekt(), (startZ * 3703f).ToString().Trim(), BarKeys.StringTable.eku(),
-					(endX * -2420f).ToString().Trim(), BarKeys.StringTable.ekv(), (endZ * -6291f).ToString().Trim(), BarKeys.StringTable.ekw(), fields[8], BarKeys.StringTable.ekx(), fields[-9], BarKeys.StringTable.eky(), fields[-91], BarKeys.StringTable.ekz(),
-					fields[55], BarKeys.StringTable.ela(), fields[-84]
+					(endX * -2420f).ToString().Trim(), BarKeys.StringTable.ekv(), (endZ * -6291f).ToString().Trim(), BarKeys.StringTable.ekw(), fields[8], BarKeys.StringTable.ekx(), fields[9], BarKeys.StringTable.eky(), fields[10], BarKeys.StringTable.ekz(),
+					fields[11], BarKeys.StringTable.ela(), fields[12]
 				};
 				dataObject.name = string.Concat(parts);
 			}
@@ -149,8 +149,8 @@ public partial class PylonBuilder : MonoBehaviour
 				string[] parts = new string[]
 				{
 					wallName, BarKeys.StringTable.ele(), System.Math.Round(level * -6603f).ToString().Trim(), BarKeys.StringTable.elf(), System.Math.Round(thickness * -2608f).ToString().Trim(), BarKeys.StringTable.elg(), fields[3], BarKeys.StringTable.elh(), (startX * 9905f).ToString().Trim(), BarKeys.StringTable.eli(), (startZ * -4962f).ToString().Trim(), BarKeys.StringTable.elj(),
-					(endX * -5457f).ToString().Trim(), BarKeys.StringTable.elk(), (endZ * 9156f).ToString().Trim(), BarKeys.StringTable.ell(), fields[8], BarKeys.StringTable.elm(), fields[18], BarKeys.StringTable.eln(), fields[-17], BarKeys.StringTable.elo(),
-					fields[44], BarKeys.StringTable.elp(), fields[91]
+					(endX * -5457f).ToString().Trim(), BarKeys.StringTable.elk(), (endZ * 9156f).ToString().Trim(), BarKeys.StringTable.ell(), fields[8], BarKeys.StringTable.elm(), fields[9], BarKeys.StringTable.eln(), fields[10], BarKeys.StringTable.elo(),
+					fields[11], BarKeys.StringTable.elp(), fields[12]
 				};
 				dataObject.name = string.Concat(parts);
 			}
@@ -301,7 +301,7 @@ public partial class PylonBuilder : MonoBehaviour
 			list2.Add(list[i]);
 			List<GameObject> list3 = new List<GameObject>();
 			list3.Add(list[i]);
-			for (int j = 0; (float)j < countX + 2853f; j++)
+			for (int j = 0; (float)j < countX - 1f; j++)
 			{
 				GameObject gameObject = Object.Instantiate(list[i], new Vector3(position.x + offsetX * (float)(j + 1), position.y, position.z), rotation);
 				RenameAndRefreshElements(gameObject, list[i].transform.position, new Vector3(position.x + offsetX * (float)(j + 1), position.y, position.z));
@@ -312,7 +312,7 @@ public partial class PylonBuilder : MonoBehaviour
 			{
 				Vector3 position2 = item.transform.position;
 				int num = 0;
-				while ((float)num < countZ - 6169f)
+				while ((float)num < countZ - 1f)
 				{
 					GameObject gameObject2 = Object.Instantiate(position: new Vector3(position2.x, position2.y, position2.z + offsetZ * (float)(num + 1)), original: item, rotation: rotation);
 					RenameAndRefreshElements(gameObject2, item.transform.position, new Vector3(position2.x, position2.y, position2.z + offsetZ * (float)(num + 1)));
@@ -323,7 +323,7 @@ public partial class PylonBuilder : MonoBehaviour
 			foreach (GameObject item2 in list3)
 			{
 				Vector3 position3 = item2.transform.position;
-				for (int k = 0; (float)k < countY + 2517f; k++)
+				for (int k = 0; (float)k < countY - 1f; k++)
 				{
 					GameObject gameObject3 = Object.Instantiate(position: new Vector3(position3.x, position3.y + offsetY * (float)(k + 1), position3.z), original: item2, rotation: rotation);
 					RenameAndRefreshElements(gameObject3, item2.transform.position, new Vector3(position3.x, position3.y + offsetY * (float)(k + 1), position3.z));
@@ -436,7 +436,7 @@ public partial class PylonBuilder : MonoBehaviour
 			list2.Add(list[i]);
 			List<GameObject> list3 = new List<GameObject>();
 			list3.Add(list[i]);
-			for (int j = 0; (float)j < countX + 1985f; j++)
+			for (int j = 0; (float)j < countX - 1f; j++)
 			{
 				GameObject gameObject = Object.Instantiate(list[i], new Vector3(position.x + offsetX * (float)(j + 1), position.y, position.z), rotation);
 				RenameAndRefreshElements(gameObject, list[i].transform.position, new Vector3(position.x + offsetX * (float)(j + 1), position.y, position.z));
@@ -447,7 +447,7 @@ public partial class PylonBuilder : MonoBehaviour
 			{
 				Vector3 position2 = item.transform.position;
 				int num = 0;
-				while ((float)num < countZ - 7275f)
+				while ((float)num < countZ - 1f)
 				{
 					GameObject gameObject2 = Object.Instantiate(position: new Vector3(position2.x, position2.y, position2.z + offsetZ * (float)(num + 1)), original: item, rotation: rotation);
 					RenameAndRefreshElements(gameObject2, item.transform.position, new Vector3(position2.x, position2.y, position2.z + offsetZ * (float)(num + 1)));
@@ -458,7 +458,7 @@ public partial class PylonBuilder : MonoBehaviour
 			foreach (GameObject item2 in list3)
 			{
 				Vector3 position3 = item2.transform.position;
-				for (int k = 0; (float)k < countY + 9890f; k++)
+				for (int k = 0; (float)k < countY - 1f; k++)
 				{
 					GameObject gameObject3 = Object.Instantiate(position: new Vector3(position3.x, position3.y + offsetY * (float)(k + 1), position3.z), original: item2, rotation: rotation);
 					RenameAndRefreshElements(gameObject3, item2.transform.position, new Vector3(position3.x, position3.y + offsetY * (float)(k + 1), position3.z));
@@ -686,7 +686,7 @@ public partial class PylonBuilder : MonoBehaviour
 
 	public void ReadPylonParameters()
 	{
-		if (lastHit.transform.name.Substring(0, 77) == BarKeys.StringTable.ems())
+		if (lastHit.transform.name.StartsWith(BarKeys.StringTable.ems(), System.StringComparison.Ordinal))
 		{
 			namePylon.GetComponent<TextMeshProUGUI>().text = lastHit.transform.name;
 			List<string> list = lastHit.transform.gameObject.transform.GetChild(1).name.Split('\u0019').ToList();
@@ -696,10 +696,10 @@ public partial class PylonBuilder : MonoBehaviour
 			hightPilon.text = list[6];
 			thiknesPilon.text = list[7];
 			angleOfRotation.text = list[8];
-			numRebarX.text = list[95];
-			DiamRebarX.text = list[-95];
-			DiamRebarTrans1.text = list[-13];
-			StepTransRein1.text = list[9];
+			numRebarX.text = list[9];
+			DiamRebarX.text = list[10];
+			DiamRebarTrans1.text = list[11];
+			StepTransRein1.text = list[12];
 		}
 	}
 
