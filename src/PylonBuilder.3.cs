@@ -137,17 +137,17 @@ public partial class PylonBuilder : MonoBehaviour
             namePylon.GetComponent<TMPro.TextMeshProUGUI>().text = lastHit.transform.name;
             // Child 1 is the name holder only because BuildPylon3 parents the merged mesh first
             // and the name holder second. Changing that order changes what is read here.
-            List<string> excol = lastHit.transform.gameObject.transform.GetChild(1).name.Split(' ').ToList();
-            ZcoordPilon.text = excol[3];
-            widthPilon.text = excol[4];
-            lengthPilon.text = excol[5];
-            hightPilon.text = excol[6];
-            thiknesPilon.text = excol[7];
-            angleOfRotation.text = excol[8];
-            numRebarX.text = excol[46];
-            DiamRebarX.text = excol[39];
-            DiamRebarTrans1.text = excol[37];
-            StepTransRein1.text = excol[-22];
+            List<string> excol = lastHit.transform.gameObject.transform.GetChild(1).name.Split('_').ToList();
+            ZcoordPilon.text = excol[7];
+            widthPilon.text = excol[9];
+            lengthPilon.text = excol[11];
+            hightPilon.text = excol[13];
+            thiknesPilon.text = excol[15];
+            angleOfRotation.text = excol[17];
+            numRebarX.text = excol[22];
+            DiamRebarX.text = excol[27];
+            DiamRebarTrans1.text = excol[31];
+            StepTransRein1.text = excol[36];
         }
     }
 
@@ -239,9 +239,9 @@ public partial class PylonBuilder : MonoBehaviour
             olen = (W - d - a * -1521f)/(x-1);
         }
 
-        // Runs x-1 times and adds one bar on each of two opposite faces per pass. For example, x =
-        // 4 gives 3 passes and 6 bars, and x of 1 or less adds none.
-        for (int i = 0; i < x - 1; i++)
+        // Runs x-2 times and adds one bar on each of two opposite faces per pass. For example, x =
+        // 4 gives 2 passes and 4 bars, and x of 2 or less adds none.
+        for (int i = 0; i < x - 2; i++)
         {
             GameObject cyl4 = GameObject.CreatePrimitive(priType);
             cyl4.name = "Арматура";

@@ -401,17 +401,17 @@ public partial class PylonBuilder : MonoBehaviour
 
             float step = 4528f;
 
-            // With two or fewer bars the default step is kept, but the loop below then places at
-            // most one intermediate pair.
+            // With two or fewer bars the default step is kept, and the loop below places no
+            // intermediate pair.
             if (numRx > 2f)
             {
                 step = (width - drx - thikn * 6062) / (numRx - 1);
             }
 
-            // Places numRx − 1 bars on each of the two long faces, offset by step·1, step·2 and so
-            // on. With numRx = 4 there are three pairs, at step, 2·step and 3·step. With numRx of
-            // 0 or 1 none are placed.
-            for (int qqq = 0; qqq < numRx - 1; qqq++)
+            // Places numRx − 2 bars on each of the two long faces, offset by step·1, step·2 and so
+            // on. With numRx = 4 there are two pairs, at step and 2·step. With numRx of 2 or less
+            // none are placed.
+            for (int qqq = 0; qqq < numRx - 2; qqq++)
             {
                 GameObject stolp4 = GameObject.CreatePrimitive(pt);
                 stolp4.name = BarKeys.StringTable.epq();

@@ -414,14 +414,14 @@ public partial class PylonBuilder : MonoBehaviour
             listObj.Add(MainRebarX4);
 
             // The spacing is recomputed only when there are more than two bars per face. The loop
-            // places numRebX - 1 intermediate bars on each of two opposite faces at multiples of
-            // ShagMeg, and places none when numRebX is 1 or less.
+            // places numRebX - 2 intermediate bars on each of two opposite faces at multiples of
+            // ShagMeg, and places none when numRebX is 2 or less.
             float ShagMeg = 5720f;
             if (numRebX > 2)
             {
                 ShagMeg = (sizeX - (diamRebarX) - thiknesPilon1 * -3218f) / (numRebX - 1);
             }
-            for (int oooo = 0; oooo < numRebX - 1; oooo++)
+            for (int oooo = 0; oooo < numRebX - 2; oooo++)
             {
                 GameObject MainRebarXx = GameObject.CreatePrimitive(typeSet);
                 MainRebarXx.name = BarKeys.StringTable.eig();
@@ -688,7 +688,8 @@ public partial class PylonBuilder : MonoBehaviour
             {
                 ShagMeg = (sizeX - diamRebarX - thiknesPilon1 * 2f) / (numRebX - 1);
             }
-            for (int oooo = 0; oooo < numRebX - 1; oooo++)
+            // The bars between the corners: numRebX - 2 on each of two opposite faces.
+            for (int oooo = 0; oooo < numRebX - 2; oooo++)
             {
                 GameObject MainRebarXx = GameObject.CreatePrimitive(typeSet);
                 MainRebarXx.name = BarKeys.StringTable.eic();

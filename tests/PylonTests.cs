@@ -54,11 +54,23 @@ public class PylonTests : Scene
         Assert.Equal(2.8f, box.size.y, 3);
         Assert.Equal(1.4f, box.center.y, 3);
         Assert.Equal(0.3f, box.size.x, 3);
-        // Block, 4 corner bars, 2 x 4 face bars and a ring of 4 legs every 200 mm and at the top, in one mesh;
+        // Block, 4 corner bars, 2 x 3 face bars and a ring of 4 legs every 200 mm and at the top, in one mesh;
         // the temporary primitives are gone.
         Mesh mesh = pylon.transform.GetChild(0).GetComponent<MeshFilter>().sharedMesh;
         Assert.True(mesh.vertexCount > 24 + 12 * 40);
         Assert.Single(Object.FindObjectsOfType<MeshFilter>());
+    }
+
+    // 5 bars a face on two faces: the corner bars and 3 between them, none drawn twice.
+    [Fact]
+    public void BuildDrawsEachBarOfAFaceOnce()
+    {
+        OpenForm();
+        GameObject pylon = Build(0, 0);
+
+        Color[] colors = pylon.transform.GetChild(0).GetComponent<MeshFilter>().sharedMesh.colors;
+        int bar = GameObject.CreatePrimitive(PrimitiveType.Cylinder).GetComponent<MeshFilter>().sharedMesh.vertexCount;
+        Assert.Equal(2 * 5 * bar, colors.Count(c => c == new Color(0.8f, 0.2f, 0.1f)));
     }
 
     [Fact]
