@@ -689,9 +689,9 @@ public partial class PylonBuilder : MonoBehaviour
     /// </summary>
     public void LoadPylonFromSelection()
     {
-        // The hit object's name must be at least 12 characters long, and it must have a second
+        // Hit names shorter than 12 characters are skipped. A matching object must have a second
         // child whose name splits into at least 13 comma-separated fields.
-        if (lastHit.transform.name.Substring(0, 12) == BarKeys.StringTable.pz())
+        if (lastHit.transform.name.Length >= 12 && lastHit.transform.name.Substring(0, 12) == BarKeys.StringTable.pz())
         {
 
             string bla = lastHit.transform.name;
@@ -802,8 +802,8 @@ public partial class PylonBuilder : MonoBehaviour
 
     public void LoadPylonFromSelectionAlt()
     {
-        // This variant compares a 29-character prefix, so the hit name must be at least that long.
-        if (lastHit.transform.name.Substring(0, 29) == BarKeys.StringTable.eqy())
+        // This variant compares a 29-character prefix, so shorter hit names are skipped.
+        if (lastHit.transform.name.Length >= 29 && lastHit.transform.name.Substring(0, 29) == BarKeys.StringTable.eqy())
         {
             namePylon.GetComponent<TMPro.TextMeshProUGUI>().text = lastHit.transform.name;
 
