@@ -19,6 +19,11 @@ public partial class PylonBuilder : MonoBehaviour
             }
         }
 
+        if (Levels.Count == 0){
+            SolverFon.SetActive(false);
+            yield break;
+        }
+
         float MinLevel = Levels.Min();
 
         List<GameObject> LowestPylons = new List<GameObject>();

@@ -154,6 +154,15 @@ public class PylonTests : Scene
     }
 
     [Fact]
+    public void OptimiseAllWithNoPylonHidesTheSolverBackground()
+    {
+        OpenForm();
+        Run("call PylonBuilder.StartSolve", "frames 5");
+
+        Assert.False(Object.FindObjectOfType<PylonBuilder>().SolverFon.activeSelf);
+    }
+
+    [Fact]
     public void OptimiseAllPaintsAPylonThatFailsAndTheOneAboveIt()
     {
         OpenForm();
