@@ -226,14 +226,18 @@ public partial class RebarCageBuilder : MonoBehaviour
             Text[6] = (RashodArmPylons.text + BarKeys.StringTable.faf());
             Text[7] = (RashodArmWall.text + BarKeys.StringTable.fag());
             Text[8] = (RashodItog.text + BarKeys.StringTable.fah());
-            Text[5] = (Effectivnost.text + BarKeys.StringTable.fai());
+            Text[9] = (Effectivnost.text + BarKeys.StringTable.fai());
             Text[25] = (CoastBulding.text + BarKeys.StringTable.faj());
             // Max() throws on an empty list when no wall was collected. The catch then skips
             // starting the solver.
             Debug.Log(FinishHeite.Max());
             StartCoroutine(CreateSolverRoutine(Panels, block_position, PrefNameFile, Text, FinishHeite.Max()));
         }
-        catch{}
+        catch (Exception e)
+        {
+            Debug.LogException(e);
+            SolverFon.SetActive(false);
+        }
     }
     public static int PositiveModulo(int NewIndex, int VertexCount)
     {

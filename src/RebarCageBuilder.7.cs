@@ -455,13 +455,14 @@ public partial class RebarCageBuilder : MonoBehaviour
             };
 
             // If maxlistZ is empty, Max throws InvalidOperationException. The catch below then
-            // swallows it and the solver routine is not started.
+            // logs it, hides the solver overlay, and the solver routine is not started.
             Debug.Log(maxlistZ.Max());
             StartCoroutine(CreateSolverRoutine(ListObj, fonpos, docname, sps_res, maxlistZ.Max()));
         }
-        catch
+        catch (Exception e)
         {
-
+            Debug.LogException(e);
+            SolverFon.SetActive(false);
         }
 
     }
