@@ -98,6 +98,7 @@ public partial class RebarCageBuilder : MonoBehaviour
                             // The run always restarts after a closing panel, whether or not a bar
                             // was added.
                             panelsToDestroy.Clear();
+                            actualDiam.Clear();
                         }
 
                         // Handles a run that reaches the last panel of the level, since no closing
