@@ -246,8 +246,8 @@ public partial class RebarCageBuilder : MonoBehaviour
             {
                 // InvariantCulture makes '.' the decimal separator whatever the system locale.
                 // Values are divided by 1000.
-                double x = double.Parse(GridLoScl[Polcount].Replace('&', ':'), System.Globalization.CultureInfo.InvariantCulture.NumberFormat) / 1000;
-                double y = double.Parse(GridLoScl[Polcount + 1].Replace((char)22, '.'), System.Globalization.CultureInfo.InvariantCulture.NumberFormat) / 1000;
+                double x = double.Parse(GridLoScl[i].Replace('&', ':'), System.Globalization.CultureInfo.InvariantCulture.NumberFormat) / 1000;
+                double y = double.Parse(GridLoScl[i + 1].Replace((char)22, '.'), System.Globalization.CultureInfo.InvariantCulture.NumberFormat) / 1000;
                 // The Vector3 is converted to Vector2 when added, so only x and y are kept.
                 polygon.Add(new Vector3((float)x, (float)y));
                 Polcount = Polcount + 2;
@@ -342,6 +342,7 @@ public partial class RebarCageBuilder : MonoBehaviour
                             }
                         }
                         weakObject.Clear();
+                        positvXObj.Clear();
                     }
                     // A run still open at the last element of the line is closed here and ends at
                     // that element. If the last element is at or below the background area, the
@@ -432,6 +433,7 @@ public partial class RebarCageBuilder : MonoBehaviour
                             }
                         }
                         weakObject.Clear();
+                        positvXObj.Clear();
                     }
                     if (weakObject.Count > 1 && a == textureLine[textureLine.Count - 1])
                     {

@@ -235,4 +235,22 @@ public class RebarCageTests : Scene
         public bool Equals(float a, float b) => Math.Abs(a - b) < 1e-3f;
         public int GetHashCode(float f) => 0;
     }
+    // A line of the value field 1 m apart (Ø6 at 300 mm gives a background area of 0.94): one
+    // value far over it alone (no bar), one under it, a run of two just over it (a Ø6 bar), one under it.
+    [Theory]
+    [InlineData("buildCS", "{0},0,0")]
+    [InlineData("buildCS2", "0,0,{0}")]
+    public void ARunsBarIsSizedFromItsOwnValues(string handler, string at)
+    {
+        Run(Inputs);
+        Run("new values", "new runs");
+        float[] values = { 20, 0, 2, 2, 0 };
+        for (int i = 0; i < values.Length; i++)
+        {
+            Run($"new v{i}", $"set v{i}.transform.parent values", $"set v{i}.transform.position " + string.Format(at, i), $"set v{i}.transform.localScale 1,{values[i]},1");
+        }
+        Run($"call RebarCageBuilder.{handler} values runs 3");
+        Assert.Equal(new[] { "6" }, Find("runs").transform.Cast<Transform>().Select(b => b.name));
+    }
+
 }
