@@ -355,6 +355,7 @@ public partial class RebarCageBuilder : MonoBehaviour
 
                         }
                         temp1.Clear();
+                        test.Clear();
                     }
                     // A run still open at the last bar is closed here, since no later bar would
                     // reach the check above.
@@ -377,6 +378,7 @@ public partial class RebarCageBuilder : MonoBehaviour
                             test.Clear();
                         }
                         temp1.Clear();
+                        test.Clear();
                     }
 
 
