@@ -211,7 +211,7 @@ public partial class RebarCageBuilder : MonoBehaviour
                     allObj.Add(objToSpawn5);
                     objToSpawn5.transform.SetParent(go.transform);
                     //команда назвать имя
-                    string name222 = (ogol / 1000) + BarKeys.StringTable.dyv() + ((lenY1) * kolJ * 2) + BarKeys.StringTable.cwi() + ((diamI / 1000)) + BarKeys.StringTable.dyv() + ((lenX) * kolI * 2);
+                    string name222 = (ogol / 1000) + BarKeys.StringTable.dyv() + ((lenY1) * (kolJ + 1) * 2) + BarKeys.StringTable.cwi() + ((diamI / 1000)) + BarKeys.StringTable.dyv() + ((lenX) * (kolI + 1) * 2);
 
                     //----------------------объединить--------------------------------
                     var combine = new CombineInstance[allObj.Count];

@@ -360,9 +360,10 @@ public partial class WallRebarGenerator : MonoBehaviour
                 }
                 CreateBar(horizontalDiameter, horizontalLength, new Vector3(center.x, center.y + height / 2f - coverY, backZ), horizontalScale, 90f);
 
-                // Total lengths count both faces, hence the factor of 2.
-                string mergedName = (verticalDiameter / 1000f).ToString() + BarKeys.StringTable.dyv() + (verticalLength * verticalCount * 2f).ToString()
-                    + BarKeys.StringTable.cwi() + (horizontalDiameter / 1000f).ToString() + BarKeys.StringTable.dyv() + (horizontalLength * horizontalCount * 2f).ToString();
+                // Total lengths count both faces, each with its closing bar, hence count + 1 and the
+                // factor of 2.
+                string mergedName = (verticalDiameter / 1000f).ToString() + BarKeys.StringTable.dyv() + (verticalLength * (verticalCount + 1) * 2f).ToString()
+                    + BarKeys.StringTable.cwi() + (horizontalDiameter / 1000f).ToString() + BarKeys.StringTable.dyv() + (horizontalLength * (horizontalCount + 1) * 2f).ToString();
 
                 // Each bar's colour is baked into its vertex colours, so one shared material can
                 // still show per-diameter colours after the merge. Reading filter.mesh gives the

@@ -192,6 +192,21 @@ public class RebarCageTests : Scene
         Assert.True(cage.GetComponent<MeshFilter>().sharedMesh.vertexCount > 0);
     }
 
+    // Each face of a 3 x 2.8 m wall: 15 vertical bars 0.2 m apart and the closing one, 3.2 m long
+    // with the anchorage; 14 horizontal rows and the top one, 3 m long. Cubes of 24 vertices.
+    [Fact]
+    public void AWallsCageNameCountsEveryBarOfBothFaces()
+    {
+        Run(Inputs);
+        Run("new qb__________nj1 BoxCollider", "set qb__________nj1.transform.position 3,1.4,3", "set qb__________nj1.transform.localScale 3,2.8,0.2",
+            "new qb__________nj1;0;200;2800;3000;1500;3000;4500;0;0;0;0;0",
+            "set qb__________nj1;0;200;2800;3000;1500;3000;4500;0;0;0;0;0.transform.parent qb__________nj1",
+            "call RebarCageBuilder.RebuildSelectedRebar", "frames 1");
+        Transform cage = Find("qb__________nj1").transform.GetChild(1);
+        Assert.Equal(24 * (2 * 16 + 2 * 15), cage.GetComponent<MeshFilter>().sharedMesh.vertexCount);
+        Assert.Equal("0.01-102.4/0.008-90", cage.name);
+    }
+
     // A 3 x 2.8 x 0.2 m panel (its force in field 35, a pillar's in field 21): two faces of bars
     // 663 (333) mm apart and a closing bar, rows 2531 (5990) mm apart and a top row, all in the panel.
     [Theory]

@@ -195,7 +195,7 @@ public class WallRebarTests : Scene, IDisposable
 
     // The quantities of the analysed storey, each bar 3.14 d² / 4 × length × 7.85 t/m³: the slab's
     // background mesh (251.78 m of 10: 0.155 t) and zone bars merged beside it (2 x 3 m of 12: 0.005 t)
-    // in 4 x 3 x 0.2 m; the wall's cage (76.8 m of 10: 0.047 t, 70 m of 8: 0.028 t) in 2.5 x 2.8 x 0.2 m;
+    // in 4 x 3 x 0.2 m; the wall's cage (83.2 m of 10: 0.051 t, 75 m of 8: 0.030 t) in 2.5 x 2.8 x 0.2 m;
     // each pylon's 2 x 4 bars of 16 over 2.8 m (0.035 t) in 0.4 x 0.4 x 2.8 m. Kilograms a cubic metre.
     [Fact]
     public void QuantitiesCountTheSteelOfTheSlabTheWallAndThePylons()
@@ -214,14 +214,14 @@ public class WallRebarTests : Scene, IDisposable
             "call WallRebarGenerator.RebuildWallRebar", "frames 1", "open RebarCalculator", "set ProcentArm.text 0", "set CoastBetona.text 8000",
             "set CoastArm.text 90000", "set CoastRabot.text 5000", "call RebarCalculator.CalculateModel");
 
-        Assert.Equal(new[] { "66.7", "53.6", "78.1" }, new[] { "RashodArmPlates", "RashodArmWall", "RashodArmPylons" }.Select(f => GameObject.Find(f).GetComponent<TMP_InputField>().text));
+        Assert.Equal(new[] { "66.7", "57.9", "78.1" }, new[] { "RashodArmPlates", "RashodArmWall", "RashodArmPylons" }.Select(f => GameObject.Find(f).GetComponent<TMP_InputField>().text));
     }
 
     // Field 12 of the wall's record is its load (kN): a small one is carried by the concrete and
     // takes the minimum bars, a large one sizes the vertical bars.
     [Theory]
-    [InlineData("-9", 10, "0.01-76.8/0.008-70.00003")]
-    [InlineData("-942.5", 16, "0.016-82.56/0.008-70.00003")]
+    [InlineData("-9", 10, "0.01-83.2/0.008-75.00003")]
+    [InlineData("-942.5", 16, "0.016-89.44/0.008-75.00003")]
     public void RebuildWallRebarMergesTheBarsOfEachWallUnderIt(string load, int diameter, string name)
     {
         Model(false);
