@@ -305,7 +305,7 @@ public partial class RebarCageBuilder : MonoBehaviour
 								(element as BarElement).Material = columnMaterial;
 								(element as BarElement).Section = columnSection;
 								this.model.Elements.Add(element);
-								// elementIndices gets one entry per column bar only. Its count is
+								// elementIndices gets one entry per column or pylon bar. Its count is
 								// subtracted from the element count in case 4 to give sampleCount.
 								this.elementIndices.Add(1);
 								barIndex++;
