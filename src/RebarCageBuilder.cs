@@ -275,6 +275,7 @@ public partial class RebarCageBuilder : MonoBehaviour
                     }
 
                     localgo1.Clear();
+                    localY.Clear();
                 }
                 // The last child has no lower value after it to close the run. A run still open at
                 // the end of the group is emitted here.
@@ -299,6 +300,7 @@ public partial class RebarCageBuilder : MonoBehaviour
                         localY.Clear();
                     }
                     localgo1.Clear();
+                    localY.Clear();
                 }
 
             }
