@@ -215,9 +215,10 @@ public void GreateFonRebar()
             }
 
             // The crossing top layer lies one first-layer diameter lower, so the two layers touch
-            // rather than intersect. Its origins start exactly on the box edges.
-            Vector3 LeftPointVerh = new Vector3((x - length / 2), (y + h / 2) - BVY - DVY / 2 - DVX, (z - width / 2));
-            Vector3 RightLeftVerh = new Vector3((x + length / 2), (y + h / 2) - BVY - DVY / 2 - DVX, (z - width / 2));
+            // rather than intersect. Its origins start 0.05 m outside each x face and 0.05 m
+            // inside the z edge.
+            Vector3 LeftPointVerh = new Vector3((x - length / 2) - 0.05f, (y + h / 2) - BVY - DVY / 2 - DVX, (z - width / 2) + 0.05f);
+            Vector3 RightLeftVerh = new Vector3((x + length / 2) + 0.05f, (y + h / 2) - BVY - DVY / 2 - DVX, (z - width / 2) + 0.05f);
 
 
             for (int i = 0; i < nSVY; i++)
@@ -413,8 +414,8 @@ public void GreateFonRebar()
 
             // The crossing bottom layer lies one first-layer diameter higher than the first bottom
             // layer.
-            Vector3 LeftVerh = new Vector3((x - length / 2), (y - h / 2) + HVY + DNY / 2 + DNX, (z - width / 2));
-            Vector3 RightLeftTopVerh = new Vector3((x + length / 2), (y - h / 2) + HVY + DNY / 2 + DNX, (z - width / 2));
+            Vector3 LeftVerh = new Vector3((x - length / 2) - 0.05f, (y - h / 2) + HVY + DNY / 2 + DNX, (z - width / 2) + 0.05f);
+            Vector3 RightLeftTopVerh = new Vector3((x + length / 2) + 0.05f, (y - h / 2) + HVY + DNY / 2 + DNX, (z - width / 2) + 0.05f);
 
 
             for (int i = 0; i < nSNY; i++)
@@ -648,6 +649,7 @@ public void GreateFonRebar()
         {
             // CombineMeshes has already copied the geometry, so removing the temporary bars leaves
             // the merged mesh intact. Destroy takes effect at the end of the frame.
+            Destroy(Part.GetComponent<MeshFilter>().sharedMesh);
             Destroy(Part);
         }
 

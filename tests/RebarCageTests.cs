@@ -245,6 +245,21 @@ public class RebarCageTests : Scene
         Assert.Equal(14, mesh.gameObject.layer);
     }
 
+    // The crossing layers' rays start outside the slab, as the first layers' do: every bar lies
+    // in the 4 x 4 m slab, none on its edge.
+    [Fact]
+    public void TheBackgroundMeshLiesInsideTheSlab()
+    {
+        Run("new pm__________nj1 BoxCollider", "set pm__________nj1.transform.position 3,2.9,3", "set pm__________nj1.transform.localScale 4,0.2,4",
+            "set pm__________nj1.layer 11", "open RebarGenerator2", "set name.TextMeshProUGUI.text pm__________nj1",
+            "set BoundBox.transform.position 3,2.9,3", "set BoundBox.transform.localScale 4,0.2,4", "set Hverh.text 25", "set Hniz.text 25", "set Hbok.text 25",
+            "call ArmVerhDX.AddOptions 10", "call ArmVerhShagX.AddOptions 200", "call ArmVerhDY.AddOptions 10", "call ArmVerhShagY.AddOptions 200",
+            "call ArmNizDX.AddOptions 8", "call ArmNizShagX.AddOptions 200", "call ArmNizDY.AddOptions 8", "call ArmNizShagY.AddOptions 200",
+            "set ArmOptim.isOn true", "set Arm1.isOn true", "call RebarGenerator2.GreateFonRebar", "frames 1");
+        Bounds box = Find("pm__________nj1").transform.GetChild(0).GetComponent<MeshFilter>().sharedMesh.bounds;
+        Assert.True(box.min.x > 1 && box.min.z > 1 && box.max.x < 5 && box.max.z < 5, box.min + " " + box.max);
+    }
+
     class Close : System.Collections.Generic.IEqualityComparer<float>
     {
         public bool Equals(float a, float b) => Math.Abs(a - b) < 1e-3f;
