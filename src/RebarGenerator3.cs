@@ -217,7 +217,9 @@ public class RebarGenerator3 : MonoBehaviour
         // Unity's object API is main-thread only.
         foreach (var info in infos)
         {
-            var go = GameObject.CreatePrimitive(PrimitiveType.Cylinder);
+            // A unit cube scaled (length, diameter, diameter) is a bar of the computed length; the
+            // mergers read that scale back (y the diameter, x or z the length).
+            var go = GameObject.CreatePrimitive(PrimitiveType.Cube);
             go.name = info.name;
             go.transform.SetParent(parentTransform, true);
             // The position is applied after SetParent, so pos stays a world coordinate.
