@@ -269,7 +269,7 @@ public class RebarMerger : MonoBehaviour
         // 按行展开写入 Mesh
         for (int v = 0; v < totalVertices; v++)
         {
-            verts[v] = mDs[v].position;
+            verts[v] = mDs[v].position - glpos;
             nrms[v] = mDs[v].normal;
             cors[v] = mDs[v].color;
         }
