@@ -342,9 +342,9 @@ public class TransformGizmo : MonoBehaviour
         // 0.5 clamps to 1 and gives 0.1.
         float scale = Mathf.Clamp(distance, minScaleDistance, maxScaleDistance) * arrowSize;
         gizmoRoot.transform.localScale = Vector3.one * scale;
-        if (simplifiedModel != null && simplifiedModel.activeSelf && !isDragging)
+        if (simplifiedModel != null && !isDragging)
         {
-            // The proxy is refitted only while it is visible and not being dragged. Refitting it
+            // The proxy is refitted only while it is not being dragged. Refitting it
             // during a drag would overwrite the dragged position.
             simplifiedModel.transform.localScale = bounds.size;
             simplifiedModel.transform.position = bounds.center;
