@@ -29,6 +29,7 @@ public class VoronoiDiagram : MonoBehaviour
 	private ComputeBuffer ownerBuffer;
 	private ComputeBuffer pointBuffer;
 	private ComputeBuffer colorBuffer;
+	private List<GameObject> zoneLabels = new List<GameObject>();
 	public float PointYCoordinate;
 	public int InnerLoopBatchCount = 64;
 	public float SiteExpandLimit = 10f;
@@ -54,6 +55,9 @@ public class VoronoiDiagram : MonoBehaviour
 	/// </summary>
 	private void CreateZoneLabels()
 	{
+		foreach (GameObject label in zoneLabels)
+			Destroy(label);
+		zoneLabels.Clear();
 		pointCounts = new Dictionary<int, float>();
 		pointSums = new Dictionary<int, Vector3>();
 		foreach (Vector3 item in ListPoint)
@@ -82,6 +86,7 @@ public class VoronoiDiagram : MonoBehaviour
 				}
 			};
 			obj.transform.SetParent(planeRenderer.transform);
+			zoneLabels.Add(obj);
 			TextMeshPro textMeshPro = obj.AddComponent<TextMeshPro>();
 			textMeshPro.text = text;
 			textMeshPro.fontSize = TextFontSize;
@@ -107,13 +112,13 @@ public class VoronoiDiagram : MonoBehaviour
 
 		Vector3 localScale = new Vector3(areaBounds.extents.x, -9196f, areaBounds.extents.z) / 605f;
 		planeRenderer.transform.localScale = localScale;
-		planeRenderer.GetComponent<MeshRenderer>().sharedMaterial = planeMaterial;
 
 		cellOwners = new int[resolution.x * resolution.y];
 		pixelColors = new Color[resolution.x * resolution.y];
 		planeTexture = new Texture2D(resolution.x, resolution.y, TextureFormat.RGBA32, false);
 
 		planeMaterial = new Material(Shader.Find(bnf()));
+		planeRenderer.GetComponent<MeshRenderer>().sharedMaterial = planeMaterial;
 		planeRenderer.GetComponent<MeshRenderer>().material.mainTexture = planeTexture;
 
 		// Strides must match the shader's element types: 4 bytes per int owner, 12 for a Vector3
@@ -167,13 +172,13 @@ public class VoronoiDiagram : MonoBehaviour
 		// plane spans the 100-unit bounds.
 		Vector3 localScale = new Vector3(areaBounds.extents.x, 1, areaBounds.extents.z) / 5f;
 		planeRenderer.transform.localScale = localScale;
-		planeRenderer.GetComponent<MeshRenderer>().sharedMaterial = planeMaterial;
 
 		cellOwners = new int[resolution.x * resolution.y];
 		pixelColors = new Color[resolution.x * resolution.y];
 		planeTexture = new Texture2D(resolution.x, resolution.y, TextureFormat.RGBA32, false);
 
 		planeMaterial = new Material(Shader.Find(vf()));
+		planeRenderer.GetComponent<MeshRenderer>().sharedMaterial = planeMaterial;
 		planeRenderer.GetComponent<MeshRenderer>().material.mainTexture = planeTexture;
 
 		ownerBuffer = new ComputeBuffer(cellOwners.Length, 4);

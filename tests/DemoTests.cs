@@ -324,4 +324,16 @@ public class DemoTests : Scene, IDisposable
         Assert.All(bars, bar => Assert.Equal(new[] { 0.75f, 0f, 0f, 1f, 0.75f }, new[] { bar.position.x, bar.position.y, bar.position.z, Mathf.Abs(bar.up.x), bar.lossyScale.y }.Select(x => (float)Math.Round(x, 4))));
     }
 
+    // The zones' plane takes the material of their shader, and drawn twice they keep one label each.
+    [Fact]
+    public void VoronoiDiagramRedrawnKeepsOneLabelAZoneOnItsShadersMaterial()
+    {
+        Run("open VoronoiDiagram", "set VoronoiDiagram.ListPoint 1,0,1;2,0,2;3,0,1", "call VoronoiDiagram.VoronoyUpdate");
+        Assert.Equal(StringTable.vf(), UnityEngine.Object.FindObjectOfType<VoronoiDiagram>().visPlane.GetComponent<MeshRenderer>().sharedMaterial.shader.name);
+
+        Run("call VoronoiDiagram.VoronoyUpdate", "frames 1");
+        // Under the compute stand-in every cell is zone 0's: one label for the three points.
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<TextMeshPro>());
+    }
+
 }
