@@ -167,6 +167,17 @@ public class VoronoiZoneMap : MonoBehaviour {
         int maxSize = 8192;
         this.textureSize.x = Mathf.Clamp(this.textureSize.x, 1, maxSize);
         this.textureSize.y = Mathf.Clamp(this.textureSize.y, 1, maxSize);
+        // The plane the last call made goes, and its labels (its children) with it; a scene's own
+        // visPlane is left.
+        if (this.planeRenderer != null) {
+            Destroy(this.planeRenderer.gameObject);
+        }
+        if (this.planeMaterial != null) {
+            Destroy(this.planeMaterial);
+        }
+        if (this.zoneTexture != null) {
+            Destroy(this.zoneTexture);
+        }
         this.zoneTexture = new Texture2D(this.textureSize.x, this.textureSize.y, TextureFormat.ARGB32, false) {
             filterMode = FilterMode.Point
         };

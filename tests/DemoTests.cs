@@ -336,4 +336,15 @@ public class DemoTests : Scene, IDisposable
         Assert.Single(UnityEngine.Object.FindObjectsOfType<TextMeshPro>());
     }
 
+    // Drawn twice, the zone map keeps one plane and one label a zone.
+    [Fact]
+    public void VoronoiZoneMapRedrawnKeepsOnePlaneAndOneLabelAZone()
+    {
+        Run("open VoronoiZoneMap", "set VoronoiZoneMap.ListPoint 0,0,0;6,0,0;6,0,4;0,0,4",
+            "set VoronoiZoneMap.ListWallsPilons 1,0,1;1,0,2;1,0,3|5,0,1;5,0,2;5,0,3", "call VoronoiZoneMap.VoronoyUpdate",
+            "call VoronoiZoneMap.VoronoyUpdate", "frames 1");
+
+        Assert.Single(Named(StringTable.bnm()));
+        Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<TextMeshPro>().Length);
+    }
 }
