@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 public class MeasurementTool : MonoBehaviour
 {
@@ -216,7 +217,7 @@ public class MeasurementTool : MonoBehaviour
             return;
         }
         // 左键点击
-        if (Input.GetMouseButtonDown(0))
+        if (Input.GetMouseButtonDown(0) && (EventSystem.current == null || !EventSystem.current.IsPointerOverGameObject()))
         {
             if (!isMeasuring)
             {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 public partial class PylonBuilder : MonoBehaviour
 {
@@ -357,7 +358,7 @@ public partial class PylonBuilder : MonoBehaviour
 		// Only hits on the two named layers within 1000 units count. Names of 12 characters or
 		// fewer are rejected here, so the Substring(0, 12) and Substring(0, 13) calls below cannot
 		// run past the end.
-		if (!Physics.Raycast(ray, out lastHit, 1000f, num2) || !Input.GetMouseButtonDown(0) || lastHit.transform.name.Length <= 12)
+		if (!Physics.Raycast(ray, out lastHit, 1000f, num2) || !Input.GetMouseButtonDown(0) || (EventSystem.current != null && EventSystem.current.IsPointerOverGameObject()) || lastHit.transform.name.Length <= 12)
 		{
 			return;
 		}

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 
 /// <summary>
 /// Two clicks on the y = 0 plane set a wall's ends, with a preview cube and a length readout in
@@ -51,7 +52,7 @@ public class WallDrawer: MonoBehaviour
 			float OsiH = 0.01f;//墙体厚度
 			// The click is stored before the count checks, so the first preview and the finished
 			// wall appear in the same frame as their click.
-			if (Input.GetMouseButtonDown(0))
+			if (Input.GetMouseButtonDown(0) && !(EventSystem.current != null && EventSystem.current.IsPointerOverGameObject()))
 			{
 				if (xzPlane.Raycast(ray, out distance))
 				{
