@@ -31,7 +31,7 @@ public class WallMerger : MonoBehaviour
         var heights = new HashSet<float>();
         foreach (var wall in walls)
         {
-            var filter = wall.GetComponent<MeshFilter>();
+            var filter = wall ? wall.GetComponent<MeshFilter>() : null;
             if (filter && filter.sharedMesh)
             {
                 float scaleX = wall.transform.localScale.x, scaleY = wall.transform.localScale.y, scaleZ = wall.transform.localScale.z;
@@ -219,7 +219,7 @@ public class WallMerger : MonoBehaviour
         var heights = new HashSet<float>();
         foreach (var wall in walls)
         {
-            var filter = wall.GetComponent<MeshFilter>();
+            var filter = wall ? wall.GetComponent<MeshFilter>() : null;
             if (filter && filter.sharedMesh)
             {
                 float scaleX = wall.transform.localScale.x, scaleY = wall.transform.localScale.y, scaleZ = wall.transform.localScale.z;
@@ -371,7 +371,7 @@ public class WallMerger : MonoBehaviour
         var heights = new HashSet<float>();
         foreach (var wall in walls)
         {
-            var filter = wall.GetComponent<MeshFilter>();
+            var filter = wall ? wall.GetComponent<MeshFilter>() : null;
             if (filter && filter.sharedMesh)
             {
                 float scaleX = wall.transform.localScale.x, scaleY = wall.transform.localScale.y, scaleZ = wall.transform.localScale.z;
