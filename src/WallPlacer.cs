@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
@@ -187,17 +188,33 @@ public class WallPlacer : MonoBehaviour
                 Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
                 // Inputs are in millimetres and divided by 1000 into scene units, e.g. "3000"
                 // gives 3. They are parsed every frame with the current culture, so an empty or
-                // non-numeric field throws and ends this frame's work.
-                float hf = float.Parse(HeightDropdown.options[HeightDropdown.value].text.Trim()) / 1000;
-                float AF = float.Parse(WidthInput.text.Trim()) / 1000;
-                float BF = float.Parse(HeightInput.text.Trim()) / 1000;
-                float dx = float.Parse(OffsetXInput.text.Trim()) / 1000;
-                int nx = int.Parse(CountXInput.text.Trim());
-                float dy = float.Parse(OffsetYInput.text.Trim()) / 1000;
-                int ny = int.Parse(CountYInput.text.Trim());
-                float gg = float.Parse(NumberInput.text.Trim());
+                // non-numeric field skips this frame's placement and preview.
+                float hf, AF, BF, dx, dy, gg;
+                int nx, ny;
+                if (!float.TryParse(HeightDropdown.options[HeightDropdown.value].text.Trim(), out hf)
+                    || !float.TryParse(WidthInput.text.Trim(), out AF)
+                    || !float.TryParse(HeightInput.text.Trim(), out BF)
+                    || !float.TryParse(OffsetXInput.text.Trim(), out dx)
+                    || !int.TryParse(CountXInput.text.Trim(), out nx)
+                    || !float.TryParse(OffsetYInput.text.Trim(), out dy)
+                    || !int.TryParse(CountYInput.text.Trim(), out ny)
+                    || !float.TryParse(NumberInput.text.Trim(), out gg))
+                {
+                    if (Input.GetKey(KeyCode.Return))
+                    {
+                        WallOnOff.isOn = false;
+                        points.Clear();
+                        Resources.UnloadUnusedAssets();
+                    }
+                    return;
+                }
+                hf /= 1000;
+                AF /= 1000;
+                BF /= 1000;
+                dx /= 1000;
+                dy /= 1000;
 
-                if (Input.GetMouseButtonDown(0))
+                if (Input.GetMouseButtonDown(0) && (EventSystem.current == null || !EventSystem.current.IsPointerOverGameObject()))
                 {
                     // A click whose ray misses the plane adds no point.
                     if (SP.Raycast(ray, out distance))

@@ -409,4 +409,26 @@ public class ModellingTests : Scene
         GameObject rebuilt = Root(BarKeys.StringTable.pm());
         Assert.Equal(rebuilt.name + ";3000;200;0;0;4000;0;4000;3000;0;3000;", rebuilt.transform.GetChild(0).name);
     }
+
+    // A field emptied to be retyped only holds the placement: Return still ends wall mode, and the
+    // next two clicks make one wall.
+    [Fact]
+    public void WallPlacerGoesOnWhileAFieldIsEmpty()
+    {
+        Run(TopCamera);
+        Run("open WallPlacer", "call HeightDropdown.AddOptions 3000", "set WidthInput.text 200", "set HeightInput.text 2700",
+            "set OffsetXInput.text 0", "set CountXInput.text 1", "set OffsetYInput.text 0", "set CountYInput.text 1", "set NumberInput.text 7",
+            "set WallType.isOn true", "set WallOnOff.isOn true");
+        WallPlacer placer = UnityEngine.Object.FindObjectOfType<WallPlacer>();
+        placer.WidthInput.text = "";
+        Click(1, 1);
+        Return();
+        Assert.False(placer.WallOnOff.isOn);
+
+        Run("set WidthInput.text 200", "set WallOnOff.isOn true");
+        Click(0, 0);
+        Click(4, 0);
+        Run("frames 3");
+        Near(new Vector3(2, 4.35f, 0), Root(BarKeys.StringTable.qb()).transform.position);
+    }
 }
