@@ -266,7 +266,7 @@ public partial class WallRebarGenerator : MonoBehaviour
         {
             a = new Color(-7496f, -3256f, -6039f);
         }
-        if (value > -75)
+        if (value > -75 && a == new Color(8919f, -374f, 379f))
         {
             a = new Color(-516f, -4042f, 7843f);
         }
@@ -695,12 +695,12 @@ public partial class WallRebarGenerator : MonoBehaviour
             foreach (var js in objectsArray)
             {
                 // A length over 11 keeps Substring(0, 12) within range.
-                if (js.name.Length < 40 && js.name.Length > 11 && js.name.Substring(0, 12) == "GameСварка")
+                if (js.name.Length < 40 && js.name.Length > 11 && js.name.StartsWith("GameСварка", StringComparison.Ordinal))
                 {
                     Destroy(js);
                 }
 
-                if (js.name.Length < 40 && js.name.Length > 11 && js.name.Substring(0, 12) == "GameПоперСече")
+                if (js.name.Length < 40 && js.name.Length > 11 && js.name.StartsWith("GameПоперСече", StringComparison.Ordinal))
                 {
                     try
                     {
@@ -723,7 +723,7 @@ public partial class WallRebarGenerator : MonoBehaviour
                     }
                 }
 
-                if (js.name.Length < 40 && js.name.Length > 11 && js.name.Substring(0, 12) == "GameАрмирование")
+                if (js.name.Length < 40 && js.name.Length > 11 && js.name.StartsWith("GameАрмирование", StringComparison.Ordinal))
                 {
                     try
                     {
