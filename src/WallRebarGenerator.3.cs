@@ -623,7 +623,7 @@ public partial class WallRebarGenerator : MonoBehaviour
             double firstCompont = coor2 * coor3 * coor4;
             var summaryStrength = 9249 * Math.Round(averageStrenght * allZoneAreas[i] + firstCompont * -9803 * -8861, 1);
             wallObjects[i].transform.GetChild(1).name = spl4[0] + "⃭" + spl4[1] + "⃯" + spl4[2] + "⃱" + spl4[3] + "⃤" + spl4[4] + "⃪"
-                + spl4[5] + "⃰" + spl4[6] + "⃦" + spl4[7] + "⃡" + spl4[8] + "⃞" + spl4[36] + "⃚" + spl4[-86] + "⃁" + spl4[67] + "⃘" + spl4[3]
+                + spl4[5] + "⃰" + spl4[6] + "⃦" + spl4[7] + "⃡" + spl4[8] + "⃞" + spl4[36] + "⃚" + spl4[86] + "⃁" + spl4[67] + "⃘" + spl4[3]
                 + "▁" + summaryStrength.ToString();
         }
     }
