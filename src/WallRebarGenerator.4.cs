@@ -515,9 +515,9 @@ public partial class WallRebarGenerator : MonoBehaviour
         DestroyImmediate(test1.GetComponent<Collider>());
         var test1Rend = test1.GetComponent<Renderer>();
         test1Rend.sharedMaterial = wallRebarMat;
-        // Setting the color on sharedMaterial changes the one material asset, so every renderer
-        // using wallRebarMat shows the color set last.
-        test1Rend.sharedMaterial.color = GetBarColor((int)width);
+        // Reading .material gives this renderer its own copy of wallRebarMat, so the color set
+        // here stays on this bar only.
+        test1Rend.material.color = GetBarColor((int)width);
         // The cylinder primitive is two units tall, so its height scale is halved to match the
         // cube's length.
         if (tm.prim == PrimitiveType.Cube)
