@@ -321,7 +321,7 @@ public partial class WallRebarGenerator : MonoBehaviour
                 float anchorage = verticalDiameter / 1000f * 40f * 1.2f;
                 float horizontalLength = width;
                 float verticalLength = height + verticalDiameter / 1000f * 40f;
-                Vector3 verticalScale = new Vector3(verticalDiameter / 1000f, height / divisor + anchorage / 2f, verticalDiameter / 1000f);
+                Vector3 verticalScale = new Vector3(verticalDiameter / 1000f, height / divisor + anchorage / divisor, verticalDiameter / 1000f);
                 float verticalY = center.y + anchorage / 2f;
 
                 for (int i = 0; i < verticalCount; i++)

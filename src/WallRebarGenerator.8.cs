@@ -717,7 +717,7 @@ public partial class WallRebarGenerator : MonoBehaviour
         // cylinder primitive is two units tall at unit scale; a cube is one.
         arm = wallArmOptim.isOn ? 1 : 2;
         // Example: a 12 mm bar gives 12/1000·40·1.2 = 0.576 m. Each vertical bar is lengthened by
-        // half of that and raised by half of that.
+        // that and raised by half of it, so it starts at the wall's foot.
         float vAPP = vertDiameter / 1000f * 40f * 1.2f;
 
         payload.tmp = new List<GameObject>();
@@ -733,19 +733,19 @@ public partial class WallRebarGenerator : MonoBehaviour
         {
             float localX = -half.x + Tolshina + ix * step;
             Vector3 localPos = center + Vector3.right * localX + Vector3.up * (vAPP * 0.5f) + Vector3.forward * (-half.z + Tolshina);
-            SpawnBar(vertDiameter, s.y / arm + vAPP / 2f, localPos, rotCube, ref payload);
+            SpawnBar(vertDiameter, s.y / arm + vAPP / arm, localPos, rotCube, ref payload);
 
             localPos = center + Vector3.right * localX + Vector3.up * (vAPP * 0.5f) + Vector3.forward * (half.z - Tolshina);
-            SpawnBar(vertDiameter, s.y / arm + vAPP / 2f, localPos, rotCube, ref payload);
+            SpawnBar(vertDiameter, s.y / arm + vAPP / arm, localPos, rotCube, ref payload);
         }
 
         {
             Vector3 localPos = center + Vector3.right * (half.x - Tolshina) + Vector3.up * (vAPP * 0.5f) + Vector3.forward * (-half.z + Tolshina);
-            SpawnBar(vertDiameter, s.y / arm + vAPP / 2f, localPos, rotCube, ref payload);
+            SpawnBar(vertDiameter, s.y / arm + vAPP / arm, localPos, rotCube, ref payload);
         }
         {
             Vector3 localPos = center + Vector3.right * (half.x - Tolshina) + Vector3.up * (vAPP * 0.5f) + Vector3.forward * (half.z - Tolshina);
-            SpawnBar(vertDiameter, s.y / arm + vAPP / 2f, localPos, rotCube, ref payload);
+            SpawnBar(vertDiameter, s.y / arm + vAPP / arm, localPos, rotCube, ref payload);
         }
 
         for (int iy = 0; iy < NumX; iy++)

@@ -308,4 +308,20 @@ public class WallRebarTests : Scene, IDisposable
         Assert.Empty(generator.ListAllWalls);
         Assert.False(generator.ClearButton.interactable);
     }
+
+    // Cube bars (wallArmOptim on) run, as the cylinder ones do, from the wall's foot up through its
+    // top and on by the anchorage (48 diameters of 10 mm).
+    [Fact]
+    public void RebuildWallRebarRunsTheCubeBarsFromTheWallsFoot()
+    {
+        Model(false);
+        var generator = Generator(false);
+        generator.wallArmOptim.isOn = true;
+        GameObject wall = UnityEngine.Object.FindObjectsOfType<GameObject>().Single(g => g.transform.parent == null && g.name.StartsWith(StringTable.qb()));
+        Run("call WallRebarGenerator.RebuildWallRebar", "frames 1");
+
+        Bounds b = wall.transform.GetChild(1).GetComponent<MeshFilter>().sharedMesh.bounds;
+        Assert.Equal(0f, b.min.y, 3);
+        Assert.Equal(2.8f + 0.48f, b.max.y, 3);
+    }
 }
