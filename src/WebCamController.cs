@@ -7,6 +7,7 @@ public class WebCamController : MonoBehaviour
     bool camAvailable; //USE THIS TO CODE COMPONENTS THAT ARE EXECUTED ONLY IF THE CAMERA IS READY
     WebCamTexture webcamTexture;
     Texture defaultBackground;
+    Texture2D lastPhoto;
     public RawImage background;
     public AspectRatioFitter fit; //adjust the screen to the phone
     public GameObject texture;
@@ -73,9 +74,12 @@ public class WebCamController : MonoBehaviour
         byte[] fileData;
         fileData = System.IO.File.ReadAllBytes(Application.persistentDataPath + BarKeys.StringTable.ky() + timeName + BarKeys.StringTable.nk());
         // LoadImage resizes this 1×1 texture to the PNG's dimensions.
+        Destroy(photo);
         photo = new Texture2D(1, 1);
         photo.LoadImage(fileData);
         Texture2D loadedTexture = photo;
+        if (lastPhoto != null) Destroy(lastPhoto);
+        lastPhoto = loadedTexture;
         texture.GetComponent<MeshRenderer>().material.mainTexture = loadedTexture;
         // Width stays 12.7 and depth follows the photo's aspect. For example, 1280×720 gives
         // 0.5625 × 12.7 ≈ 7.14.
