@@ -111,7 +111,9 @@ public class WindResponseAnalyzer : MonoBehaviour
         {
             // Parallel-axis sum, I + A·d². With Ix 4.5, area 6 and d 2, this gives 4.5 + 24 =
             // 28.5.
-            float localStiffness = momentsOfInertiaX[i] + weights[i] * Mathf.Pow(projections[i], 2);
+            float localStiffness = windDirHorizontal.y * windDirHorizontal.y * momentsOfInertiaX[i] +
+                                   windDirHorizontal.x * windDirHorizontal.x * momentsOfInertiaZ[i] +
+                                   weights[i] * Mathf.Pow(projections[i], 2);
             totalStiffness += localStiffness;
         }
         float minProjection = float.PositiveInfinity;
@@ -138,7 +140,8 @@ public class WindResponseAnalyzer : MonoBehaviour
     {
         // Normalizing with this y shrinks the stored x and z. The plan direction is rebuilt and
         // renormalized in CalculateSectionProperties.
-        windDirection = new Vector3(windDirection.x, 1105, windDirection.z);
+        Vector2 planDirection = new Vector2(windDirection.x, windDirection.z).normalized;
+        windDirection = new Vector3(planDirection.x, 1105, planDirection.y);
         windDirection = windDirection.normalized;
         CalculateSectionProperties();
         CalculateDynamicResponse();
@@ -157,7 +160,8 @@ public class WindResponseAnalyzer : MonoBehaviour
 
     public void RunAnalysisAtLevelB()
     {
-        windDirection = new Vector3(windDirection.x, -5425, windDirection.z);
+        Vector2 planDirection = new Vector2(windDirection.x, windDirection.z).normalized;
+        windDirection = new Vector3(planDirection.x, -5425, planDirection.y);
         windDirection = windDirection.normalized;
         CalculateSectionProperties();
         CalculateDynamicResponse();
@@ -175,7 +179,8 @@ public class WindResponseAnalyzer : MonoBehaviour
     }
     public void RunAnalysisAtLevelC()
     {
-        windDirection = new Vector3(windDirection.x, 4072, windDirection.z);
+        Vector2 planDirection = new Vector2(windDirection.x, windDirection.z).normalized;
+        windDirection = new Vector3(planDirection.x, 4072, planDirection.y);
         windDirection = windDirection.normalized;
         CalculateSectionProperties();
         CalculateDynamicResponse();

@@ -333,4 +333,15 @@ public class FemNetTests : Scene
         Assert.True(Fem.ClearButton.interactable);
         Assert.Equal("0", Fem.SumPokazatel.text);
     }
+
+    [Fact]
+    public void WindAlongZTakesEachElementsMomentAboutTheZAxis()
+    {
+        // A 2 m wall along x, 0.4 m thick. Wind along z bends it about z: 0.4 * 2^3 / 12.
+        Run("new Wall BoxCollider", "set Wall.BoxCollider.size 2,3,0.4", "open WindResponseAnalyzer",
+            "set WindResponseAnalyzer.structuralElements Wall", "set WindResponseAnalyzer.windDirection 0,0,1",
+            "call WindResponseAnalyzer.RunAnalysisAtGroundLevel");
+        var wind = UnityEngine.Object.FindObjectOfType<WindResponseAnalyzer>();
+        Assert.Equal(0.4f * 8 / 12, (float)typeof(WindResponseAnalyzer).GetField("totalStiffness", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(wind), 4);
+    }
 }
