@@ -69,21 +69,24 @@ public struct JobSolvePilon
 
         float Rbn = Rb;//Характеристическая сжатия
         float Mbase = BendingMoment;
+        float Nbase = AxialForce;
 
         System.Random rnd1 = new System.Random();//генератор рандомных
-        System.Random rnd2 = new System.Random();//генератор рандомных
-        System.Random rnd3 = new System.Random();//генератор рандомных
-        System.Random rnd4 = new System.Random();//генератор рандомных
+        System.Random rnd2 = new System.Random(rnd1.Next());//генератор рандомных
+        System.Random rnd3 = new System.Random(rnd1.Next());//генератор рандомных
+        System.Random rnd4 = new System.Random(rnd1.Next());//генератор рандомных
         List<List<float>> list = new List<List<float>>();
         List<float> list2 = new List<float>();
         for (int iter1 = 0; iter1 < iterations; iter1++)
         {
             for (int iter2 = 0; iter2 < 1000000; iter2++)
             {
-                // Rb is scaled below and BendingMoment is amplified below, so both are reset here.
+                // Rb is scaled below, BendingMoment is amplified below and AxialForce is made
+                // unsigned below, so all three are reset here.
                 // Without this the factors would compound over the draws.
                 Rb = Rbn;
                 BendingMoment = Mbase;
+                AxialForce = Nbase;
 
                 int randomh = rnd1.Next(0, hlist.Count);//рандомное целое
                 int randomb = rnd2.Next(0, blist.Count);//рандомное целое
@@ -418,9 +421,9 @@ public struct JobSolvePilon2
         float Rssss = Rb;
         float Rbn = Rb;//Характеристическая сжатия
         System.Random rnd1 = new System.Random();//генератор рандомных
-        System.Random rnd2 = new System.Random();//генератор рандомных
-        System.Random rnd3 = new System.Random();//генератор рандомных
-        System.Random rnd4 = new System.Random();//генератор рандомных
+        System.Random rnd2 = new System.Random(rnd1.Next());//генератор рандомных
+        System.Random rnd3 = new System.Random(rnd1.Next());//генератор рандомных
+        System.Random rnd4 = new System.Random(rnd1.Next());//генератор рандомных
 
         List<List<float>> list = new List<List<float>>();
         List<float> list22 = new List<float>();
