@@ -146,7 +146,7 @@ public class ModelManager : MonoBehaviour
         pylon.layer = LayerMask.NameToLayer(BarKeys.StringTable.dxk());
         merged.layer = pylon.layer;
 
-        // The record, in millimetres where the readers divide by 1000 (FemNetController.5,
+        // The record, in millimetres where the readers divide by 1000 (FemNetController.FemPlot,
         // PylonBuilder.RenameAndRefreshElements, CityBuilder's loader).
         GameObject record = new GameObject();
         record.transform.parent = pylon.transform;

@@ -1,5 +1,5 @@
 // Stand-in for BriefFiniteElementNet: its extension methods that src/ calls (on meshes and arrays,
-// RebarCageBuilder.2/.3/.5).
+// RebarCageBuilder.Solver, .Reinforcement, .SpacingMarkers).
 namespace BriefFiniteElementNet
 {
     public static class Extensions

@@ -26,7 +26,7 @@ namespace UnityEngine
     {
         // The layer names: the engine's own, and the project's layers that its code fixes:
         // NeuralClassifier.cs:575/604/627 put walls, pilon discs and planes on 9, 10 and 11,
-        // which NeuralClassifier.3.cs masks by the names "Wall", "Pilon" and "Plane".
+        // which NeuralClassifier.Rays.cs masks by the names "Wall", "Pilon" and "Plane".
         internal static readonly string[] names = InitNames();
         static string[] InitNames()
         {

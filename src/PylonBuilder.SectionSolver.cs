@@ -280,7 +280,7 @@ public partial class PylonBuilder : MonoBehaviour
     }
 
     /// <summary>
-    /// The section solver under the name the coroutines in PylonBuilder.5.cs call it by.
+    /// The section solver under the name the coroutines in PylonBuilder.SolverRoutines.cs call it by.
     /// </summary>
     void bon(int iterations, float minProcArm, float minNmax, float maxNmax, float minWidth, float maxWidth, float minHeight, float maxHeight, int designMode)
     {
