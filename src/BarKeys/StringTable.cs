@@ -1931,7 +1931,7 @@ namespace BarKeys
         public static string gwd() => "gwd";
         public static string gwe() => "gwe";
         public static string hh() => ""; // starts the merged bar names (RebarMerger.cs:78), whose first diameter is parsed at RebarCalculator.cs:563/642
-        public static string hm() => "/language.fir"; // the language file that CheckSpecj.cs:77 names literally
+        public static string hm() => "/language.fir"; // the language file that GpuWarningController.cs:77 names literally
         public static string i() => "i";
         public static string ig() => "ig";
         public static string it() => "it";
