@@ -19,14 +19,14 @@ public class ImageLoader : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The five Load methods differ only in the idr string. ids is zero in each.
+	/// The five Load methods differ only in the key string. number is zero in each.
 	/// </summary>
 	public void LoadFromSourceA()
 	{
 		SourceRequest sourceRequest = new SourceRequest();
-		sourceRequest.idr = BarKeys.StringTable.b();
-		sourceRequest.ids = 0;
-		new SourceResolver().eta(sourceRequest, OnSourceResolved);
+		sourceRequest.key = BarKeys.StringTable.b();
+		sourceRequest.number = 0;
+		new SourceResolver().Resolve(sourceRequest, OnSourceResolved);
 	}
 
 	private void OnSourceResolved(string path)
@@ -39,32 +39,32 @@ public class ImageLoader : MonoBehaviour
 	public void LoadFromSourceB()
 	{
 		SourceRequest sourceRequest = new SourceRequest();
-		sourceRequest.idr = BarKeys.StringTable.c();
-		sourceRequest.ids = 0;
-		new SourceResolver().eta(sourceRequest, OnSourceResolved);
+		sourceRequest.key = BarKeys.StringTable.c();
+		sourceRequest.number = 0;
+		new SourceResolver().Resolve(sourceRequest, OnSourceResolved);
 	}
 
 	public void LoadFromSourceC()
 	{
 		SourceRequest sourceRequest = new SourceRequest();
-		sourceRequest.idr = BarKeys.StringTable.d();
-		sourceRequest.ids = 0;
-		new SourceResolver().eta(sourceRequest, OnSourceResolved);
+		sourceRequest.key = BarKeys.StringTable.d();
+		sourceRequest.number = 0;
+		new SourceResolver().Resolve(sourceRequest, OnSourceResolved);
 	}
 
 	public void LoadFromSourceD()
 	{
 		SourceRequest sourceRequest = new SourceRequest();
-		sourceRequest.idr = BarKeys.StringTable.e();
-		sourceRequest.ids = 0;
-		new SourceResolver().eta(sourceRequest, OnSourceResolved);
+		sourceRequest.key = BarKeys.StringTable.e();
+		sourceRequest.number = 0;
+		new SourceResolver().Resolve(sourceRequest, OnSourceResolved);
 	}
 
 	public void LoadFromSourceE()
 	{
 		SourceRequest sourceRequest = new SourceRequest();
-		sourceRequest.idr = BarKeys.StringTable.f();
-		sourceRequest.ids = 0;
-		new SourceResolver().eta(sourceRequest, OnSourceResolved);
+		sourceRequest.key = BarKeys.StringTable.f();
+		sourceRequest.number = 0;
+		new SourceResolver().Resolve(sourceRequest, OnSourceResolved);
 	}
 }

@@ -11,7 +11,7 @@ using TMPro;
 public class LanguageSelector : MonoBehaviour
 {
     public Dropdown Langvich;
-    int fkh;
+    int languageIndex;
     public TextMeshProUGUI text1;
     public TextMeshProUGUI text2;
     public TextMeshProUGUI text3;
@@ -154,19 +154,19 @@ public class LanguageSelector : MonoBehaviour
         }
         else
         {
-            int[] nfg = new int[1];
+            int[] savedLanguage = new int[1];
 
             FileStream m = new FileStream(Application.persistentDataPath + BarKeys.StringTable.hm(), FileMode.Open);
-            nfg = (int[])new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(m);
+            savedLanguage = (int[])new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(m);
             m.Close();
 
-            fkh = nfg[0];
+            languageIndex = savedLanguage[0];
 
             if (Langvich != null)
             {
                 // Setting the dropdown value makes every later Apply call use the restored
                 // language.
-                Langvich.value = nfg[0];
+                Langvich.value = savedLanguage[0];
             }
         }
         // Runs in both branches so the texts match the default or the restored choice.

@@ -1,8 +1,8 @@
 /// <summary>
-/// What ImageLoader asks SourceResolver for: a key (idr) and a number (ids, 0 at every caller).
+/// What ImageLoader asks SourceResolver for: a key and a number (0 at every caller).
 /// </summary>
 public class SourceRequest
 {
-    public string idr;
-    public int ids;
+    public string key;
+    public int number;
 }

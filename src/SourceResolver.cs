@@ -9,8 +9,8 @@ using UnityEngine;
 public class SourceResolver
 {
     // The key names the source file in the program's folder.
-    public void eta(SourceRequest request, Action<string> onResolved)
+    public void Resolve(SourceRequest request, Action<string> onResolved)
     {
-        onResolved(Path.Combine(Application.persistentDataPath, request.idr));
+        onResolved(Path.Combine(Application.persistentDataPath, request.key));
     }
 }

@@ -40,7 +40,7 @@ public class LauncherTests : Scene
     }
 
     [Theory]
-    [InlineData("LanguageSelector", "fkh")]
+    [InlineData("LanguageSelector", "languageIndex")]
     [InlineData("PanelController", "languageIndex")]
     [InlineData("DesignPanelController", "i")]
     [InlineData("DxfExporter", "lng")]
