@@ -6,10 +6,6 @@ using TMPro;
 public class WelcomeController : MonoBehaviour
 {
     public GameObject welcomePanel; // Панель, которую нужно скрыть
-    /// <summary>
-    /// Start and the close methods use the literal "ShowWelcomeWindow"; renaming it in only one
-    /// place brings the panel back on the next start.
-    /// </summary>
     private const string WelcomeWindowKey = "ShowWelcomeWindow";
     /// <summary>
     /// RusText and EngText are always toggled as a pair so that only one agreement text is visible.
@@ -23,7 +19,7 @@ public class WelcomeController : MonoBehaviour
     void Start()
     {
         // Загружаем значение из PlayerPrefs
-        int showWelcomeWindow = PlayerPrefs.GetInt("ShowWelcomeWindow", 1); // По умолчанию окно видно
+        int showWelcomeWindow = PlayerPrefs.GetInt(WelcomeWindowKey, 1); // По умолчанию окно видно
 
         // Если показываем окно
         if (showWelcomeWindow == 1)
@@ -58,7 +54,7 @@ public class WelcomeController : MonoBehaviour
     {
         // Storing 0 keeps the panel hidden on later starts, because PlayerPrefs persists between
         // runs.
-        PlayerPrefs.SetInt("ShowWelcomeWindow", 0); // Сохраняем, что окно закрыто
+        PlayerPrefs.SetInt(WelcomeWindowKey, 0); // Сохраняем, что окно закрыто
         welcomePanel.SetActive(false); // Скрываем окно
     }
     public void SwitchToRussianText()
@@ -71,7 +67,7 @@ public class WelcomeController : MonoBehaviour
     {
         // This does the same as OnCloseButtonPressed, so either one can be bound to a close
         // button.
-        PlayerPrefs.SetInt("ShowWelcomeWindow", 0); // Сохраняем, что окно закрыто
+        PlayerPrefs.SetInt(WelcomeWindowKey, 0); // Сохраняем, что окно закрыто
         welcomePanel.SetActive(false); // Скрываем окно
     }
     public void SwitchToEnglishText()

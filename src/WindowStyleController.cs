@@ -37,8 +37,7 @@ public class WindowStyleController : MonoBehaviour
 		// Clears only the minimise-box bit and keeps every other style flag.
 		num &= ~WS_MINIMIZEBOX;
 		SetWindowLong(activeWindow, GWL_STYLE, num);
-		// 35 is SWP_NOSIZE | SWP_NOMOVE | SWP_FRAMECHANGED (1 + 2 + 32). This makes the frame
-		// redraw with the new style without moving or resizing the window.
-		SetWindowPos(activeWindow, IntPtr.Zero, 0, 0, 0, 0, 35u);
+		// This makes the frame redraw with the new style without moving or resizing the window.
+		SetWindowPos(activeWindow, IntPtr.Zero, 0, 0, 0, 0, SWP_NOSIZE | SWP_NOMOVE | SWP_FRAMECHANGED);
 	}
 }
