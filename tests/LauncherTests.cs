@@ -179,7 +179,7 @@ public class LauncherTests : Scene
         Launcher(0);
         Run("open PanelController");
         var shown = (GameObject)FieldOf("PanelController", panel);
-        // The first gated call asks the server (the gate starts open, as in the first commit).
+        // The first gated call asks the server (the gate starts open, as LicenseGate is written).
         Run("call PanelController." + handler);
         FramesUntil(() => !LicenseGate.IsLicensed());
 
