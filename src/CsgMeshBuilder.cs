@@ -95,7 +95,7 @@ internal sealed class CsgMeshBuilder
 			throw new System.ArgumentNullException("transform");
 		}
 		
-		vertices = kp.cqy(mesh).Select(v => kp.crb(transform, v)).ToList();
+		vertices = VertexUtility.GetVertices(mesh).Select(v => VertexUtility.TransformToWorld(transform, v)).ToList();
 		this.materials = new List<Material>(materials);
 		this.indicesPerMaterial = new List<List<int>>();
 		for(int i = 0, n = mesh.subMeshCount; i < n; ++i)
@@ -114,7 +114,7 @@ internal sealed class CsgMeshBuilder
 	{
 		var m = new Mesh();
 		
-		kp.cqz(m, models.vertices);
+		VertexUtility.SetMesh(m, models.vertices);
 		
 		m.subMeshCount = models.indicesPerMaterial.Count;
 		

@@ -14,7 +14,7 @@ internal sealed class CsgPolygon
 	/// </summary>
 	public CsgPolygon (List<Vertex> vertices, Material material) {
 		this.vertices = vertices;
-		this.polygonPlane = new Builder.Csg.Plane(vertices[0].iod, vertices[1].iod, vertices[2].iod);
+		this.polygonPlane = new Builder.Csg.Plane(vertices[0].position, vertices[1].position, vertices[2].position);
 		this.material = material;
 	}
 	
@@ -26,7 +26,7 @@ internal sealed class CsgPolygon
 		for (int i = 0; i < this.vertices.Count; i++) {
 			// Vertex is a struct: the flipped copy is put back into the list.
 			Vertex vertex = this.vertices[i];
-			vertex.cqv();
+			vertex.Flip();
 			this.vertices[i] = vertex;
 		}
 		this.polygonPlane.Flip();

@@ -54,7 +54,7 @@ namespace Builder.Csg
 			EPolygonType polygonType = EPolygonType.Coplanar;
 			List<EPolygonType> types = new List<EPolygonType>();
 			for (int i = 0; i < polygon.vertices.Count; i++) {
-				float t = Vector3.Dot(this.normal, polygon.vertices[i].iod) - this.distance;
+				float t = Vector3.Dot(this.normal, polygon.vertices[i].position) - this.distance;
 				// Points within 1e-5 of the plane count as coplanar.
 				EPolygonType type = (t < -1e-05f) ? EPolygonType.Back : ((t > 1e-05f) ? EPolygonType.Front : EPolygonType.Coplanar);
 				polygonType |= type;
@@ -91,8 +91,8 @@ namespace Builder.Csg
 							// example, signed distances -1 and 3 give t = 1/4 = 0.25. This runs
 							// only when one end is in front and the other behind, so the divisor
 							// is non-zero.
-							float t = (this.distance - Vector3.Dot(this.normal, vi.iod)) / Vector3.Dot(this.normal, vj.iod - vi.iod);
-							var v = kp.cra(vi, vj, t);
+							float t = (this.distance - Vector3.Dot(this.normal, vi.position)) / Vector3.Dot(this.normal, vj.position - vi.position);
+							var v = VertexUtility.Mix(vi, vj, t);
 							f.Add(v);
 							b.Add(v);
 						}

@@ -6,12 +6,12 @@ namespace Builder.Csg
 	/// <summary>
 	/// Moves vertices between a Mesh and the CSG code.
 	/// </summary>
-	internal static class kp
+	internal static class VertexUtility
 	{
 		/// <summary>
 		/// Every vertex of the mesh, in index order. A mesh without normals or UVs gives zeros there.
 		/// </summary>
-		public static IEnumerable<Vertex> cqy(Mesh mesh)
+		public static IEnumerable<Vertex> GetVertices(Mesh mesh)
 		{
 			Vector3[] positions = mesh.vertices;
 			Vector3[] normals = mesh.normals;
@@ -19,7 +19,7 @@ namespace Builder.Csg
 			for (int i = 0; i < positions.Length; i++)
 			{
 				Vertex vertex = new Vertex();
-				vertex.iod = positions[i];
+				vertex.position = positions[i];
 				vertex.normal = i < normals.Length ? normals[i] : Vector3.zero;
 				vertex.uv = i < uvs.Length ? uvs[i] : Vector2.zero;
 				yield return vertex;
@@ -30,9 +30,9 @@ namespace Builder.Csg
 		/// The vertex in world space: the position through the whole transform, the normal through
 		/// its rotation.
 		/// </summary>
-		public static Vertex crb(Transform transform, Vertex vertex)
+		public static Vertex TransformToWorld(Transform transform, Vertex vertex)
 		{
-			vertex.iod = transform.TransformPoint(vertex.iod);
+			vertex.position = transform.TransformPoint(vertex.position);
 			vertex.normal = transform.TransformDirection(vertex.normal);
 			return vertex;
 		}
@@ -40,14 +40,14 @@ namespace Builder.Csg
 		/// <summary>
 		/// Empties the mesh and writes the vertices into it; the index lists are set by the caller.
 		/// </summary>
-		public static void cqz(Mesh mesh, List<Vertex> vertices)
+		public static void SetMesh(Mesh mesh, List<Vertex> vertices)
 		{
 			Vector3[] positions = new Vector3[vertices.Count];
 			Vector3[] normals = new Vector3[vertices.Count];
 			Vector2[] uvs = new Vector2[vertices.Count];
 			for (int i = 0; i < vertices.Count; i++)
 			{
-				positions[i] = vertices[i].iod;
+				positions[i] = vertices[i].position;
 				normals[i] = vertices[i].normal;
 				uvs[i] = vertices[i].uv;
 			}
@@ -60,10 +60,10 @@ namespace Builder.Csg
 		/// <summary>
 		/// The point at fraction t from a to b, where an edge crosses a splitting plane.
 		/// </summary>
-		public static Vertex cra(Vertex a, Vertex b, float t)
+		public static Vertex Mix(Vertex a, Vertex b, float t)
 		{
 			Vertex vertex = new Vertex();
-			vertex.iod = a.iod + (b.iod - a.iod) * t;
+			vertex.position = a.position + (b.position - a.position) * t;
 			vertex.normal = a.normal + (b.normal - a.normal) * t;
 			vertex.uv = a.uv + (b.uv - a.uv) * t;
 			return vertex;
