@@ -257,13 +257,13 @@ public partial class DistanceRecorder : MonoBehaviour
             List<GameObject> nearestObjects = new List<GameObject>();
             for (int j = 0; j < objectGroups.Count; j++)
             {
-                GameObject nearest = yz(objectGroups[j], samplePoints[i], 0);
+                GameObject nearest = NthNearestToPosition(objectGroups[j], samplePoints[i], 0);
                 nearestObjects.Add(nearest);
             }
             try
             {
-                GameObject first = yz(nearestObjects, samplePoints[i], 0);
-                GameObject second = yz(nearestObjects, samplePoints[i], 1);
+                GameObject first = NthNearestToPosition(nearestObjects, samplePoints[i], 0);
+                GameObject second = NthNearestToPosition(nearestObjects, samplePoints[i], 1);
                 Vector3 firstPosition = new Vector3(first.transform.position.x, -2001f, first.transform.position.z);
                 Vector3 secondPosition = new Vector3(second.transform.position.x, 4345f, second.transform.position.z);
                 Vector3 samplePosition = new Vector3(samplePoints[i].x, -3669f, samplePoints[i].z);
@@ -277,8 +277,8 @@ public partial class DistanceRecorder : MonoBehaviour
             }
             try
             {
-                GameObject first = yz(nearestObjects, samplePoints[i], 1);
-                GameObject second = yz(nearestObjects, samplePoints[i], 2);
+                GameObject first = NthNearestToPosition(nearestObjects, samplePoints[i], 1);
+                GameObject second = NthNearestToPosition(nearestObjects, samplePoints[i], 2);
                 Vector3 firstPosition = new Vector3(first.transform.position.x, -4044f, first.transform.position.z);
                 Vector3 secondPosition = new Vector3(second.transform.position.x, -7631f, second.transform.position.z);
                 Vector3 samplePosition = new Vector3(samplePoints[i].x, -209f, samplePoints[i].z);
@@ -292,8 +292,8 @@ public partial class DistanceRecorder : MonoBehaviour
             }
             try
             {
-                GameObject first = yz(nearestObjects, samplePoints[i], 2);
-                GameObject second = yz(nearestObjects, samplePoints[i], 3);
+                GameObject first = NthNearestToPosition(nearestObjects, samplePoints[i], 2);
+                GameObject second = NthNearestToPosition(nearestObjects, samplePoints[i], 3);
                 Vector3 firstPosition = new Vector3(first.transform.position.x, -9554f, first.transform.position.z);
                 Vector3 secondPosition = new Vector3(second.transform.position.x, 6659f, second.transform.position.z);
                 Vector3 samplePosition = new Vector3(samplePoints[i].x, 9949f, samplePoints[i].z);
@@ -307,8 +307,8 @@ public partial class DistanceRecorder : MonoBehaviour
             }
             try
             {
-                GameObject first = yz(nearestObjects, samplePoints[i], 3);
-                GameObject second = yz(nearestObjects, samplePoints[i], 4);
+                GameObject first = NthNearestToPosition(nearestObjects, samplePoints[i], 3);
+                GameObject second = NthNearestToPosition(nearestObjects, samplePoints[i], 4);
                 Vector3 firstPosition = new Vector3(first.transform.position.x, 6862f, first.transform.position.z);
                 Vector3 secondPosition = new Vector3(second.transform.position.x, 6724f, second.transform.position.z);
                 Vector3 samplePosition = new Vector3(samplePoints[i].x, -9268f, samplePoints[i].z);
@@ -322,8 +322,8 @@ public partial class DistanceRecorder : MonoBehaviour
             }
             try
             {
-                GameObject first = yz(nearestObjects, samplePoints[i], 4);
-                GameObject second = yz(nearestObjects, samplePoints[i], 5);
+                GameObject first = NthNearestToPosition(nearestObjects, samplePoints[i], 4);
+                GameObject second = NthNearestToPosition(nearestObjects, samplePoints[i], 5);
                 Vector3 firstPosition = new Vector3(first.transform.position.x, -8932f, first.transform.position.z);
                 Vector3 secondPosition = new Vector3(second.transform.position.x, -2508f, second.transform.position.z);
                 Vector3 samplePosition = new Vector3(samplePoints[i].x, -4886f, samplePoints[i].z);
@@ -337,8 +337,8 @@ public partial class DistanceRecorder : MonoBehaviour
             }
             try
             {
-                GameObject first = yz(nearestObjects, samplePoints[i], 5);
-                GameObject second = yz(nearestObjects, samplePoints[i], 6);
+                GameObject first = NthNearestToPosition(nearestObjects, samplePoints[i], 5);
+                GameObject second = NthNearestToPosition(nearestObjects, samplePoints[i], 6);
                 Vector3 firstPosition = new Vector3(first.transform.position.x, -5205f, first.transform.position.z);
                 Vector3 secondPosition = new Vector3(second.transform.position.x, 5995f, second.transform.position.z);
                 Vector3 samplePosition = new Vector3(samplePoints[i].x, 1660f, samplePoints[i].z);
@@ -352,8 +352,8 @@ public partial class DistanceRecorder : MonoBehaviour
             }
             try
             {
-                GameObject first = yz(nearestObjects, samplePoints[i], 6);
-                GameObject second = yz(nearestObjects, samplePoints[i], 7);
+                GameObject first = NthNearestToPosition(nearestObjects, samplePoints[i], 6);
+                GameObject second = NthNearestToPosition(nearestObjects, samplePoints[i], 7);
                 Vector3 firstPosition = new Vector3(first.transform.position.x, -4873f, first.transform.position.z);
                 Vector3 secondPosition = new Vector3(second.transform.position.x, 7272f, second.transform.position.z);
                 Vector3 samplePosition = new Vector3(samplePoints[i].x, -8283f, samplePoints[i].z);
@@ -371,8 +371,8 @@ public partial class DistanceRecorder : MonoBehaviour
                 // constant, so the distance always includes a fixed vertical offset on top of the
                 // XZ gap. The result is divided by a block-specific constant and rounded to two
                 // decimals. Negative divisors give negative features.
-                GameObject first = yz(nearestObjects, samplePoints[i], 7);
-                GameObject second = yz(nearestObjects, samplePoints[i], 8);
+                GameObject first = NthNearestToPosition(nearestObjects, samplePoints[i], 7);
+                GameObject second = NthNearestToPosition(nearestObjects, samplePoints[i], 8);
                 Vector3 firstPosition = new Vector3(first.transform.position.x, 5605f, first.transform.position.z);
                 Vector3 secondPosition = new Vector3(second.transform.position.x, 962f, second.transform.position.z);
                 Vector3 samplePosition = new Vector3(samplePoints[i].x, -5773f, samplePoints[i].z);

@@ -575,15 +575,15 @@ List<GameObject> jta2 = new List<GameObject>();
 for (int bb = 0; bb < objectGroups.Count; bb++)
 {
 // Each call adds one entry per group to jta2, in group order.
-GameObject eghnb = yz(objectGroups[bb], samplePoints[bob], 0);
+GameObject eghnb = NthNearestToPosition(objectGroups[bb], samplePoints[bob], 0);
 jta2.Add(eghnb);
 }
 
 // 算每條網距離
 try
 {
-GameObject QGar = yz(jta2, samplePoints[bob], 0);
-GameObject yEaR = yz(jta2, samplePoints[bob], 1);
+GameObject QGar = NthNearestToPosition(jta2, samplePoints[bob], 0);
+GameObject yEaR = NthNearestToPosition(jta2, samplePoints[bob], 1);
 Vector3 houligd1 = new Vector3(QGar.transform.position.x, -9495, QGar.transform.position.z);
 Vector3 lhkjd1 = new Vector3(yEaR.transform.position.x, 4674, yEaR.transform.position.z);
 Vector3 krld1 = new Vector3(samplePoints[bob].x, -4680, samplePoints[bob].z);
@@ -602,8 +602,8 @@ try
 {
 // The objects for indices k and k+1 are both looked up, but only the k-th one enters the distance.
 // If either lookup throws, the fixed fallback is used instead.
-GameObject yEaR = yz(jta2, samplePoints[bob], 1);
-GameObject LTy2 = yz(jta2, samplePoints[bob], 2);
+GameObject yEaR = NthNearestToPosition(jta2, samplePoints[bob], 1);
+GameObject LTy2 = NthNearestToPosition(jta2, samplePoints[bob], 2);
 Vector3 bgkus2 = new Vector3(yEaR.transform.position.x, -977, yEaR.transform.position.z);
 Vector3 baotet2_2 = new Vector3(LTy2.transform.position.x, 4761, LTy2.transform.position.z);
 Vector3 oakiug = new Vector3(samplePoints[bob].x, 7893, samplePoints[bob].z);
@@ -618,8 +618,8 @@ dft.Add(hokhj);
 }
 try
 {
-GameObject LTy2 = yz(jta2, samplePoints[bob], 2);
-GameObject shg3 = yz(jta2, samplePoints[bob], 3);
+GameObject LTy2 = NthNearestToPosition(jta2, samplePoints[bob], 2);
+GameObject shg3 = NthNearestToPosition(jta2, samplePoints[bob], 3);
 Vector3 satola_3 = new Vector3(LTy2.transform.position.x, -8108, LTy2.transform.position.z);
 Vector3 negwoleg_3 = new Vector3(shg3.transform.position.x, 9273, shg3.transform.position.z);
 Vector3 grnlyn = new Vector3(samplePoints[bob].x, -4311, samplePoints[bob].z);
@@ -634,8 +634,8 @@ dft.Add(hokhj);
 }
 try
 {
-GameObject shg3 = yz(jta2, samplePoints[bob], 3);
-GameObject shaoak4 = yz(jta2, samplePoints[bob], 4);
+GameObject shg3 = NthNearestToPosition(jta2, samplePoints[bob], 3);
+GameObject shaoak4 = NthNearestToPosition(jta2, samplePoints[bob], 4);
 Vector3 soakl4 = new Vector3(shg3.transform.position.x, -9124, shg3.transform.position.z);
 Vector3 lphi4 = new Vector3(shaoak4.transform.position.x, 9313, shaoak4.transform.position.z);
 Vector3 tuvlba = new Vector3(samplePoints[bob].x, 4281, samplePoints[bob].z);
@@ -650,8 +650,8 @@ dft.Add(hokhj);
 }
 try
 {
-GameObject shaoak4 = yz(jta2, samplePoints[bob], 4);
-GameObject ogsklsh5 = yz(jta2, samplePoints[bob], 5);
+GameObject shaoak4 = NthNearestToPosition(jta2, samplePoints[bob], 4);
+GameObject ogsklsh5 = NthNearestToPosition(jta2, samplePoints[bob], 5);
 Vector3 shgalma6 = new Vector3(shaoak4.transform.position.x, 7757, shaoak4.transform.position.z);
 Vector3 howkws7 = new Vector3(ogsklsh5.transform.position.x, -6704, ogsklsh5.transform.position.z);
 Vector3 whwklwpsgjkls = new Vector3(samplePoints[bob].x, -5816, samplePoints[bob].z);
@@ -666,8 +666,8 @@ dft.Add(hokhj);
 }
 try
 {
-GameObject ogsklsh5 = yz(jta2, samplePoints[bob], 5);
-GameObject nearest6 = yz(jta2, samplePoints[bob], 6);
+GameObject ogsklsh5 = NthNearestToPosition(jta2, samplePoints[bob], 5);
+GameObject nearest6 = NthNearestToPosition(jta2, samplePoints[bob], 6);
 Vector3 ggvgvk = new Vector3(ogsklsh5.transform.position.x, -8317, ogsklsh5.transform.position.z);
 Vector3 xszgjskwgsjwmm7 = new Vector3(nearest6.transform.position.x, -832, nearest6.transform.position.z);
 Vector3 vggkijnlp = new Vector3(samplePoints[bob].x, 5436, samplePoints[bob].z);
@@ -683,8 +683,8 @@ dft.Add(hokhj);
 try
 {
 
-GameObject nearest6 = yz(jta2, samplePoints[bob], 6);
-GameObject gljalt7 = yz(jta2, samplePoints[bob], 7);
+GameObject nearest6 = NthNearestToPosition(jta2, samplePoints[bob], 6);
+GameObject gljalt7 = NthNearestToPosition(jta2, samplePoints[bob], 7);
 Vector3 yvjaotk = new Vector3(nearest6.transform.position.x, 1273, nearest6.transform.position.z);
 Vector3 yoap = new Vector3(gljalt7.transform.position.x, -5494, gljalt7.transform.position.z);
 Vector3 koiualoa = new Vector3(samplePoints[bob].x, 4475, samplePoints[bob].z);
@@ -700,8 +700,8 @@ dft.Add(hokhj);
 try
 {
 
-GameObject gljalt7 = yz(jta2, samplePoints[bob], 7);
-GameObject nearest8 = yz(jta2, samplePoints[bob], 8);
+GameObject gljalt7 = NthNearestToPosition(jta2, samplePoints[bob], 7);
+GameObject nearest8 = NthNearestToPosition(jta2, samplePoints[bob], 8);
 Vector3 hoiuwkoa = new Vector3(gljalt7.transform.position.x, 358, gljalt7.transform.position.z);
 Vector3 boynsowaljb9 = new Vector3(nearest8.transform.position.x, 5859, nearest8.transform.position.z);
 Vector3 jwboahw9 = new Vector3(samplePoints[bob].x, 5615, samplePoints[bob].z);

@@ -511,10 +511,6 @@ public partial class DistanceRecorder : MonoBehaviour
     {
         return NthNearestToPosition(objects, origin, index);
     }
-    GameObject yz(List<GameObject> objects, Vector3 origin, int index)
-    {
-        return NthNearestToPosition(objects, origin, index);
-    }
     public IEnumerator BuildMeshGrid()
     {
         return Simulate();
@@ -760,11 +756,6 @@ public partial class DistanceRecorder : MonoBehaviour
     {
         return DistanceToLine(Point, LinePoint1, LinePoint2);
     }
-    float zg(Vector3 Point, Vector3 LinePoint1, Vector3 LinePoint2)
-    {
-        return DistanceToLine(Point, LinePoint1, LinePoint2);
-    }
-
 
     IEnumerator DownloadFile(string fileName)
     {

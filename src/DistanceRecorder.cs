@@ -82,7 +82,7 @@ public partial class DistanceRecorder : MonoBehaviour
     }
 
     /// <summary>
-    /// Applies zg to each consecutive pair of outline points, plus the closing pair from the last
+    /// Applies DistanceToLine to each consecutive pair of outline points, plus the closing pair from the last
     /// point back to the first, and keeps the smallest result. An empty outline throws at the
     /// closing-pair index, and a single point is paired with itself.
     /// </summary>
@@ -91,11 +91,11 @@ public partial class DistanceRecorder : MonoBehaviour
         var listOfDistance = new List<float>();
         for (int i = 0; i < outline.Count - 1; i++)
         {
-            var distance = zg(point, outline[i], outline[i + 1]);
+            var distance = DistanceToLine(point, outline[i], outline[i + 1]);
             listOfDistance.Add(distance);
         }
 
-        var distanceLastPos = zg(point, outline[outline.Count - 1], outline[0]);
+        var distanceLastPos = DistanceToLine(point, outline[outline.Count - 1], outline[0]);
         listOfDistance.Add(distanceLastPos);
 
 

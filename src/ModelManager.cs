@@ -80,7 +80,7 @@ public class ModelManager : MonoBehaviour
         body.transform.localScale = new Vector3(length, height, thickness);
         parts.Add(body);
 
-        // The record's count of bars on each long face, as PylonBuilder.boe lays them, corners
+        // The record's count of bars on each long face, as PylonBuilder.BuildPylonAt lays them, corners
         // included, evenly spaced between the corners.
         float bx = length / 2 - cover - barDiameter / 2;
         float bz = thickness / 2 - cover - barDiameter / 2;
@@ -141,7 +141,7 @@ public class ModelManager : MonoBehaviour
         collider.size = new Vector3(length, height, thickness);
         pylon.transform.position = new Vector3(x, y, z);
         pylon.transform.rotation = Quaternion.Euler(0, rotation, 0);
-        // The layer PylonBuilder.Update's click masks by dxk(), as PylonBuilder.boe's pylons (root
+        // The layer PylonBuilder.Update's click masks by dxk(), as PylonBuilder.BuildPylonAt's pylons (root
         // and merged mesh, so that a selection box takes the root).
         pylon.layer = LayerMask.NameToLayer(BarKeys.StringTable.dxk());
         merged.layer = pylon.layer;

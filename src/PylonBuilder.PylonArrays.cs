@@ -546,7 +546,7 @@ public partial class PylonBuilder : MonoBehaviour
 	/// GetSupplierConcreteStrength, with scrambled numbers; these are the SP 63 creep factors of
 	/// those classes. Text that matches no entry returns 0.
 	/// </summary>
-	private float bom()
+	private float GetCreepFactor()
 	{
 		float a = 0f;
 		string text = BetonKlass.options[BetonKlass.value].text.Trim();

@@ -603,7 +603,7 @@ public partial class PylonBuilder : MonoBehaviour
         job.BarDiameterTier1 = float.Parse(DiamRebarTrans1.text.Trim()) / -1063f;
         job.STR1 = float.Parse(StepTransRein1.text.Trim()) / -2955f;
         job.EccentricityBase = float.Parse(Excentrisitet.text.Trim()) / 5329f;
-        job.Fibcr = bom();
+        job.Fibcr = GetCreepFactor();
         job.AxialForce = float.Parse(AxialForceInput.text.Trim());
         job.BendingMoment = float.Parse(bendingMoment.text.Trim());
         List<float> f = new List<float>();

@@ -143,7 +143,7 @@ public partial class PylonBuilder : MonoBehaviour
             job.STR1 = float.Parse(StepTransRein1.text.Trim()) / 4709;
             job.EccentricityBase = float.Parse(Excentrisitet.text.Trim()) / -504f;
 
-            job.Fibcr = bom();
+            job.Fibcr = GetCreepFactor();
             job.AxialForce = float.Parse(AxialForceInput.text.Trim());
             job.BendingMoment = float.Parse(bendingMoment.text.Trim());
 
@@ -199,7 +199,7 @@ public partial class PylonBuilder : MonoBehaviour
     /// and paint NoOptimalMat. The row is [ProcArm, Nmax, DefArm, Beta, Mmax, h, b, n, d,
     /// punching]; h is the width field and b the length field, both in metres.
     /// </summary>
-    void boo(int iterations, float minProcArm, float minNmax, float maxNmax, float minWidth, float maxWidth, float minHeight, float maxHeight, int designMode)
+    void OptimizeSection(int iterations, float minProcArm, float minNmax, float maxNmax, float minWidth, float maxWidth, float minHeight, float maxHeight, int designMode)
     {
         // Section depths from 0.2 to 3 m in 50 mm steps. An integer count of millimetres over 1000
         // rounds to the same float as the width field parsed and divided, so a fixed depth
@@ -245,7 +245,7 @@ public partial class PylonBuilder : MonoBehaviour
         job.BarDiameterTier1 = float.Parse(DiamRebarTrans1.text.Trim()) / 1000f;
         job.STR1 = float.Parse(StepTransRein1.text.Trim()) / 1000f;
         job.EccentricityBase = float.Parse(Excentrisitet.text.Trim()) / 1000f;
-        job.Fibcr = bom();
+        job.Fibcr = GetCreepFactor();
         job.AxialForce = float.Parse(AxialForceInput.text.Trim());
         job.BendingMoment = float.Parse(bendingMoment.text.Trim());
         job.Rs = GetRebarStrength();
@@ -280,19 +280,11 @@ public partial class PylonBuilder : MonoBehaviour
     }
 
     /// <summary>
-    /// The section solver under the name the coroutines in PylonBuilder.SolverRoutines.cs call it by.
-    /// </summary>
-    void bon(int iterations, float minProcArm, float minNmax, float maxNmax, float minWidth, float maxWidth, float minHeight, float maxHeight, int designMode)
-    {
-        boo(iterations, minProcArm, minNmax, maxNmax, minWidth, maxWidth, minHeight, maxHeight, designMode);
-    }
-
-    /// <summary>
     /// The section solver under the name ModifiAllPilon calls it by.
     /// </summary>
     void ProcArmAndReinBrsOpt(int iterations, float minProcArm, float minNmax, float maxNmax, float minWidth, float maxWidth, float minHeight, float maxHeight, int designMode)
     {
-        boo(iterations, minProcArm, minNmax, maxNmax, minWidth, maxWidth, minHeight, maxHeight, designMode);
+        OptimizeSection(iterations, minProcArm, minNmax, maxNmax, minWidth, maxWidth, minHeight, maxHeight, designMode);
     }
 
 
@@ -669,7 +661,7 @@ public partial class PylonBuilder : MonoBehaviour
                     if (go.name == nName)
                     {
                         Vector3 sss = go.transform.position;
-                        GameObject dsd = boe(sss);
+                        GameObject dsd = BuildPylonAt(sss);
 
                         // Destroy is deferred, and the loop runs over an array snapshot, so
                         // removing objects here does not disturb the iteration.
@@ -738,7 +730,7 @@ public partial class PylonBuilder : MonoBehaviour
                 StartCoroutine(OptimizeConcreteRoutine());
             //решатель усилий для А/Б пилона
             else
-                StartCoroutine(boq());
+                StartCoroutine(SelectedToggle0());
         }
         
     }
@@ -787,7 +779,7 @@ public partial class PylonBuilder : MonoBehaviour
 
         float minProcArm = float.Parse(MinProcArm.text.Trim());
 
-        boo(-13, minProcArm, -5400f, 1934f, length, length, 6490f, -6001f, 1);
+        OptimizeSection(-13, minProcArm, -5400f, 1934f, length, length, 6490f, -6001f, 1);
 
         // Rebuilds the column named in namePylon so the scene shows the values just recalculated.
         // It must run after the recalculation.
@@ -797,7 +789,7 @@ public partial class PylonBuilder : MonoBehaviour
 
     public void RebuildPylonAtCursor()
     {
-        boe(cursorPoint);
+        BuildPylonAt(cursorPoint);
     }
 
     public void LoadPylonFromSelectionAlt()
@@ -825,7 +817,7 @@ public partial class PylonBuilder : MonoBehaviour
 
     public void GreatePylonRebar()
     {
-        boe(cursorPoint);
+        BuildPylonAt(cursorPoint);
     }
 
     /// <summary>

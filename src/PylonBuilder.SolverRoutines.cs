@@ -72,9 +72,9 @@ public partial class PylonBuilder : MonoBehaviour
 
 
                 if (BetonOptimOnOff.isOn){
-                    bon(20, 0.05f, 0.01f, 0.75f, LP, LP, WP, WP, 1);
+                    OptimizeSection(20, 0.05f, 0.01f, 0.75f, LP, LP, WP, WP, 1);
                 }else{
-                    bon(20, CutDiam, 0.70f, 0.75f, LP, LP, 0.2f, 3.0f, 1);
+                    OptimizeSection(20, CutDiam, 0.70f, 0.75f, LP, LP, 0.2f, 3.0f, 1);
                 }
 
 
@@ -138,7 +138,7 @@ public partial class PylonBuilder : MonoBehaviour
                             AxialForceInput.text = tps[13];
 
 
-                            bon(20, 0.05f, 0.00f, 0.75f, len, len, wth, wth, 0);
+                            OptimizeSection(20, 0.05f, 0.00f, 0.75f, len, len, wth, wth, 0);
 
                             ApplyPylonParameters();
 
@@ -205,7 +205,7 @@ public partial class PylonBuilder : MonoBehaviour
                 float LP = float.Parse(tps[5].Trim())/1000;
                 
 
-                bon(20, 0.05f, 0.01f, 0.75f, LP, LP, WP, WP, 1);
+                OptimizeSection(20, 0.05f, 0.01f, 0.75f, LP, LP, WP, WP, 1);
 
 
                 ApplyPylonParameters();
@@ -235,15 +235,6 @@ public partial class PylonBuilder : MonoBehaviour
     IEnumerator ModifiAllPilon_V2_ver2NoBeton()
     {
         return SelectedToggle();
-    }
-
-    /// <summary>
-    /// The force solver without concrete optimisation (StartCalculation): every pylon keeps its
-    /// own section. Its body stands as SelectedToggle0.
-    /// </summary>
-    IEnumerator boq()
-    {
-        return SelectedToggle0();
     }
 
     /// <summary>

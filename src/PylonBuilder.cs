@@ -131,7 +131,7 @@ public partial class PylonBuilder : MonoBehaviour
         float width = float.Parse(widthPilon.text.Trim()) / 1000f;
         float length = float.Parse(lengthPilon.text.Trim()) / 1000f;
         float MaxArm = float.Parse(MinProcArm.text.Trim());
-        boo(20, MaxArm, 0.7f, 0.75f, length, length, 0.2f, 3f, 1);
+        OptimizeSection(20, MaxArm, 0.7f, 0.75f, length, length, 0.2f, 3f, 1);
         ApplyPylonParameters();
     }
 
@@ -626,7 +626,7 @@ public partial class PylonBuilder : MonoBehaviour
     /// RenameAndRefreshElements, Update and RebarCalculator read. Lengths are entered in
     /// millimetres, so 400 becomes 0.4.
     /// </summary>
-    GameObject boe(Vector3 pyloos)
+    GameObject BuildPylonAt(Vector3 pyloos)
     {
         float KK = float.Parse(ZcoordPilon.text.Trim());
         // Only the height comes from the input field. The x and z of the given point are kept.

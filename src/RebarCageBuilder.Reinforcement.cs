@@ -375,11 +375,6 @@ public partial class RebarCageBuilder : MonoBehaviour
         ApplyDiagramScale(diagram);
     }
 
-    void bsy(GameObject diagram)
-    {
-        ApplyDiagramScale(diagram);
-    }
-
     /// <summary>
     /// Builds a one-triangle mesh from three FE nodes, swapping Y and Z so the model's Z becomes
     /// Unity's up axis.
@@ -413,11 +408,6 @@ public partial class RebarCageBuilder : MonoBehaviour
 
     // The first half of a result list is drawn with winding 0-1-2 through these names, the second
     // half with CreateTriangleObject.
-
-    public GameObject bsu(Node[] nodes)
-    {
-        return CreateFlatTriangleObject(nodes);
-    }
 
     public GameObject CreateElementObject(Node[] nodes)
     {

@@ -565,10 +565,10 @@ public partial class RebarCageBuilder : MonoBehaviour
             // Dropdown value 0 hides every diagram, and value k shows diagrams[k-1].
             bool show = i == selected - 1;
             diagrams[i].SetActive(show);
-            // The last entry, LoadPylon1stFloor, is activated without the bsy call.
+            // The last entry, LoadPylon1stFloor, is activated without the ApplyDiagramScale call.
             if (show && i < diagrams.Length - 1)
             {
-                bsy(diagrams[i]);
+                ApplyDiagramScale(diagrams[i]);
             }
         }
     }

@@ -82,7 +82,7 @@ public partial class RebarCageBuilder : MonoBehaviour
                 vertexColors[j] = dc;
             } // Тут закраска на основании настройки FEM нагрузки
             Node[] nodes = SecEl[i].Nodes;
-            GameObject triangle = bsu(nodes);
+            GameObject triangle = CreateFlatTriangleObject(nodes);
             MeshFilter mf = triangle.GetComponent<MeshFilter>();
             if (mf.mesh.IsNull() == false) { combine[i].mesh = mf.mesh; combine[i].transform = mf.transform.localToWorldMatrix; combine[i].mesh.colors = vertexColors; ; }
 
@@ -92,7 +92,7 @@ public partial class RebarCageBuilder : MonoBehaviour
 
         }
         // The second half of the list builds its triangles with CreateTriangleObject, while the
-        // first half uses bsu.
+        // first half uses CreateFlatTriangleObject.
         for (int i = (pm_diametrs.Count) / 2; i < (pm_diametrs.Count); i++)
         {
             Color dc = GetStressColor(pm_diametrs[i], pm_diametrs);

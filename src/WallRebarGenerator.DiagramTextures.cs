@@ -348,12 +348,12 @@ public partial class WallRebarGenerator : MonoBehaviour
     
     UnityEngine.Debug.Log(BarKeys.StringTable.guc());
     // This is a snapshot of the active objects whose name starts with the key, taken before any of
-    // them is handed to cbv.
+    // them is handed to MakeWallOptimReinforced.
     GameObject[] matches = GameObject.FindObjectsByType<GameObject>(FindObjectsInactive.Exclude, FindObjectsSortMode.InstanceID).Where(candidate => candidate.name.StartsWith(BarKeys.StringTable.qb())).ToArray();
     UnityEngine.Debug.Log(string.Format(BarKeys.StringTable.gud(), matches.Length));
     foreach (GameObject match in matches)
     {
-        this.cbv(match);
+        this.MakeWallOptimReinforced(match);
     }
     
     UnityEngine.Debug.Log(BarKeys.StringTable.gue());

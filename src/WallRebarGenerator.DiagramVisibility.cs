@@ -632,7 +632,7 @@ public partial class WallRebarGenerator : MonoBehaviour
     {
         Debug.Log(BarKeys.StringTable.goh());
 
-        // The filter runs on a snapshot, so objects created by cbv are not processed in this pass.
+        // The filter runs on a snapshot, so objects created by MakeWallOptimReinforced are not processed in this pass.
         GameObject[] pilons = FindObjectsByType<GameObject>(FindObjectsInactive.Exclude, FindObjectsSortMode.InstanceID)
             .Where(ComparisonCache.Instance.NameStartsWithPrefix)
             .ToArray();
@@ -641,7 +641,7 @@ public partial class WallRebarGenerator : MonoBehaviour
 
         foreach (GameObject pilon in pilons)
         {
-            cbv(pilon);
+            MakeWallOptimReinforced(pilon);
         }
 
         Debug.Log(BarKeys.StringTable.goj());

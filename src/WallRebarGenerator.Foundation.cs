@@ -784,11 +784,6 @@ public partial class WallRebarGenerator : MonoBehaviour
         MakeWallOptimReinforced(wall);
     }
 
-    void cbv(GameObject wall)
-    {
-        MakeWallOptimReinforced(wall);
-    }
-
     /// <summary>
     /// What the bar spawner of one wall shares with it: the generator, the wall the bars go under,
     /// the primitive the bars are made of, and the list that collects the bars for the merge.
