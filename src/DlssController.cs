@@ -10,7 +10,7 @@ public class DlssController : MonoBehaviour
     public bool enableUpscaling;
     public bool enableFrameGeneration;
 
-    [DllImport("sl.interposer", EntryPoint = "SL_Shutdown")]
+    [DllImport(DLL_NAME, EntryPoint = "SL_Shutdown")]
     private static extern int SL_Shutdown();
 
     [Tooltip("Выбор режима качества DLSS")]

@@ -713,7 +713,7 @@ public class DxfExporter : MonoBehaviour
             // slider moves 25 times, e.g. 12000 / 25000 = 0.48. The last update stays below 1.
             if (i % 1000 == 0)
             {
-                RS.dcp(0f, (((float)i / (float)faces.Count())));
+                RS.dcp(0f, (float)i / faces.Count());
                 yield return new WaitForSeconds(0f);
             }
         }

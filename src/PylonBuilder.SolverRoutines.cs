@@ -101,7 +101,7 @@ public partial class PylonBuilder : MonoBehaviour
 
             }
 
-            LimitSlider.dcp(0, (float)process/(float)AmountPylon);
+            LimitSlider.dcp(0, (float)process / AmountPylon);
             process++;
 
             yield return new WaitForSeconds(0f);
@@ -153,7 +153,7 @@ public partial class PylonBuilder : MonoBehaviour
             } catch {
             }
 
-            LimitSlider.dcp(0, (float)process/(float)AmountPylon);
+            LimitSlider.dcp(0, (float)process / AmountPylon);
             process++;
 
             yield return new WaitForSeconds(0.0000001f);
@@ -216,7 +216,7 @@ public partial class PylonBuilder : MonoBehaviour
                 PylonSel.transform.GetChild(0).gameObject.GetComponent<MeshRenderer>().material = NoOptimalMat;
             }
 
-            LimitSlider.dcp(0, (float)process/(float)AmountPylon);
+            LimitSlider.dcp(0, (float)process / AmountPylon);
             process++;
 
             yield return new WaitForSeconds(0f);
