@@ -36,7 +36,7 @@ public class PlaneHoleEditor : MonoBehaviour
     public Toggle LoadAreaOnOff;
     public TMP_InputField Load;
     RaycastHit hit;
-    float hpl;
+    float thickness;
     private Collider collider1;
     private Collider collider2;
 
@@ -534,33 +534,33 @@ public class PlaneHoleEditor : MonoBehaviour
                         List<Vector3> planeFaceVector3s = new List<Vector3>();
 
 
-                        float hplxxc = (float.Parse(Ahole.text)) / 1000;
-                        float hplxxc2 = (float.Parse(Bhole.text)) / 1000;
+                        float holeSizeX = (float.Parse(Ahole.text)) / 1000;
+                        float holeSizeZ = (float.Parse(Bhole.text)) / 1000;
 
 
                         if (HolePlanePanel.activeInHierarchy == true)
                         {
-                            hpl = (float.Parse(hplit2.text.Trim()) / 1000);
+                            thickness = (float.Parse(hplit2.text.Trim()) / 1000);
                         }
 
                         if (PlanePanel.activeInHierarchy == true)
                         {
-                            hpl = (float.Parse(hplit.text.Trim()) / 1000);
+                            thickness = (float.Parse(hplit.text.Trim()) / 1000);
                         }
 
                         // Builds an Ahole by Bhole rectangle centred on the hit point, with both
                         // sizes read in millimetres. Ahole runs along X and Bhole along Z, and
                         // each corner is rounded to two decimals. For example, Ahole 600 and Bhole
                         // 400 give corners at ±0.3 in X and ±0.2 in Z around the hit.
-                        planeFaceVector3s.Add(new Vector3((float)Math.Round(hit.point.x - (hplxxc / 2), 2), (float)Math.Round(hit.point.y - hpl - 0, 2), (float)Math.Round(hit.point.z - (hplxxc2 / 2), 2)));
-                        planeFaceVector3s.Add(new Vector3((float)Math.Round(hit.point.x - (hplxxc / 2), 2), (float)Math.Round(hit.point.y - hpl - 0, 2), (float)Math.Round(hit.point.z + (hplxxc2 / 2), 2)));
-                        planeFaceVector3s.Add(new Vector3((float)Math.Round(hit.point.x + (hplxxc / 2), 2), (float)Math.Round(hit.point.y - hpl - 0, 2), (float)Math.Round(hit.point.z + (hplxxc2 / 2), 2)));
-                        planeFaceVector3s.Add(new Vector3((float)Math.Round(hit.point.x + (hplxxc / 2), 2), (float)Math.Round(hit.point.y - hpl - 0, 2), (float)Math.Round(hit.point.z - (hplxxc2 / 2), 2)));
+                        planeFaceVector3s.Add(new Vector3((float)Math.Round(hit.point.x - (holeSizeX / 2), 2), (float)Math.Round(hit.point.y - thickness, 2), (float)Math.Round(hit.point.z - (holeSizeZ / 2), 2)));
+                        planeFaceVector3s.Add(new Vector3((float)Math.Round(hit.point.x - (holeSizeX / 2), 2), (float)Math.Round(hit.point.y - thickness, 2), (float)Math.Round(hit.point.z + (holeSizeZ / 2), 2)));
+                        planeFaceVector3s.Add(new Vector3((float)Math.Round(hit.point.x + (holeSizeX / 2), 2), (float)Math.Round(hit.point.y - thickness, 2), (float)Math.Round(hit.point.z + (holeSizeZ / 2), 2)));
+                        planeFaceVector3s.Add(new Vector3((float)Math.Round(hit.point.x + (holeSizeX / 2), 2), (float)Math.Round(hit.point.y - thickness, 2), (float)Math.Round(hit.point.z - (holeSizeZ / 2), 2)));
 
                         ProBuilderMesh loadPointMesh = parentMesh.AddComponent<ProBuilderMesh>();
 
 
-                        loadPointMesh.CreateShapeFromPolygon(planeFaceVector3s, hpl + 0, false);
+                        loadPointMesh.CreateShapeFromPolygon(planeFaceVector3s, thickness, false);
 
 
 
@@ -608,17 +608,17 @@ public class PlaneHoleEditor : MonoBehaviour
 
         if (HolePlanePanel.activeInHierarchy == true && PlanePanel.activeInHierarchy == false)
         {
-            hpl = (float.Parse(hplit2.text.Trim()) / 1000);
+            thickness = (float.Parse(hplit2.text.Trim()) / 1000);
         }
 
         if (PlanePanel.activeInHierarchy == true)
         {
-            hpl = (float.Parse(hplit.text.Trim()) / 1000);
+            thickness = (float.Parse(hplit.text.Trim()) / 1000);
         }
 
-        // Extruding by -hpl gives the slab its thickness, which is entered in millimetres and
+        // Extruding by -thickness gives the slab its depth, which is entered in millimetres and
         // converted to metres.
-        planeMesh.CreateShapeFromPolygon(planeFaceVector3s, -hpl, false);
+        planeMesh.CreateShapeFromPolygon(planeFaceVector3s, -thickness, false);
         parentMesh.AddComponent<MeshCollider>();
         parentMesh.GetComponent<MeshRenderer>().material = PlaneMat;
         // Finished slabs go on layer 11, while the preview pieces and cut results use layer 14.
