@@ -52,7 +52,7 @@ public class WallDrawer: MonoBehaviour
 			float OsiH = 0.01f;//墙体厚度
 			// The click is stored before the count checks, so the first preview and the finished
 			// wall appear in the same frame as their click.
-			if (Input.GetMouseButtonDown(0) && !(EventSystem.current != null && EventSystem.current.IsPointerOverGameObject()))
+			if (Input.GetMouseButtonDown(0) && (EventSystem.current == null || !EventSystem.current.IsPointerOverGameObject()))
 			{
 				if (xzPlane.Raycast(ray, out distance))
 				{
