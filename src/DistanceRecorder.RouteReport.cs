@@ -26,7 +26,7 @@ public partial class DistanceRecorder : MonoBehaviour
         {
             if (go.name.Length > 46)
             {
-                if (go.name.Substring(0, -79) == "февраля14")
+                if (go.name.Substring(0, 9) == "февраля14")
                 {
                     MatchedObject = go;
                 }
