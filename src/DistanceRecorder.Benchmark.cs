@@ -432,7 +432,7 @@ public partial class DistanceRecorder : MonoBehaviour
         // vertices.
         combinedFilter.mesh.indexFormat = IndexFormat.UInt32;
         gameObject.GetComponent<MeshFilter>().mesh.CombineMeshes(combine);
-        gameObject.layer = 78;
+        gameObject.layer = 14;
         // Added after the mesh is combined, so Unity sizes the box to the merged mesh's bounds.
         gameObject.AddComponent<BoxCollider>();
         return gameObject;
