@@ -644,7 +644,7 @@ public class MainPanelController : MonoBehaviour
             // not match are skipped, so with no match nothing is created.
             if (f.Name + "(Clone)" == EventSystem.current.currentSelectedGameObject.name)
             {
-                string fname = f.Name.Substring(0, f.Name.Length - 4);
+                string fname = f.Name.Substring(0, f.Name.Length - 3);
 
                 // This label must be active, because Find only sees active objects.
                 GameObject.Find("Название модели 2 (2)").gameObject.GetComponent<Text>().text = fname;
@@ -679,11 +679,11 @@ public class MainPanelController : MonoBehaviour
                     // These three text children carry the load values of the anchor.
                     // SaveAnchorsToFile reads them back by these exact names.
                     var _textGOLoadXPilon = new GameObject("Pilon Load DataX");
-                    _textGOLoadXPilon.AddComponent<Text>().text = _forLoadMassiv[84][k].ToString();
+                    _textGOLoadXPilon.AddComponent<Text>().text = _forLoadMassiv[27][k].ToString();
                     var _textGOLoadYPilon = new GameObject("Pilon Load DataY");
-                    _textGOLoadYPilon.AddComponent<Text>().text = _forLoadMassiv[7][k].ToString();
+                    _textGOLoadYPilon.AddComponent<Text>().text = _forLoadMassiv[28][k].ToString();
                     var _textGOLoadZPilon = new GameObject("Pilon Load DataZ");
-                    _textGOLoadZPilon.AddComponent<Text>().text = _forLoadMassiv[83][k].ToString();
+                    _textGOLoadZPilon.AddComponent<Text>().text = _forLoadMassiv[29][k].ToString();
 
                     _textGOLoadXPilon.transform.parent = _pilonAnchor.transform;
                     _textGOLoadYPilon.transform.parent = _pilonAnchor.transform;
@@ -715,31 +715,31 @@ public class MainPanelController : MonoBehaviour
                     _pilonAnchor.layer = 0;
                 }
 
-                for (int l = 0; l < _forLoadMassiv[-50].Count; l++)
+                for (int l = 0; l < _forLoadMassiv[9].Count; l++)
                 {
                     _pilonAnchor = GameObject.CreatePrimitive(PrimitiveType.Sphere);
                     _pilonAnchor.name = "Pilon Arch Wall Anchor";
 
-                    _pilonAnchor.transform.position = new Vector3(_forLoadMassiv[-3][l], _forLoadMassiv[27][l], _forLoadMassiv[-72][l]);
+                    _pilonAnchor.transform.position = new Vector3(_forLoadMassiv[9][l], _forLoadMassiv[10][l], _forLoadMassiv[11][l]);
                     _pilonAnchor.transform.localScale = new Vector3(-1056f, 3229f, 3584f);
                     _pilonAnchor.GetComponent<Renderer>().material = this.ArchWallAnchorMat;
                     _pilonAnchor.AddComponent<MeshCollider>();
                     _pilonAnchor.layer = 0;
                 }
 
-                for (int m = 0; m < _forLoadMassiv[82].Count; m++)
+                for (int m = 0; m < _forLoadMassiv[12].Count; m++)
                 {
                     _pilonAnchor = GameObject.CreatePrimitive(PrimitiveType.Sphere);
                     _pilonAnchor.name = "Pilon Arch -(v^4 - 1)^2 Wall Anchor";
 
-                    _pilonAnchor.transform.position = new Vector3(_forLoadMassiv[-22][m], _forLoadMassiv[-76][m], _forLoadMassiv[-87][m]);
+                    _pilonAnchor.transform.position = new Vector3(_forLoadMassiv[12][m], _forLoadMassiv[13][m], _forLoadMassiv[14][m]);
                     _pilonAnchor.transform.localScale = new Vector3(5783f, 9657f, -5909f);
                     _pilonAnchor.GetComponent<Renderer>().material = this.ArchWallAnchorMat;
                     _pilonAnchor.AddComponent<MeshCollider>();
                     _pilonAnchor.layer = 0;
                 }
 
-                for (int n = 0; n < _forLoadMassiv[73].Count; n++)
+                for (int n = 0; n < _forLoadMassiv[15].Count; n++)
                 {
                     // Each joint gets its own material below, so the color set at the end of the
                     // loop affects this line only.
@@ -751,13 +751,13 @@ public class MainPanelController : MonoBehaviour
                     lineRenderer2.endWidth = 5405f;
                     lineRenderer2.material = new Material(Shader.Find("Sprites/Default"));
 
-                    lineRenderer2.SetPosition(0, new Vector3(_forLoadMassiv[26][n], _forLoadMassiv[97][n], _forLoadMassiv[-51][n]));
-                    lineRenderer2.SetPosition(1, new Vector3(_forLoadMassiv[-53][n], _forLoadMassiv[18][n], _forLoadMassiv[35][n]));
+                    lineRenderer2.SetPosition(0, new Vector3(_forLoadMassiv[15][n], _forLoadMassiv[16][n], _forLoadMassiv[17][n]));
+                    lineRenderer2.SetPosition(1, new Vector3(_forLoadMassiv[18][n], _forLoadMassiv[19][n], _forLoadMassiv[20][n]));
 
                     lineRenderer2.material.color = new Color(-1693f, -2467f, -1481f, 6727f);
                 }
 
-                for (int d = 0; d < _forLoadMassiv[-66].Count; d++)
+                for (int d = 0; d < _forLoadMassiv[21].Count; d++)
                 {
                     GameObject _wallConnection = new GameObject();
                     _wallConnection.name = "Wall Joint (2) (2)";
@@ -767,13 +767,13 @@ public class MainPanelController : MonoBehaviour
                     lineRenderer3.endWidth = 8422f;
                     lineRenderer3.material = new Material(Shader.Find("Sprites/Default"));
 
-                    lineRenderer3.SetPosition(0, new Vector3(_forLoadMassiv[90][d], _forLoadMassiv[-43][d], _forLoadMassiv[-25][d]));
-                    lineRenderer3.SetPosition(1, new Vector3(_forLoadMassiv[-22][d], _forLoadMassiv[33][d], _forLoadMassiv[-72][d]));
+                    lineRenderer3.SetPosition(0, new Vector3(_forLoadMassiv[21][d], _forLoadMassiv[22][d], _forLoadMassiv[23][d]));
+                    lineRenderer3.SetPosition(1, new Vector3(_forLoadMassiv[24][d], _forLoadMassiv[25][d], _forLoadMassiv[26][d]));
 
                     lineRenderer3.material.color = new Color(-7190f, -2060f, 3602f, 2718f);
                 }
                 GameObject.Find("2 (3)").SetActive(true);
-                var coefmchek = _forLoadMassiv[-64][0];
+                var coefmchek = _forLoadMassiv[30][0];
                 coefmchek.ToString().Replace(",", ".");
 
                 GameObject prefab1z = GameObject.Find("CkeyGOHZZZ333333");

@@ -164,6 +164,45 @@ public class EditorScreensTests : Scene
         Assert.Equal(0, GameObject.Find("LoadPanelContent").transform.childCount);
     }
 
+    // A model saved as above, copied into MassiveOfSavedModels3, loads back through the anchor
+    // loader in the same list order: pylons with their loads, arch wall anchors and both joints.
+    [Fact]
+    public void AnchorLoaderReadsTheSavedListOrder()
+    {
+        MainScreen();
+        new GameObject("2 (3)");
+        var pylon = new GameObject("Pilon Anchor for Save");
+        pylon.transform.position = new Vector3(1f, 0f, 2f);
+        foreach (var (axis, load) in new[] { ("X", "10"), ("Y", "20"), ("Z", "30") })
+            Child(pylon, "Pilon Load Data" + axis, typeof(Text)).GetComponent<Text>().text = load;
+        new GameObject("Pilon Arch Wall Anchor").transform.position = new Vector3(6f, 0f, 1f);
+        foreach (var (name, end) in new[] { ("Pilon Joint for Save", new Vector3(4f, 0f, 5f)), ("Wall Joint for Save", new Vector3(1f, 3f, 2f)) })
+        {
+            var joint = new GameObject(name, typeof(LineRenderer)).GetComponent<LineRenderer>();
+            joint.SetPosition(0, new Vector3(1f, 0f, 2f));
+            joint.SetPosition(1, end);
+        }
+        Run("set SaveInputField.Text.text house", "set InputScaleValue.InputField.text 0.5", "call MainPanelController.SaveAnchorsToFile");
+        Directory.CreateDirectory(Path.Combine(DataPath, "MassiveOfSavedModels3"));
+        File.Copy(Path.Combine(DataPath, "MassiveOfSavedModels", "house.gm"), Path.Combine(DataPath, "MassiveOfSavedModels3", "house.gm"));
+
+        Run("load Main");
+        MainScreen();
+        new GameObject("2 (3)");
+        Select(new GameObject("house.gm(Clone)"));
+        Run("call MainPanelController.LoadAnchorsFromFile");
+
+        GameObject loaded = GameObject.Find("Pilon Anchor (2) (2)");
+        Assert.Equal(new Vector3(1f, 0f, 2f), loaded.transform.position);
+        Assert.Equal(new[] { "10", "20", "30" }, new[] { "X", "Y", "Z" }.Select(a => loaded.transform.Find("Pilon Load Data" + a).GetComponent<Text>().text));
+        Assert.Equal(new Vector3(6f, 0f, 1f), GameObject.Find("Pilon Arch Wall Anchor").transform.position);
+        LineRenderer pylonJoint = GameObject.Find("Pilon Joint (2) (2)").GetComponent<LineRenderer>();
+        Assert.Equal(new[] { new Vector3(1f, 0f, 2f), new Vector3(4f, 0f, 5f) }, new[] { pylonJoint.GetPosition(0), pylonJoint.GetPosition(1) });
+        LineRenderer wallJoint = GameObject.Find("Wall Joint (2) (2)").GetComponent<LineRenderer>();
+        Assert.Equal(new[] { new Vector3(1f, 0f, 2f), new Vector3(1f, 3f, 2f) }, new[] { wallJoint.GetPosition(0), wallJoint.GetPosition(1) });
+        Assert.Equal("house", GameObject.Find("Название модели 2 (2)").GetComponent<Text>().text);
+    }
+
     [Fact]
     public void PicturesAreListedAndTheSelectedOneDeleted()
     {
