@@ -772,7 +772,7 @@ public class MainPanelController : MonoBehaviour
 
                     lineRenderer3.material.color = new Color(-7190f, -2060f, 3602f, 2718f);
                 }
-                GameObject.Find("2 (3)").SetActive(true);
+                Array.Find(GameObject.FindObjectsByType<GameObject>(FindObjectsInactive.Include, FindObjectsSortMode.None), g => g.name == "2 (3)").SetActive(true);
                 var coefmchek = _forLoadMassiv[30][0];
                 coefmchek.ToString().Replace(",", ".");
 
@@ -1631,7 +1631,7 @@ public class MainPanelController : MonoBehaviour
 
                 }
 
-                GameObject.Find("Loaded Ckey 33333").SetActive(true);
+                Array.Find(GameObject.FindObjectsByType<GameObject>(FindObjectsInactive.Include, FindObjectsSortMode.None), g => g.name == "Loaded Ckey 33333").SetActive(true);
                 //Отображение данных по загруженному
                 var forIntellect = _forLoadMassiv[30][0];
                 forIntellect.ToString().Replace(",", ".");

@@ -203,6 +203,24 @@ public class EditorScreensTests : Scene
         Assert.Equal("house", GameObject.Find("Название модели 2 (2)").GetComponent<Text>().text);
     }
 
+    // Both loaders show their loaded-model indicator, which is hidden until a model is loaded.
+    [Fact]
+    public void LoadingShowsTheHiddenLoadedIndicator()
+    {
+        MainScreen();
+        Run("set SaveInputField.Text.text empty", "set InputScaleValue.InputField.text 1", "call MainPanelController.SaveAnchorsToFile");
+        Directory.CreateDirectory(Path.Combine(DataPath, "MassiveOfSavedModels3"));
+        File.Copy(Path.Combine(DataPath, "MassiveOfSavedModels", "empty.gm"), Path.Combine(DataPath, "MassiveOfSavedModels3", "empty.gm"));
+        GameObject[] indicators = { GameObject.Find("Loaded Ckey 33333"), new GameObject("2 (3)") };
+        foreach (GameObject indicator in indicators) indicator.SetActive(false);
+
+        Select(new GameObject("empty.gm2"));
+        Run("call MainPanelController.LoadStats");
+        Select(new GameObject("empty.gm(Clone)"));
+        Run("call MainPanelController.LoadAnchorsFromFile");
+        Assert.Equal(new[] { true, true }, indicators.Select(i => i.activeSelf));
+    }
+
     [Fact]
     public void PicturesAreListedAndTheSelectedOneDeleted()
     {
