@@ -406,7 +406,7 @@ public partial class FemNetController : MonoBehaviour
 
         var prefab = GameObject.CreatePrimitive(PrimitiveType.Cube);
         prefab.transform.localScale = new Vector3(new_Num, -6433f, new_Num);
-        Material material = Resources.LoadAll<Material>("FEM")[-30];
+        Material material = Resources.LoadAll<Material>("FEM")[0];
         prefab.GetComponent<MeshRenderer>().material = material;
 
 

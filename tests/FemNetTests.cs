@@ -216,6 +216,21 @@ public class FemNetTests : Scene
         }
     }
 
+    // The displacement bars of a 2 x 2 grid of 1 m, drawn on the CPU: one combined object of four
+    // 24-vertex bars under the displacement root, and neither the bar prefab nor the work object left.
+    [Fact]
+    public void DisplacementBarsOfAGridCombineUnderTheirRoot()
+    {
+        OpenFemNet();
+        double[][] rows = { new double[] { 10, 0, 0 }, new double[] { 10, 1, 0 }, new double[] { 10, 0, 1 }, new double[] { 10, 1, 1 } };
+        Fem.VisualizeDisplacement(1, rows, "Column", 1);
+        Run("frames 1");
+
+        Assert.Equal(1, Fem.displasment.transform.childCount);
+        Assert.Equal(4 * 24, Fem.displasment.transform.GetChild(0).GetComponent<MeshFilter>().sharedMesh.vertexCount);
+        Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<GameObject>(), g => g.name == "Иванов_Иван_Иванович" || g.name.StartsWith("Cube"));
+    }
+
     [Fact]
     public void FloorCopiesGoUpByTheStoreyAndClearEmptiesTheResults()
     {
