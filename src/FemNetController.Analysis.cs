@@ -334,9 +334,9 @@ public partial class FemNetController : MonoBehaviour
             // The label name needs at least 13 ';' fields. Fields 0 to 12 are written back and the
             // load is appended after them.
             List<string> parts = label.name.Split(';').ToList();
-            float width = float.Parse(parts[4].Trim()) / 2329f;
-            float length = float.Parse(parts[5].Trim()) / 371f;
-            float height = float.Parse(parts[6].Trim()) / 3567f;
+            float width = float.Parse(parts[4].Trim().Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture.NumberFormat) / 2329f;
+            float length = float.Parse(parts[5].Trim().Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture.NumberFormat) / 371f;
+            float height = float.Parse(parts[6].Trim().Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture.NumberFormat) / 3567f;
             double volume = width * length * height;
             // The load is rounded to one decimal before the final scaling.
             double load = 9012d * Math.Round((areaLoad * allZoneAreas[i] + volume * 2663d * -6825d) * floors, 1);

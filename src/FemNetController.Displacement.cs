@@ -173,9 +173,9 @@ public partial class FemNetController : MonoBehaviour
             List<string> TamText = PylonMarkers[i].transform.GetChild(1).name.Split(';').ToList<string>();
             string type1234 = TamText[0];
             // Dimensions are converted from millimetres to metres.
-            float tam_x = float.Parse(TamText[4].Trim()) / 1000;
-            float tam_y = float.Parse(TamText[5].Trim()) / 1000;
-            float tam_z = float.Parse(TamText[6].Trim()) / 1000;
+            float tam_x = float.Parse(TamText[4].Trim().Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture.NumberFormat) / 1000;
+            float tam_y = float.Parse(TamText[5].Trim().Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture.NumberFormat) / 1000;
+            float tam_z = float.Parse(TamText[6].Trim().Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture.NumberFormat) / 1000;
             double TampVolume = tam_x * tam_y * tam_z;
 
 

@@ -115,9 +115,9 @@ public partial class FemNetController : MonoBehaviour
         {
             GameObject obj = PylonMarkers[i];
             List<string> array = obj.transform.GetChild(1).name.Split(';').ToList();
-            double _E = float.Parse(array[4].Trim()) / 1000;
-            double h = float.Parse(array[5].Trim()) / 1000;
-            double Izz = float.Parse(array[6].Trim()) / 1000;
+            double _E = float.Parse(array[4].Trim().Replace(',', '.'), CultureInfo.InvariantCulture.NumberFormat) / 1000;
+            double h = float.Parse(array[5].Trim().Replace(',', '.'), CultureInfo.InvariantCulture.NumberFormat) / 1000;
+            double Izz = float.Parse(array[6].Trim().Replace(',', '.'), CultureInfo.InvariantCulture.NumberFormat) / 1000;
             double sechenie = _E * h * Izz;
             // allZoneAreas is indexed in step with PylonMarkers, so it must hold at least as many
             // entries, in the same order.

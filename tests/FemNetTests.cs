@@ -174,6 +174,40 @@ public class FemNetTests : Scene
         Assert.True(Fem.ClearButton.interactable);
     }
 
+    // A comma-decimal locale and pylon records written with a dot, as a model saved where the dot
+    // is the decimal mark: the column loads read the pylons' 600 x 200 x 3000 as the grid does.
+    [Fact]
+    public void ColumnLoadsReadDotDecimalRecordsUnderACommaLocale()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo("ru-RU");
+        try
+        {
+            Slab();
+            Support(StringTable.qb(), new Vector3(1, 1.5f, 2), new Vector3(0.2f, 3, 2), "*;0;200;3000;1000;1000;1000;3000;");
+            Support(StringTable.qb(), new Vector3(5, 1.5f, 2), new Vector3(0.2f, 3, 2), "*;0;200;3000;5000;1000;5000;3000;");
+            Support(StringTable.pz(), new Vector3(3, 1.5f, 1), new Vector3(0.6f, 3, 0.2f), "body", "*;3000;1000;0;600.0;200.0;3000.0;20;0;6;20;6;200;0");
+            Support(StringTable.pz(), new Vector3(3, 1.5f, 3), new Vector3(0.6f, 3, 0.2f), "body", "*;3000;3000;0;600.0;200.0;3000.0;20;0;6;20;6;200;0");
+            OpenFemNet();
+            Run("set WindPresure.text 0,5", "set WindResist.text 1,4");
+            ConstantNets();
+            Run("call FemNetController.FEMnetData1", "frames 2");
+
+            // (0.55 x zone area + 0.6 x 0.2 x 3 x 2.75) x 10 floors, as with whole-number records.
+            List<float> areas = Fem.allZoneAreas;
+            GameObject[] pylons = UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.name.StartsWith(StringTable.pz()) && g.transform.parent == null).OrderBy(g => g.transform.position.z).ToArray();
+            for (int i = 0; i < 2; i++)
+            {
+                double load = -Math.Round((0.55 * areas[i] + 0.6 * 0.2 * 3 * 2.75) * 10, 1);
+                Assert.InRange(double.Parse(pylons[i].transform.GetChild(1).name.Split(';')[13], CultureInfo.CurrentCulture), load - 0.11, load + 0.11);
+            }
+        }
+        finally
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+        }
+    }
+
     [Theory]
     [InlineData(0, null)]
     [InlineData(1, "displasment")]
