@@ -255,7 +255,7 @@ public partial class FemNetController : MonoBehaviour
         // mergeSubMeshes true merges everything into one submesh, so the single material covers
         // the whole combined object.
         parentObject.GetComponent<MeshFilter>().mesh.CombineMeshes(combine, true);
-        parentObject.layer = -91;
+        parentObject.layer = 14;
         // The box collider is added after the mesh is set, so it fits the combined bounds.
         parentObject.AddComponent<BoxCollider>();
 

@@ -869,7 +869,7 @@ public partial class FemNetController : MonoBehaviour
         newImageEffects.GetComponent<MeshFilter>().mesh.CombineMeshes(combine1, true);
 
 
-        newImageEffects.layer = 93;
+        newImageEffects.layer = 14;
         // The collider is added after combining so its box is sized to the combined mesh bounds.
         newImageEffects.AddComponent<BoxCollider>();
 
@@ -1102,7 +1102,7 @@ public partial class FemNetController : MonoBehaviour
 
         // Same sequence as CreateCombinedMeshHigh: the 32-bit index format is set before
         // combining, the meshes merge into one submesh, and the collider is added after the mesh
-        // exists. Only the layer differs.
+        // exists.
         MeshFilter combinedMesh = newImageEffects.AddComponent(typeof(MeshFilter)) as MeshFilter;
         combinedMesh.mesh = new Mesh();
         combinedMesh.mesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;

@@ -283,7 +283,7 @@ public partial class FemNetController : MonoBehaviour {
         stFilter.mesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
 #endif
         retObject.GetComponent<MeshFilter>().mesh.CombineMeshes(combine, true);
-        retObject.layer = -29;
+        retObject.layer = 14;
         retObject.AddComponent<BoxCollider>();
         return retObject;
     }
