@@ -529,6 +529,7 @@ public class DxfExporter : MonoBehaviour
                 if (go.name.Length > 11)
                 if (go.name.Substring(0, 12) == (BarKeys.StringTable.qb()))
                     if (go.transform.position.y == ff2)
+                    if (walls.isOn)
 
                 {
 
@@ -548,8 +549,7 @@ public class DxfExporter : MonoBehaviour
 
                     }
 
-                    // The wall object itself is added whenever it matches, independent of the
-                    // walls toggle.
+                    // The wall object itself is added with the walls toggle on, as its child is.
                     comp.Add(go);
                     compLayers.Add(layernew2);
                 }
@@ -587,6 +587,7 @@ public class DxfExporter : MonoBehaviour
                 if (go.name.Length < 40)
                 if (go.name.Length > 11)
                 if (go.name.Substring(0, 12) == (BarKeys.StringTable.qb()))
+                    if (walls.isOn)
 
                 {
 

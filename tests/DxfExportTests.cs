@@ -124,6 +124,27 @@ public class DxfExportTests : Scene
         Assert.True(Quaternion.Angle(Quaternion.Euler(90, -90, 0), label.transform.rotation) < 0.01f);
     }
 
+    // With the walls toggle off, neither a wall nor its child reaches the file.
+    [Fact]
+    public void GeometryToDxfLeavesOutWallsWithTheirToggleOff()
+    {
+        Cube("pm__________20261213", new UnityEngine.Vector3(0, 0, 0), new UnityEngine.Vector3(10, 0.3f, 8));
+        GameObject wall = Cube("qb__________20261213", new UnityEngine.Vector3(-3, 1.5f, 0), new UnityEngine.Vector3(0.2f, 3, 6));
+        new GameObject("qb__________20261213;0;200;3000;-3000;3000;-3000;-3000;0;0;0;0;1").transform.SetParent(wall.transform);
+        Cube("rebar", UnityEngine.Vector3.zero, new UnityEngine.Vector3(0.5f, 0.5f, 0.5f), wall.transform);
+
+        Run("open DxfExporter", "set NameSaveFile.TMP_InputField.text nowalls",
+            "set OnlyOne.Toggle.isOn false", "set pylons.Toggle.isOn true", "set walls.Toggle.isOn false", "set planes.Toggle.isOn true",
+            "call DxfExporter.GeometryToDXF");
+        GameObject overlay = GameObject.Find("SolverFon");
+        for (int i = 0; i < 200 && overlay.activeSelf; i++) Run("frames 1");
+
+        // The slab's twelve triangles alone.
+        var faces = Objects(Pairs(Path.Combine(DataPath, "brqnowallsdc")), "3DFACE");
+        Assert.Equal(new[] { "drj" }, faces.Select(f => Value(f, 8)).Distinct());
+        Assert.Equal(12, faces.Count);
+    }
+
     [Fact]
     public void LayerColumnAndSceneExportsWriteTheirObjects()
     {
