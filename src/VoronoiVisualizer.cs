@@ -272,8 +272,8 @@ public class VoronoiVisualizer : MonoBehaviour
     // area: реальная площадь (м²) зоны
     public Color GetHeatColor(float area, List<float> allZoneAreas)
     {
-        // The default Color is all zeros. It is returned when no band matches; for example, when
-        // every zone has the same area, diff is 0 and every band test fails.
+        // The default Color is all zeros. It is returned when no band matches; when every zone has
+        // the same area, diff is 0 and only the last band, closed at its top, matches.
         Color resultColor = new Color();
 
         // Max and Min throw on an empty list. This is reached only for a pixel whose zone got
@@ -363,7 +363,7 @@ public class VoronoiVisualizer : MonoBehaviour
             resultColor = new Color(255f / 255, 51f / 255, 0f / 255);
         }
 
-        else if (area >= diff * 0.95 + Amin && area < diff * 1.05 + Amin)
+        else if (area >= diff * 0.95 + Amin && area <= diff * 1.05 + Amin)
         {
             resultColor = new Color(255f / 255, 0f / 255, 0f / 255);
         }

@@ -249,7 +249,7 @@ public class VoronoiZoneMap : MonoBehaviour {
         float range = max - min;
         // Twenty bands, each 5% of the range above min. The last band reaches 1.05 so that max
         // itself is coloured. Example: min 2, max 12, area 6.3 is 43% of the way up and falls in
-        // the 40–45% band. If all areas are equal, no band matches and the result is transparent.
+        // the 40–45% band. If all areas are equal, only the last band (closed at its top) matches.
         if (area < range * 0.05 + min) {
             color = new Color(0f, 0.05098039f, 1f);
         } else if (range * 0.05 + min <= area && area < range * 0.1 + min) {
@@ -288,7 +288,7 @@ public class VoronoiZoneMap : MonoBehaviour {
             color = new Color(1f, 0.41568628f, 0f);
         } else if (range * 0.9 + min <= area && area < range * 0.95 + min) {
             color = new Color(1f, 0.2f, 0f);
-        } else if (range * 0.95 + min <= area && area < range * 1.05 + min) {
+        } else if (range * 0.95 + min <= area && area <= range * 1.05 + min) {
             color = new Color(1f, 0f, 0f);
         }
         return color;

@@ -336,6 +336,23 @@ public class DemoTests : Scene, IDisposable
         Assert.Single(UnityEngine.Object.FindObjectsOfType<TextMeshPro>());
     }
 
+    // One support: its zone is both the smallest and the largest, and both zone maps colour it
+    // with the top band (red) instead of leaving it transparent.
+    [Fact]
+    public void ZoneMapsOfOneSupportColourItsZone()
+    {
+        Run("open VoronoiZoneMap", "set VoronoiZoneMap.ListPoint 0,0,0;6,0,0;6,0,4;0,0,4",
+            "set VoronoiZoneMap.ListWallsPilons 3,0,2", "call VoronoiZoneMap.VoronoyUpdate",
+            "open VoronoiVisualizer", "set VoronoiVisualizer.ListPoint 0,0,0;6,0,0;6,0,4;0,0,4",
+            "set VoronoiVisualizer.ListWallsPilons 3,0,2", "call VoronoiVisualizer.VoronoyUpdate");
+
+        foreach (string plane in new[] { StringTable.bnm(), "SCM_ZonesVoronoi_Layer" })
+        {
+            var texture = (Texture2D)Named(plane).Single().GetComponent<MeshRenderer>().sharedMaterial.mainTexture;
+            Assert.Equal(new Color(1f, 0f, 0f, 1f), texture.GetPixel(30, 20));
+        }
+    }
+
     // Drawn twice, the zone map keeps one plane and one label a zone.
     [Fact]
     public void VoronoiZoneMapRedrawnKeepsOnePlaneAndOneLabelAZone()
