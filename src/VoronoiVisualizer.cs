@@ -428,8 +428,7 @@ public class VoronoiVisualizer : MonoBehaviour
     }
 
     /// <summary>
-    /// Each call creates a new texture, material and plane; nothing in this class destroys those
-    /// from earlier calls.
+    /// Each call creates a new texture, material and plane, and destroys those the last call made.
     /// </summary>
     private void SetupVisualization()
     {
@@ -462,6 +461,15 @@ public class VoronoiVisualizer : MonoBehaviour
         int MAX_TEXTURE_SIZE = 8192;
         voronoiTextureSize.x = Mathf.Clamp(voronoiTextureSize.x, 1, MAX_TEXTURE_SIZE);
         voronoiTextureSize.y = Mathf.Clamp(voronoiTextureSize.y, 1, MAX_TEXTURE_SIZE);
+
+        // The plane the last call made goes, and its labels (its children) with it, and its
+        // material and texture; a scene's own material is left.
+        if (visRenderer != null)
+        {
+            Destroy(visRenderer.gameObject);
+            Destroy(material);
+            Destroy(visTexture2D);
+        }
 
         this.visTexture2D = new Texture2D(voronoiTextureSize.x, voronoiTextureSize.y, TextureFormat.ARGB32, false);
         visTexture2D.filterMode = FilterMode.Point;

@@ -364,4 +364,16 @@ public class DemoTests : Scene, IDisposable
         Assert.Single(Named(StringTable.bnm()));
         Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<TextMeshPro>().Length);
     }
+
+    // Drawn twice, the zones' visualiser keeps one plane and one label a zone.
+    [Fact]
+    public void VoronoiVisualizerRedrawnKeepsOnePlaneAndOneLabelAZone()
+    {
+        Run("open VoronoiVisualizer", "set VoronoiVisualizer.ListPoint 0,0,0;6,0,0;6,0,4;0,0,4",
+            "set VoronoiVisualizer.ListWallsPilons 1,0,1;1,0,2;1,0,3|5,0,1;5,0,2;5,0,3", "call VoronoiVisualizer.VoronoyUpdate",
+            "call VoronoiVisualizer.VoronoyUpdate", "frames 1");
+
+        Assert.Single(Named("SCM_ZonesVoronoi_Layer"));
+        Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<TextMeshPro>().Length);
+    }
 }
