@@ -1159,9 +1159,9 @@ public class FoundationController : MonoBehaviour
         // NnaPlitu 500 and 10 floors give 500 × 9.81 × 10 × 0.04 = 1962 per upper-layer node.
         double magicPPylon = nesushaiPlity * 9.81 * chisloEtgaey * 0.2 * 0.2;
         UnityEngine.Debug.Log (magicPPylon + BarKeys.StringTable.exn());
-        // Example: height 0.3 and NnaPlitu 500 give 0.3/1000 × 2500 × 1.1 × 9.81 × 0.04 + 500 ×
-        // 9.81 × 0.04 ≈ 0.32 + 196.2 per lower-layer node.
-        double totalValue = height / 1000f * 2500f * 1.1 * 9.81 * 0.2 * 0.2 + nesushaiPlity * 9.81 * 0.2 * 0.2;
+        // Example: height 0.3 and NnaPlitu 500 give 0.3 × 2500 × 1.1 × 9.81 × 0.04 + 500 ×
+        // 9.81 × 0.04 ≈ 323.7 + 196.2 per lower-layer node.
+        double totalValue = height * 2500f * 1.1 * 9.81 * 0.2 * 0.2 + nesushaiPlity * 9.81 * 0.2 * 0.2;
 		BriefFiniteElementNet.NodalLoad topLoad1 = new BriefFiniteElementNet.NodalLoad(new BriefFiniteElementNet.Force(0, 0, -magicPPylon, 0, 0, 0));
         BriefFiniteElementNet.NodalLoad topLoad2 = new BriefFiniteElementNet.NodalLoad(new BriefFiniteElementNet.Force(0, 0, -totalValue, 0, 0, 0));
         

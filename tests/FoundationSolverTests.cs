@@ -71,11 +71,11 @@ public class FoundationSolverTests : Scene
         }
 
         // By hand: each of the 9 upper nodes carries the floor load 1000 × 9.81 × 25 × 0.2²; each
-        // of the 9 lower nodes the slab's own weight 0.3/1000 × 2500 × 1.1 × 9.81 × 0.2² plus
+        // of the 9 lower nodes the slab's own weight 0.3 × 2500 × 1.1 × 9.81 × 0.2² plus
         // 1000 × 9.81 × 0.2²; each strip top the strip weight 3 × 0.2 × 0.1 × 2500 × 1.1 × 9.81 × 25.
         // The four piles are alike and the model is symmetric about both mid-lines, so each pile
         // takes a quarter of the total, shown in tonnes-force (÷ 9800) to two decimals.
-        double total = 9 * (1000 * 9.81 * 25 * 0.04) + 9 * (0.3 / 1000 * 2500 * 1.1 * 9.81 * 0.04 + 1000 * 9.81 * 0.04)
+        double total = 9 * (1000 * 9.81 * 25 * 0.04) + 9 * (0.3 * 2500 * 1.1 * 9.81 * 0.04 + 1000 * 9.81 * 0.04)
             + 4 * (3 * 0.2 * 0.1 * 2500 * 1.1 * 9.81 * 25);
         Assert.True(Text("Iterator") == "1", string.Join("\n", log));
         Assert.Equal("4", Text("CountSvai"));
@@ -127,7 +127,7 @@ public class FoundationSolverTests : Scene
                 .Select(v => (System.Math.Round(v.x, 3), System.Math.Round(v.y, 3), System.Math.Round(v.z, 3))).Distinct().ToList();
             int strips = Object.FindObjectsByType<Transform>(FindObjectsInactive.Exclude, FindObjectsSortMode.InstanceID).Count(t => t.name == StringTable.ewy());
             double load = nodes.Count(n => n.Item2 == 3) * (1000 * 9.81 * 5 * 0.04)
-                + nodes.Count(n => n.Item2 == 0) * (0.3 / 1000 * 2500 * 1.1 * 9.81 * 0.04 + 1000 * 9.81 * 0.04)
+                + nodes.Count(n => n.Item2 == 0) * (0.3 * 2500 * 1.1 * 9.81 * 0.04 + 1000 * 9.81 * 0.04)
                 + strips * (3 * 0.2 * 0.1 * 2500 * 1.1 * 9.81 * 5);
             // Each pile's reaction is its label, in tonnes-force to two decimals; they carry the load.
             var reactions = GameObject.Find(StringTable.dt()).GetComponentsInChildren<TextMesh>()
