@@ -25,7 +25,7 @@ public partial class RebarCageBuilder : MonoBehaviour
         else if (str == BarKeys.StringTable.elt()) { FlowCoef = 1700; }
         else if (str == BarKeys.StringTable.elu()) { FlowCoef = 1950; }
         else if (str == BarKeys.StringTable.elv()) { FlowCoef = 2200; }
-        else if (str == BarKeys.StringTable.elw()) { FlowCoef = 1950; }
+        else if (str == BarKeys.StringTable.elw()) { FlowCoef = 2500; }
         else if (str == BarKeys.StringTable.elx()) { FlowCoef = 2750; }
         else if (str == BarKeys.StringTable.ely()) { FlowCoef = 3000; }
         else if (str == BarKeys.StringTable.elz()) { FlowCoef = 3300; }

@@ -174,12 +174,16 @@ public class RebarCageTests : Scene
         Assert.All(diagrams, d => Assert.Null(Find(d)));
     }
 
+    // The concrete class is the dropdown's option: 0 the first (850), 6 the seventh (2500), where
+    // 3 × 0.2 × 2500 = 1500 outweighs 0.85 × 1500 = 1275 and the minimum diameter stands.
     [Theory]
-    [InlineData("0", "0.01-")]
-    [InlineData("-2000", "0.036-")]
-    public void AWallsCageTakesTheMinimumOrTheForcesDiameter(string force, string name)
+    [InlineData("0", 0, "0.01-")]
+    [InlineData("-2000", 0, "0.036-")]
+    [InlineData("-1500", 6, "0.01-")]
+    public void AWallsCageTakesTheMinimumOrTheForcesDiameter(string force, int concreteClass, string name)
     {
         Run(Inputs);
+        Run("call BetonKlassVert.AddOptions elr,els,elt,elu,elv,elw", $"set BetonKlassVert.value {concreteClass}");
         Run("new qb__________nj1 BoxCollider", "set qb__________nj1.transform.position 3,1.4,3", "set qb__________nj1.transform.localScale 3,2.8,0.2",
             $"new qb__________nj1;0;200;2800;3000;1500;3000;4500;0;0;0;0;{force}",
             $"set qb__________nj1;0;200;2800;3000;1500;3000;4500;0;0;0;0;{force}.transform.parent qb__________nj1",
