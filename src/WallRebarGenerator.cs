@@ -402,7 +402,7 @@ public partial class WallRebarGenerator : MonoBehaviour
         }
         if (NameStroki == "2JH・ ПШ")
         {
-            LightPilons = 1950.0f;
+            LightPilons = 2500.0f;
             LightPilons2 = 150.0f;
         }
         if (NameStroki == "Ш6 - Ш5")
