@@ -30,7 +30,7 @@ public class BuildingWindResponse : MonoBehaviour
     public float maxAcceleration;
     public float maxDisplacement;
 
-    private void vodaForWind()
+    private bool vodaForWind()
     {
         List<float> areas = new List<float>();
         List<Vector2> centroids = new List<Vector2>();
@@ -133,7 +133,7 @@ public class BuildingWindResponse : MonoBehaviour
         if (totalArea <= 0)
         {
             Debug.LogError("Total area is zero or negative, cannot continue calculation.");
-            return;
+            return false;
         }
 
         centroid = weightedSum / totalArea;
@@ -172,7 +172,7 @@ public class BuildingWindResponse : MonoBehaviour
         if (buildingWidth <= 0)
         {
             Debug.LogError("Calculated building width is zero or negative, cannot continue calculation.");
-            return;
+            return false;
         }
 
         float exponent = 1f;
@@ -180,7 +180,7 @@ public class BuildingWindResponse : MonoBehaviour
         if (floorHeight <= 0)
         {
             Debug.LogError("Floor height is not set or set to zero, cannot continue calculation.");
-            return;
+            return false;
         }
 
         buildingHeight = floorHeight * numFloors;
@@ -192,8 +192,9 @@ public class BuildingWindResponse : MonoBehaviour
         if (momentOfInertia <= 0)
         {
             Debug.LogError("Calculated moment of inertia is zero or negative, cannot continue calculation.");
-            return;
+            return false;
         }
+        return true;
     }
 
     public void CalculateWindDisplacementNew()
@@ -212,9 +213,12 @@ public class BuildingWindResponse : MonoBehaviour
             return;
         }
         windDirection.Normalize();
-        vodaForWind();
+        if (!vodaForWind())
+        {
+            return;
+        }
 
-        // Recomputed here because vodaForWind can return before it assigns buildingHeight.
+        // The same height vodaForWind assigned.
         buildingHeight = floorHeight * numFloors;
         if (buildingHeight <= 0)
         {

@@ -321,6 +321,21 @@ public class FemNetTests : Scene
     }
 
     [Fact]
+    public void WindOnOneWallStopsAtItsZeroWidthAndWritesNoFrequency()
+    {
+        // One wall along the wind: no width across it, so the response stops there and the
+        // frequency is not taken from the inertia left undivided by the 12 floors.
+        Support("W", new Vector3(1, 1.5f, 2), new Vector3(0.2f, 3, 2));
+        Run("open BuildingWindResponse", "set BuildingWindResponse.structuralElements Wnj12", "set BuildingWindResponse.numFloors 12",
+            "set BuildingWindResponse.slabThickness 0.2", "set BuildingWindResponse.windPressure 0.5", "set BuildingWindResponse.windDirection 0,0,1",
+            "call BuildingWindResponse.CalculateWindDisplacementNew");
+
+        var wind = UnityEngine.Object.FindObjectOfType<BuildingWindResponse>();
+        Assert.Equal(0f, wind.buildingWidth);
+        Assert.Equal(0f, wind.naturalFrequency);
+    }
+
+    [Fact]
     public void PlateMomentsOfADeflectionCurvedAlongX()
     {
         // w = x^2 on a 3 x 3 grid: d2w/dx2 = 2, d2w/dy2 = 0, so Mx = -2D and My = -2 nu D at the centre.
