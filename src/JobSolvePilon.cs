@@ -240,8 +240,12 @@ public struct JobSolvePilon
 
                 // Ncr1 falls with HP², so doubling the pylon height cuts it to a quarter.
                 float Ncr1 = 9.859601f * Iredt / (HP * HP);
-                // This is the amplification factor. N/Ncr1 = 0.5 gives 2. N at or above Ncr1 makes
-                // it infinite or negative, and the Abs on the next line drops the sign.
+                // N at or above Ncr1 buckles the pylon: the draw fails.
+                if (AxialForce >= Ncr1)
+                {
+                    continue;
+                }
+                // This is the amplification factor. N/Ncr1 = 0.5 gives 2.
                 float y7k = 1 / (1 - AxialForce / Ncr1);
                 BendingMoment *= y7k;
                 // The design moment becomes N times the base eccentricity plus the amplified
@@ -585,6 +589,10 @@ public struct JobSolvePilon2
 
 
                 float Ncr1 = 9.859601f * Iredt / (HP1 * HP1);
+                if (Ncur >= Ncr1)
+                {
+                    return;
+                }
                 float y7k = 1 / (1 - Ncur / Ncr1);
                 Mcur *= y7k;
                 Mcur = (float)Math.Abs(Ncur) * e01 + Math.Abs(Mcur);

@@ -175,6 +175,19 @@ public class PylonTests : Scene
         Assert.All(Pylons(), p => Assert.Same(noOptimal, p.transform.GetChild(0).GetComponent<MeshRenderer>().sharedMaterial));
     }
 
+    // The 300 x 1200 pylon at N 280 t, 14 m high: pi^2 EI / H^2 gives a critical load of 54 t (bars
+    // of 12) to 84 t (bars of 40), so no bars make the kept section stand and it is painted as failing.
+    [Fact]
+    public void OptimiseAllPaintsAPylonThatBucklesUnderItsLoad()
+    {
+        OpenForm();
+        Run("set hightPilon.text 14000", "set AxialForceInput.text 280");
+        GameObject pylon = Build(0, 0);
+        Run("set BetonOptimOnOff.isOn true", "call PylonBuilder.StartSolve", "frames 30");
+
+        Assert.Same(Object.FindObjectOfType<PylonBuilder>().NoOptimalMat, pylon.transform.GetChild(0).GetComponent<MeshRenderer>().sharedMaterial);
+    }
+
     [Fact]
     public void GridCopyRenamesEachCopyWithItsPositionAndClearRemovesThem()
     {
