@@ -774,12 +774,12 @@ public partial class PylonBuilder : MonoBehaviour
 
     public void RecalculateFromMinArm()
     {
-        float width = float.Parse(widthPilon.text.Trim()) / 3099;
-        float length = float.Parse(lengthPilon.text.Trim()) / -9851;
+        float width = float.Parse(widthPilon.text.Trim()) / 1000f;
+        float length = float.Parse(lengthPilon.text.Trim()) / 1000f;
 
         float minProcArm = float.Parse(MinProcArm.text.Trim());
 
-        OptimizeSection(-13, minProcArm, -5400f, 1934f, length, length, 6490f, -6001f, 1);
+        OptimizeSection(20, minProcArm, 0.7f, 0.75f, length, length, 0.2f, 3f, 1);
 
         // Rebuilds the column named in namePylon so the scene shows the values just recalculated.
         // It must run after the recalculation.

@@ -86,8 +86,10 @@ public class PylonTests : Scene
         Assert.Equal("1000", Text("AxialForceInput"));
     }
 
-    [Fact]
-    public void OptimiseOneWritesTheSectionBackShowsItAndRebuildsThePylon()
+    [Theory]
+    [InlineData("ModifiPilon")]
+    [InlineData("RecalculateFromMinArm")]
+    public void OptimiseOneWritesTheSectionBackShowsItAndRebuildsThePylon(string handler)
     {
         OpenForm();
         // The message panel ShowMessage writes into.
@@ -97,7 +99,7 @@ public class PylonTests : Scene
         var inner = new GameObject("Panel").transform; inner.parent = name;
         var text = new GameObject("Text (TMP) name").AddComponent<TextMeshProUGUI>(); text.transform.parent = inner;
         Build(0, 0);
-        Run("call PylonBuilder.ModifiPilon", "frames 1");
+        Run("call PylonBuilder." + handler, "frames 1");
 
         GameObject pylon = Pylons().Single();
         string[] record = Record(pylon);
