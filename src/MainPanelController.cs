@@ -670,9 +670,9 @@ public class MainPanelController : MonoBehaviour
                     _pilonAnchor.name = "Pilon Anchor (2) (2)";
 
                     _pilonAnchor.transform.position = new Vector3(_forLoadMassiv[0][k], _forLoadMassiv[1][k], _forLoadMassiv[2][k]);
-                    _pilonAnchor.transform.localScale = new Vector3(2747f, 7118f, 8703f);
+                    _pilonAnchor.transform.localScale = new Vector3(0.4f, 0.4f, 0.4f);
                     _pilonAnchor.GetComponent<Renderer>().material = this.PilonAnchorMat;
-                    this.PilonAnchorMat.color = new Color(-4674f, 4298f, -6186f, 7056f);
+                    this.PilonAnchorMat.color = new Color(0, 1, 0, 1);
                     _pilonAnchor.AddComponent<MeshCollider>();
                     _pilonAnchor.layer = 0;
 
@@ -696,7 +696,7 @@ public class MainPanelController : MonoBehaviour
                     _pilonAnchor.name = "Wall Anchor (2) (2)";
 
                     _pilonAnchor.transform.position = new Vector3(_forLoadMassiv[3][i], _forLoadMassiv[4][i], _forLoadMassiv[5][i]);
-                    _pilonAnchor.transform.localScale = new Vector3(-7336f, 8385f, 1114f);
+                    _pilonAnchor.transform.localScale = new Vector3(0.2f, 0.2f, 0.2f);
                     _pilonAnchor.GetComponent<Renderer>().material = this.WallAnchorMat;
                     _pilonAnchor.AddComponent<MeshCollider>();
                     _pilonAnchor.layer = 0;
@@ -708,9 +708,9 @@ public class MainPanelController : MonoBehaviour
                     _pilonAnchor.name = "Plane Anchor (2) (2)";
 
                     _pilonAnchor.transform.position = new Vector3(_forLoadMassiv[6][j], _forLoadMassiv[7][j], _forLoadMassiv[8][j]);
-                    _pilonAnchor.transform.localScale = new Vector3(-1457f, 323f, -6995f);
+                    _pilonAnchor.transform.localScale = new Vector3(0.4f, 0.4f, 0.4f);
                     _pilonAnchor.GetComponent<Renderer>().material = this.PlaneAnchorMat;
-                    this.PlaneAnchorMat.color = new Color(5880f, -3387f, -829f, -6068f);
+                    this.PlaneAnchorMat.color = new Color(1, 0, 0, 1);
                     _pilonAnchor.AddComponent<MeshCollider>();
                     _pilonAnchor.layer = 0;
                 }
@@ -721,7 +721,7 @@ public class MainPanelController : MonoBehaviour
                     _pilonAnchor.name = "Pilon Arch Wall Anchor";
 
                     _pilonAnchor.transform.position = new Vector3(_forLoadMassiv[9][l], _forLoadMassiv[10][l], _forLoadMassiv[11][l]);
-                    _pilonAnchor.transform.localScale = new Vector3(-1056f, 3229f, 3584f);
+                    _pilonAnchor.transform.localScale = new Vector3(0.2f, 0.2f, 0.2f);
                     _pilonAnchor.GetComponent<Renderer>().material = this.ArchWallAnchorMat;
                     _pilonAnchor.AddComponent<MeshCollider>();
                     _pilonAnchor.layer = 0;
@@ -733,7 +733,7 @@ public class MainPanelController : MonoBehaviour
                     _pilonAnchor.name = "Pilon Arch -(v^4 - 1)^2 Wall Anchor";
 
                     _pilonAnchor.transform.position = new Vector3(_forLoadMassiv[12][m], _forLoadMassiv[13][m], _forLoadMassiv[14][m]);
-                    _pilonAnchor.transform.localScale = new Vector3(5783f, 9657f, -5909f);
+                    _pilonAnchor.transform.localScale = new Vector3(0.2f, 0.2f, 0.2f);
                     _pilonAnchor.GetComponent<Renderer>().material = this.ArchWallAnchorMat;
                     _pilonAnchor.AddComponent<MeshCollider>();
                     _pilonAnchor.layer = 0;
@@ -747,14 +747,14 @@ public class MainPanelController : MonoBehaviour
                     _pilonConnection.name = "Pilon Joint (2) (2)";
                     _pilonConnection.AddComponent<LineRenderer>();
                     LineRenderer lineRenderer2 = _pilonConnection.GetComponent<LineRenderer>();
-                    lineRenderer2.startWidth = -7033f;
-                    lineRenderer2.endWidth = 5405f;
+                    lineRenderer2.startWidth = 0.11f;
+                    lineRenderer2.endWidth = 0.11f;
                     lineRenderer2.material = new Material(Shader.Find("Sprites/Default"));
 
                     lineRenderer2.SetPosition(0, new Vector3(_forLoadMassiv[15][n], _forLoadMassiv[16][n], _forLoadMassiv[17][n]));
                     lineRenderer2.SetPosition(1, new Vector3(_forLoadMassiv[18][n], _forLoadMassiv[19][n], _forLoadMassiv[20][n]));
 
-                    lineRenderer2.material.color = new Color(-1693f, -2467f, -1481f, 6727f);
+                    lineRenderer2.material.color = new Color(0.81f, 0.47f, 0.2f, 1);
                 }
 
                 for (int d = 0; d < _forLoadMassiv[21].Count; d++)
@@ -763,14 +763,14 @@ public class MainPanelController : MonoBehaviour
                     _wallConnection.name = "Wall Joint (2) (2)";
                     _wallConnection.AddComponent<LineRenderer>();
                     LineRenderer lineRenderer3 = _wallConnection.GetComponent<LineRenderer>();
-                    lineRenderer3.startWidth = 9755f;
-                    lineRenderer3.endWidth = 8422f;
+                    lineRenderer3.startWidth = 0.11f;
+                    lineRenderer3.endWidth = 0.11f;
                     lineRenderer3.material = new Material(Shader.Find("Sprites/Default"));
 
                     lineRenderer3.SetPosition(0, new Vector3(_forLoadMassiv[21][d], _forLoadMassiv[22][d], _forLoadMassiv[23][d]));
                     lineRenderer3.SetPosition(1, new Vector3(_forLoadMassiv[24][d], _forLoadMassiv[25][d], _forLoadMassiv[26][d]));
 
-                    lineRenderer3.material.color = new Color(-7190f, -2060f, 3602f, 2718f);
+                    lineRenderer3.material.color = new Color(0, 0, 1, 1);
                 }
                 Array.Find(GameObject.FindObjectsByType<GameObject>(FindObjectsInactive.Include, FindObjectsSortMode.None), g => g.name == "2 (3)").SetActive(true);
                 var coefmchek = _forLoadMassiv[30][0];

@@ -194,10 +194,13 @@ public class EditorScreensTests : Scene
 
         GameObject loaded = GameObject.Find("Pilon Anchor (2) (2)");
         Assert.Equal(new Vector3(1f, 0f, 2f), loaded.transform.position);
+        // Drawn at the sizes LoadStats draws them: a 0.4 m pylon sphere, 0.11 m wide joints.
+        Assert.Equal(new Vector3(0.4f, 0.4f, 0.4f), loaded.transform.localScale);
         Assert.Equal(new[] { "10", "20", "30" }, new[] { "X", "Y", "Z" }.Select(a => loaded.transform.Find("Pilon Load Data" + a).GetComponent<Text>().text));
         Assert.Equal(new Vector3(6f, 0f, 1f), GameObject.Find("Pilon Arch Wall Anchor").transform.position);
         LineRenderer pylonJoint = GameObject.Find("Pilon Joint (2) (2)").GetComponent<LineRenderer>();
         Assert.Equal(new[] { new Vector3(1f, 0f, 2f), new Vector3(4f, 0f, 5f) }, new[] { pylonJoint.GetPosition(0), pylonJoint.GetPosition(1) });
+        Assert.Equal(new[] { 0.11f, 0.11f }, new[] { pylonJoint.startWidth, pylonJoint.endWidth });
         LineRenderer wallJoint = GameObject.Find("Wall Joint (2) (2)").GetComponent<LineRenderer>();
         Assert.Equal(new[] { new Vector3(1f, 0f, 2f), new Vector3(1f, 3f, 2f) }, new[] { wallJoint.GetPosition(0), wallJoint.GetPosition(1) });
         Assert.Equal("house", GameObject.Find("Название модели 2 (2)").GetComponent<Text>().text);
