@@ -252,8 +252,7 @@ public partial class FemNetController : MonoBehaviour
 
         List<GameObject> fs = new List<GameObject>();
         // Inactive objects are skipped here, and the model root is deactivated at the end of every
-        // run. Only ClearSceneObjects or ResetSceneState turn it back on, so one of them must run
-        // before a repeat calculation can find the root again.
+        // run; ClearFemNet above turns it back on, so a repeat calculation finds the root again.
         foreach (UnityEngine.GameObject object1 in GameObject.FindObjectsByType<GameObject>(FindObjectsInactive.Exclude, FindObjectsSortMode.InstanceID))
         {
             // The length test comes first, so Substring(0, 12) never reads past a short name. Only
