@@ -19,6 +19,15 @@ public class DxfExportTests : Scene
         return cube;
     }
 
+    // A 10 x 8 m slab and a wall along it (its record child, then its rebar child).
+    static void SlabAndWall()
+    {
+        Cube("pm__________20261213", new UnityEngine.Vector3(0, 0, 0), new UnityEngine.Vector3(10, 0.3f, 8));
+        GameObject wall = Cube("qb__________20261213", new UnityEngine.Vector3(-3, 1.5f, 0), new UnityEngine.Vector3(0.2f, 3, 6));
+        new GameObject("qb__________20261213;0;200;3000;-3000;3000;-3000;-3000;0;0;0;0;1").transform.SetParent(wall.transform);
+        Cube("rebar", UnityEngine.Vector3.zero, new UnityEngine.Vector3(0.5f, 0.5f, 0.5f), wall.transform);
+    }
+
     // The DXF file as (group code, value) pairs.
     static List<KeyValuePair<int, string>> Pairs(string file)
     {
@@ -46,12 +55,9 @@ public class DxfExportTests : Scene
     [Fact]
     public void GeometryToDxfWritesEachKindsFacesOnItsLayerAndImportDrawsAPlan()
     {
-        // A slab, a wall (record child, then its rebar child) and a pylon (its body child), named
-        // with the 12-character prefixes GeometryToDXF selects by.
-        Cube("pm__________20261213", new UnityEngine.Vector3(0, 0, 0), new UnityEngine.Vector3(10, 0.3f, 8));
-        GameObject wall = Cube("qb__________20261213", new UnityEngine.Vector3(-3, 1.5f, 0), new UnityEngine.Vector3(0.2f, 3, 6));
-        new GameObject("qb__________20261213;0;200;3000;-3000;3000;-3000;-3000;0;0;0;0;1").transform.SetParent(wall.transform);
-        Cube("rebar", UnityEngine.Vector3.zero, new UnityEngine.Vector3(0.5f, 0.5f, 0.5f), wall.transform);
+        // A slab, a wall and a pylon (its body child), named with the 12-character prefixes
+        // GeometryToDXF selects by.
+        SlabAndWall();
         GameObject pylon = new GameObject("pz__________20261213");
         pylon.transform.position = new UnityEngine.Vector3(2, 1.5f, 2);
         Cube("body", UnityEngine.Vector3.zero, new UnityEngine.Vector3(0.4f, 3, 0.4f), pylon.transform);
@@ -128,10 +134,7 @@ public class DxfExportTests : Scene
     [Fact]
     public void GeometryToDxfLeavesOutWallsWithTheirToggleOff()
     {
-        Cube("pm__________20261213", new UnityEngine.Vector3(0, 0, 0), new UnityEngine.Vector3(10, 0.3f, 8));
-        GameObject wall = Cube("qb__________20261213", new UnityEngine.Vector3(-3, 1.5f, 0), new UnityEngine.Vector3(0.2f, 3, 6));
-        new GameObject("qb__________20261213;0;200;3000;-3000;3000;-3000;-3000;0;0;0;0;1").transform.SetParent(wall.transform);
-        Cube("rebar", UnityEngine.Vector3.zero, new UnityEngine.Vector3(0.5f, 0.5f, 0.5f), wall.transform);
+        SlabAndWall();
 
         Run("open DxfExporter", "set NameSaveFile.TMP_InputField.text nowalls",
             "set OnlyOne.Toggle.isOn false", "set pylons.Toggle.isOn true", "set walls.Toggle.isOn false", "set planes.Toggle.isOn true",
